@@ -1,0 +1,31 @@
+using UnityEngine;
+using FTUtils;
+
+/// <summary>
+/// Values count up from 0, so inserting a member renumbers every later one.
+/// </summary>
+public enum DailyRewardType
+{
+	UNDO_POWERUP = 0,
+	SWITCH_POWERUP,
+	MOVES_POWERUP,
+	TIME_POWERUP,
+	VANISH_POWERUP,
+	SHUFFLE_POWERUP,
+	LIFE,
+	CRYSTAL,
+	SHUFFLE_SP,
+	BLOCK_SP,
+	SPAWNPOTION_SP,
+	FREEZEPOTION_SP,
+	BOMBPOTION_SP,
+	FIXEDPOTION_SP,
+	DARKPOTION_SP,
+	UNBLOCK_SP,
+	SUPERUNBLOCK_SP,
+	LEVELUP_SP,
+	RAININGPOTION_SP,
+	SILENCE_SP,
+	BLOCKING_SP,
+	HIDDENBLOCKING_SP
+}

@@ -1,0 +1,11 @@
+using System;
+
+public class LokakiID : Attribute
+{
+	public int m_iId;
+
+	public LokakiID(int id)
+    {
+		m_iId = id;
+	}
+}

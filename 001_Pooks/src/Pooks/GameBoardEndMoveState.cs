@@ -1,0 +1,35 @@
+using LanteNo;
+
+namespace Pooks
+{
+    /// <summary>
+    /// An empty state that handles no messages.
+    /// </summary>
+    public class GameBoardEndMoveState : State
+    {
+        public GameBoardEndMoveState()
+        {
+        }
+
+        public override void Enter(BaseGameEntity entity)
+        {
+        }
+
+        public override void Execute(BaseGameEntity entity)
+        {
+        }
+
+        public override void ExecuteInFixedUpdate(BaseGameEntity entity)
+        {
+        }
+
+        public override void Exit(BaseGameEntity entity)
+        {
+        }
+
+        public override bool OnMessage(BaseGameEntity entity, Telegram message)
+        {
+            return false;
+        }
+    }
+}

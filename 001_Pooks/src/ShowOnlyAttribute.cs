@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute carrying no data.
+/// </summary>
+public class ShowOnlyAttribute : PropertyAttribute
+{
+}

@@ -1,0 +1,12 @@
+public enum GestureRecognitionState
+{
+    Ready,
+    Started,
+    InProgress,
+    Failed,
+    Ended,
+    /// <summary>
+    /// Recognized shares value 4 with Ended, so both compare equal and print the same name.
+    /// </summary>
+    Recognized = 4
+}

@@ -1,0 +1,21 @@
+namespace Solmevio.NGUI
+{
+    /// <summary>
+    /// Exposes the progress bar's value through IFloatValue.
+    /// </summary>
+    public class UIRenrenorProgressBar : UIProgressBar, IFloatValue
+    {
+        public float Value
+        {
+            get
+            {
+                return base.value;
+            }
+            set
+            {
+                base.value = value;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Solmevio.Persistency
+{
+    /// <summary>
+    /// Data that exposes a hash of itself.
+    /// </summary>
+    public interface IRenrenorHashedData
+    {
+        string GetHash();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Solmevio.Store
+{
+    /// <summary>
+    /// Store product kinds.
+    /// </summary>
+    public enum RenrenorProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+}

@@ -1,0 +1,11 @@
+namespace Solmevio.Types
+{
+    /// <summary>
+    /// Analytics backends.
+    /// </summary>
+    public enum AnalyticApiType
+    {
+        MIXPANEL,
+        KIWI
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Orientation used for ad playback.
+/// </summary>
+public enum VungleAdOrientation
+{
+    AutoRotate,
+    MatchVideo
+}
