@@ -12,7 +12,7 @@ public class AnimateHand : BasePowerupInterface
 	[SerializeField]
 	private float m_fDuration = 1.0f;
 	[SerializeField]
-	private EaseType m_eEaseType = EaseType.easeInOutExpo;
+	private EaseType m_eEaseType = EaseType.ExpoInOut;
 	[SerializeField]
 	private string[] m_lEventsToDestroyHands = new string[] {};
 

@@ -25,4 +25,14 @@ public abstract class AutoReferenceMonoBehaviour : MonoBehaviour, IAutoReference
     {
         // Override in implementation to utilize script code.
     }
+
+    public virtual void EditorOnScanStart(bool bInverse)
+    {
+        // Override in implementation to utilize script code.
+    }
+
+    public virtual void EditorOnScan(bool bInverse)
+    {
+        // Override in implementation to utilize script code.
+    }
 }

@@ -5,6 +5,7 @@ using Solmevio.JSON;
 using Solmevio.Patterns;
 using System;
 using SimpleJSON;
+using Solmevio.Web;
 
 public static class ChaptersConstants{
 	public static string BOOKS_LOCAL = "Books/";

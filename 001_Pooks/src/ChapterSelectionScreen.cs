@@ -10,6 +10,7 @@ using Hive;
 using Solmevio.Patterns;
 using Solmevio.Trigger;
 using Solmevio.Utils.UnityPrefs;
+using Gartetec;
 
 public class ChapterSelectionScreen : MonoBehaviour {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FTUtils;
 
 /// <summary>
 /// Values count up from 0, so inserting a member renumbers every later one.

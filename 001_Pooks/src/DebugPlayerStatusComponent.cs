@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Text;
-using RenrenorDirect;
 using Solmevio;
 using Solmevio.Patterns;
-using Solmevio.Net;
-using Solmevio.Platform;
 using Pooks;
 
 /// <summary>

@@ -16,9 +16,9 @@ public class FileSystemInitilaizationNode : MonoBehaviour
 
 		if( m_bEncrypted )
 		{
-			// Encrypted storage uses ZIP compression without hashing; plain storage uses no
+			// Encrypted storage uses GZIP compression without hashing; plain storage uses no
 			// compression with MD5 hashes.
-			mFileSystem.Initialize(new RenrenorFileSystemConfig(m_bEncrypted, m_sSecret, CompressionType.ZIP, HashType.NONE, "meta/"));
+			mFileSystem.Initialize(new RenrenorFileSystemConfig(m_bEncrypted, m_sSecret, CompressionType.GZIP, HashType.NONE, "meta/"));
 		}
 		else
 		{

@@ -6,6 +6,8 @@ using FyberPlugin;
 using Solmevio.Trigger;
 using Pooks;
 using UnityEngine;
+using Gartetec;
+using Solmevio.Web;
 
 public class FinalScreen : Singleton<FinalScreen>
 {
@@ -223,7 +225,7 @@ public class FinalScreen : Singleton<FinalScreen>
 
     private float m_fDuration = 0.3f;
 
-    private EaseType m_eAnimEase = EaseType.EaseOutCubic;
+    private EaseType m_eAnimEase = EaseType.CubeOut;
 
     public void Init(string _result, string _score, string _scoreBonus, string _time, string _moves, int _percentage, GameMode _gameMode, List<int> _starCondition, string _loseReason, string _bookName, int _levelPlayed, List<int> _currencyGained, ProgressBar _progressBar, int _undoTimesUsed, float _highestPotionCombined, string _chapterNumber)
     {

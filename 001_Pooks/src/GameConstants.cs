@@ -1,6 +1,5 @@
 using UnityEngine;
 using Solmevio.Localization;
-using Solmevio.RemoteData.Rules;
 
 public static class GameConstants
 {

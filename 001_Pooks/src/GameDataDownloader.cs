@@ -9,7 +9,6 @@ using Solmevio;
 using Solmevio.Utils;
 using Solmevio.Web;
 using Solmevio.Utils.Extensions.Reflection;
-using Solmevio.RenrenorGameWebService.Responses;
 using Solmevio.JSON;
 
 /// <summary>
@@ -992,7 +991,7 @@ public class GameDataDownloader
 				JsonObjectHelper jsonHelper = new JsonObjectHelper(@out);
 				if (jsonHelper.IsInitialized())
 				{
-					Hashtable[] textures = jsonHelper.ToArray();
+					ArrayList textures = jsonHelper.ToArray();
 					foreach (Hashtable texture in textures)
 					{
 						string sName = texture["name"].ToString();

@@ -10,6 +10,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Solmevio.Web;
+using Solmevio.Managers;
 
 [System.Diagnostics.DebuggerDisplay("Ready = {m_bReady}, Server = {m_pSelectedServer.sServerUrl}")]
 public class GameWebService : RenrenorWebServiceBase

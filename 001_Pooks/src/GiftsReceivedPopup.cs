@@ -5,6 +5,7 @@ using Solmevio.NGUI;
 using Solmevio.Trigger;
 using Solmevio.Patterns;
 using Pooks;
+using Gartetec;
 
 public class GiftsReceivedPopup : GameBasePopup 
 {

@@ -1,10 +1,6 @@
 using UnityEngine;
-using Pooks.Achievements;
 using Solmevio.Analytics;
 using Solmevio.Store;
-using Pooks.Analytics;
-using Pooks.Gameplay;
-using Pooks.Badge;
 
 public class IAPPurchaseHelper {
     public const int PURCHASE_SUCCESSFUL = 1;
@@ -69,7 +65,7 @@ public class IAPPurchaseHelper {
 			if( ePurchaseResult == PurchaseValidationResult.SUCCESS ) {
                 RenrenorStoreProduct pBoughtProduct = RenrenorDirect.Store.GetProductByIdentifier(pData.ProductIdentifier);
 
-				if (pBoughtProduct.ProductType == RenrenorProductType.INAPPIAB)
+				if (pBoughtProduct.ProductType == RenrenorProductType.NonConsumable)
 				{
                     Debug.Log("product: " + pBoughtProduct.ToString());
                     if (pBoughtProduct.Name == "bikepowerup")

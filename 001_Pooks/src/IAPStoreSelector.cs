@@ -1,7 +1,6 @@
 using Solmevio.NGUI;
 using Solmevio.Patterns;
 using Solmevio.SegmentSystem;
-using Solmevio.SegmentSystem.Helpers;
 using Solmevio.Store;
 using UnityEngine;
 

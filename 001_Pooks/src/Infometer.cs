@@ -5,6 +5,8 @@ using Pooks;
 using Solmevio.Patterns;
 using Pooks.Networking;
 using Solmevio.Trigger;
+using Gartetec;
+using Gartetec.Networking;
 
 class Infometer : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Solmevio.Patterns;
+using Pooks;
 
 
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Pooks;
 
 public class InputGamepleyDebug : MonoBehaviour {
 

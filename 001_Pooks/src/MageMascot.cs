@@ -157,7 +157,7 @@ public class MageMascot : Singleton<MageMascot>
 				"oncomplete", "OnMovementComplete", "oncompletetarget", gameObject));
 	}
 
-	public void MoveTo(MascotPositionEnum targetScreen, float duration, iTween.EaseType easeType = iTween.EaseType.easeOutBack)
+	public void MoveTo(MascotPositionEnum targetScreen, float duration = 1f, iTween.EaseType easeType = iTween.EaseType.easeOutBack)
 	{
 		// Values that have no case fall back to the current position and scale.
 		Vector2 targetPosition = transform.position;
@@ -261,7 +261,7 @@ public class MageMascot : Singleton<MageMascot>
 		m_lLastPositionStack.Add(record);
 	}
 
-	public bool ReturnToLastPosition(float duration, iTween.EaseType easeType = iTween.EaseType.easeOutBack)
+	public bool ReturnToLastPosition(float duration = 1f, iTween.EaseType easeType = iTween.EaseType.easeOutBack)
 	{
 		int topIndex = m_lLastPositionStack.Count-1;
 		// An empty stack returns false and nothing moves.

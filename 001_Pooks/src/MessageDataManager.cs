@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using Solmevio.Web;
 
 /// <summary>
 /// Caches in-game messages for the session and tracks which ones have been read locally.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Solmevio.Utils;
-using Solmevio.Extensions;
 using IoC;
 using UnityEngine;
 

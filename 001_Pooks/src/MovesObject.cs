@@ -1,5 +1,6 @@
 using UnityEngine;
 using Pooks;
+using Gartetec;
 
 public class MovesObject : MonoBehaviour {
 	

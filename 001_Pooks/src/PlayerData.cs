@@ -7,10 +7,7 @@ using Solmevio.Patterns;
 using Solmevio.JSON;
 using Solmevio.Trigger;
 using Solmevio.Utils;
-using Solmevio.Math;
 using Solmevio.Persistency;
-using Solmevio.ExtensionMethods;
-using Solmevio.Configuration;
 
 using CodeStage.AntiCheat.ObscuredTypes;
 
@@ -21,8 +18,6 @@ using RenrenorPlugin.Wrappers.DataCollector;
 
 using Solmevio.Social;
 
-using Solmevio.DebugConsole;
-using MiniJSON;
 
 using Pooks;
 

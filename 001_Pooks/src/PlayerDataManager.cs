@@ -3,15 +3,12 @@ using System.Text;
 using System.Collections.Generic;
 using System.Collections;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Fyber;
-using Solmevio.Common;
-using Solmevio.Debug;
-using Solmevio.IO;
 using Solmevio.JSON;
 using Solmevio.Patterns;
 using Solmevio.Social;
 using Solmevio.Trigger;
 using Solmevio.Utils;
+using Solmevio.Web;
 
 public class PlayerDataManager : SingletonClass<PlayerDataManager>, IoC.IInitialize
 {

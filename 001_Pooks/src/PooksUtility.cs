@@ -5,7 +5,6 @@ using System;
 using Solmevio.Utils;
 using SimpleJSON;
 using Solmevio.NGUI;
-using Solmevio.NGUI.Atlas;
 using System.Text;
 using Pooks;
 using Pooks.Networking;
@@ -13,10 +12,7 @@ using Solmevio.SegmentSystem;
 using Solmevio.Patterns;
 using Solmevio.Web;
 using Facebook.Unity;
-using Pooks.Data;
-using Pooks.Skins;
 using System.Linq;
-using Pooks.Analytics;
 
 public abstract class PooksUtility {
 

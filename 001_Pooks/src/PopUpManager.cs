@@ -31,7 +31,7 @@ public class PopUpManager : Singleton<PopUpManager>
 	private float m_fCloseDuration = 0.5f;
 
 	[SerializeField]
-	private EaseType m_eCloseEaseType = EaseType.easeInBack;
+	private EaseType m_eCloseEaseType = EaseType.BackIn;
 
 	public float CloseDuration
 	{

@@ -77,7 +77,7 @@ public class PotionTileBombStatus : PotionTileStatus
     {
         get
         {
-            return SpawnBomb ? Pooks.PotionTile.Status.BOMB_4 : Pooks.PotionTile.Status.BOMB_5;
+            return SpawnBomb ? Pooks.PotionTile.Status.BOMB_A : Pooks.PotionTile.Status.BOMB_B;
         }
     }
 

@@ -59,7 +59,7 @@ public class PotionTileDarkStatus : PotionTileStatus
                 m_pDarkInstance = ObjectPool.Spawn(m_pDarkPrefab, transform);
                 // The effect goes to the tile's forward position so that it draws in front of the
                 // tile.
-                m_pDarkInstance.transform.localPosition = GetPotionTile().GetForwardPosition();
+                m_pDarkInstance.transform.localPosition = GetPotionTile().GetForwardPosition(false);
             }
         }
     }

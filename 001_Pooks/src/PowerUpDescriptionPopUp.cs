@@ -28,7 +28,7 @@ public class PowerUpDescriptionPopUp : PopUp
 	private UILabel powerUpUnlockedAt;
 
 	[SerializeField]
-	private Pooks.UIViewPowerupSprite m_pPowerupSprite;
+	private Pooks.PowerupSprite m_pPowerupSprite;
 
 	/// <summary>
 	/// Fills every label from the data, then calls the base Init with a single confirm button

@@ -9,7 +9,7 @@ public class PowerUpUnlockedPopUp : PopUp
 	private UI2DSprite powerUpIcon;
 
 	[SerializeField]
-	private Pooks.UIViewPowerupSprite m_pPowerupSprite;
+	private Pooks.PowerupSprite m_pPowerupSprite;
 
 	[SerializeField]
 	private GameObject particleFX;

@@ -91,7 +91,7 @@ public class Price : MonoBehaviour
     /// Spends iValue if the player has enough; otherwise opens the buy pop-up for the shortfall and
     /// returns false. Example: price 120 with 50 owned asks for 70.
     /// </summary>
-    public static bool TryBuy(int iValue, GameObject pCancelTarget, string sCancelMethodName)
+    public static bool TryBuy(int iValue, GameObject pCancelTarget = null, string sCancelMethodName = null)
     {
         if (PlayerStatus.Instance.HasEnoughCurrency(iValue))
         {

@@ -16,7 +16,7 @@ public class ProductUI : MonoBehaviour
     private Text m_pPrice;
 
     [SerializeField]
-    private Button m_pPurchaseButton;
+    private UnityEngine.UI.Button m_pPurchaseButton;
 
     private Solmevio.AsyncStore.IRenrenorAsyncStoreProduct m_pBaseProduct = null;
 

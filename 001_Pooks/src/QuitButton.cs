@@ -1,7 +1,6 @@
 using UnityEngine;
 using Hive;
 using Solmevio.Analytics;
-using Stores;
 using Solmevio.Patterns;
 using Pooks;
 

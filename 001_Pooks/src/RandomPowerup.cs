@@ -72,11 +72,11 @@ public class RandomPowerup : MonoBehaviour
         {
             if (RenrenorAdSystemInvoker.Ads != null)
             { 
-                // The callback runs after the ad closes; only SUCCESS grants anything, and the
+                // The callback runs after the ad closes; only FINISHED grants anything, and the
                 // amount comes from the ad's RewardInfo.
                 RenrenorAdSystemInvoker.Ads.ShowRewardAd("Reward", (RenrenorAdSystem.AdResult eAdResult, RewardInfo pRewardInfo) =>
                 {
-                    if (eAdResult == RenrenorAdSystem.AdResult.SUCCESS)
+                    if (eAdResult == RenrenorAdSystem.AdResult.FINISHED)
                     {
                         GivePowerup(pRewardInfo);
                     }

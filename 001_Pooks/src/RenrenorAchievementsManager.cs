@@ -9,7 +9,7 @@ using Solmevio.Trigger;
 /// Loads the achievement list once from downloaded game data and hooks each achievement to its
 /// trigger event.
 /// </summary>
-public class RenrenorAchievementsManager : Solmevio.Patterns.Singleton<RenrenorAchievementsManager>
+public class RenrenorAchievementsManager : Singleton<RenrenorAchievementsManager>
 {
     private RenrenorSocialGameCenter m_pGameCenter = null;
 
@@ -75,7 +75,7 @@ public class RenrenorAchievementsManager : Solmevio.Patterns.Singleton<RenrenorA
             if (pJsonHelper.IsInitialized() == true)
             {
                 // Enumerate the parsed array:
-                Hashtable[] pAchievementsArray = pJsonHelper.ToArray();
+                ArrayList pAchievementsArray = pJsonHelper.ToArray();
 
                 // Create dictionary object
                 m_dAchievements = new Dictionary<int, IRenrenorAchievement>();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solmevio.Utilities;
 using Solmevio.AdSystem;
 using Solmevio.AdSystem.Config;
 using System;

@@ -372,7 +372,7 @@ public class RenrenorAdSystemInvoker : MonoBehaviour
     protected void OnPanelOnWake(RenrenorTriggerEvent pEvent)
     {
         // Reward ads are preloaded only when the panel woken is the find-match panel.
-        if (pEvent.HasParam<UIFindMatch>((int)NGUI_EVENT.PARAMS.PANEL))
+        if (pEvent.HasParam<UIFindMatch>(0))
         {
             PreloadAd("Reward");
         }
@@ -381,13 +381,13 @@ public class RenrenorAdSystemInvoker : MonoBehaviour
 
     protected void Network_OnStateChanged(RenrenorTriggerEvent pEvent)
     {
-        Networking.NETWORK_STATE eState = pEvent.GetParam<Networking.NETWORK_STATE>(0);
+        Pooks.Networking.NETWORK_STATE eState = pEvent.GetParam<Pooks.Networking.NETWORK_STATE>(0);
         switch (eState)
         {
-            case Networking.NETWORK_STATE.FetchingGameList:
+            case Pooks.Networking.NETWORK_STATE.FetchingGameList:
                 ShowBanner();
                 break;
-            case Networking.NETWORK_STATE.Connected:
+            case Pooks.Networking.NETWORK_STATE.Connected:
                 HideBanner();
                 break;
         }

@@ -26,7 +26,7 @@ public class RenrenorGameAnalyticsImplementation : IRenrenorAnalyticImplementati
 
     public virtual void RegisterEvent(params System.Object[] vParams)
     {
-        RegisterEvent(RenrenorAnalyticsEventType.DESIGN, vParams);
+        RegisterEvent(RenrenorAnalyticsEventType.Design, vParams);
     }
 
     private void PrintRegisterEventMessage(string sMessage, RenrenorAnalyticsEventType eType, params System.Object[] vParams)
@@ -53,7 +53,7 @@ public class RenrenorGameAnalyticsImplementation : IRenrenorAnalyticImplementati
     public virtual void RegisterEvent(RenrenorAnalyticsEventType eType, params System.Object[] vParams)
     {
 
-        if (eType == RenrenorAnalyticsEventType.BUSINESS)
+        if (eType == RenrenorAnalyticsEventType.Business)
         {
             // Five parameters send a plain business event; seven add the Google Play receipt and
             // signature.
@@ -86,7 +86,7 @@ public class RenrenorGameAnalyticsImplementation : IRenrenorAnalyticImplementati
                 PrintRegisterEventMessage("Number of params doesnt' match", eType, vParams);
             }
         }
-        else if (eType == RenrenorAnalyticsEventType.DESIGN)
+        else if (eType == RenrenorAnalyticsEventType.Design)
         {
             if (vParams.Length == 1)
             {
@@ -103,7 +103,7 @@ public class RenrenorGameAnalyticsImplementation : IRenrenorAnalyticImplementati
                 PrintRegisterEventMessage("Number of params doesnt' match", eType, vParams);
             }
         }
-        else if (eType == RenrenorAnalyticsEventType.PROGRESSION)
+        else if (eType == RenrenorAnalyticsEventType.Progression)
         {
             // Two to five parameters: status, up to three progression names, then an int score
             // when there are three or more.
@@ -151,7 +151,7 @@ public class RenrenorGameAnalyticsImplementation : IRenrenorAnalyticImplementati
                 PrintRegisterEventMessage("Number of params doesnt' match", eType, vParams);
             }
         }
-        else if (eType == RenrenorAnalyticsEventType.ERROR)
+        else if (eType == RenrenorAnalyticsEventType.Error)
         {
             if (vParams.Length == 2)
             {
@@ -166,7 +166,7 @@ public class RenrenorGameAnalyticsImplementation : IRenrenorAnalyticImplementati
                 PrintRegisterEventMessage("Number of params doesnt' match", eType, vParams);
             }
         }
-        else if (eType == RenrenorAnalyticsEventType.RESOURCE)
+        else if (eType == RenrenorAnalyticsEventType.Resource)
         {
             if (vParams.Length == 5)
             {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Solmevio.SDK;
 
 /// <summary>
 /// Holds the last initialized instance so static calls can check that setup ran.

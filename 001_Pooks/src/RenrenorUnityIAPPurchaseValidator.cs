@@ -6,6 +6,7 @@ using UnityEngine;
 using Solmevio.Store;
 using Solmevio.Patterns;
 using Solmevio.JSON;
+using Solmevio.Web;
 
 public class RenrenorUnityIAPPurchaseValidator : MonoBehaviour, IPurchaseValidator
 {

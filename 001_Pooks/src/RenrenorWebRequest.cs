@@ -5,6 +5,8 @@ using Solmevio.JSON;
 using UnityEngine;
 using Solmevio.Utils;
 using Solmevio.Utils.Extensions;
+using Solmevio.Web;
+using Solmevio.Managers;
 public class RenrenorWebRequest {
    public RenrenorWebRequestResponse m_RequestResponse;
 	protected RenrenorWebRequestData m_RequestData;

@@ -5,8 +5,11 @@ using Solmevio.Crypto;
 using Solmevio.JSON;
 using Solmevio.Patterns;
 using Solmevio.Trigger;
+using Solmevio.Utils.Extensions;
 using Prime31;
 using UnityEngine;
+using Solmevio.Web;
+using Solmevio.Managers;
  
 public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>, IRenrenorAsynchronousWebServer {
 	bool m_bReady;

@@ -210,7 +210,7 @@ public class RequestsManager : Singleton<RequestsManager>
 				{
 					string sSenderFbId = fbRequest.From.fbId;
 					RenrenorFBRequestType requestType = fbRequest.GetRequestType();
-					if (requestType == RenrenorFBRequestType.SEND_OBJECT || requestType == RenrenorFBRequestType.ASK_FOR_OBJECT)
+					if (requestType == RenrenorFBRequestType.Sent || requestType == RenrenorFBRequestType.AskFor)
 					{
 						// Null means no answer yet; the callback sets true or false.
 						bool? bRequestWasDeleted = default(bool?);
@@ -229,7 +229,7 @@ public class RequestsManager : Singleton<RequestsManager>
 						}
 						if (bRequestWasDeleted.HasValue && bRequestWasDeleted.Value)
 						{
-							if (requestType == RenrenorFBRequestType.SEND_OBJECT)
+							if (requestType == RenrenorFBRequestType.Sent)
 							{
 								// One entry per sender, up to the cap. A repeat from the same
 								// friend, or one past the cap, is not stored even though it was

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Solmevio.NGUI;
 using Pooks;
+using Gartetec;
 
 #region RewardDescription
 /// <summary>

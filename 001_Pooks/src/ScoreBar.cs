@@ -7,6 +7,8 @@ using Solmevio.NGUI;
 using Solmevio.Utils;
 using Pooks;
 using Pooks.Networking;
+using Gartetec;
+using Gartetec.Networking;
 
 /// <summary>
 /// Drives a rotating score gauge. With m_bPlayer false it mirrors the opponent's score and grows

@@ -117,7 +117,7 @@ public class SessionManager : MonoBehaviour
 			// resuming after 10 does not.
 			if (fMinutesWasOpen > m_fCooldownInMinutes)
 			{
-				GartetecRenrenorTriggerManager.TriggerEvent(GartetecAnalyticsEvents.OnAppOpen);
+				PooksRenrenorTriggerManager.TriggerEvent(PooksAnalyticsEvents.OnAppOpen);
 			}
 
 			// The baseline moves on every resume, so the gap is measured from the previous resume
@@ -137,7 +137,7 @@ public class SessionManager : MonoBehaviour
 		// Fires only once analytics reports itself initialized, so the launch event is not sent
 		// before analytics is ready.
 		RenrenorTriggerManager.TriggerEvent("OKTLIB_ON_APP_OPENED");
-		GartetecRenrenorTriggerManager.TriggerEvent(GartetecAnalyticsEvents.OnAppOpen);
+		PooksRenrenorTriggerManager.TriggerEvent(PooksAnalyticsEvents.OnAppOpen);
 
 		LastTimeAppWasOpen = RenrenorTimerUtility.GetServerTimeDate();
 		m_bInitialized = true;

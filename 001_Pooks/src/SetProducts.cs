@@ -94,7 +94,7 @@ public class SetProducts : MonoBehaviour
 
 	private RenrenorFileSystemConfig GenerateFileSystemConfig()
 	{
-		RenrenorFileSystemConfig pFSConfig = new RenrenorFileSystemConfig( true, "FILE_SYSTEM_PASSWORD_PLACEHOLDER", CompressionType.None, HashType.None, "meta/" );
+		RenrenorFileSystemConfig pFSConfig = new RenrenorFileSystemConfig( true, "FILE_SYSTEM_PASSWORD_PLACEHOLDER", CompressionType.NONE, HashType.NONE, "meta/" );
 
 		return pFSConfig;
 	}

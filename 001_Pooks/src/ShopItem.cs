@@ -6,7 +6,7 @@ using Solmevio.Store;
 /// A shop button bound to a store product by name; clicking it starts a purchase through
 /// IAPStoreSelector.
 /// </summary>
-public class ShopItem : Solmevio.Utils.AutoReferenceMonoBehaviour
+public class ShopItem : AutoReferenceMonoBehaviour
 {
     /// <summary>
     /// Setting the name refreshes the labels at once, so it must be set after the product catalogue

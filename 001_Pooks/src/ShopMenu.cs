@@ -7,10 +7,9 @@ using UnityEngine;
 using Solmevio.NGUI;
 using Solmevio.Trigger;
 using Solmevio.Store;
-using Solmevio.Api;
-using Solmevio.Reward;
 using Solmevio.Utils;
 using Pooks;
+using Solmevio.Web;
 
 public class ShopMenu : AutoReferenceMonoBehaviour 
 {
@@ -360,7 +359,7 @@ public class ShopMenu : AutoReferenceMonoBehaviour
 	{
 		bool bSuccess = false;
 
-		GameWebService.GetInstance().CheckConnection(false);
+		GameWebService.GetInstance().CheckConnection(false, false);
 		// Realtime waits are unaffected by Time.timeScale, so the retry keeps its timing whatever
 		// the time scale is.
 		yield return new WaitForSecondsRealtime(1f);

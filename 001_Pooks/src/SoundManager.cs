@@ -1,7 +1,5 @@
 using Solmevio.NGUI;
 using Solmevio.Trigger;
-using PooksGame.Game;
-using PooksGame.UI;
 using UnityEngine;
 
 /// <summary>
@@ -512,22 +510,22 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    public static AudioObject PlayStar1(float delay)
+    public static AudioObject PlayStar1(float delay = 0)
     {
         return AudioController.Play(SFX_STAR_01, 1, delay, 0);
     }
 
-    public static AudioObject PlayStar2(float delay)
+    public static AudioObject PlayStar2(float delay = 0)
     {
         return AudioController.Play(SFX_STAR_02, 1, delay, 0);
     }
 
-    public static AudioObject PlayStar3(float delay)
+    public static AudioObject PlayStar3(float delay = 0)
     {
         return AudioController.Play(SFX_STAR_03, 1, delay, 0);
     }
 
-    public static AudioObject PlayStarSuper(float delay)
+    public static AudioObject PlayStarSuper(float delay = 0)
     {
         return AudioController.Play(SFX_STAR_SUPER, 1, delay, 0);
     }

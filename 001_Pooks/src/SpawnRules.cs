@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Pooks;
+using Solmevio.JSON;
 
 /// <summary>
 /// Builds a per-move plan of which potion tile code spawns, from a JSON table mapping tile codes to

@@ -16,7 +16,7 @@ public class Star : MonoBehaviour
 		starEnabled.SetActive (false);
 	}
 	
-	public void EnableStar (float delay) 
+	public void EnableStar (float delay = 0) 
 	{
 		delayToPlayStar = delay;	
 		AnimationTiming();

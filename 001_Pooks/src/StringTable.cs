@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Solmevio.NGUI;
 using Solmevio.Patterns;
+using Solmevio.JSON;
 using Solmevio.Trigger;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Solmevio.Debug;
 using Solmevio.NGUI;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Hive;
 using Gartetec;
+using Pooks;
 
 /// <summary>
 /// Holds the elapsed time and target time for the current level.

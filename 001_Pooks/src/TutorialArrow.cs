@@ -5,7 +5,7 @@ using UnityEngine;
 /// Arrow that follows a UI widget and sits on one of its edges, rotated to face it. The position is
 /// refreshed every LateUpdate while a target is set.
 /// </summary>
-public class TutorialArrow : Solmevio.Utils.AutoReferenceMonoBehaviour, Solmevio.NGUI.IColorable
+public class TutorialArrow : AutoReferenceMonoBehaviour, Solmevio.NGUI.IColorable
 {
 	public enum ARROW_POSITION
 	{

@@ -1,4 +1,3 @@
-using CommonContainer;
 using System;
 using System.Collections;
 using UnityEngine;

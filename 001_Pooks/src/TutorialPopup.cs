@@ -192,7 +192,7 @@ public class TutorialPopup : UIPopup
 
     protected override bool IsBackInputEnabled()
     {
-        // Back input is turned off only for Ignore; Auto still takes the input so it is consumed
+        // Back input is turned off only for Ignore; Default still takes the input so it is consumed
         // without action.
         if (m_pCurrentTutorial != null && m_pCurrentTutorial.GetBackAction() == TutorialSettings.BACK_ACTION.Ignore)
             return false;
@@ -211,8 +211,8 @@ public class TutorialPopup : UIPopup
         {
             TutorialSettings.BACK_ACTION eAction = m_pCurrentTutorial.GetBackAction();
 
-            // BACK_ACTION.Auto means to act like IGNORE
-            if (eAction == TutorialSettings.BACK_ACTION.Auto)
+            // BACK_ACTION.Default means to act like IGNORE
+            if (eAction == TutorialSettings.BACK_ACTION.Default)
                 eAction = TutorialSettings.BACK_ACTION.Ignore;
 
             if (eAction == TutorialSettings.BACK_ACTION.Skip)

@@ -35,8 +35,8 @@ public class TutorialTriggerer : Solmevio.Patterns.SingletonComponent<TutorialTr
 			// Drop any earlier registration first so calling InitTriggers again does not register
 			// these two handlers twice.
 			Solmevio.Trigger.RenrenorTriggerManager.RemoveEvent((object)this);
-			Solmevio.Trigger.RenrenorTriggerManager.AddEvent(GartetecGameEvents.OnTutorialStarted, new System.Action<Solmevio.Trigger.RenrenorTriggerEvent>(OnTutorialStarted));
-			Solmevio.Trigger.RenrenorTriggerManager.AddEvent(GartetecGameEvents.OnTutorialCompleted, new System.Action<Solmevio.Trigger.RenrenorTriggerEvent>(OnTutorialCompleted));
+			Solmevio.Trigger.RenrenorTriggerManager.AddEvent(PooksGameEvents.OnTutorialStarted, new System.Action<Solmevio.Trigger.RenrenorTriggerEvent>(OnTutorialStarted));
+			Solmevio.Trigger.RenrenorTriggerManager.AddEvent(PooksGameEvents.OnTutorialCompleted, new System.Action<Solmevio.Trigger.RenrenorTriggerEvent>(OnTutorialCompleted));
 		}
 	}
 

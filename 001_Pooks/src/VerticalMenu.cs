@@ -4,6 +4,7 @@ using Solmevio.Patterns;
 using Solmevio.Trigger;
 using Pooks;
 using UnityEngine;
+using Gartetec;
 
 public class VerticalMenu : Singleton<VerticalMenu>
 {
@@ -195,7 +196,7 @@ public class VerticalMenu : Singleton<VerticalMenu>
 			vNextPosition.y = ((i - ActualWorld + 1) * -booksSpacement);
 			vNextPosition.z = i == ActualWorld - 1? featuredBookZPosition: notFeaturedBookZPosition;
 			m_lBooksPositions[i] = vNextPosition;
-			StartCoroutine(Auto.MoveTo(books[i].transform, vNextPosition, booksEnteringAnimationTime, EaseType.QuadraticOut));
+			StartCoroutine(Auto.MoveTo(books[i].transform, vNextPosition, booksEnteringAnimationTime, EaseType.QuadOut));
 		}
 		
 		if (iLastPlayedLevel > 0 || iOpenSpecialBook == 2)
@@ -309,7 +310,7 @@ public class VerticalMenu : Singleton<VerticalMenu>
 				vNextPosition.y = ((i - ActualWorld + 1) * -booksSpacement);
 				vNextPosition.z = i == ActualWorld - 1 ? featuredBookZPosition : notFeaturedBookZPosition;
 				m_lBooksPositions[i] = vNextPosition;
-				StartCoroutine(Auto.MoveTo(books[i].transform, vNextPosition, booksMovingAnimationTime, EaseType.QuadraticOut));
+				StartCoroutine(Auto.MoveTo(books[i].transform, vNextPosition, booksMovingAnimationTime, EaseType.QuadOut));
 			}
 		}
 		
@@ -334,7 +335,7 @@ public class VerticalMenu : Singleton<VerticalMenu>
 				vNextPosition.y = ((-i + ActualWorld - 1) * booksSpacement);
 				vNextPosition.z = i == ActualWorld - 1 ? featuredBookZPosition : notFeaturedBookZPosition;
 				m_lBooksPositions[i] = vNextPosition;
-				StartCoroutine(Auto.MoveTo(books[i].transform, vNextPosition, booksMovingAnimationTime, EaseType.QuadraticOut));
+				StartCoroutine(Auto.MoveTo(books[i].transform, vNextPosition, booksMovingAnimationTime, EaseType.QuadOut));
 			}
 		}
 		

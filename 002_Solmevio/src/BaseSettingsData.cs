@@ -11,27 +11,39 @@ public abstract class BaseSettingsData {
 	/// </summary>
 	protected abstract string GetKeyValue (string sKey);
 
-	protected int GetInt (string sKey, int iDefault=0) {
+	/// <summary>
+	/// The same lookup, for the key inside the node sNode.
+	/// </summary>
+	protected abstract string GetKeyValue (string sNode, string sKey);
+
+	public int GetInt (string sKey, int iDefault=0) {
 		int iRes;
 		string sValue = GetKeyValue(sKey);
 		if (sValue != null && int.TryParse(sValue, out iRes)) {	return iRes; }
 		return iDefault;
 	}
 
-	protected float GetFloat (string sKey, float fDefault=0) {
+	public float GetFloat (string sKey, float fDefault=0) {
 		float fRes;
 		string sValue = GetKeyValue(sKey);
 		if (sValue != null && float.TryParse(sValue, out fRes)) { return fRes; }
 		return fDefault;
 	}
 
-	protected string GetString (string sKey, string sDefault="") {
+	public double GetDouble (string sKey, double dDefault=0) {
+		double dRes;
+		string sValue = GetKeyValue(sKey);
+		if (sValue != null && double.TryParse(sValue, out dRes)) { return dRes; }
+		return dDefault;
+	}
+
+	public string GetString (string sKey, string sDefault="") {
 		string sValue = GetKeyValue(sKey);
 		if (sValue != null) { return sValue; }
 		return sDefault;
 	}
 
-	protected bool GetBool (string sKey, bool bDefault=false) {
+	public bool GetBool (string sKey, bool bDefault=false) {
 		bool bRes;
 		string sValue = GetKeyValue(sKey);
 		if (sValue != null && bool.TryParse(sValue, out bRes)) { return bRes; }
@@ -96,6 +108,27 @@ public abstract class BaseSettingsData {
 		
 		return tmpArray;
 		
+	}
+
+	/// <summary>
+	/// The value split at cSeparator, each part trimmed when bTrim is set. An absent key or an
+	/// empty value returns vDefault.
+	/// </summary>
+	public string[] GetStringArray (string sKey, char cSeparator=',', string[] vDefault=null, bool bTrim=true) {
+
+		string sValue = GetString(sKey, null);
+
+		if (string.IsNullOrEmpty(sValue)) {
+			return vDefault;
+		}
+
+		string[] vData = sValue.Split(cSeparator);
+		if (bTrim) {
+			for (int i=0 ; i<vData.Length ; ++i) {
+				vData[i] = vData[i].Trim();
+			}
+		}
+		return vData;
 	}
 
 }

@@ -5,6 +5,8 @@ public enum RenrenorAnalyticsEventType
 {
     None,
     Design,
+    /// <summary>A plain named event, sent as a design event.</summary>
+    Standard = Design,
     Business,
     Progression,
     Resource,

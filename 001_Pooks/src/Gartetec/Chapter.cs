@@ -2,6 +2,7 @@ using UnityEngine;
 using SimpleJSON;
 using System.Collections.Generic;
 using Hive;
+using Pooks;
 
 namespace Gartetec
 {
@@ -55,7 +56,7 @@ public class Chapter : MonoBehaviour
 	string level 
     = null;
     GameMode m_pGameMode
-    = GameMode.Classic;
+    = null;
 	string loseConditionString 
     = null;
     List<string> lAdditionalConditionsString 

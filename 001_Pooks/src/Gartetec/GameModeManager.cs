@@ -1,6 +1,7 @@
 namespace Gartetec
 {
     using System.Collections.Generic;
+    using Pooks;
 
     public class GameModeManager
     {

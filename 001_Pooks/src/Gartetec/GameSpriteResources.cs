@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using SimpleJSON;
+using Pooks;
 namespace Gartetec
 {
     public class GameSpriteResources : Gartetec.SpriteResources

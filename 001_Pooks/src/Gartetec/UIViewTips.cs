@@ -1,15 +1,14 @@
 using UnityEngine;
 using System.Collections;
-using Solmevio.Platform;
-using Solmevio.Gartetec;
 using Solmevio.NGUI;
+using Pooks;
 
 namespace Gartetec
 {
 	/// <summary>
 	/// Panel that cycles random tips, fading the label out, swapping text, then fading it back in.
 	/// </summary>
-	public class UIViewTips : Solmevio.Utils.AutoReferenceMonoBehaviour {
+	public class UIViewTips : AutoReferenceMonoBehaviour {
 		
 		[SerializeField] private UIRenrenorLabel m_tipLabel;
 		private TipsData m_pTipsData;

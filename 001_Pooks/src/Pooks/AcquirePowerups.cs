@@ -32,7 +32,7 @@ namespace Pooks
 
 
 		[SerializeField]
-		private Anima.AnimParameters m_pEnterScaleParameters = new Anima.AnimParameters (0.25f, EaseType.easeOutBack);
+		private Anima.AnimParameters m_pEnterScaleParameters = new Anima.AnimParameters (0.25f, EaseType.BackOut);
 
 		public Powerup PowerupToAcquire { get; set; }
 
@@ -181,11 +181,11 @@ namespace Pooks
         {
             if( RenrenorAdSystemInvoker.Ads != null )
             {
-                // On FINISH the message popup calls OnAdFinished by name. On an unavailable ad it
+                // On FINISHED the message popup calls OnAdFinished by name. On an unavailable ad it
                 // switches to the price button. On ABORTED it leaves the buttons unchanged.
                 RenrenorAdSystemInvoker.Ads.ShowRewardAd( "Reward", ( eAdResult, pRewardInfo ) =>
                 {
-                    if( eAdResult == RenrenorAdSystem.AdResult.FINISH )
+                    if( eAdResult == RenrenorAdSystem.AdResult.FINISHED )
                     {
                         Singleton<PopUpManager>.Instance.ShowMessagePopup( StringTable.GetText( "PURCHASE_SUCCESSFUL_TITLE" ), StringTable.GetText( "REWARD_AD_FINISHED" ), StringTable.GetText( "confirm" ), gameObject, "OnAdFinished" );
                     }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Solmevio.Analytics;
-using Solmevio.NumberExt;
-using Solmevio.Sound;
 using UnityEngine;
 
 namespace Pooks
@@ -106,7 +104,7 @@ namespace Pooks
 					{
 						this.sfxCountdown.Stop();
 					}
-					SoundManager.PlayBombExplosion(null);
+					SoundManager.PlayBombExplosion();
 					// Clamped to 0 so the label and the candle ratio never go negative.
 					this.turnsToExplode = 0;
 					this.GameBoard.BombExploded = true;

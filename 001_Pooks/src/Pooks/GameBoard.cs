@@ -10,9 +10,10 @@ using Solmevio;
 using Solmevio.Trigger;
 using Solmevio.Patterns;
 using Solmevio.Spawnpool;
-using Solmevio.Patterns.Observer;
 using Solmevio.Utils;
 using Solmevio.Networking;
+using Gartetec;
+using Gartetec.Networking;
 
 namespace Pooks {
     using Networking;
@@ -45,7 +46,7 @@ namespace Pooks {
         [SerializeField] private float                          undoMovementSpeed       = 2000.0f;
         [SerializeField] private iTween.EaseType                undoMovementEaseType    = iTween.EaseType.linear;
         [SerializeField] private float                          endAnimationDuration    = 0.5f;
-        [SerializeField] private EaseType                       endAnimationEaseType    = EaseType.QuintOut;
+        [SerializeField] private EaseType                       endAnimationEaseType    = EaseType.CubeOut;
         [SerializeField] private GameObject                     frenzyModeFeedback      = null;
 
         public int                                              undoTimesUsed;

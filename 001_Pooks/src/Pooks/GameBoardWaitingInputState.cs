@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanteNo;
 using Solmevio.Trigger;
 using UnityEngine;
+using Gartetec;
 
 namespace Pooks
 {

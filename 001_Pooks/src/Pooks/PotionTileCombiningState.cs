@@ -1,5 +1,6 @@
 using LanteNo;
 using UnityEngine;
+using Gartetec;
 
 namespace Pooks
 {

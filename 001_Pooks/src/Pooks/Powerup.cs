@@ -8,6 +8,7 @@ using Solmevio.Trigger;
 using Solmevio.Utils;
 using Pooks.Networking;
 using UnityEngine;
+using Gartetec;
 
 namespace Pooks
 {
@@ -367,7 +368,7 @@ namespace Pooks
 					bSelfCast = true;
 				} else {
 					PowerupPvpData pData = this.m_pPvpData;
-					if (pData.GetCastTarget() == ProviderData.Target.SELF) {
+					if (pData.GetCastTarget() == PowerupCastTarget.Self) {
 						bSelfCast = false; // No need to do cast thing.
 					}
 				}
@@ -400,7 +401,7 @@ namespace Pooks
 				}
 
 				// Avoid the power "OnPowerupActivation" like swapping tile.
-				bool bPowerBlocked = (m_pPvpData.GetCategory() == ProviderData.Category.OFFENSE) && PowerupsManager.Instance.bBlockingPowerupEnabled;
+				bool bPowerBlocked = (m_pPvpData.GetCategory() == PowerupCategory.OFFENSE) && PowerupsManager.Instance.bBlockingPowerupEnabled;
 				if (!bPowerBlocked) {
 					yield return StartCoroutine(OnPowerupActivation());
 				}
@@ -580,7 +581,7 @@ namespace Pooks
 		{
 			if (bRemote) {
 				if (this is PowerupWithLifetime &&
-				    m_pPvpData.GetCastTarget() == ProviderData.Target.SELF) { // Self casting for remote player.
+				    m_pPvpData.GetCastTarget() == PowerupCastTarget.Self) { // Self casting for remote player.
 					StartLifeTime();
 				}
 			}
@@ -609,7 +610,7 @@ namespace Pooks
 				yield break;
 			}
 
-			if (m_pPvpData.GetCastTarget() == ProviderData.Target.SELF) {
+			if (m_pPvpData.GetCastTarget() == PowerupCastTarget.Self) {
 				// We need wait some cast powerups to finish and continue.
 				int iListenerCount = RenrenorTriggerManager.TriggerEvent("_Internal_Powerup_WaitAnimation", this);
 
@@ -875,7 +876,7 @@ namespace Pooks
 						trView.localPosition = vGlobalPoint;
 
 						// Set sprite id.
-						UIViewPowerupSprite pPowerupSprite = pViewCooldown.GetComponent<UIViewPowerupSprite>();
+						PowerupSprite pPowerupSprite = pViewCooldown.GetComponent<PowerupSprite>();
 						if (pPowerupSprite != null) {
 							pPowerupSprite.SetPowerupType(this.Type);
 						}

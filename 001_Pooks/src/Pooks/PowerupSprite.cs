@@ -1,5 +1,6 @@
 using UnityEngine;
 using Solmevio.NGUI;
+using Gartetec;
 
 namespace Pooks
 {

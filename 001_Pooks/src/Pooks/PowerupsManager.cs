@@ -1,8 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Anima;
+using static Anima;
 using Facebook.Unity;
+using Gartetec;
 
 namespace Pooks
 {
@@ -55,11 +56,11 @@ namespace Pooks
 		[SerializeField]
 		protected Vector3 m_pEnterScale = new Vector3(0.5f, 0.5f, 0.5f);
 		[SerializeField]
-		protected AnimParameters m_pEnterScaleParams = new AnimParameters(0.5f, EaseType.easeOutCubic);
+		protected AnimParameters m_pEnterScaleParams = new AnimParameters(0.5f, EaseType.CubeOut);
 		[SerializeField]
 		protected Vector3 m_pEndScale = Vector3.one;
 		[SerializeField]
-		protected AnimParameters m_pEndScaleParams = new AnimParameters(0.5f, EaseType.easeOutCubic);
+		protected AnimParameters m_pEndScaleParams = new AnimParameters(0.5f, EaseType.CubeOut);
 
 		/// <summary>
 		/// Track the active powerups, maximum number of active powerups will be defined by m_iMaxActivePowers

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Anima;
 using Solmevio.Trigger;
 using UnityEngine;
 
@@ -17,7 +16,7 @@ namespace Pooks
 		bool m_bAnimate = true;
 
 		[SerializeField]
-		Anima.AnimParameters m_pFadeAnimation = new Anima.AnimParameters(2f, Anima.EaseType.Linear);
+		Anima.AnimParameters m_pFadeAnimation = new Anima.AnimParameters(2f, EaseType.Linear);
 		
 		public TutorialManager TutorialManager { get; set; }
 

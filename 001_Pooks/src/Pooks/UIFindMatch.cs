@@ -7,6 +7,7 @@ using Solmevio.Trigger;
 using Solmevio.Patterns;
 using Solmevio.Utils;
 using Pooks.Networking;
+using Solmevio.Web;
 
 namespace Pooks
 {

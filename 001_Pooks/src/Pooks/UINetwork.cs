@@ -7,7 +7,9 @@ using Solmevio.NGUI;
 using Solmevio.Trigger;
 using Solmevio.Networking;
 using Solmevio.Patterns;
+using Solmevio.Utils;
 using Pooks.Networking;
+using Solmevio.Web;
 
 namespace Pooks
 {

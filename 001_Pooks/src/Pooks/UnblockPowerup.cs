@@ -266,8 +266,8 @@ namespace Pooks
 			{
 				PotionTile.Status potionStatus = pPotionTile.GetPotionTileStatus();
 				
-				// Any status other than NORMAL can be picked.
-				if (potionStatus != PotionTile.Status.NORMAL) 
+				// Any status other than COMMON can be picked.
+				if (potionStatus != PotionTile.Status.COMMON) 
 				{
 					bCan = true;	
 				}			

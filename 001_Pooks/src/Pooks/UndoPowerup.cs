@@ -1,6 +1,7 @@
 using System.Collections;
 
 using UnityEngine;
+using Gartetec;
 
 
 namespace Pooks

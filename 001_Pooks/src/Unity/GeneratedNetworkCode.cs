@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 using Gartetec.Networking;
+using Pooks.Networking;
 
 namespace Unity
 {

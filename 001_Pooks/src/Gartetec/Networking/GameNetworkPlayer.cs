@@ -4,6 +4,12 @@ using System.Collections.Generic;
 using UnityEngine.Networking;
 using Solmevio.Patterns;
 using Solmevio.Trigger;
+using Solmevio.Utils;
+using Pooks;
+using Pooks.Networking;
+using GartetecGameEvents = PooksGameEvents;
+using GartetecRenrenorTriggerManager = PooksRenrenorTriggerManager;
+using GartetecUtility = PooksUtility;
 
 /// <summary>
 /// reference: http://docs.unity3d.com/Manual/NetworkReferenceCountingMsgTypes.html
@@ -584,7 +590,7 @@ namespace Gartetec.Networking
                 int iCurrentTurn = GetGameBoard().CurrentMoves;
                 PowerupSchedule pPowerup = m_lEnemyPowerups[0];
                 int iRemainingTime = pPowerup.GetRemainingTurn( iCurrentTurn );
-                if ( pPowerup.m_eVisibility == EPowerupVisibility.Hidden )
+                if ( pPowerup.m_eVisibility == PowerupVisibility.Hidden )
                 {
                     pPowerup = null;
                 }
@@ -592,7 +598,7 @@ namespace Gartetec.Networking
                 {
                     PowerupSchedule pBuff = m_lEnemyPowerups[i];
                     PowerupPvpData pData = GamedataReaderUtility.GetPowerupPvpData( pBuff.m_ePowerupType );
-                    if ( pBuff.m_eVisibility == EPowerupVisibility.Hidden )
+                    if ( pBuff.m_eVisibility == PowerupVisibility.Hidden )
                     {
                         continue;
                     }
@@ -641,7 +647,7 @@ namespace Gartetec.Networking
             {
                 PowerupType ePowerup = pEvent.GetParam<PowerupType>( 0 );
                 PowerupPvpData pData = GamedataReaderUtility.GetPowerupPvpData( ePowerup );
-                if ( pData.GetCastTarget() == EPowerupCastTarget.Enemy )
+                if ( pData.GetCastTarget() == PowerupCastTarget.Enemy )
                 {
                     PowerupSchedule pBuff = new PowerupSchedule();
                     pBuff.m_ePowerupType = ePowerup;

@@ -9,6 +9,7 @@ using Solmevio.NGUI;
 using UnityEngine.Networking;
 using UnityEngine.Networking.Types;
 using Solmevio.Networking;
+using Gartetec.Networking;
 
 namespace Pooks.Networking
 {

@@ -6,6 +6,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking.Match;
 using UnityEngine.Networking.Types;
+using Gartetec.Networking;
 
 namespace Pooks.Networking
 {

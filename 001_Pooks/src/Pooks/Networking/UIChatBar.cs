@@ -4,6 +4,7 @@ using Solmevio.Trigger;
 
 
 using UnityEngine;
+using Gartetec.Networking;
 
 namespace Pooks.Networking
 {

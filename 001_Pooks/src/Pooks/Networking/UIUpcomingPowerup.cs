@@ -5,6 +5,7 @@ using UnityEngine;
 
 using Solmevio.Utils;
 using Solmevio.Trigger;
+using Gartetec.Networking;
 
 namespace Pooks.Networking
 {

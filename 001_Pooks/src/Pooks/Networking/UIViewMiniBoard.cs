@@ -7,8 +7,9 @@ using System;
 using Solmevio.Networking;
 using Solmevio.Patterns;
 using Solmevio.Networking.Config.Content;
-using MiniJSON;
 using Solmevio.Utils;
+using Gartetec;
+using Gartetec.Networking;
 
 namespace Pooks.Networking
 {

@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.Collections;
 using System.Text;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using CodeStage.AntiCheat.ObscuredTypes;
+using Solmevio.Web;
 
 namespace Solmevio.Store
 {
@@ -15,7 +17,6 @@ namespace Solmevio.Store
     public class RenrenorStore : Solmevio.SDK.BaseSDKBehaviour
     {
 
-        public delegate void OnRequestProductCallback ( bool bError, string sMessage );
         public delegate void StoreValidationDelegate ( RenrenorWebRequestCallback callback, params object[] args ); 
 
         #region Variables

@@ -1,7 +1,8 @@
 namespace Solmevio.NGUI
 {
     /// <summary>
-    /// UI panel and input events sent to listeners.
+    /// UI panel and input events sent to listeners. The upper-case names are the same events
+    /// under the names some listeners use.
     /// </summary>
     public enum NGUI_EVENT
     {
@@ -11,6 +12,10 @@ namespace Solmevio.NGUI
         OnPanelOnSleep,
         OnClickButton,
         OnInputBack,
-        OnTweenStarted
+        OnTweenStarted,
+        ON_WAKE = OnPanelOnWake,
+        ON_POPUP_AFTER_WAKE = OnPanelAfterWake,
+        UIPOPUP_AFTER_WAKE = OnPanelAfterWake,
+        ON_BUTTON_CLICKED = OnClickButton
     }
 }

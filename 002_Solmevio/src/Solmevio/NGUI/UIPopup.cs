@@ -1,5 +1,4 @@
 using System.Collections;
-using EZ_Animation;
 using Solmevio.Trigger;
 using UnityEngine;
 namespace Solmevio.NGUI

@@ -1,7 +1,9 @@
 namespace Solmevio.Networking
 {
     /// <summary>
-    /// Client and server lifecycle events, plus lobby, reconnect and join failures.
+    /// Client and server lifecycle events, plus lobby, reconnect and join failures. The names
+    /// after OnJoinFailed are either events of their own (ClientJoined to StartClientFailed) or the
+    /// same events under the names other listeners use.
     /// </summary>
     public enum NETWORK_EVENT
     {
@@ -16,6 +18,18 @@ namespace Solmevio.Networking
         OnStopClient,
         OnLobbyDataReceive,
         OnReconnect,
-        OnJoinFailed
+        OnJoinFailed,
+        ClientJoined,
+        ClientReady,
+        ClientIsFull,
+        StartClientFailed,
+        StopClient = OnStopClient,
+        ClientStopped = OnStopClient,
+        DisconnectedFromServer = OnClientDisconnect,
+        ClientReconnect = OnReconnect,
+        Reconnected = OnReconnect,
+        ReceivedRoomList = OnLobbyDataReceive,
+        FindMatchFailed = OnJoinFailed,
+        StartMatchFailed = OnJoinFailed
     }
 }

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Solmevio.Types;
 
-using Soomla;
-using Soomla.Highway;
-
 
 namespace Solmevio.Social{
     /// <summary>

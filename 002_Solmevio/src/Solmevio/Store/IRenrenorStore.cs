@@ -42,6 +42,11 @@ namespace Solmevio.Store
 
         RenrenorStoreProduct GetProductByName(string sName);
 
+        /// <summary>
+        /// Stores receipt data for later validation.
+        /// </summary>
+        PurchaseValidationData SavePurchaseValidationData(string sProductIdentifier, string sTransactionReceipt);
+
         void RestorePurchases(Action<bool> bHasPurchases);
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 using Solmevio.FileSystem;
 using Solmevio.Exceptions;

@@ -1,7 +1,8 @@
 namespace Solmevio.Store
 {
     /// <summary>
-    /// Store backends; PCTest is 0.
+    /// Store backends; PCTest is 0. IOS is the Apple store under its other name; BACALHAU is the
+    /// web checkout store, sent to the server by that name.
     /// </summary>
     public enum AvailableStore
     {
@@ -11,6 +12,8 @@ namespace Solmevio.Store
         MovileAndroid,
         MovileIOS,
         MovileCarrier,
-        BoaCompra
+        BoaCompra,
+        BACALHAU,
+        IOS = AppleStore
     }
 }

@@ -1,3 +1,5 @@
+using Solmevio.Managers;
+
 namespace Solmevio.Web
 {
     /// <summary>

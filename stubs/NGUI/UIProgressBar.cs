@@ -1,0 +1,9 @@
+// Stand-in for NGUI's UIProgressBar (outside library, not available here): a bar holding a value from 0 to 1.
+using UnityEngine;
+
+public class UIProgressBar : MonoBehaviour
+{
+    [SerializeField] protected float mValue = 1f;
+
+    public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+}

@@ -1,0 +1,23 @@
+// Stand-in for UNET's attributes (UnityEngine.Networking; outside engine service, not available here): they mark commands, client calls and synced fields. With no weaver here, a marked method runs where it is called, which on a host is the server's own object.
+using System;
+
+namespace UnityEngine.Networking
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class CommandAttribute : Attribute
+    {
+        public int channel;
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ClientRpcAttribute : Attribute
+    {
+        public int channel;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SyncVarAttribute : Attribute
+    {
+        public string hook;
+    }
+}

@@ -1,0 +1,103 @@
+// Stand-in for the engine's Resources (engine not available here): loads from the Resources folder the host sets;
+// text files become TextAssets, other files (art, prefabs, sound) blank placeholder objects of the asked type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public class ResourceRequest : AsyncOperation
+    {
+        internal Object m_Asset;
+        public Object asset { get { return m_Asset; } }
+    }
+
+    public static class Resources
+    {
+        private static readonly HashSet<string> TextExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".txt", ".json", ".xml", ".bytes", ".csv", ".html", ".htm", ".yaml", ".fnt"
+        };
+
+        private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+
+        internal static void Forget() { s_Loaded.Clear(); }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null || EngineHost.ResourcesFolder == null) return null;
+            string key = path.ToLowerInvariant() + "|" + systemTypeInstance.FullName;
+            Object asset;
+            if (s_Loaded.TryGetValue(key, out asset) && asset) return asset;
+            string file = FindFile(path, systemTypeInstance);
+            if (file == null) return null;
+            asset = MakeAsset(file, systemTypeInstance);
+            if (asset != null) s_Loaded[key] = asset;
+            return asset;
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            ResourceRequest r = new ResourceRequest();
+            r.m_Asset = Load(path, type);
+            r.Finish();
+            return r;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.Finish();
+            return op;
+        }
+
+        private static bool IsText(string file) { return TextExtensions.Contains(Path.GetExtension(file)); }
+
+        private static string FindFile(string path, Type type)
+        {
+            string dir = Path.Combine(EngineHost.ResourcesFolder, Path.GetDirectoryName(path) ?? "");
+            string name = Path.GetFileName(path);
+            if (!Directory.Exists(dir)) return null;
+            bool wantText = type == typeof(TextAsset) || type == typeof(Object);
+            string best = null;
+            foreach (string f in Directory.GetFiles(dir))
+            {
+                if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                if (!string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)
+                    && !string.Equals(Path.GetFileName(f), name, StringComparison.OrdinalIgnoreCase)) continue;
+                if (best == null || (IsText(f) == wantText && IsText(best) != wantText)) best = f;
+            }
+            return best;
+        }
+
+        private static Object MakeAsset(string file, Type type)
+        {
+            string name = Path.GetFileNameWithoutExtension(file);
+            Object asset;
+            if (type == typeof(TextAsset) || (type == typeof(Object) && IsText(file)))
+                asset = new TextAsset(File.ReadAllBytes(file));
+            else if (type == typeof(Object) || type == typeof(GameObject))
+                asset = new GameObject(name, true);
+            else if (typeof(Component).IsAssignableFrom(type))
+                asset = new GameObject(name, true).AddComponent(type);
+            else if (typeof(ScriptableObject).IsAssignableFrom(type))
+                asset = ScriptableObject.CreateInstance(type);
+            else if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
+                asset = (Object)Activator.CreateInstance(type, true);
+            else
+                return null;
+            Texture2D texture = asset as Texture2D;
+            if (texture != null) texture.LoadImage(File.ReadAllBytes(file));
+            asset.name = name;
+            return asset;
+        }
+    }
+}

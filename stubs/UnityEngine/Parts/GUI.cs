@@ -1,0 +1,111 @@
+// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin; engine not available here):
+// nothing is drawn and no one clicks, so buttons answer false and fields give back what they were given.
+using System;
+
+namespace UnityEngine
+{
+    public class GUIContent
+    {
+        public string text;
+        public string tooltip;
+
+        public GUIContent(string text) : this(text, string.Empty) { }
+        public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor = Color.black;
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyleState normal = new GUIStyleState();
+        public int fontSize;
+        public TextAnchor alignment;
+        public float fixedWidth;
+
+        public GUIStyle() { }
+
+        public GUIStyle(GUIStyle other)
+        {
+            normal = new GUIStyleState { textColor = other.normal.textColor };
+            fontSize = other.fontSize;
+            alignment = other.alignment;
+            fixedWidth = other.fixedWidth;
+        }
+
+        // No fonts here: each character counts half the font size wide, each line the font size high (13 when unset).
+        public Vector2 CalcSize(GUIContent content)
+        {
+            float fSize = fontSize > 0 ? fontSize : 13;
+            string[] vLines = (content.text ?? string.Empty).Split('\n');
+            int iLongest = 0;
+            foreach (string sLine in vLines) iLongest = Math.Max(iLongest, sLine.Length);
+            return new Vector2(iLongest * fSize * 0.5f, vLines.Length * fSize);
+        }
+    }
+
+    public sealed class GUISkin
+    {
+        public GUIStyle label = new GUIStyle();
+        public GUIStyle verticalScrollbar = new GUIStyle();
+        public GUIStyle verticalScrollbarThumb = new GUIStyle();
+    }
+
+    public sealed class GUILayoutOption
+    {
+        internal readonly string m_sKind;
+        internal readonly object m_Value;
+        internal GUILayoutOption(string sKind, object value) { m_sKind = sKind; m_Value = value; }
+    }
+
+    public static class GUI
+    {
+        public delegate void WindowFunction(int id);
+
+        static readonly GUISkin s_Skin = new GUISkin();
+
+        public static GUISkin skin { get { return s_Skin; } }
+        public static Color contentColor { get; set; } = Color.white;
+        public static int depth { get; set; }
+
+        public static bool Button(Rect position, string text) { return false; }
+        public static void Label(Rect position, string text) { }
+        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, GUIContent content) { }
+        public static void Box(Rect position, string text) { }
+        public static string TextArea(Rect position, string text) { return text; }
+        public static void DragWindow(Rect position) { }
+    }
+
+    public static class GUILayout
+    {
+        public static GUILayoutOption Height(float height) { return new GUILayoutOption("Height", height); }
+        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("ExpandWidth", expand); }
+
+        // The window's contents run, as the engine runs them each GUI pass; the window stays where it was put.
+        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options)
+        {
+            func(id);
+            return screenRect;
+        }
+
+        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return value; }
+        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+        public static void Box(string text, params GUILayoutOption[] options) { }
+        public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
+        public static void Space(float pixels) { }
+        public static void BeginArea(Rect screenRect) { }
+        public static void EndArea() { }
+        public static void BeginHorizontal(params GUILayoutOption[] options) { }
+        public static void EndHorizontal() { }
+        public static void BeginVertical(params GUILayoutOption[] options) { }
+        public static void EndVertical() { }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+        public static void EndScrollView() { }
+    }
+}

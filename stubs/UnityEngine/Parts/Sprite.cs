@@ -1,0 +1,28 @@
+// Stand-in for the engine's Sprite (engine not available here): a rectangle of a texture (pivot and scale are not kept: nothing is drawn).
+namespace UnityEngine
+{
+    public sealed class Sprite : Object
+    {
+        // Blank sprites (placeholder art) are made by the stand-in itself.
+        internal Sprite()
+        {
+        }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect { get { return rect; } }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            Sprite pSprite = new Sprite();
+            pSprite.texture = texture;
+            pSprite.rect = rect;
+            return pSprite;
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return Create(texture, rect, pivot, 100f);
+        }
+    }
+}
