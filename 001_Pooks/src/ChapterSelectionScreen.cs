@@ -9,7 +9,6 @@ using System;
 using Hive;
 using Solmevio.Patterns;
 using Solmevio.Trigger;
-using Solmevio.Utils.UnityPrefs;
 using Gartetec;
 
 public class ChapterSelectionScreen : MonoBehaviour {

@@ -15,7 +15,7 @@ using Solmevio.JSON;
 /// Singleton that loads the game's settings files, either from bundled Resources or from the
 /// settings server with an on-device cache keyed by change date.
 /// </summary>
-public class GameDataDownloader
+public class GameDataDownloader : IConfigFileFetcher
 {
 	
 	private const string RESOURCES_PATH = "GameSettings/";

@@ -377,7 +377,7 @@ public class GameWebService : RenrenorWebServiceBase
     {
         m_iLastServerUnixTimeReceived = iUnixTime;
         m_fTimeServerTimeReceived = Time.realtimeSinceStartup;
-        RenrenorTimerUtility.SetServerTime(UtilityScript.GetUnixDate(iUnixTime).Ticks);
+        RenrenorTimerUtility.SetServerTime(RenrenorGeneralUtility.GetUnixDate(iUnixTime).Ticks);
     }
 
     private void SyncServerTime(RenrenorWebRequestResponse pResponse)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using POWER_UP = Pooks.PowerupType;
 
 /// <summary>
 /// Holds one entry per item name for a single player. Power-ups, collection items and collections
@@ -134,7 +135,7 @@ public class InventoryManager
 	/// </summary>
 	public void ConsumePowerup(string sPowerUp, int iQuantity=1)
 	{
-		POWER_UP ePowerUp = UtilityScript.ConvertEnum<POWER_UP>(sPowerUp);
+		POWER_UP ePowerUp = sPowerUp.ConvertEnum<POWER_UP>();
 		ConsumeItem( ePowerUp.ToString(), iQuantity );
 	}
 
@@ -145,7 +146,7 @@ public class InventoryManager
 
 	public void AddPowerup(string sPowerUp, int iQuantity)
 	{
-		POWER_UP ePowerUp = UtilityScript.ConvertEnum<POWER_UP>(sPowerUp);
+		POWER_UP ePowerUp = sPowerUp.ConvertEnum<POWER_UP>();
 		AddPowerup(ePowerUp, iQuantity);
 	}
 
@@ -157,7 +158,7 @@ public class InventoryManager
 	
 	public void SetPowerup(string sPowerUp, int iQuantity)
 	{
-		POWER_UP ePowerUp = UtilityScript.ConvertEnum<POWER_UP>(sPowerUp);
+		POWER_UP ePowerUp = sPowerUp.ConvertEnum<POWER_UP>();
 		SetPowerup( ePowerUp, iQuantity, 1 );
 	}
 

@@ -72,7 +72,7 @@ public class MessageDataManager : Solmevio.Patterns.SingletonClass<MessageDataMa
 	}
 	
 	/// <summary>
-	/// Counts messages in State.None that have not been read locally. Gives 0 when no list is
+	/// Counts messages in MESSAGE_STATE.None that have not been read locally. Gives 0 when no list is
 	/// cached.
 	/// </summary>
 	public int GetNotificationCount()
@@ -85,7 +85,7 @@ public class MessageDataManager : Solmevio.Patterns.SingletonClass<MessageDataMa
 			{
 				MessageData pMessageData = m_lMessageData[x];
 				
-				if( pMessageData.GetState() == MessageData.State.None &&
+				if( pMessageData.GetState() == MESSAGE_STATE.None &&
 				   !m_lReadMessage.Contains( pMessageData.GetId() ) )
 				{
 					iCount++;

@@ -10,7 +10,6 @@ using Solmevio.Utils;
 using Solmevio.Utils.Extensions;
 using Pooks;
 using UnityEngine;
-using RenrenorPlugin.Service.Event;
 using RenrenorPlugin.Wrappers;
 using RenrenorPlugin.Wrappers.DataCollector;
 

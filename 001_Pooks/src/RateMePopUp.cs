@@ -1,5 +1,4 @@
 using Solmevio.Patterns;
-using Solmevio.Utils.UnityPrefs;
 using UnityEngine;
 
 public class RateMePopUp : PopUp

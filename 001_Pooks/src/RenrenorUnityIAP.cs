@@ -71,7 +71,7 @@ public class RenrenorUnityIAP : RenrenorBaseStore, IStoreListener
 			}
 
 			string ProductIdentifier = pProduct.ProductIdentifier;
-			ProductType pProductType = pProduct.ProductType;
+			ProductType pProductType = (ProductType)pProduct.ProductType;
 			IDs idforMac = new IDs { { ProductIdentifier, new string[] { StoreName } } };
 			pBuilder.AddProduct( ProductIdentifier, pProductType, idforMac );
 			sDebugStr += ".id[" + ProductIdentifier + "] t[" + pProductType + "] st[" + StoreName + "]" + "\n";

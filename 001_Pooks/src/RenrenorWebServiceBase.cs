@@ -11,7 +11,7 @@ using UnityEngine;
 using Solmevio.Web;
 using Solmevio.Managers;
  
-public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>, IRenrenorAsynchronousWebServer {
+public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> {
 	bool m_bReady;
 	bool m_bRequestingReady;
 	

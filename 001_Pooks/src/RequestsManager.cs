@@ -1,7 +1,6 @@
 using Solmevio.Patterns;
 using Solmevio.Social;
 using Solmevio.Types;
-using Solmevio.Utils.UnityPrefs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using Solmevio.Store;
+using Solmevio.Utils;
 
 /// <summary>
 /// A shop button bound to a store product by name; clicking it starts a purchase through
@@ -61,7 +62,7 @@ public class ShopItem : AutoReferenceMonoBehaviour
             int iQuantityPerItem = (int)pProduct.ExtraData["quantity"];
 
             m_labelPrice.text = string.Format("{0:C2}", pProduct.FormattedPrice);
-            m_labelRewardValue.text = UtilityScript.ThousandFormat(RewardValue);
+            m_labelRewardValue.text = RenrenorGeneralUtility.ThousandFormat(RewardValue);
 
             string sRewardValue;
 
@@ -78,7 +79,7 @@ public class ShopItem : AutoReferenceMonoBehaviour
                     sRewardValue = StringTable.GetText("LIFESHOP_FOREVER");
                     break;
                 default:
-                    sRewardValue = UtilityScript.ThousandFormat(iQuantityPerItem);
+                    sRewardValue = RenrenorGeneralUtility.ThousandFormat(iQuantityPerItem);
                     break;
             }
             

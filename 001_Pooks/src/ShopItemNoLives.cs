@@ -37,7 +37,7 @@ public class ShopItemNoLives : ShopItem
 
                         m_labelPrice.text = string.Format("{0:C2}", pProduct.FormattedPrice);
 
-                        m_labelRewardValue.text = m_labelRewardValue.text = UtilityScript.ThousandFormat(lives);
+                        m_labelRewardValue.text = m_labelRewardValue.text = RenrenorGeneralUtility.ThousandFormat(lives);
                     }
 
                     break;

@@ -101,7 +101,7 @@ public class ShopMenu : AutoReferenceMonoBehaviour
             };
         }
 
-        transform.StartCoroutine(Auto.ScaleFrom(transform, vTarget, .25f));
+        StartCoroutine(Auto.ScaleFrom(transform, vTarget, .25f));
 		Fade pFade = GetComponent<Fade>();
 		yield return StartCoroutine( pFade.FadeTo(0f, 1f, .25f) );
 

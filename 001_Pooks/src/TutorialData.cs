@@ -101,7 +101,7 @@ public class TutorialData : IJsonObject
                 var hData = pData.GetHastable("available_powerups");
                 // Replaces the whole dictionary, so power-ups not in the saved data become
                 // unavailable.
-                m_lAvailablePowerups = hData.HashToDictionary<string,bool>();
+                m_lAvailablePowerups = hData.HashtabletoDictionary<string,bool>();
             }
 
             // Cleared even when "vC" is missing, unlike the other lists, so an old save starts

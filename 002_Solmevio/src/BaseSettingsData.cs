@@ -23,6 +23,16 @@ public abstract class BaseSettingsData {
 		return iDefault;
 	}
 
+	/// <summary>
+	/// The key inside the node sNode.
+	/// </summary>
+	public int GetInt (string sNode, string sKey, int iDefault=0) {
+		int iRes;
+		string sValue = GetKeyValue(sNode, sKey);
+		if (sValue != null && int.TryParse(sValue, out iRes)) {	return iRes; }
+		return iDefault;
+	}
+
 	public float GetFloat (string sKey, float fDefault=0) {
 		float fRes;
 		string sValue = GetKeyValue(sKey);

@@ -12,7 +12,7 @@ namespace Pooks
 		public TimeCondition( int iTimeTarget ) : base( ConditionId.TIME_CONDITION )
 		{
 			TimeTarget = iTimeTarget;
-			Clock clock = FindObjectOfType< Clock >();
+			Clock clock = UnityEngine.Object.FindObjectOfType< Clock >();
 			if( clock != null )
 			{
 				if( !clock.gameObject.activeSelf )

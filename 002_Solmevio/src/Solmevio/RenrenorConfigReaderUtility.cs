@@ -8,13 +8,11 @@ namespace Solmevio
     /// Reads values from the XML definition files (GameDefs, PlayerDefs): each key is an element
     /// under the root, its text the value, and keys may be grouped in node elements:
     ///   &lt;GameDefs&gt;&lt;NumBooks&gt;3&lt;/NumBooks&gt;&lt;Pvp&gt;&lt;MaxPowerups&gt;2&lt;/MaxPowerups&gt;&lt;/Pvp&gt;&lt;/GameDefs&gt;
-    /// Files come from the fetcher the game sets, or else from Resources/GameSettings. Parsed files
-    /// are cached until ClearCache.
+    /// Files come from the fetcher the game sets (SetFileFetcher); parsed files are cached until
+    /// ClearCache.
     /// </summary>
     public static class RenrenorConfigReaderUtility
     {
-        private const string RESOURCES_PATH = "GameSettings/";
-
         private static IConfigFileFetcher m_pFetcher;
         private static readonly Dictionary<string, XmlElement> m_dCache = new Dictionary<string, XmlElement>();
 
@@ -68,7 +66,7 @@ namespace Solmevio
                 return pRoot;
             }
 
-            string sContent = LoadFile(sDefs);
+            string sContent = m_pFetcher != null ? m_pFetcher.GetFile(sDefs) : null;
             if (!string.IsNullOrEmpty(sContent))
             {
                 XmlDocument pDocument = new XmlDocument();
@@ -87,16 +85,6 @@ namespace Solmevio
             // A missing or broken file is cached as well, so it is not read again on every lookup.
             m_dCache[sDefs] = pRoot;
             return pRoot;
-        }
-
-        private static string LoadFile(string sDefs)
-        {
-            if (m_pFetcher != null)
-            {
-                return m_pFetcher.GetFile(sDefs);
-            }
-            TextAsset pText = Resources.Load(RESOURCES_PATH + sDefs, typeof(TextAsset)) as TextAsset;
-            return pText != null ? pText.text : null;
         }
     }
 }

@@ -11,9 +11,9 @@ namespace Solmevio
     /// Evaluates short C#-like scripts from data files and the debug console, through reflection:
     ///   statements separated by ';' (the value of the last one is the result);
     ///   literals: 12, 12L, 1.5, 1.5f, "text" or 'text', true, false, null;
-    ///   names: types by full or short name, static and instance fields, properties, methods
-    ///     (generic ones as Name&lt;Type&gt;(...)), enum members, indexers, new Type(...);
-    ///   operators: ! - * / % + - &lt; &gt; &lt;= &gt;= == != &amp;&amp; || ( ), and assignment with =.
+    ///   names: types by full or short name, static and instance fields, properties, methods,
+    ///     enum members;
+    ///   operators: ! - * / % + - &lt; &gt; &lt;= &gt;= == != &amp;&amp; || ( ).
     /// Example: "GameManager.Instance.GameDefs.GetInt(\"NumBooks\") &gt; 2 &amp;&amp; !Tutorial.IsRunning".
     /// </summary>
     public static class RenrenorEval
@@ -137,12 +137,6 @@ namespace Solmevio
 
         private static Dictionary<string, Type> m_dTypes;
 
-        private static readonly Dictionary<string, Type> m_dAliases = new Dictionary<string, Type>
-        {
-            { "int", typeof(int) }, { "long", typeof(long) }, { "float", typeof(float) }, { "double", typeof(double) },
-            { "bool", typeof(bool) }, { "string", typeof(string) }, { "object", typeof(object) },
-        };
-
         /// <summary>
         /// The type with this full name, or this short name. Short names prefer the game's own
         /// types, then the engine's.
@@ -178,7 +172,7 @@ namespace Solmevio
             }
 
             Type pResult;
-            if (m_dAliases.TryGetValue(sName, out pResult) || m_dTypes.TryGetValue(sName, out pResult))
+            if (m_dTypes.TryGetValue(sName, out pResult))
             {
                 return pResult;
             }
@@ -276,7 +270,7 @@ namespace Solmevio
                         lTokens.Add(new Token(TokenKind.Symbol, sPair));
                         i += 2;
                     }
-                    else if ("+-*/%<>!=().,;[]".IndexOf(c) >= 0)
+                    else if ("+-*/%<>!().,;".IndexOf(c) >= 0)
                     {
                         lTokens.Add(new Token(TokenKind.Symbol, c.ToString()));
                         i++;
@@ -347,23 +341,13 @@ namespace Solmevio
                     {
                         continue;
                     }
-                    lStatements.Add(ParseStatement());
+                    lStatements.Add(ParseExpression());
                     if (Current.m_eKind != TokenKind.End)
                     {
                         Expect(";");
                     }
                 }
                 return new SequenceNode(lStatements);
-            }
-
-            private Node ParseStatement()
-            {
-                Node pTarget = ParseExpression();
-                if (Accept("="))
-                {
-                    return new AssignNode(pTarget, ParseExpression());
-                }
-                return pTarget;
             }
 
             private Node ParseExpression()
@@ -454,10 +438,6 @@ namespace Solmevio
                             case "true": m_iPosition++; return new LiteralNode(true);
                             case "false": m_iPosition++; return new LiteralNode(false);
                             case "null": m_iPosition++; return new LiteralNode(null);
-                            case "new":
-                                m_iPosition++;
-                                string sType = ParseTypeName();
-                                return new NewNode(sType, ParseArguments());
                         }
                         m_iPosition++;
                         return ParseCallOrName(null, pToken.m_sText);
@@ -473,75 +453,23 @@ namespace Solmevio
 
             private Node ParsePostfix(Node pNode)
             {
-                while (true)
+                while (Accept("."))
                 {
-                    if (Accept("."))
-                    {
-                        pNode = ParseCallOrName(pNode, ExpectName());
-                    }
-                    else if (Accept("["))
-                    {
-                        Node pIndex = ParseExpression();
-                        Expect("]");
-                        pNode = new IndexNode(pNode, pIndex);
-                    }
-                    else
-                    {
-                        return pNode;
-                    }
+                    pNode = ParseCallOrName(pNode, ExpectName());
                 }
+                return pNode;
             }
 
             /// <summary>
-            /// A member name, a call of it, or a generic call Name&lt;Type, ...&gt;(...).
+            /// A member name or a call of it.
             /// </summary>
             private Node ParseCallOrName(Node pTarget, string sName)
             {
-                List<string> lGenericTypes = TryParseGenericArguments();
-                if (lGenericTypes != null || IsSymbol("("))
+                if (IsSymbol("("))
                 {
-                    return new CallNode(pTarget, sName, lGenericTypes, ParseArguments());
+                    return new CallNode(pTarget, sName, ParseArguments());
                 }
                 return new MemberNode(pTarget, sName);
-            }
-
-            private List<string> TryParseGenericArguments()
-            {
-                if (!IsSymbol("<"))
-                {
-                    return null;
-                }
-                int iStart = m_iPosition;
-                try
-                {
-                    m_iPosition++;
-                    List<string> lTypes = new List<string>();
-                    do
-                    {
-                        lTypes.Add(ParseTypeName());
-                    }
-                    while (Accept(","));
-                    if (Accept(">") && IsSymbol("("))
-                    {
-                        return lTypes;
-                    }
-                }
-                catch (Exception)
-                {
-                }
-                m_iPosition = iStart;
-                return null;
-            }
-
-            private string ParseTypeName()
-            {
-                string sName = ExpectName();
-                while (IsSymbol(".") && m_lTokens[m_iPosition + 1].m_eKind == TokenKind.Name)
-                {
-                    m_iPosition++;
-                    sName += "." + ExpectName();
-                }
-                return sName;
             }
 
             private List<Node> ParseArguments()
@@ -655,36 +583,18 @@ namespace Solmevio
                 }
                 return GetMemberValue(pOwner, m_sName, pContext);
             }
-
-            public void Assign(Context pContext, object pValue)
-            {
-                object pOwner = m_pTarget != null ? m_pTarget.Evaluate(pContext) : null;
-                MemberInfo pMember = FindField(pOwner, m_sName, pContext);
-                if (pMember is FieldInfo)
-                {
-                    FieldInfo pField = (FieldInfo)pMember;
-                    pField.SetValue(InstanceOf(pOwner), ConvertTo(pValue, pField.FieldType));
-                }
-                else
-                {
-                    PropertyInfo pProperty = (PropertyInfo)pMember;
-                    pProperty.SetValue(InstanceOf(pOwner), ConvertTo(pValue, pProperty.PropertyType), null);
-                }
-            }
         }
 
         private class CallNode : Node
         {
             private readonly Node m_pTarget;
             private readonly string m_sName;
-            private readonly List<string> m_lGenericTypes;
             private readonly List<Node> m_lArguments;
 
-            public CallNode(Node pTarget, string sName, List<string> lGenericTypes, List<Node> lArguments)
+            public CallNode(Node pTarget, string sName, List<Node> lArguments)
             {
                 m_pTarget = pTarget;
                 m_sName = sName;
-                m_lGenericTypes = lGenericTypes;
                 m_lArguments = lArguments;
             }
 
@@ -701,16 +611,6 @@ namespace Solmevio
                 }
 
                 object[] vArguments = EvaluateAll(m_lArguments, pContext);
-                Type[] vGenericTypes = null;
-                if (m_lGenericTypes != null)
-                {
-                    vGenericTypes = new Type[m_lGenericTypes.Count];
-                    for (int i = 0; i < vGenericTypes.Length; i++)
-                    {
-                        vGenericTypes[i] = ResolveType(m_lGenericTypes[i]);
-                    }
-                }
-
                 Type pType = pOwner is TypeRef ? ((TypeRef)pOwner).m_pType : RequireObject(pOwner, m_sName).GetType();
                 BindingFlags eFlags = pContext.m_eFlags | (pOwner is TypeRef ? BindingFlags.Static | BindingFlags.FlattenHierarchy : BindingFlags.Instance);
 
@@ -719,19 +619,7 @@ namespace Solmevio
                 {
                     foreach (MethodInfo pMethod in pSearch.GetMethods(eFlags | BindingFlags.DeclaredOnly))
                     {
-                        if (pMethod.Name != m_sName || pMethod.IsGenericMethodDefinition != (vGenericTypes != null))
-                        {
-                            continue;
-                        }
-                        if (vGenericTypes != null)
-                        {
-                            if (pMethod.GetGenericArguments().Length != vGenericTypes.Length)
-                            {
-                                continue;
-                            }
-                            lCandidates.Add(pMethod.MakeGenericMethod(vGenericTypes));
-                        }
-                        else
+                        if (pMethod.Name == m_sName && !pMethod.IsGenericMethodDefinition)
                         {
                             lCandidates.Add(pMethod);
                         }
@@ -745,76 +633,6 @@ namespace Solmevio
                     throw new Exception("no method " + pType.Name + "." + m_sName + " takes these " + vArguments.Length + " arguments");
                 }
                 return pBest.Invoke(InstanceOf(pOwner), vConverted);
-            }
-        }
-
-        private class NewNode : Node
-        {
-            private readonly string m_sType;
-            private readonly List<Node> m_lArguments;
-            public NewNode(string sType, List<Node> lArguments) { m_sType = sType; m_lArguments = lArguments; }
-
-            public override object Evaluate(Context pContext)
-            {
-                Type pType = ResolveType(m_sType);
-                object[] vArguments = EvaluateAll(m_lArguments, pContext);
-                if (vArguments.Length == 0 && pType.IsValueType)
-                {
-                    return Activator.CreateInstance(pType);
-                }
-                object[] vConverted;
-                List<MethodBase> lConstructors = new List<MethodBase>(pType.GetConstructors(pContext.m_eFlags | BindingFlags.Instance));
-                ConstructorInfo pBest = (ConstructorInfo)SelectOverload(lConstructors, vArguments, out vConverted);
-                if (pBest == null)
-                {
-                    throw new Exception("no constructor of " + pType.Name + " takes these arguments");
-                }
-                return pBest.Invoke(vConverted);
-            }
-        }
-
-        private class IndexNode : Node
-        {
-            private readonly Node m_pTarget;
-            private readonly Node m_pIndex;
-            public IndexNode(Node pTarget, Node pIndex) { m_pTarget = pTarget; m_pIndex = pIndex; }
-
-            public override object Evaluate(Context pContext)
-            {
-                object pOwner = RequireObject(Unwrap(m_pTarget.Evaluate(pContext)), "[]");
-                object pIndex = Unwrap(m_pIndex.Evaluate(pContext));
-                if (pOwner is Array)
-                {
-                    return ((Array)pOwner).GetValue(Convert.ToInt64(pIndex));
-                }
-                if (pOwner is IList && IsNumber(pIndex))
-                {
-                    return ((IList)pOwner)[Convert.ToInt32(pIndex)];
-                }
-                if (pOwner is IDictionary)
-                {
-                    return ((IDictionary)pOwner)[pIndex];
-                }
-                throw new Exception(pOwner.GetType().Name + " cannot be indexed");
-            }
-        }
-
-        private class AssignNode : Node
-        {
-            private readonly Node m_pTarget;
-            private readonly Node m_pValue;
-            public AssignNode(Node pTarget, Node pValue) { m_pTarget = pTarget; m_pValue = pValue; }
-
-            public override object Evaluate(Context pContext)
-            {
-                MemberNode pMember = m_pTarget as MemberNode;
-                if (pMember == null || pMember.m_pTarget == null)
-                {
-                    throw new Exception("only fields and properties can be assigned");
-                }
-                object pValue = Unwrap(m_pValue.Evaluate(pContext));
-                pMember.Assign(pContext, pValue);
-                return pValue;
             }
         }
 
@@ -887,16 +705,6 @@ namespace Solmevio
                 vValues[i] = Unwrap(lNodes[i].Evaluate(pContext));
             }
             return vValues;
-        }
-
-        private static Type ResolveType(string sName)
-        {
-            Type pType = FindType(sName);
-            if (pType == null)
-            {
-                throw new Exception("unknown type " + sName);
-            }
-            return pType;
         }
 
         private static object RequireObject(object pOwner, string sMember)
@@ -999,7 +807,7 @@ namespace Solmevio
         {
             if (pArgument == null)
             {
-                return !pParameter.IsValueType || Nullable.GetUnderlyingType(pParameter) != null ? 1 : -1;
+                return !pParameter.IsValueType || System.Nullable.GetUnderlyingType(pParameter) != null ? 1 : -1;
             }
             if (pArgument.GetType() == pParameter)
             {
@@ -1009,7 +817,7 @@ namespace Solmevio
             {
                 return 2;
             }
-            Type pTarget = Nullable.GetUnderlyingType(pParameter) ?? pParameter;
+            Type pTarget = System.Nullable.GetUnderlyingType(pParameter) ?? pParameter;
             if (IsNumber(pArgument) && (IsNumericType(pTarget) || pTarget.IsEnum))
             {
                 return 1;
@@ -1023,7 +831,7 @@ namespace Solmevio
             {
                 return pValue;
             }
-            Type pTarget = Nullable.GetUnderlyingType(pType) ?? pType;
+            Type pTarget = System.Nullable.GetUnderlyingType(pType) ?? pType;
             if (pTarget.IsEnum)
             {
                 return Enum.ToObject(pTarget, Convert.ToInt64(pValue));

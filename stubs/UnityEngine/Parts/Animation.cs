@@ -1,18 +1,62 @@
-// Stand-in for the engine's legacy Animation, AnimationState and AnimationClip (engine not available here): clips carry no
-// curves (art is blank), but their states keep time, speed and play/stop as the engine's do, advanced by Time.time.
+// Stand-in for the engine's legacy Animation, AnimationState, AnimationClip and AnimationEvent (engine not available here):
+// clips carry no curves (art is blank), but their states keep time, speed and play/stop as the engine's do, advanced by
+// Time.time, and a clip's events (declared by whoever builds the clip, as the clip asset would hold them) are sent to the
+// object when the playing state passes their time, forwards or backwards.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    // A message a clip sends to its object when its time is passed.
+    public sealed class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public string stringParameter { get; set; }
+        public SendMessageOptions messageOptions { get; set; }
+    }
+
     public sealed class AnimationClip : Object
     {
+        readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
         // No curves here: the length is set by whoever builds the clip.
         public float length { get; set; }
+
+        public AnimationEvent[] events
+        {
+            get { return m_Events.ToArray(); }
+            set { m_Events.Clear(); if (value != null) m_Events.AddRange(value); }
+        }
+
+        public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
 
         // Poses the object at a time of the clip; a clip without curves moves nothing.
         public void SampleAnimation(GameObject go, float time)
         {
+        }
+
+        // Sends the events whose time lies between two times of a state (both ends included when it starts there).
+        internal void SendEvents(GameObject target, float from, float to, bool started)
+        {
+            foreach (AnimationEvent e in m_Events.ToArray())
+            {
+                bool passed = from <= to ? (e.time > from || (started && e.time == from)) && e.time <= to
+                                         : (e.time < from || (started && e.time == from)) && e.time >= to;
+                if (passed && target != null) target.SendMessage(e.functionName, e.stringParameter, e.messageOptions);
+            }
+        }
+    }
+
+    // Moves the animation parts of its object on every frame, so that their events come in time (no such part in the engine).
+    internal sealed class AnimationClock : MonoBehaviour
+    {
+        void Update()
+        {
+            Animation pAnimation = GetComponent<Animation>();
+            if (pAnimation != null) pAnimation.Advance();
+            Animator pAnimator = GetComponent<Animator>();
+            if (pAnimator != null) pAnimator.Advance();
         }
     }
 
@@ -28,6 +72,8 @@ namespace UnityEngine
 
         public AnimationClip clip { get; private set; }
         public string name { get; private set; }
+        // Set by Play: the next move may send the events at the time it starts from.
+        internal bool m_bStarted;
         public bool enabled { get; set; }
         public float time { get; set; }
         public float speed { get; set; }
@@ -99,6 +145,9 @@ namespace UnityEngine
                 if (s != pState && s.enabled) { s.enabled = false; s.time = 0f; }
             }
             pState.enabled = true;
+            pState.m_bStarted = true;
+            if (pState.clip != null && pState.clip.events.Length > 0 && GetComponent<AnimationClock>() == null)
+                gameObject.AddComponent<AnimationClock>();
             return true;
         }
 
@@ -113,17 +162,23 @@ namespace UnityEngine
 
         // Moves the playing states on by the time passed since the last look; a state that runs off its end
         // (or its start, when played backwards) stops and rewinds.
-        void Advance()
+        internal void Advance()
         {
             float fNow = Time.time;
             float fDelta = fNow - m_fLastTime;
             m_fLastTime = fNow;
             if (fDelta <= 0f) return;
-            foreach (AnimationState s in m_States)
+            foreach (AnimationState s in m_States.ToArray())
             {
                 if (!s.enabled) continue;
+                float fFrom = s.time;
                 s.time += fDelta * s.speed;
-                if ((s.speed >= 0f && s.time >= s.length) || (s.speed < 0f && s.time <= 0f))
+                bool bEnded = (s.speed >= 0f && s.time >= s.length) || (s.speed < 0f && s.time <= 0f);
+                bool bStarted = s.m_bStarted;
+                s.m_bStarted = false;
+                if (s.clip != null) s.clip.SendEvents(gameObject, fFrom, Mathf.Clamp(s.time, 0f, s.length), bStarted);
+                // An event may have played this state again.
+                if (bEnded && !s.m_bStarted)
                 {
                     s.enabled = false;
                     s.time = 0f;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System;
 using Solmevio.Networking;
 using Solmevio.Patterns;
-using Solmevio.Networking.Config.Content;
 using Solmevio.Utils;
 using Gartetec;
 using Gartetec.Networking;

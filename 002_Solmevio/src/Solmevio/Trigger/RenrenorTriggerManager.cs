@@ -52,23 +52,24 @@ namespace Solmevio.Trigger
 
         #region TriggerEvent
         /// <summary>
-        /// Calls every listener of the event, in the order they were added, with vParams. Listeners
-        /// added while it runs wait for the next firing; an exception in one listener is logged and
-        /// the others still run.
+        /// Calls every listener of the event, in the order they were added, with vParams, and
+        /// returns how many were called. Listeners added while it runs wait for the next firing;
+        /// an exception in one listener is logged and the others still run.
         /// </summary>
-        public static void TriggerEvent(Enum eEvent, params object[] vParams)
+        public static int TriggerEvent(Enum eEvent, params object[] vParams)
         {
-            TriggerEvent(EnumToName(eEvent), vParams);
+            return TriggerEvent(EnumToName(eEvent), vParams);
         }
 
-        public static void TriggerEvent(string sEvent, params object[] vParams)
+        public static int TriggerEvent(string sEvent, params object[] vParams)
         {
             List<RenrenorTriggerEvent> lListeners;
             if (sEvent == null || !m_dEvents.TryGetValue(sEvent, out lListeners))
             {
-                return;
+                return 0;
             }
 
+            int iCalled = 0;
             RenrenorTriggerEvent[] vListeners = lListeners.ToArray();
             for (int i = 0; i < vListeners.Length; i++)
             {
@@ -82,6 +83,7 @@ namespace Solmevio.Trigger
                 {
                     Remove(pListener);
                 }
+                iCalled++;
 
                 try
                 {
@@ -95,6 +97,7 @@ namespace Solmevio.Trigger
                     Debug.LogException(pException);
                 }
             }
+            return iCalled;
         }
         #endregion
 

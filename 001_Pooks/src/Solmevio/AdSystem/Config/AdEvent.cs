@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Solmevio.Utils.UnityPrefs;
 using System.Collections.Generic;
 using System.Linq;
 
