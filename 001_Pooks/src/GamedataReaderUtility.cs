@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using Pooks;
+using Solmevio;
 using Solmevio.JSON;
 using Solmevio.XML;
 
@@ -14,10 +15,12 @@ public static class GamedataReaderUtility
 	private static PowerupPvpData[] m_vPowerupPvpData = null;
 
 	/// <summary>
-	/// Reads the PvP powerup data: a JSON array with one object per powerup.
+	/// Points the settings reader (GameDefs, PlayerDefs) at the game data, and reads the PvP powerup
+	/// data: a JSON array with one object per powerup.
 	/// </summary>
 	public static void Init()
 	{
+		RenrenorConfigReaderUtility.SetFileFetcher(GameDataDownloader.GetInstance());
 		string sData = GameDataDownloader.GetInstance().GetFile(GameDataDownloader.FILES.PowerupPvp);
 		m_vPowerupPvpData = JsonObjectHelper.ParseJsonArray<PowerupPvpData>(sData);
 	}

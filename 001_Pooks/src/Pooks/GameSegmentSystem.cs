@@ -7,8 +7,8 @@ namespace Pooks
 {
 	/// <summary>
 	/// The player's segments: the tags listed in the "Segment" game data file, as last downloaded
-	/// (or as bundled before any download). Each element under the root holds one tag, e.g.
-	/// &lt;Segment&gt;&lt;Tag&gt;BoaCompra&lt;/Tag&gt;&lt;/Segment&gt;.
+	/// (or as bundled before any download). Each element under the root names one tag, e.g.
+	/// &lt;Segment&gt;&lt;Tag name="BoaCompra"/&gt;&lt;/Segment&gt;.
 	/// </summary>
 	public class GameSegmentSystem : SingletonClass<GameSegmentSystem>
 	{
@@ -30,9 +30,10 @@ namespace Pooks
 				pDoc.LoadXml(sData);
 				foreach (XmlNode pNode in pDoc.DocumentElement.ChildNodes)
 				{
-					if (pNode is XmlElement && !string.IsNullOrEmpty(pNode.InnerText.Trim()))
+					XmlAttribute pName = pNode.Attributes != null ? pNode.Attributes["name"] : null;
+					if (pName != null && !string.IsNullOrEmpty(pName.Value))
 					{
-						lTags.Add(pNode.InnerText.Trim());
+						lTags.Add(pName.Value);
 					}
 				}
 			}

@@ -36,13 +36,12 @@ namespace UnityEngine
         {
         }
 
-        // Sends the events whose time lies between two times of a state (both ends included when it starts there).
-        internal void SendEvents(GameObject target, float from, float to, bool started)
+        // Sends the events that a state passes from one time to the next (the time it starts from excluded).
+        internal void SendEvents(GameObject target, float from, float to)
         {
             foreach (AnimationEvent e in m_Events.ToArray())
             {
-                bool passed = from <= to ? (e.time > from || (started && e.time == from)) && e.time <= to
-                                         : (e.time < from || (started && e.time == from)) && e.time >= to;
+                bool passed = from <= to ? e.time > from && e.time <= to : e.time < from && e.time >= to;
                 if (passed && target != null) target.SendMessage(e.functionName, e.stringParameter, e.messageOptions);
             }
         }
@@ -72,8 +71,8 @@ namespace UnityEngine
 
         public AnimationClip clip { get; private set; }
         public string name { get; private set; }
-        // Set by Play: the next move may send the events at the time it starts from.
-        internal bool m_bStarted;
+        // Counts the plays, so that a state played again by one of its events is not stopped.
+        internal int m_iPlays;
         public bool enabled { get; set; }
         public float time { get; set; }
         public float speed { get; set; }
@@ -145,7 +144,7 @@ namespace UnityEngine
                 if (s != pState && s.enabled) { s.enabled = false; s.time = 0f; }
             }
             pState.enabled = true;
-            pState.m_bStarted = true;
+            pState.m_iPlays++;
             if (pState.clip != null && pState.clip.events.Length > 0 && GetComponent<AnimationClock>() == null)
                 gameObject.AddComponent<AnimationClock>();
             return true;
@@ -174,11 +173,10 @@ namespace UnityEngine
                 float fFrom = s.time;
                 s.time += fDelta * s.speed;
                 bool bEnded = (s.speed >= 0f && s.time >= s.length) || (s.speed < 0f && s.time <= 0f);
-                bool bStarted = s.m_bStarted;
-                s.m_bStarted = false;
-                if (s.clip != null) s.clip.SendEvents(gameObject, fFrom, Mathf.Clamp(s.time, 0f, s.length), bStarted);
+                int iPlays = s.m_iPlays;
+                if (s.clip != null) s.clip.SendEvents(gameObject, fFrom, Mathf.Clamp(s.time, 0f, s.length));
                 // An event may have played this state again.
-                if (bEnded && !s.m_bStarted)
+                if (bEnded && s.m_iPlays == iPlays)
                 {
                     s.enabled = false;
                     s.time = 0f;

@@ -86,6 +86,8 @@ namespace UnityEngine
             Transform t = transform;
             Quaternion qInverse = Quaternion.Inverse(t.rotation);
             Vector3 vScale = t.lossyScale;
+            // A box scaled to nothing has no inside to hit.
+            if (vScale.x == 0f || vScale.y == 0f || vScale.z == 0f) return false;
             Vector3 vOrigin = Divide(qInverse * (ray.origin - t.position), vScale) - center;
             Vector3 vDirection = Divide(qInverse * ray.direction, vScale);
 

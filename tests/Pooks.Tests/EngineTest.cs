@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Solmevio.FileSystem;
+using Solmevio.Store;
+using UnityEngine;
+using Xunit;
+
+// Every test that drives the engine stand-in or the game's statics runs in this one collection, one at a time.
+[CollectionDefinition(EngineTest.Collection, DisableParallelization = true)]
+public class EngineCollection
+{
+}
+
+/// <summary>
+/// Base of the tests that run the game's code on the engine stand-in: each test gets the game's Resources, a data
+/// folder of its own (so PlayerPrefs, ObscuredPrefs and saved files start empty) and a fresh frame loop. Objects the
+/// test builds with Root are destroyed after it, as a scene change would.
+/// </summary>
+[Collection(EngineTest.Collection)]
+public abstract class EngineTest : IDisposable
+{
+    public const string Collection = "Engine";
+    public const float Frame = 1f / 30f;
+
+    private readonly List<GameObject> m_lRoots = new List<GameObject>();
+    protected readonly string DataFolder;
+
+    protected EngineTest()
+    {
+        EngineHost.ResourcesFolder = Path.Combine(RepoRoot(), "001_Pooks", "Resources");
+        DataFolder = Path.Combine(Path.GetTempPath(), "pooks-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataFolder);
+        EngineHost.LogToConsole = false;
+        EngineHost.Reset();
+        EngineHost.DataFolder = DataFolder;
+    }
+
+    public virtual void Dispose()
+    {
+        foreach (GameObject pRoot in m_lRoots)
+        {
+            UnityEngine.Object.DestroyImmediate(pRoot);
+        }
+        EngineHost.Reset();
+        try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+    }
+
+    public static string RepoRoot()
+    {
+        string sDir = AppContext.BaseDirectory;
+        while (sDir != null && !File.Exists(Path.Combine(sDir, "Pooks.sln")))
+        {
+            sDir = Path.GetDirectoryName(sDir);
+        }
+        return sDir ?? "/work/main";
+    }
+
+    /// <summary>
+    /// An inactive root object: the test adds components and sets their serialized fields, then activates it
+    /// (Awake and OnEnable run then, as when a scene loads).
+    /// </summary>
+    protected GameObject Root(string sName)
+    {
+        GameObject pObject = new GameObject(sName);
+        pObject.SetActive(false);
+        m_lRoots.Add(pObject);
+        return pObject;
+    }
+
+    protected static GameObject Child(GameObject pParent, string sName)
+    {
+        GameObject pObject = new GameObject(sName);
+        pObject.transform.parent = pParent.transform;
+        return pObject;
+    }
+
+    /// <summary>
+    /// Sets a serialized field, as the scene file would.
+    /// </summary>
+    protected static void Set(object pTarget, string sField, object pValue)
+    {
+        for (Type t = pTarget.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo pField = t.GetField(sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (pField != null)
+            {
+                pField.SetValue(pTarget, pValue);
+                return;
+            }
+        }
+        throw new MissingFieldException(pTarget.GetType().Name, sField);
+    }
+
+    // ---- pieces of the menu scene, built from the game's real components as the scene file would hold them ----
+
+    /// <summary>
+    /// The top bar: Menu with its counters and the lives and refill-timer labels.
+    /// </summary>
+    protected Menu BuildMenu(out tk2dTextMesh pLives, out tk2dTextMesh pTimer)
+    {
+        GameObject pRoot = Root("Menu");
+        pLives = Child(pRoot, "LivesCount").AddComponent<tk2dTextMesh>();
+        Child(pLives.gameObject, "infinite_symbol");
+        pTimer = Child(pRoot, "LifeTimer").AddComponent<tk2dTextMesh>();
+        Menu pMenu = pRoot.AddComponent<Menu>();
+        Set(pMenu, "totalCurrencyLabel", Child(pRoot, "Currency"));
+        Set(pMenu, "m_pLifeContainer", Child(pRoot, "Lives"));
+        Set(pMenu, "m_pStarsContainer", Child(pRoot, "Stars"));
+        Set(pMenu, "m_labelLivesCount", pLives);
+        Set(pMenu, "m_labelLifeTimer", pTimer);
+        pRoot.SetActive(true);
+        return pMenu;
+    }
+
+    /// <summary>
+    /// The web service (offline: no server list), the file system with its initialisation node, and the store manager
+    /// with the Unity IAP store under it and the shop initializer beside it; inactive until the test activates them.
+    /// </summary>
+    protected GameObject[] BuildStore()
+    {
+        GameObject pWeb = Root("WebService");
+        pWeb.AddComponent<GameWebService>();
+
+        GameObject pFiles = Root("FileSystem");
+        pFiles.AddComponent<RenrenorFileSystem>();
+        pFiles.AddComponent<FileSystemInitilaizationNode>();
+
+        GameObject pStore = Root("Store");
+        pStore.AddComponent<RenrenorStoreManager>();
+        Child(pStore, "UnityIAP").AddComponent<RenrenorUnityIAP>();
+        pStore.AddComponent<ShopInitializer>();
+        return new GameObject[] { pWeb, pFiles, pStore };
+    }
+
+    /// <summary>
+    /// Fails on the first exception that the game's code threw inside the frame loop.
+    /// </summary>
+    protected static void AssertNoExceptions()
+    {
+        Assert.True(EngineHost.Exceptions.Count == 0, EngineHost.Exceptions.Count == 0 ? "" : EngineHost.Exceptions[0].ToString());
+    }
+}
+
+/// <summary>
+/// The game keeps one PlayerStatus for the whole process; tests that need a new player reset its data through the
+/// game's own calls (what a tamper reset does) and read the empty save of their own data folder back.
+/// </summary>
+public static class Player
+{
+    public static PlayerStatus Fresh()
+    {
+        PlayerStatus pStatus = PlayerStatus.Instance;
+        pStatus.Data.Reset();
+        pStatus.LoadSave();
+        return pStatus;
+    }
+}

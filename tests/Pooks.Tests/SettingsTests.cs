@@ -1,0 +1,34 @@
+using Solmevio.Patterns;
+using UnityEngine;
+using Xunit;
+
+// A3: the game's data files: settings (GameDefs, PlayerDefs) read from the bundled copies through GameManager, and
+// the names and order in which the downloader fetches them from the server.
+public class SettingsTests : EngineTest
+{
+    [Fact]
+    public void Game_and_player_settings_come_from_the_bundled_files()
+    {
+        GameManager pManager = SingletonClass<GameManager>.GetInstance();
+
+        // PlayerDefs.xml: EnergyCooldown 1800 (the code's default is 300).
+        Assert.Equal(1800, new PlayerEnergy(0, System.DateTime.Now, pManager.PlayerDefs).EnergyCooldown);
+        // GameDefs.xml: StoreUrl, a single-quoted JSON object keyed by platform.
+        Assert.Equal("https://store.example/pooks/android", pManager.GameDefs.GetStoreUrl(RuntimePlatform.Android));
+        Assert.Null(pManager.GameDefs.GetStoreUrl(RuntimePlatform.WindowsPlayer));
+    }
+
+    [Fact]
+    public void Game_data_files_are_named_and_fetched_in_priority_batches()
+    {
+        GameDataDownloader.GetFileList();
+
+        Assert.Equal("GameDefs.xml", GameDataDownloader.GetFileName(GameDataDownloader.FILES.GameDefs));
+        Assert.Equal("Levels.json", GameDataDownloader.GetFileName(GameDataDownloader.FILES.Levels));
+        Assert.Equal("pt_br.txt", GameDataDownloader.GetFileName(GameDataDownloader.FILES.pt_br));
+        // SegmentValidators (100) first, then Segment (99), then every file without a priority.
+        Assert.Equal(100, GameDataDownloader.GetHighestPriority(int.MaxValue));
+        Assert.Equal(99, GameDataDownloader.GetHighestPriority(100));
+        Assert.Equal(0, GameDataDownloader.GetHighestPriority(99));
+    }
+}
