@@ -68,10 +68,10 @@ namespace PooksHost
             {
                 Collider collider = go.GetComponent<Collider>();
                 Collider2D collider2D = go.GetComponent<Collider2D>();
-                if ((collider != null && !collider.enabled) || (collider2D != null && !collider2D.enabled))
+                if ((collider != null && !collider.enabled) || (collider2D != null && !collider2D.enabled) || !Visible(go))
                 {
                     Frames(AfterCommand);
-                    return PathOf(go) + " takes no touch now (its collider is off)";
+                    return PathOf(go) + " takes no touch now (hidden, or its collider is off)";
                 }
                 UICamera.hoveredObject = null;
                 go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
@@ -141,10 +141,19 @@ namespace PooksHost
             if (root != null)
             {
                 foreach (Transform child in root.transform)
-                    if (child.gameObject.activeSelf) screens.Add(child.name);
+                    if (child != null && child.gameObject.activeSelf) screens.Add(child.name);
             }
             foreach (PopUp popUp in UnityEngine.Object.FindObjectsOfType<PopUp>()) screens.Add("popup " + PathOf(popUp.gameObject));
             sb.AppendLine("screens: " + (screens.Count > 0 ? string.Join(", ", screens) : "(none)"));
+
+            List<string> buttons = new List<string>();
+            foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                string path = PathOf(b.gameObject);
+                if (b.isActiveAndEnabled && Touchable(b) && !buttons.Contains(path)) buttons.Add(path);
+            }
+            buttons.Sort(StringComparer.Ordinal);
+            sb.AppendLine("buttons: " + (buttons.Count > 0 ? string.Join(", ", buttons) : "(none)"));
 
             List<string> labels = new List<string>();
             foreach (tk2dTextMesh t in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()) AddLabel(labels, t, t.text);
@@ -155,16 +164,16 @@ namespace PooksHost
             sb.AppendLine("labels:");
             foreach (string label in labels) sb.AppendLine("  " + label);
 
+            // The results' stars: those whose lit part shows.
             foreach (StarsManager stars in UnityEngine.Object.FindObjectsOfType<StarsManager>())
             {
-                int shown = 0, all = 0;
+                List<string> lit = new List<string>();
                 foreach (Star star in stars.GetComponentsInChildren<Star>(true))
                 {
-                    all++;
                     foreach (Transform part in star.transform)
-                        if (part.gameObject.activeSelf) { shown++; break; }
+                        if (part.gameObject.activeInHierarchy) { lit.Add(star.name); break; }
                 }
-                sb.AppendLine("stars: " + shown + " of " + all + " lit (" + PathOf(stars.gameObject) + ")");
+                sb.AppendLine("stars lit: " + (lit.Count > 0 ? string.Join(", ", lit) : "none") + " (" + PathOf(stars.gameObject) + ")");
             }
 
             GameBoard board = GameBoard.Instance;
@@ -189,6 +198,33 @@ namespace PooksHost
             return sb.ToString().TrimEnd();
         }
 
+        // What a touch reaches now: an NGUI widget that takes clicks, or a switched-on collider whose object takes
+        // OnMouseUpAsButton.
+        static bool Touchable(MonoBehaviour b)
+        {
+            bool ngui = NGUITools.FindInParents<UIRect>(b.gameObject) != null;
+            if (!HasMethod(b.GetType(), ngui ? "OnClick" : "OnMouseUpAsButton")) return false;
+            if (!Visible(b.gameObject)) return false;
+            if (ngui) return true;
+            Collider collider = b.GetComponent<Collider>();
+            Collider2D collider2D = b.GetComponent<Collider2D>();
+            return (collider != null && collider.enabled) || (collider2D != null && collider2D.enabled);
+        }
+
+        static readonly Dictionary<string, bool> s_Methods = new Dictionary<string, bool>();
+
+        static bool HasMethod(Type type, string name)
+        {
+            string key = type.FullName + "." + name;
+            bool found;
+            if (s_Methods.TryGetValue(key, out found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && !found; t = t.BaseType)
+                found = t.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null;
+            s_Methods[key] = found;
+            return found;
+        }
+
         static bool HasTiles(PotionTile[,] tiles)
         {
             if (tiles == null) return false;
@@ -197,9 +233,18 @@ namespace PooksHost
             return false;
         }
 
+        // Drawn: active, not scaled to nothing, and its renderer (if it has one) on.
+        static bool Visible(GameObject go)
+        {
+            Vector3 scale = go.transform.lossyScale;
+            Renderer renderer = go.GetComponent<Renderer>();
+            return go.activeInHierarchy && scale.x != 0f && scale.y != 0f && (renderer == null || renderer.enabled);
+        }
+
         static void AddLabel(List<string> labels, Component label, string text)
         {
-            if (!string.IsNullOrEmpty(text) && label.gameObject.activeInHierarchy)
+            // The potions' own values are shown as the board.
+            if (!string.IsNullOrEmpty(text) && Visible(label.gameObject) && label.GetComponentInParent<PotionTile>() == null)
                 labels.Add(PathOf(label.gameObject) + ": " + text.Replace("\n", " / "));
         }
 

@@ -428,6 +428,10 @@ public class ChapterSelectionScreen : MonoBehaviour {
 					GameMode potionBoard = new Pooks.PotionBoard(potionsBoardWin);
 					chapter.Init (chapterID, bookName, levelName, this.orderOnBook.ToString (), potionBoard, this.loseCondition, lAdditionalConditionsString, loseValue, winningCondition, currencyOnWin, currencyOnLose, tilesToSpawnOnStart, m_lBoards, starCondition, specialTiles, potionsBoardWin, this.levelIndex, m_pSpawnRules);
 					chapter.TutorialPrefabName = tutorialPrefabName;
+				} else if (this.gameMode == "DELIVER_POTION") {
+					GameMode deliverPotion = new Pooks.DeliverPotion(coordinatesAndValues);
+					chapter.Init (chapterID, bookName, levelName, this.orderOnBook.ToString (), deliverPotion, lAdditionalConditionsString, this.loseCondition, loseValue, winningCondition, currencyOnWin, currencyOnLose, tilesToSpawnOnStart, m_lBoards, starCondition, specialTiles, coordinatesAndValues, this.levelIndex, m_pSpawnRules);
+					chapter.TutorialPrefabName = tutorialPrefabName;
 				}
 				else if (this.gameMode == "GIVE_AND_TAKE") {
 					int num_spawns;
@@ -1076,10 +1080,8 @@ public class ChapterSelectionScreen : MonoBehaviour {
 			break;
 		case GameModeId.MADNESS:
 
-			// ChapterNumber is parsed as the chapter id to reload its data and use the same
-			// defaults as Init.
-			int chapterNumber = int.Parse(levelBeingPlayed.ChapterNumber);
-			JSONNode pChapterData = LoadManager.Instance.GetChapterDataWithId(chapterNumber);
+			// Reloads the chapter's data by its id to use the same defaults as Init.
+			JSONNode pChapterData = LoadManager.Instance.GetChapterDataWithId(levelBeingPlayed.LevelID);
 			int num_spawns;
 			int num_spawns_no_comb;
 
@@ -1099,8 +1101,7 @@ public class ChapterSelectionScreen : MonoBehaviour {
 			break;
 		case GameModeId.GIVE_AND_TAKE:
 
-			int chapterNumberGnT = int.Parse(levelBeingPlayed.ChapterNumber);
-			JSONNode pChapterDataGnT = LoadManager.Instance.GetChapterDataWithId(chapterNumberGnT);
+			JSONNode pChapterDataGnT = LoadManager.Instance.GetChapterDataWithId(levelBeingPlayed.LevelID);
 			
 			int num_spawnsGnT;
 			int num_removesGnT;

@@ -328,6 +328,7 @@ public class IntroScreen : MonoBehaviour
         List<int> starCondition = new List<int>();
         JSONNode parser = JSON.Parse(levelDescription.text);
         board = parser["level"]["board"];
+        foreach (JSONNode star in parser["level"]["star_criterion"].AsArray) starCondition.Add(star.AsInt);
         goalText = " ";
 		gameMode = new Endless ();
 		loseCondition = new Condition (ConditionId.NO_CONDITION);
@@ -339,6 +340,10 @@ public class IntroScreen : MonoBehaviour
 		
 		gameObject.SetActive(false);
 		GameObject chapterSelection = Singleton<Screens>.Instance.ChapterSelectionScreen.gameObject;
+		// The endless level is played as the first chapter card, built from the parsed board.
+		Gartetec.Chapter chapter = chapterSelection.GetComponentInChildren<Gartetec.Chapter>(true);
+		chapterSelection.GetComponent<ChapterSelectionScreen>().UpdateChapterChosen(chapter);
+		chapter.CreateLevel(0, 0, gameMode, loseCondition, new List<Condition>(), new List<JSONNode> { board }, -1, specialTiles, goalText, 0, combinationAmountPairs, new Dictionary<Coordinate, SealType>(), coordinatesAndValues, potionsBoardWin, 0, starCondition, "Endless", 0, new List<int>(), 0, 0, null);
 
     }
 

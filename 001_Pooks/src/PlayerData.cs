@@ -898,9 +898,9 @@ public class PlayerData : IRenrenorHashObject, IJsonObject, IRenrenorHashedData,
 
             // The JSON value wins when present. Otherwise the copy that SetLatestRequestLife
             // writes to ObscuredPrefs is used, with 0 when neither exists.
-            if (pPlayerJson.ContainsKey(m_sLatestRequestLifeKey))
+            if (pPlayerJson.ContainsKey("latest_request_life"))
             {
-                m_iLatestRequestLife = pPlayerJson.GetLong(m_sLatestRequestLifeKey, -1);
+                m_iLatestRequestLife = pPlayerJson.GetLong("latest_request_life", -1);
             }
             else
             {

@@ -138,7 +138,7 @@ public class Screens : Singleton<Screens>
 
 	private void CloseApplication()
 	{
-		Singleton<PopUpManager>.Instance.ShowMessagePopUp(StringTable.GetText("CONFIRM_EXIT_MESSAGE"), StringTable.GetText("CONFIRM_EXIT_TITLE"), StringTable.GetText("CANCEL"), StringTable.GetText("confirm"), gameObject, string.Empty, "ConfirmExitApplication");
+		Singleton<PopUpManager>.Instance.ShowMessagePopUp(StringTable.GetText("CONFIRM_EXIT_TITLE"), StringTable.GetText("CONFIRM_EXIT_MESSAGE"), StringTable.GetText("CANCEL"), StringTable.GetText("confirm"), gameObject, string.Empty, "ConfirmExitApplication");
 	}
 
 	private void ConfirmExitApplication()

@@ -73,6 +73,7 @@ public class SessionManager : MonoBehaviour
 
 	protected virtual void OnApplicationPause(bool pauseStatus)
 	{
+		RenrenorTriggerManager.TriggerEvent("OKTLIB_ON_APP_PAUSED", pauseStatus);
 		if (!pauseStatus)
 		{
 			// The cooldown is loaded from settings on the first resume that finds them; until then

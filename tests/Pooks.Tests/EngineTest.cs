@@ -5,6 +5,7 @@ using System.Reflection;
 using Solmevio.FileSystem;
 using Solmevio.Store;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // Every test that drives the engine stand-in or the game's statics runs in this one collection, one at a time.
@@ -42,6 +43,13 @@ public abstract class EngineTest : IDisposable
         foreach (GameObject pRoot in m_lRoots)
         {
             UnityEngine.Object.DestroyImmediate(pRoot);
+        }
+        // The scenes a test loaded (the host's menu and gameplay scenes) are unloaded as the engine unloads them, so
+        // their objects' OnDestroy runs: the game clears what it keeps in statics for them (e.g. the chapter screen's
+        // gameplay scene load, the trigger listeners of each screen).
+        for (Scene pScene = SceneManager.GetActiveScene(); !string.IsNullOrEmpty(pScene.name); pScene = SceneManager.GetActiveScene())
+        {
+            SceneManager.UnloadScene(pScene.name);
         }
         EngineHost.Reset();
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
@@ -141,19 +149,19 @@ public abstract class EngineTest : IDisposable
     {
         Assert.True(EngineHost.Exceptions.Count == 0, EngineHost.Exceptions.Count == 0 ? "" : EngineHost.Exceptions[0].ToString());
     }
-}
 
-/// <summary>
-/// The game keeps one PlayerStatus for the whole process; tests that need a new player reset its data through the
-/// game's own calls (what a tamper reset does) and read the empty save of their own data folder back.
-/// </summary>
-public static class Player
-{
-    public static PlayerStatus Fresh()
+    /// <summary>
+    /// The game keeps one PlayerStatus for the whole process; tests that need a new player reset its data through the
+    /// game's own calls (what a tamper reset does) and read the empty save of their own data folder back.
+    /// </summary>
+    protected static class Player
     {
-        PlayerStatus pStatus = PlayerStatus.Instance;
-        pStatus.Data.Reset();
-        pStatus.LoadSave();
-        return pStatus;
+        public static PlayerStatus Fresh()
+        {
+            PlayerStatus pStatus = PlayerStatus.Instance;
+            pStatus.Data.Reset();
+            pStatus.LoadSave();
+            return pStatus;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Solmevio.AssetBundles;
 using Solmevio.Patterns;
+using Solmevio.Trigger;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -14,6 +15,10 @@ namespace Pooks
 	{
 		protected static bool m_bReady;
 		protected bool m_bIsInitializing;
+		protected void Start()
+		{
+			RenrenorTriggerManager.AddEvent(RenrenorWebServiceEvents.OnServerDataDownloaded.ToString(), pEvent => this.StartInitializations(false), 1);
+		}
 		public Coroutine StartInitializations(bool bAutoRetry)
 		{
 			return base.StartCoroutine(this.StartInitializationsCoroutine(false));

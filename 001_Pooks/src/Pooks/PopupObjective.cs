@@ -239,7 +239,7 @@ namespace Pooks
         private void SetupUnfreezeContent()
         {
             setContent( contentNormal );
-            textNormal.text = StringTable.GetText( StringTable.GetText( "OBJECTIVE_SPLASH_UNFREEZE" ) );
+            textNormal.text = StringTable.GetText( "OBJECTIVE_SPLASH_UNFREEZE" );
         }
 
 		private void setupScoreContent( GameMode pGameMode )

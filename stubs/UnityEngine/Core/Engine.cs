@@ -60,6 +60,12 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // What is forgotten is gone: references still held to it (a singleton's, say) compare equal to null.
+            foreach (GameObject go in s_GameObjects)
+            {
+                go.m_Destroyed = true;
+                foreach (Component c in go.m_Components) c.m_Destroyed = true;
+            }
             s_GameObjects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
