@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 
 // E4/E5: crystals spent on a price; lives bought as a reward (unlimited lives for a time).

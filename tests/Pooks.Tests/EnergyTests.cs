@@ -1,8 +1,7 @@
-using System;
 using UnityEngine;
 using Xunit;
 
-// E1: energy (lives) spent on a play and refilled with time while the menu runs; unlimited lives.
+// E1: energy (lives) refilled with time while the menu runs, and unlimited lives (a play's cost: BoardTests).
 public class EnergyTests : EngineTest
 {
     [Fact]

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Solmevio.FileSystem;
 using Solmevio.Store;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Every test that drives the engine stand-in or the game's statics runs in this one collection, one at a time.
@@ -44,25 +44,21 @@ public abstract class EngineTest : IDisposable
         {
             UnityEngine.Object.DestroyImmediate(pRoot);
         }
-        // The scenes a test loaded (the host's menu and gameplay scenes) are unloaded as the engine unloads them, so
-        // their objects' OnDestroy runs: the game clears what it keeps in statics for them (e.g. the chapter screen's
-        // gameplay scene load, the trigger listeners of each screen).
-        for (Scene pScene = SceneManager.GetActiveScene(); !string.IsNullOrEmpty(pScene.name); pScene = SceneManager.GetActiveScene())
+        // A test that started the game (the host's menu scene): the chapter screen keeps the gameplay scene's load in
+        // a static that its OnDestroy clears, so that the next start loads the gameplay scene afresh.
+        Screens pScreens = UnityEngine.Object.FindObjectOfType<Screens>();
+        if (pScreens != null && pScreens.ChapterSelectionScreen != null)
         {
-            SceneManager.UnloadScene(pScene.name);
+            UnityEngine.Object.DestroyImmediate(pScreens.ChapterSelectionScreen.gameObject);
         }
         EngineHost.Reset();
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
     }
 
-    public static string RepoRoot()
+    // The repository: two folders above the tests' sources (the build output may be anywhere).
+    public static string RepoRoot([CallerFilePath] string sSourceFile = "")
     {
-        string sDir = AppContext.BaseDirectory;
-        while (sDir != null && !File.Exists(Path.Combine(sDir, "Pooks.sln")))
-        {
-            sDir = Path.GetDirectoryName(sDir);
-        }
-        return sDir ?? "/work/main";
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(sSourceFile), "..", ".."));
     }
 
     /// <summary>

@@ -10,9 +10,6 @@ public class LevelGoalTests : EngineTest
     [Fact]
     public void A_combinations_level_is_won_when_every_goal_potion_reached_its_count_and_undo_takes_a_turn_back()
     {
-        GameObject pBar = Root("ProgressBar");
-        pBar.AddComponent<ProgressBar>();
-        pBar.SetActive(true);
         Combinations pGoal = new Combinations(new List<Vector2> { new Vector2(8, 2), new Vector2(32, 1) });
 
         pGoal.UpdateGameMode(new List<PotionValue> { PotionValue.VALUE_8, PotionValue.VALUE_8, PotionValue.VALUE_16 });
@@ -22,7 +19,7 @@ public class LevelGoalTests : EngineTest
         Assert.True(pGoal.PlayerWinTheGame());
         Assert.Equal(1f, pGoal.GetProgress());
 
-        Assert.Equal(100, pBar.GetComponent<ProgressBar>().Percentage);
+        Assert.Equal(100, Singleton<ProgressBar>.Instance.Percentage);  // the goal bar the mode drives
 
         pGoal.UndoProgress(lTurn);
         Assert.False(pGoal.PlayerWinTheGame());

@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.ObscuredTypes;
 using Solmevio.Trigger;
 using UnityEngine;
 using Xunit;
@@ -6,7 +5,7 @@ using Xunit;
 // F1: the player's save kept in ObscuredPrefs and read back on the next start; an edited save resets the player.
 public class PlayerSaveTests : EngineTest
 {
-    private PlayerStatus Start()
+    private PlayerStatus Launch()
     {
         PlayerStatus pStatus = new PlayerStatus();
         // What the game's finalizer does, so this player stops listening once the test is done with it.
@@ -17,7 +16,7 @@ public class PlayerSaveTests : EngineTest
     [Fact]
     public void Progress_is_restored_on_the_next_start()
     {
-        PlayerStatus pFirst = Start();
+        PlayerStatus pFirst = Launch();
         int iCoins = pFirst.GetPlayerCurrency();
         pFirst.AddCurrency(250);
         pFirst.SaveUnblockedBook(2);
@@ -26,7 +25,7 @@ public class PlayerSaveTests : EngineTest
         pFirst.Save();
 
         EngineHost.DataFolder = DataFolder; // a new process: the prefs are read again from the file
-        PlayerStatus pSecond = Start();
+        PlayerStatus pSecond = Launch();
 
         Assert.Equal(iCoins + 250, pSecond.GetPlayerCurrency());
         Assert.True(pSecond.IsBookUnblocked(2));
@@ -37,7 +36,7 @@ public class PlayerSaveTests : EngineTest
     [Fact]
     public void A_save_edited_outside_the_game_resets_the_player()
     {
-        PlayerStatus pStatus = Start();
+        PlayerStatus pStatus = Launch();
         int iCoins = pStatus.GetPlayerCurrency();
         pStatus.AddCurrency(250);
 
