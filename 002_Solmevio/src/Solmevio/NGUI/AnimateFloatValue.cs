@@ -30,10 +30,5 @@ namespace Solmevio.NGUI
         {
             ((IFloatValue)m_pSubject).Value = m_fStart + (m_fEnd - m_fStart) * fProgress;
         }
-
-        protected override bool IsSubjectAlive()
-        {
-            return IsAlive(m_pSubject);
-        }
     }
 }

@@ -25,31 +25,12 @@ namespace Solmevio.NGUI
 
         protected override void OnBegin()
         {
-            Vector3 vCurrent = ((GameObject)m_pSubject).transform.localPosition;
-            switch (m_eMode)
-            {
-                case ANIM_MODE.From:
-                    m_vStart = m_vEnd;
-                    m_vEnd = vCurrent;
-                    break;
-                case ANIM_MODE.By:
-                    m_vStart = vCurrent;
-                    m_vEnd = vCurrent + m_vEnd;
-                    break;
-                default:
-                    m_vStart = vCurrent;
-                    break;
-            }
+            SettleEnds(((GameObject)m_pSubject).transform.localPosition, ref m_vStart, ref m_vEnd);
         }
 
         protected override void Apply(float fProgress)
         {
             ((GameObject)m_pSubject).transform.localPosition = m_vStart + (m_vEnd - m_vStart) * fProgress;
-        }
-
-        protected override bool IsSubjectAlive()
-        {
-            return IsAlive(m_pSubject);
         }
     }
 }

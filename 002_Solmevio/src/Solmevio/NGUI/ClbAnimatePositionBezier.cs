@@ -35,21 +35,7 @@ namespace Solmevio.NGUI
 
         protected override void OnBegin()
         {
-            Vector3 vCurrent = ((GameObject)m_pSubject).transform.localPosition;
-            switch (m_eMode)
-            {
-                case ANIM_MODE.From:
-                    m_vStart = m_vEnd;
-                    m_vEnd = vCurrent;
-                    break;
-                case ANIM_MODE.By:
-                    m_vStart = vCurrent;
-                    m_vEnd = vCurrent + m_vEnd;
-                    break;
-                default:
-                    m_vStart = vCurrent;
-                    break;
-            }
+            SettleEnds(((GameObject)m_pSubject).transform.localPosition, ref m_vStart, ref m_vEnd);
 
             if (!m_bAbsoluteControl)
             {
@@ -62,11 +48,6 @@ namespace Solmevio.NGUI
         {
             float fRest = 1f - fProgress;
             ((GameObject)m_pSubject).transform.localPosition = m_vStart * (fRest * fRest) + m_vControl * (2f * fRest * fProgress) + m_vEnd * (fProgress * fProgress);
-        }
-
-        protected override bool IsSubjectAlive()
-        {
-            return IsAlive(m_pSubject);
         }
     }
 }

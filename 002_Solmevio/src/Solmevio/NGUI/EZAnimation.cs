@@ -88,7 +88,35 @@ namespace Solmevio.NGUI
         /// </summary>
         protected abstract void Apply(float fProgress);
 
-        protected abstract bool IsSubjectAlive();
+        /// <summary>
+        /// Whether the subject still lives; a subject made of several objects overrides it.
+        /// </summary>
+        protected virtual bool IsSubjectAlive()
+        {
+            return IsAlive(m_pSubject);
+        }
+
+        /// <summary>
+        /// Settles the start and end of a vector animation from the subject's current value: To
+        /// ends at the given value, From starts there and ends at the current one, By moves by it.
+        /// </summary>
+        protected void SettleEnds(Vector3 vCurrent, ref Vector3 vStart, ref Vector3 vEnd)
+        {
+            switch (m_eMode)
+            {
+                case ANIM_MODE.From:
+                    vStart = vEnd;
+                    vEnd = vCurrent;
+                    break;
+                case ANIM_MODE.By:
+                    vStart = vCurrent;
+                    vEnd = vCurrent + vEnd;
+                    break;
+                default:
+                    vStart = vCurrent;
+                    break;
+            }
+        }
 
         public object GetSubject()
         {
