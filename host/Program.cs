@@ -22,6 +22,7 @@ namespace PooksHost
                 string reply = Commands.Run(line);
                 if (reply == null) break;
                 if (reply.Length > 0) Console.WriteLine(reply);
+                if (EngineHost.QuitRequested) { Console.WriteLine("the game has quit"); break; }
             }
             return 0;
         }

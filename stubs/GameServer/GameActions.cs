@@ -18,8 +18,9 @@ namespace GameServer
             public object pResult;
         }
 
-        // The client version this server list is for (server.list.2.0.1); GetClientId ends with it.
-        private static readonly Version CURRENT_VERSION = new Version(2, 0, 1);
+        // The current client version (the list is server.list.2.0.1; GetClientId ends with it); a newer one (--version)
+        // tells the game to update.
+        public static Version CurrentVersion = new Version(2, 0, 1);
 
         // The settings files GameDataDownloader.FILES asks for; a file missing from the settings folder is "SKIP",
         // so the game keeps its own copy.
@@ -86,7 +87,7 @@ namespace GameServer
             // ci is "<game>.<n>.<platform>-<version>"; an older version is told to update (fu), not forced (um).
             string sCI = Get(dParams, "ci");
             Version pVersion;
-            bool bOutdated = Version.TryParse(sCI.Substring(sCI.IndexOf('-') + 1), out pVersion) && pVersion < CURRENT_VERSION;
+            bool bOutdated = Version.TryParse(sCI.Substring(sCI.IndexOf('-') + 1), out pVersion) && pVersion < CurrentVersion;
             return Ok(new Dictionary<string, object> { { "fu", bOutdated ? "1" : "0" }, { "um", "0" } });
         }
 

@@ -4,7 +4,7 @@
 // action + parameter values + secret, long values GZip+base64 compressed when the "b" header counts any) and the
 // settings files under <server>/RequestConfigPath/<ci>/<segment>/<file>. Replies are JSON {passed, time, result, sig},
 // signed the way GameWebService.GenerateResponseSigned checks them.
-// Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--test]
+// Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--version <current client version>] [--test]
 // --test also opens the test-only action /debug/SetPaid (player_id, product_id).
 using System;
 using System.Collections.Generic;
@@ -36,6 +36,10 @@ namespace GameServer
                 else if (args[i] == "--secret" && i + 1 < args.Length)
                 {
                     sSecret = args[++i];
+                }
+                else if (args[i] == "--version" && i + 1 < args.Length)
+                {
+                    GameActions.CurrentVersion = new Version(args[++i]);
                 }
                 else if (iPosition == 0)
                 {

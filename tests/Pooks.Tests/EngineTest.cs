@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Net.Sockets;
+using System.Net;
+using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Solmevio.FileSystem;
@@ -26,6 +30,7 @@ public abstract class EngineTest : IDisposable
     public const float Frame = 1f / 30f;
 
     private readonly List<GameObject> m_lRoots = new List<GameObject>();
+    private Process m_pServer;
     protected readonly string DataFolder;
 
     protected EngineTest()
@@ -36,10 +41,17 @@ public abstract class EngineTest : IDisposable
         EngineHost.LogToConsole = false;
         EngineHost.Reset();
         EngineHost.DataFolder = DataFolder;
+        NewRun();
     }
 
     public virtual void Dispose()
     {
+        if (m_pServer != null)
+        {
+            m_pServer.Kill();
+            m_pServer.WaitForExit();
+            m_pServer.Dispose();
+        }
         foreach (GameObject pRoot in m_lRoots)
         {
             UnityEngine.Object.DestroyImmediate(pRoot);
@@ -51,8 +63,83 @@ public abstract class EngineTest : IDisposable
         {
             UnityEngine.Object.DestroyImmediate(pScreens.ChapterSelectionScreen.gameObject);
         }
+        // The scene's objects are switched off, as unloading it does, so that the event listeners they added go with them.
+        foreach (Transform pObject in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            if (pObject != null && pObject.parent == null)
+            {
+                pObject.gameObject.SetActive(false);
+            }
+        }
         EngineHost.Reset();
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+    }
+
+    /// <summary>
+    /// What a new run of the app starts with: the game keeps some states once per process (statics), and each test is
+    /// a run of its own. No Singleton has seen the app quit; no settings are downloaded, the download switch is not
+    /// looked up yet, the main menu has not told that it opened.
+    /// </summary>
+    private static void NewRun()
+    {
+        foreach (Type t in typeof(Screens).Assembly.GetTypes())
+        {
+            Type tBase = t.BaseType;
+            if (tBase != null && tBase.IsGenericType && tBase.GetGenericTypeDefinition() == typeof(Singleton<>))
+            {
+                tBase.GetProperty("IsApplicationQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            }
+        }
+        GameDataDownloader.Clear();
+        typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(Pooks.MainMenu).GetField("m_bAlreadyTriggered", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+    }
+
+    /// <summary>
+    /// The account is checked with the server once per run too.
+    /// </summary>
+    protected static void NewAccountCheck()
+    {
+        typeof(PlayerDataManager).GetField("m_bSyncAccountWithServer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(PlayerDataManager.GetInstance(), true);
+    }
+
+    protected static int FreePort()
+    {
+        TcpListener pListener = new TcpListener(IPAddress.Loopback, 0);
+        pListener.Start();
+        int iPort = ((IPEndPoint)pListener.LocalEndpoint).Port;
+        pListener.Stop();
+        return iPort;
+    }
+
+    protected string ServerFolder
+    {
+        get { return Path.Combine(DataFolder, "server"); }
+    }
+
+    /// <summary>
+    /// The game server stand-in (stubs/GameServer, built beside the tests) as its own process on a free loopback port,
+    /// with the given settings folder (default: the game's own) and options; ready once it says so. Stopped after the test.
+    /// </summary>
+    protected int StartGameServer(string sSettingsFolder = null, params string[] vOptions)
+    {
+        int iPort = FreePort();
+        ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
+        pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+        pStart.ArgumentList.Add(iPort.ToString());
+        pStart.ArgumentList.Add(sSettingsFolder ?? Path.Combine(RepoRoot(), "001_Pooks", "Resources", "GameSettings"));
+        pStart.ArgumentList.Add(ServerFolder);
+        foreach (string sOption in vOptions)
+        {
+            pStart.ArgumentList.Add(sOption);
+        }
+        ManualResetEventSlim pReady = new ManualResetEventSlim();
+        m_pServer = new Process { StartInfo = pStart };
+        m_pServer.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("GameServer at")) pReady.Set(); };
+        m_pServer.Start();
+        m_pServer.BeginOutputReadLine();
+        Assert.True(pReady.Wait(10000), "the game server did not start");
+        return iPort;
     }
 
     // The repository: two folders above the tests' sources (the build output may be anywhere).

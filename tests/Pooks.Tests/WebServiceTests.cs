@@ -11,46 +11,6 @@ using Xunit;
 // without a server the game goes on offline.
 public class WebServiceTests : EngineTest
 {
-    private Process m_pServer;
-
-    public override void Dispose()
-    {
-        if (m_pServer != null)
-        {
-            m_pServer.Kill();
-            m_pServer.WaitForExit();
-            m_pServer.Dispose();
-        }
-        base.Dispose();
-    }
-
-    private static int FreePort()
-    {
-        TcpListener pListener = new TcpListener(IPAddress.Loopback, 0);
-        pListener.Start();
-        int iPort = ((IPEndPoint)pListener.LocalEndpoint).Port;
-        pListener.Stop();
-        return iPort;
-    }
-
-    // The game server stand-in (stubs/GameServer, built beside the tests) as its own process; ready once it says so.
-    private int StartServer()
-    {
-        int iPort = FreePort();
-        ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
-        pStart.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "GameServer.dll"));
-        pStart.ArgumentList.Add(iPort.ToString());
-        pStart.ArgumentList.Add(Path.Combine(RepoRoot(), "001_Pooks", "Resources", "GameSettings"));
-        pStart.ArgumentList.Add(Path.Combine(DataFolder, "server"));
-        ManualResetEventSlim pReady = new ManualResetEventSlim();
-        m_pServer = new Process { StartInfo = pStart };
-        m_pServer.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("GameServer at")) pReady.Set(); };
-        m_pServer.Start();
-        m_pServer.BeginOutputReadLine();
-        Assert.True(pReady.Wait(10000), "the game server did not start");
-        return iPort;
-    }
-
     private GameWebService StartWebService(string sServerListUrl)
     {
         GameObject pRoot = Root("WebService");
@@ -64,7 +24,7 @@ public class WebServiceTests : EngineTest
     [Fact]
     public void The_game_reaches_its_server_through_the_server_list()
     {
-        int iPort = StartServer();
+        int iPort = StartGameServer();
         bool? bDownloaded = null;
         RenrenorTriggerEvent pListener = RenrenorTriggerManager.AddEvent(RenrenorWebServiceEvents.OnServerDataDownloaded.ToString(), e => bDownloaded = e.GetParam<bool>(0));
 

@@ -40,6 +40,9 @@ namespace UnityEngine
         // Objects parented under it become part of it; parent them before adding components.
         public static GameObject CreatePrefab(string name) { return new GameObject(name, true); }
 
+        // Makes Resources.Load(path) return this asset (a prefab built by the host), until the next Reset.
+        public static void RegisterResource(string path, Object asset) { Resources.Register(path, asset); }
+
         // Loads a scene now (not at the next frame), as the player does with the first scene.
         public static void LoadScene(string name)
         {

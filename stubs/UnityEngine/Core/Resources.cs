@@ -20,8 +20,12 @@ namespace UnityEngine
         };
 
         private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+        // Assets the host made for a path (prefabs built in code: the project's own prefab files are not here).
+        private static readonly Dictionary<string, Object> s_Registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
-        internal static void Forget() { s_Loaded.Clear(); }
+        internal static void Forget() { s_Loaded.Clear(); s_Registered.Clear(); }
+
+        internal static void Register(string path, Object asset) { s_Registered[path] = asset; }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -29,7 +33,15 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (path == null || EngineHost.ResourcesFolder == null) return null;
+            if (path == null) return null;
+            Object registered;
+            if (s_Registered.TryGetValue(path, out registered) && registered)
+            {
+                GameObject go = registered as GameObject;
+                if (go != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
+                if (systemTypeInstance.IsInstanceOfType(registered)) return registered;
+            }
+            if (EngineHost.ResourcesFolder == null) return null;
             string key = path.ToLowerInvariant() + "|" + systemTypeInstance.FullName;
             Object asset;
             if (s_Loaded.TryGetValue(key, out asset) && asset) return asset;

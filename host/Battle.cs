@@ -1,0 +1,80 @@
+// The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
+// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller) and the
+// battle book's own chapter screen that the match plays through; and the parts of the find-match popup (its prefab
+// comes from Popups.cs): the equipped powerups and the list to choose them from.
+using Gartetec.Networking;
+using Pooks;
+using Pooks.Networking;
+using Solmevio.NGUI;
+using Solmevio.Networking;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace PooksHost
+{
+    public static partial class Scenes
+    {
+        // ---- the menu scene ----
+        static void BuildBattle(GameObject books)
+        {
+            Add<UINetwork>(Go("UINetwork"));
+            // The match's network objects stay off: with the network controller in the scene the game counts every play as
+            // a network match (PooksUtility.IsNetworkMode: nothing sets its state to Disabled).
+            GameObject pvp = Go("Pooks");
+            GameObject go = Go("Network", pvp, false);
+            NetworkManager manager = Add<NetworkManager>(go);
+            GameObject player = EngineHost.CreatePrefab("GameNetworkPlayer");
+            Add<NetworkIdentity>(player);
+            Add<GameNetworkPlayer>(player);
+            manager.playerPrefab = player;
+            // Rooms are found through the matchmaker (the UNET stand-in in this process); the lobby's web-service rooms
+            // and LAN search stay off, its web-service address pointed at this machine.
+            RenrenorLobbyController lobby = Add<RenrenorLobbyController>(go);
+            lobby.m_bMatchMaking = true;
+            lobby.m_sWebService = "http://127.0.0.1/";
+            Add<GameNetworkController>(go);
+
+            // The battle book's chapter screen, found by the game (active) as "Pooks/ChapterSelectionScreen".
+            ChapterSelectionScreen chapters = BuildChapterSelection(pvp, books);
+            Set(chapters, "m_bNetwork", true);
+            chapters.gameObject.SetActive(true);
+            FindMatchParts();
+        }
+
+        // The find-match popup: a slot per equippable powerup and the list of every powerup, each a view that a touch
+        // equips or takes off.
+        static void FindMatchParts()
+        {
+            GameObject prefab = Resources.Load<UIFindMatch>(UIPopupManager.POPUP_PATH + typeof(UIFindMatch).Name).gameObject;
+            GameObject container = prefab.transform.Find("Container").gameObject;
+            UIFindMatch popup = prefab.GetComponent<UIFindMatch>();
+            GameObject chosen = Go("Chosen", container);
+            GameObject options = Go("Options", container);
+            // The samples the grids are filled from sit beside them (a grid with children counts as filled).
+            GameObject samples = Go("Samples", container, false);
+            Set(popup, "m_gridChoosen", Add<UIRenrenorGrid>(chosen));
+            Set(popup, "m_pSampleChoosen", PowerupView("ChosenSample", samples, true));
+            Set(popup, "m_gridOptions", Add<UIRenrenorGrid>(options));
+            Set(popup, "m_pSampleOptions", PowerupView("OptionSample", samples, false));
+            UIButton battle = NguiButtonGo("BattleButton", container);
+            battle.onClick.Add(new EventDelegate(popup, "OnClickBattle"));
+        }
+
+        static UIViewPvpPowerup PowerupView(string name, GameObject parent, bool chosen)
+        {
+            GameObject go = Go(name, parent);
+            Add<BoxCollider>(go);
+            Add<UIWidget>(go);
+            UIViewPvpPowerup view = Add<UIViewPvpPowerup>(go);
+            Set(view, "m_bChoosen", chosen);
+            GameObject icon = Go("Icon", go);
+            Set(Add<PowerupSprite>(icon), "m_pSprite", Add<SpriteRenderer>(icon));
+            Set(view, "m_pSprite", icon.GetComponent<PowerupSprite>());
+            Set(view, "m_labelQuantity", Label("Quantity", go));
+            Set(view, "m_labelPrice", Label("Price", go));
+            Set(view, "m_goEquipped", Go("Equipped", go, false));
+            Set(view, "m_goLocked", Go("Locked", go, false));
+            return view;
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using Pooks;
+using PooksHost;
+using UnityEngine;
+using Xunit;
+
+// C2-C4: the chapters of book 2 through the host, where the rules differ from a score level: special potions (a dark
+// potion and a bomb, each with its effect from Resources/Particles) and a bomb that loses the play when it goes off;
+// an "eliminate potions" level, won by emptying the board.
+public class GameModeTests : EngineTest
+{
+    // The menu scene for a player who has opened book 2, then the chapter of book 2 until its board waits for input.
+    private GameBoard PlayBookTwo(int iChapter)
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.SaveUnblockedBook(2);
+        pPlayer.SaveUnblockedLevel(6 + iChapter);
+        Program.Start(RepoRoot(), DataFolder, null);
+        Commands.Run("tap OnlyOption");
+        Commands.Run("tap StoryButton");
+        Commands.Run("wait 5");
+        Commands.Run("key DownArrow");                  // the shelf's next book
+        Commands.Run("wait 2");
+        Commands.Run("tap Book2/BookModel");
+        Commands.Run("wait 3");
+        Commands.Run("tap Chapter" + iChapter);
+        Commands.Run("tap PlayButton");
+        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.CanReset && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
+        return GameBoard.Instance;
+    }
+
+    [Fact]
+    public void Special_potions_come_with_their_effects_and_a_bomb_that_goes_off_loses_the_chapter()
+    {
+        GameBoard pBoard = PlayBookTwo(5);               // "2d" and "2xe8t": a dark potion and a bomb of 8 turns
+
+        PotionTileDarkStatus pDark = pBoard.LogicalTilesPosition[1, 1].GetComponent<PotionTileDarkStatus>();
+        PotionTileBombStatus pBomb = pBoard.LogicalTilesPosition[2, 2].GetComponent<PotionTileBombStatus>();
+        Assert.NotNull(pDark);
+        Assert.NotNull(pBomb);
+        Assert.NotNull(pDark.transform.Find("FX_Dark(Clone)"));
+        Assert.Equal(8, pBomb.Countdown);
+
+        pBomb.Countdown = 0;
+        Commands.Run("swipe left");
+        Assert.Equal(GameConstants.LOSE_RESULT, pBoard.GameResult);
+        Assert.Equal("LOSE_BY_BOMB", pBoard.LoseReason);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void An_eliminate_potions_chapter_is_won_by_emptying_the_board()
+    {
+        GameBoard pBoard = PlayBookTwo(2);
+        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
+        {
+            pBoard.SetTile(pTile.Coordinates, null);
+            pBoard.Despawn(pTile);
+        }
+        pBoard.InstantiateTile(PotionValue.VALUE_8, new Coordinate(0, 2));
+        pBoard.InstantiateTile(PotionValue.VALUE_8, new Coordinate(0, 3));
+
+        Commands.Run("swipe left");                     // the two combine and leave the board: nothing spawns
+        Assert.True(pBoard.HasNoPotionLeft());
+        Assert.True(EngineHost.RunUntil(() => pBoard.GameResult == GameConstants.WIN_RESULT, 300, Program.FrameTime));
+        AssertNoExceptions();
+    }
+
+    // The chapter screen keeps the gameplay scene's load in a static until it is destroyed (see HostPlayTest).
+    public override void Dispose()
+    {
+        foreach (ChapterSelectionScreen pScreen in Object.FindObjectsOfType<ChapterSelectionScreen>())
+        {
+            Object.DestroyImmediate(pScreen);
+        }
+        base.Dispose();
+    }
+}

@@ -1,0 +1,152 @@
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using PooksHost;
+using UnityEngine;
+using Xunit;
+
+// D1/D3/E1/E2/E4/E8: the powerups on the board (taught by a chapter's tutorial, bought with crystals, offered again after
+// a loss for a rewarded ad), and the shops opened from the menu's counters, played through the host's typed commands.
+public class ShopJobsTests : EngineTest
+{
+
+    // A player who has won the chapters before the one given (and has seen that chapter's tutorial if told so).
+    private static PlayerStatus PlayerAtChapter(int iChapter)
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        for (int i = 1; i < iChapter; i++)
+        {
+            pPlayer.SaveScorePerLevel(i, 100);
+            pPlayer.SaveUnblockedLevel(i + 1);
+            pPlayer.SaveProgress(i);
+        }
+        pPlayer.Save();
+        return pPlayer;
+    }
+
+    private static string Play(params string[] vCommands)
+    {
+        string sReply = string.Empty;
+        foreach (string sCommand in vCommands)
+        {
+            sReply = Commands.Run(sCommand);
+        }
+        return sReply;
+    }
+
+    [Fact]
+    public void A_chapter_tutorial_teaches_a_powerup_that_then_stays_on_the_board()
+    {
+        PlayerStatus pPlayer = PlayerAtChapter(2);
+        Program.Start(RepoRoot(), DataFolder, null);
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap Chapter2", "tap PlayButton", "wait 8", "show");
+        Assert.Matches("buttons: .*Powerups/ExtraMoves", sShown);
+        Play("tap ExtraMoves", "wait 3");
+        Assert.True(pPlayer.GetPowerupAvailable("MOVES"));
+
+        string[] vSwipes = { "left", "down", "right", "up" };
+        for (int i = 0; i < vSwipes.Length && !Commands.Run("show").Contains("(29 left)"); i++)
+        {
+            Commands.Run("swipe " + vSwipes[i]);
+        }
+        int iStock = pPlayer.GetPowerupQuantity("MOVES");
+        sShown = Play("tap ExtraMoves", "wait 3", "show");
+        Assert.Contains("(30 left)", sShown);
+        Assert.Equal(iStock - 1, pPlayer.GetPowerupQuantity("MOVES"));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void A_powerup_out_of_stock_is_bought_with_crystals_on_the_board()
+    {
+        PlayerStatus pPlayer = PlayerAtChapter(2);
+        pPlayer.CompleteTutorial("tutorial_moves");
+        pPlayer.SetPowerupAvailable("MOVES", true);
+        pPlayer.Save();
+        int iCrystals = pPlayer.GetPlayerCurrency();
+        Program.Start(RepoRoot(), DataFolder, null);
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap Chapter2", "tap PlayButton", "wait 8", "tap ExtraMoves", "wait 1", "show");
+        Assert.Contains("AcquirePowerups/Price/Value: 500", sShown);
+        Assert.Contains("AcquirePowerups/Quantity: +5", sShown);
+        sShown = Play("tap BuyButton", "wait 3", "show");
+
+        Assert.DoesNotContain("AcquirePowerups/", sShown);
+        Assert.Equal(iCrystals - 500, pPlayer.GetPlayerCurrency());
+        Assert.Equal(4, pPlayer.GetPowerupQuantity("MOVES"));
+        Assert.Contains("Powerups/ExtraMoves/Quantity: 4", sShown);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void Running_out_of_time_offers_another_chance_for_a_rewarded_ad()
+    {
+        PlayerStatus pPlayer = PlayerAtChapter(3);
+        pPlayer.CompleteTutorial("tutorial_time");
+        pPlayer.SetPowerupAvailable("TIME", true);
+        pPlayer.Save();
+        Program.Start(RepoRoot(), DataFolder, null);
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap Chapter3", "tap PlayButton", "wait 8", "wait 130", "show");
+        Assert.Contains("AcquirePowerups/Title: Out of time!", sShown);
+        Assert.Contains("AcquirePowerups/WatchAdButton", sShown);
+        Assert.Contains("Clock/Counter: 0", sShown);
+
+        sShown = Play("tap WatchAdButton", "wait 1", "tap OnlyOption", "wait 3", "show");
+        Assert.DoesNotContain("AcquirePowerups/", sShown);
+        Assert.DoesNotContain("GameOverScreen", sShown);
+        Assert.Matches(@"Clock/Counter: 1[0-5]\b", sShown);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void The_lives_shop_gives_a_life_for_a_rewarded_ad_shown_on_the_menu()
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.ConsumeEnergy(2);
+        pPlayer.Save();
+        int iLives = pPlayer.GetEnergy();
+        Program.Start(RepoRoot(), DataFolder, null);
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddLives", "wait 2", "show");
+        Assert.Contains("PopupShopLivesMenu", sShown);
+        Assert.Contains("Menu/Lives/LivesCount: " + iLives, sShown);
+        sShown = Play("tap AdLife/WatchAdButton", "wait 1", "show");
+
+        Assert.Contains("Menu/Lives/LivesCount: " + (iLives + 1), sShown);
+        Assert.Equal(iLives + 1, pPlayer.GetEnergy());
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void The_crystal_shop_lists_the_packs_and_an_unpaid_purchase_gives_nothing()
+    {
+        int iPort = StartGameServer();
+        PlayerStatus pPlayer = Player.Fresh();
+        int iCrystals = pPlayer.GetPlayerCurrency();
+        Program.Start(RepoRoot(), DataFolder, "http://127.0.0.1:" + iPort + "/serverlist/");
+        Assert.True(EngineHost.RunUntil(() => GameWebService.GetInstance().IsReady(), 600, Frame));
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddCrystals", "wait 2", "show");
+        Assert.Contains("PopupShopMenu/Available/Item1/Reward: 500", sShown);
+        Assert.Contains("PopupShopMenu/Available/Item2/Reward: 1.2K", sShown);
+        sShown = Play("tap Item1", "wait 3", "show");
+
+        Assert.Contains("The purchase could not be completed.", sShown);
+        Assert.Equal(iCrystals, pPlayer.GetPlayerCurrency());
+        AssertNoExceptions();
+    }
+
+    // As HostPlayTest: the chapter screen keeps the gameplay scene's load in a static until it is destroyed.
+    public override void Dispose()
+    {
+        foreach (ChapterSelectionScreen pScreen in UnityEngine.Object.FindObjectsOfType<ChapterSelectionScreen>())
+        {
+            UnityEngine.Object.DestroyImmediate(pScreen);
+        }
+        base.Dispose();
+    }
+}

@@ -1,0 +1,182 @@
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Pooks;
+using PooksHost;
+using Solmevio.Trigger;
+using UnityEngine;
+using Xunit;
+
+// A2-A4, E6, F1, F3, F5: the game started by the host with the game server stand-in (its own process on a free
+// loopback port): the new version prompt, the settings download with its cache, the asset bundles, the server's gifts
+// and migrations, the save kept on the server, and Facebook's login with the friends' ranking of the book screen.
+public class SocialJobsTests : EngineTest
+{
+    public override void Dispose()
+    {
+        Facebook.Unity.FB.LogOut();
+        base.Dispose();
+        NewAccountCheck();
+    }
+
+    // The game server stand-in with the given settings folder (default: the game's own) and options; then the game,
+    // started by the host with its server list pointed there, for a new player whose account the server checks once.
+    private PlayerStatus StartGame(string sSettingsFolder = null, params string[] vServerOptions)
+    {
+        int iPort = StartGameServer(sSettingsFolder, vServerOptions);
+
+        NewAccountCheck();
+        Program.Start(RepoRoot(), DataFolder, "http://127.0.0.1:" + iPort + "/serverlist/");
+        return PlayerStatus.Instance;
+    }
+
+    // What the server keeps (its data file), written before it starts or read after.
+    private string ServerData
+    {
+        get { return File.Exists(Path.Combine(ServerFolder, "GameServer.json")) ? File.ReadAllText(Path.Combine(ServerFolder, "GameServer.json")) : string.Empty; }
+        set
+        {
+            Directory.CreateDirectory(ServerFolder);
+            File.WriteAllText(Path.Combine(ServerFolder, "GameServer.json"), value);
+        }
+    }
+
+    // Frames until the condition holds, each with a moment for the server's replies (real HTTP) to come in.
+    private static bool Until(System.Func<bool> pCondition)
+    {
+        for (int i = 0; i < 1500 && !pCondition(); i++)
+        {
+            EngineHost.Step(Frame);
+            Thread.Sleep(2);
+        }
+        return pCondition();
+    }
+
+    private static bool WaitForDownload()
+    {
+        bool? bDownloaded = null;
+        RenrenorTriggerEvent pListener = RenrenorTriggerManager.AddEvent(RenrenorWebServiceEvents.OnServerDataDownloaded.ToString(), e => bDownloaded = e.GetParam<bool>(0));
+        Until(() => bDownloaded != null);
+        pListener.Cancel();
+        return bDownloaded == true;
+    }
+
+    [Fact]
+    public void A2_an_outdated_game_is_sent_to_the_store_and_asked_again()
+    {
+        Player.Fresh();
+        StartGame(null, "--version", "2.1.0");
+        Commands.Run("tap OnlyOption");                 // the first session's notice; the prompt waits for it
+        string sPrompt = "PopUpManager/POPUP_SINGLE_BUTTON_A new version of the game is available. Please update to keep playing.";
+        Assert.True(Until(() => GameObject.Find(sPrompt) != null));
+
+        Commands.Run("tap " + sPrompt + "/OnlyOption");
+
+        Assert.Contains("https://store.example/pooks/android", EngineHost.OpenedUrls);
+        Assert.Contains("popup " + sPrompt, Commands.Run("show"));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void A3_the_settings_are_downloaded_from_the_server_and_kept()
+    {
+        string sSettings = Path.Combine(DataFolder, "settings");
+        Directory.CreateDirectory(sSettings);
+        foreach (string sFile in Directory.GetFiles(Path.Combine(RepoRoot(), "001_Pooks", "Resources", "GameSettings")))
+        {
+            File.Copy(sFile, Path.Combine(sSettings, Path.GetFileName(sFile)));
+        }
+        string sGameDefs = File.ReadAllText(Path.Combine(sSettings, "GameDefs.xml")).Replace("<MinSessionTime>30<", "<MinSessionTime>45<");
+        File.WriteAllText(Path.Combine(sSettings, "GameDefs.xml"), sGameDefs);
+        Player.Fresh();
+        StartGame(sSettings);
+
+        Assert.True(WaitForDownload());
+
+        Assert.Contains("<MinSessionTime>45<", GameDataDownloader.GetInstance().GetFile(GameDataDownloader.FILES.GameDefs));
+        Assert.True(File.Exists(Path.Combine(DataFolder, "GameDefs.dat")));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void A4_the_asset_bundles_are_asked_for_once_the_settings_are_in()
+    {
+        Player.Fresh();
+        StartGame();
+        Assert.True(WaitForDownload());
+        EngineHost.Step(Frame);
+        Assert.True(GameAssetBundles.Instance.IsInitializing());
+
+        // The stand-in has no bundles: no manifest, so the loader gives up and the game keeps its own books.
+        EngineHost.RunSeconds(6f, Frame);
+
+        Assert.False(GameAssetBundles.Instance.IsInitializing());
+        Assert.False(GameAssetBundles.IsReady());
+        Assert.Null(GameAssetBundles.LoadBook("Book_Event"));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void E6_server_gifts_and_migrations_are_given_after_the_account_check()
+    {
+        PlayerStatus pStatus = Player.Fresh();
+        string sId = pStatus.GetId();
+        int iCrystals = pStatus.GetPlayerCurrency();
+        ServerData = "{\"next_id\": 10, \"gifts\": {\"" + sId + "\": [{\"id\": 8, \"item_type\": \"pooks_crystal\", \"item_name\": \"crystals\", \"quantity\": 250, \"silent\": 1, \"sender_id\": 0, \"origin\": 0}]},"
+            + " \"migrations\": {\"" + sId + "\": [{\"action\": \"legacy-to-pvp-migration\", \"id\": 9}]}}";
+        StartGame();
+        Assert.True(WaitForDownload());
+        Commands.Run("tap OnlyOption");                 // the first session's notice; then the main menu opens
+
+        Assert.True(Until(() => ServerData.Contains("\"completed\":true") && ServerData.Contains("\"consumed\":true")));
+        Assert.Equal(iCrystals + 250, pStatus.GetPlayerCurrency());
+        Assert.True(PlayerDataManager.GetInstance().IsGiftConsumed(8));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void F1_the_server_copy_of_the_save_is_taken_and_a_pause_sends_it_back()
+    {
+        // The server keeps this player's save from another device: more games played, more crystals.
+        PlayerStatus pStatus = Player.Fresh();
+        int iServerCrystals = pStatus.GetPlayerCurrency() + 4000;
+        pStatus.AddCurrency(4000);
+        pStatus.Data.AddGamesPlayed();
+        ServerData = "{\"players\": {\"" + pStatus.GetId() + "\": " + pStatus.Data.ToJson() + "}}";
+        pStatus = Player.Fresh();
+        StartGame();
+        Assert.True(WaitForDownload());
+        Commands.Run("tap OnlyOption");
+
+        Assert.True(Until(() => pStatus.GetPlayerCurrency() == iServerCrystals));
+
+        pStatus.AddCurrency(7);
+        EngineHost.SetPaused(true);
+        EngineHost.SetPaused(false);
+        Assert.True(Until(() => ServerData.Contains((iServerCrystals + 7).ToString())));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void F3_F5_a_Facebook_login_from_the_book_shows_the_friends_ranking()
+    {
+        Player.Fresh();
+        StartGame();
+        Assert.True(WaitForDownload());
+        Commands.Run("tap OnlyOption");
+        Commands.Run("tap StoryButton");
+        Commands.Run("wait 5");
+
+        Commands.Run("tap Book1/ConnectToViewRanking/ConnectButton");
+        Commands.Run("wait 3");
+
+        string sShown = Commands.Run("show");
+        Assert.Contains("Connected to Facebook.", sShown);
+        Assert.Contains("Book1(Clone)/Ranking/Player1/Name: Local Player", sShown);
+        Assert.Contains("\"fb_id\":\"100000000000001\"", ServerData.Replace(" ", string.Empty));
+        AssertNoExceptions();
+    }
+}
