@@ -27,8 +27,9 @@ namespace PooksHost
             return 0;
         }
 
-        // Sets the engine up and loads the first scene; a server address (e.g. http://127.0.0.1:8787/serverlist/)
-        // points the game's server list at the game server stand-in, else the game runs offline.
+        // Sets the engine up and loads the first scene (the Android build's, which opens the menu scene); a server address
+        // (e.g. http://127.0.0.1:8787/serverlist/) points the game's server list at the game server stand-in, else the
+        // game runs offline.
         public static void Start(string root, string dataFolder, string serverListUrl)
         {
             Directory.CreateDirectory(dataFolder);
@@ -37,7 +38,7 @@ namespace PooksHost
             EngineHost.Platform = RuntimePlatform.Android;
             Scenes.ServerListUrl = serverListUrl;
             Scenes.Register();
-            EngineHost.LoadScene(Scenes.Loading);
+            EngineHost.LoadScene(Scenes.Bootstrap);
             EngineHost.RunFrames(30, FrameTime);
         }
 

@@ -403,7 +403,7 @@ public class FinalScreen : Singleton<FinalScreen>
 
         yield return StartCoroutine(GameWebService.GetInstance().CheckConnectionCoroutine(false, false));
 
-        RenrenorFacebookExt.LoginExt(RenrenorDirect.Facebook, sScreenName);
+        RenrenorFacebookExt.LoginExt(RenrenorDirect.Facebook, sScreenName, loggedInCallbackTarget, loggedInCallback, loginFailCallbackTarget, loginFailCallback);
     }
 
     private void UpdateInfo(RenrenorTriggerEvent renrenorTriggerEvent)

@@ -53,17 +53,17 @@ namespace Facebook.Unity
 
         public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
-            Answer(callback, LocalGraph.SendRequest(to));
+            Answer(callback, LocalGraph.SendRequest(to, message, null, data));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
-            Answer(callback, LocalGraph.SendRequest(null));
+            Answer(callback, LocalGraph.SendRequest(null, message, actionType, data));
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, string[] to, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
-            Answer(callback, LocalGraph.SendRequest(to));
+            Answer(callback, LocalGraph.SendRequest(to, message, actionType, data));
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData = null)

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook Graph service (outside sign-in service, not available here): one local user, the requests it sent and its posts, kept in memory.
+// Stand-in for the Facebook Graph service (outside sign-in service, not available here): one local user with one friend who plays the game, the app requests between them and the user's posts, kept in memory.
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -6,14 +6,27 @@ using UnityEngine;
 
 namespace Facebook.Unity
 {
+    /// <summary>
+    /// Stand-in only: a test sends the local user an app request in the place of the friend's game.
+    /// </summary>
+    public static class TestGraph
+    {
+        public static void SendRequestFromFriend(string message, OGActionType actionType, string data)
+        {
+            LocalGraph.SendRequestFromFriend(message, actionType, data);
+        }
+    }
+
     internal static class LocalGraph
     {
         internal const string UserId = "100000000000001";
         internal const string UserName = "Local Player";
+        internal const string FriendId = "100000000000002";
+        internal const string FriendName = "Friend Player";
 
         private static readonly JsonSerializerOptions m_pJsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         private static readonly List<string> m_lPermissions = new List<string>();
-        private static readonly Dictionary<string, List<string>> m_dRequests = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, Request> m_dRequests = new Dictionary<string, Request>();
         private static int m_iLastId;
 
         internal static string Json(object pValue)
@@ -43,18 +56,25 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// A request goes to the ids given. Without ids the friend picker would open, and the
-        /// local user has no friends to pick, so the dialog ends cancelled.
+        /// A request goes to the ids given. Without ids the friend picker would open: there is no dialog, and the local
+        /// user picks every friend. The request keeps its message, data and action.
         /// </summary>
-        internal static LocalResult SendRequest(string[] vTo)
+        internal static LocalResult SendRequest(string[] vTo, string sMessage, OGActionType? eAction, string sData)
         {
             if (!FB.IsLoggedIn)
                 return LocalResult.Fail("User is not logged in");
-            if (vTo == null || vTo.Length == 0)
-                return LocalResult.Ok(Json(new Dictionary<string, object> { { "cancelled", true } }));
+            List<string> lTo = vTo == null || vTo.Length == 0 ? new List<string> { FriendId } : new List<string>(vTo);
             string sId = NextId();
-            m_dRequests[sId] = new List<string>(vTo);
-            return LocalResult.Request(sId, m_dRequests[sId]);
+            m_dRequests[sId] = new Request { From = UserId, To = lTo, Message = sMessage, Action = eAction, Data = sData };
+            return LocalResult.Request(sId, lTo);
+        }
+
+        /// <summary>
+        /// The friend's own game sends the local user a request (what a test does in the friend's place).
+        /// </summary>
+        internal static void SendRequestFromFriend(string sMessage, OGActionType? eAction, string sData)
+        {
+            m_dRequests[NextId()] = new Request { From = FriendId, To = new List<string> { UserId }, Message = sMessage, Action = eAction, Data = sData };
         }
 
         internal static LocalResult Post(string sToId)
@@ -93,14 +113,17 @@ namespace Facebook.Unity
 
             if (eMethod == HttpMethod.DELETE && vParts.Length == 1)
                 return DeleteRequest(vParts[0]);
+            if (eMethod == HttpMethod.GET && vParts.Length == 2 && vParts[1] == "picture" && (vParts[0] == UserId || vParts[0] == FriendId))
+                return LocalResult.Picture(new Texture2D(50, 50, TextureFormat.RGBA32, false));
             if (eMethod == HttpMethod.GET && vParts[0] == UserId)
             {
                 if (vParts.Length == 1)
                     return LocalResult.Ok(Json(UserFields(sFields)));
-                if (vParts.Length == 2 && vParts[1] == "picture")
-                    return LocalResult.Picture(new Texture2D(50, 50, TextureFormat.RGBA32, false));
                 if (vParts.Length == 2 && vParts[1] == "friends")
-                    return LocalResult.Ok(Json(new Dictionary<string, object> { { "data", new object[0] }, { "summary", new Dictionary<string, int> { { "total_count", 0 } } } }));
+                {
+                    Dictionary<string, string> dFriend = new Dictionary<string, string> { { "id", FriendId }, { "name", FriendName } };
+                    return LocalResult.Ok(Json(new Dictionary<string, object> { { "data", new object[] { dFriend } }, { "summary", new Dictionary<string, int> { { "total_count", 1 } } } }));
+                }
                 if (vParts.Length == 2 && vParts[1] == "apprequests")
                     return LocalResult.Ok(Json(new Dictionary<string, object> { { "data", RequestsToMe() } }));
             }
@@ -123,12 +146,17 @@ namespace Facebook.Unity
         private static List<object> RequestsToMe()
         {
             List<object> lRequests = new List<object>();
-            foreach (KeyValuePair<string, List<string>> pRequest in m_dRequests)
+            foreach (KeyValuePair<string, Request> pRequest in m_dRequests)
             {
-                if (!pRequest.Value.Contains(UserId))
+                if (!pRequest.Value.To.Contains(UserId))
                     continue;
-                Dictionary<string, string> dFrom = new Dictionary<string, string> { { "id", UserId }, { "name", UserName } };
-                lRequests.Add(new Dictionary<string, object> { { "id", pRequest.Key + "_" + UserId }, { "from", dFrom } });
+                Dictionary<string, string> dFrom = new Dictionary<string, string> { { "id", pRequest.Value.From }, { "name", pRequest.Value.From == UserId ? UserName : FriendName } };
+                Dictionary<string, object> dRequest = new Dictionary<string, object> { { "id", pRequest.Key + "_" + UserId }, { "from", dFrom }, { "message", pRequest.Value.Message } };
+                if (!string.IsNullOrEmpty(pRequest.Value.Data))
+                    dRequest["data"] = pRequest.Value.Data;
+                if (pRequest.Value.Action != null)
+                    dRequest["action_type"] = pRequest.Value.Action.Value.ToString().ToLowerInvariant();
+                lRequests.Add(dRequest);
             }
             return lRequests;
         }
@@ -137,9 +165,10 @@ namespace Facebook.Unity
         {
             int iSplit = sId.IndexOf('_');
             string sRequest = iSplit >= 0 ? sId.Substring(0, iSplit) : sId;
-            List<string> lTo;
-            if (!m_dRequests.TryGetValue(sRequest, out lTo))
+            Request pRequest;
+            if (!m_dRequests.TryGetValue(sRequest, out pRequest))
                 return LocalResult.Fail("Unknown request: " + sId);
+            List<string> lTo = pRequest.To;
             if (iSplit >= 0)
                 lTo.Remove(sId.Substring(iSplit + 1));
             if (iSplit < 0 || lTo.Count == 0)
@@ -150,6 +179,15 @@ namespace Facebook.Unity
         private static string NextId()
         {
             return (++m_iLastId).ToString();
+        }
+
+        private class Request
+        {
+            public string From;
+            public List<string> To;
+            public string Message;
+            public OGActionType? Action;
+            public string Data;
         }
     }
 }

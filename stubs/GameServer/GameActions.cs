@@ -1,6 +1,6 @@
 // Stand-in for the game's web server (outside service, not rebuilt here): the actions the game sends (the Call*
 // methods of GameWebService that the game calls) and what the server keeps: player saves, Facebook friends, gifts,
-// migrations, orders and receipts, in memory and in <data folder>/GameServer.json. Rankings come from the kept saves.
+// migrations, orders and receipts, push registrations, in memory and in <data folder>/GameServer.json. Rankings come from the kept saves.
 // Purchase validation answers not paid; only a test's own call (SetPaid) makes a purchase paid.
 using System;
 using System.Collections.Generic;
@@ -103,7 +103,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The file's bytes, or null when the name is not a file directly in the settings folder.
+        /// The file's bytes, or null when the name is not a file directly in the settings folder. The GameDefs served
+        /// point the game's push registration (PNAddress) at PushAddress, this server's push route.
         /// </summary>
         public byte[] GetSettingsFile(string sName)
         {
@@ -112,7 +113,46 @@ namespace GameServer
                 return null;
             }
             string sPath = Path.Combine(m_sSettingsFolder, sName);
-            return File.Exists(sPath) ? File.ReadAllBytes(sPath) : null;
+            if (!File.Exists(sPath))
+            {
+                return null;
+            }
+            if (sName != "GameDefs.xml" || PushAddress == null)
+            {
+                return File.ReadAllBytes(sPath);
+            }
+            XDocument pDefs = XDocument.Load(sPath);
+            XElement pAddress = pDefs.Root.Element("PNAddress");
+            if (pAddress != null)
+            {
+                pAddress.Value = PushAddress;
+            }
+            return System.Text.Encoding.UTF8.GetBytes(pDefs.ToString());
+        }
+        #endregion
+
+        #region Push registrations
+        // The address of the push route (with its closing slash), served as GameDefs' PNAddress.
+        public string PushAddress;
+
+        /// <summary>
+        /// A device's registration as PNManager sends it: PNAddress + game/platform/token/player/language. The player's
+        /// latest one is kept; false when the path has not those five parts.
+        /// </summary>
+        public bool RegisterPush(string[] vParts)
+        {
+            if (vParts.Length != 5)
+            {
+                return false;
+            }
+            lock (m_dData)
+            {
+                Table("push")[vParts[3]] = new Dictionary<string, object> {
+                    { "game_id", vParts[0] }, { "platform", vParts[1] }, { "token", vParts[2] }, { "language", vParts[4] },
+                    { "time", DateTimeOffset.UtcNow.ToUnixTimeSeconds() } };
+                Save();
+            }
+            return true;
         }
         #endregion
 

@@ -2,8 +2,9 @@
 // answers what GameWebService and RenrenorWebServiceBase send. It serves the server list, the server test ("#test",
 // a POST to the server address itself), the actions (a form POST to <server>/<Action> with an MD5 "sig" header over
 // action + parameter values + secret, long values GZip+base64 compressed when the "b" header counts any) and the
-// settings files under <server>/RequestConfigPath/<ci>/<segment>/<file>. Replies are JSON {passed, time, result, sig},
-// signed the way GameWebService.GenerateResponseSigned checks them.
+// settings files under <server>/RequestConfigPath/<ci>/<segment>/<file> (GameDefs with its PNAddress pointed at the push
+// route <server>/push/, which keeps the device registrations PNManager sends). Replies are JSON {passed, time, result,
+// sig}, signed the way GameWebService.GenerateResponseSigned checks them.
 // Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--version <current client version>] [--test]
 // --test also opens the test-only action /debug/SetPaid (player_id, product_id).
 using System;
@@ -69,6 +70,8 @@ namespace GameServer
         public const string DEFAULT_SECRET = "YOUR_SECRET_HERE";
         // The list file GameWebService.SelectServer asks for under m_sServerListUrl.
         public const string SERVER_LIST_FILE = "server.list.2.0.1";
+        // The push registrations (GameDefs' PNAddress, as this server serves it).
+        public const string PUSH_PATH = "/push/";
 
         private readonly HttpListener m_pListener = new HttpListener();
         private readonly string m_sServerUrl;
@@ -82,6 +85,7 @@ namespace GameServer
             m_sSecret = sSecret;
             m_bTest = bTest;
             m_pActions = new GameActions(sSettingsFolder, sDataFolder);
+            m_pActions.PushAddress = m_sServerUrl + PUSH_PATH;
             m_pListener.Prefixes.Add(m_sServerUrl + "/");
         }
 
@@ -144,6 +148,12 @@ namespace GameServer
                 {
                     Send(pResponse, 200, "application/octet-stream", vFile);
                 }
+                return;
+            }
+            if (sPath.StartsWith(PUSH_PATH, StringComparison.Ordinal))
+            {
+                bool bRegistered = m_pActions.RegisterPush(sPath.Substring(PUSH_PATH.Length).Split('/'));
+                Send(pResponse, bRegistered ? 200 : 404, "text/plain", Encoding.UTF8.GetBytes(bRegistered ? "OK" : "Not Found"));
                 return;
             }
             if (m_bTest && sPath == "/debug/SetPaid")

@@ -22,20 +22,9 @@ public class BattleJobsTests : EngineTest
     private void StartGame()
     {
         int iPort = StartGameServer();
-        NewAccountCheck();
         Player.Fresh();
-        Program.Start(RepoRoot(), DataFolder, "http://127.0.0.1:" + iPort + "/serverlist/");
+        StartGameWithServer(iPort);
         Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
-    }
-
-    // Frames until the condition holds, each with a moment for the server's replies (real HTTP) to come in.
-    private static void Until(Func<bool> pCondition)
-    {
-        for (int i = 0; i < 1500 && !pCondition(); i++)
-        {
-            EngineHost.Step(Frame);
-            Thread.Sleep(2);
-        }
     }
 
     [Fact]

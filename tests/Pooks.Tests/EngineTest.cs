@@ -142,6 +142,45 @@ public abstract class EngineTest : IDisposable
         return iPort;
     }
 
+    /// <summary>
+    /// Starts the game as the host does, its server list pointed at the game server stand-in on that port, for an
+    /// account the server checks once. A player made or settings read before the scene was there looked the download
+    /// switch up and read the settings without it: as in a run that starts with the scene, both are read again.
+    /// </summary>
+    protected void StartGameWithServer(int iPort)
+    {
+        typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        Solmevio.RenrenorConfigReaderUtility.SetFileFetcher(GameDataDownloader.GetInstance());
+        NewAccountCheck();
+        PooksHost.Program.Start(RepoRoot(), DataFolder, "http://127.0.0.1:" + iPort + "/serverlist/");
+    }
+
+    /// <summary>
+    /// Frames until the condition holds, each with a moment for the server's replies (real HTTP) to come in.
+    /// </summary>
+    protected static bool Until(Func<bool> pCondition)
+    {
+        for (int i = 0; i < 1500 && !pCondition(); i++)
+        {
+            EngineHost.Step(Frame);
+            Thread.Sleep(2);
+        }
+        return pCondition();
+    }
+
+    /// <summary>
+    /// Types the commands into the host, one after the other; what the last one answered.
+    /// </summary>
+    protected static string Play(params string[] vCommands)
+    {
+        string sReply = string.Empty;
+        foreach (string sCommand in vCommands)
+        {
+            sReply = PooksHost.Commands.Run(sCommand);
+        }
+        return sReply;
+    }
+
     // The repository: two folders above the tests' sources (the build output may be anywhere).
     public static string RepoRoot([CallerFilePath] string sSourceFile = "")
     {

@@ -26,16 +26,6 @@ public class ShopJobsTests : EngineTest
         return pPlayer;
     }
 
-    private static string Play(params string[] vCommands)
-    {
-        string sReply = string.Empty;
-        foreach (string sCommand in vCommands)
-        {
-            sReply = Commands.Run(sCommand);
-        }
-        return sReply;
-    }
-
     [Fact]
     public void A_chapter_tutorial_teaches_a_powerup_that_then_stays_on_the_board()
     {
@@ -127,7 +117,7 @@ public class ShopJobsTests : EngineTest
         int iPort = StartGameServer();
         PlayerStatus pPlayer = Player.Fresh();
         int iCrystals = pPlayer.GetPlayerCurrency();
-        Program.Start(RepoRoot(), DataFolder, "http://127.0.0.1:" + iPort + "/serverlist/");
+        StartGameWithServer(iPort);
         Assert.True(EngineHost.RunUntil(() => GameWebService.GetInstance().IsReady(), 600, Frame));
 
         string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddCrystals", "wait 2", "show");

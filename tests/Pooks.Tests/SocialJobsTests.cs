@@ -28,8 +28,7 @@ public class SocialJobsTests : EngineTest
     {
         int iPort = StartGameServer(sSettingsFolder, vServerOptions);
 
-        NewAccountCheck();
-        Program.Start(RepoRoot(), DataFolder, "http://127.0.0.1:" + iPort + "/serverlist/");
+        StartGameWithServer(iPort);
         return PlayerStatus.Instance;
     }
 
@@ -42,17 +41,6 @@ public class SocialJobsTests : EngineTest
             Directory.CreateDirectory(ServerFolder);
             File.WriteAllText(Path.Combine(ServerFolder, "GameServer.json"), value);
         }
-    }
-
-    // Frames until the condition holds, each with a moment for the server's replies (real HTTP) to come in.
-    private static bool Until(System.Func<bool> pCondition)
-    {
-        for (int i = 0; i < 1500 && !pCondition(); i++)
-        {
-            EngineHost.Step(Frame);
-            Thread.Sleep(2);
-        }
-        return pCondition();
     }
 
     private static bool WaitForDownload()
