@@ -56,7 +56,7 @@ namespace PooksHost
             Set(popup, "m_pSampleChoosen", PowerupView("ChosenSample", samples, true));
             Set(popup, "m_gridOptions", Add<UIRenrenorGrid>(options));
             Set(popup, "m_pSampleOptions", PowerupView("OptionSample", samples, false));
-            UIButton battle = NguiButtonGo("BattleButton", container);
+            UIButton battle = NguiButton("BattleButton", container);
             battle.onClick.Add(new EventDelegate(popup, "OnClickBattle"));
         }
 

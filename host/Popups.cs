@@ -140,12 +140,6 @@ namespace PooksHost
             return prefab;
         }
 
-        // An NGUI button (the shop's): its clicks run the handlers added to onClick.
-        static UIButton NguiButtonGo(string name, GameObject parent)
-        {
-            return NguiButton(name, parent);
-        }
-
         // The data-driven tutorial: a touch on its background steps on; a message (the mascot speaking), a shadow
         // and a mask over the focused part.
         static void TutorialPopupPrefab()

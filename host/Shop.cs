@@ -93,6 +93,7 @@ namespace PooksHost
             return go;
         }
 
+        // An NGUI button: its clicks run the handlers added to onClick.
         static UIRenrenorButton NguiButton(string name, GameObject parent)
         {
             GameObject go = Go(name, parent);
