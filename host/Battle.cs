@@ -22,7 +22,7 @@ namespace PooksHost
             // a network match (PooksUtility.IsNetworkMode: nothing sets its state to Disabled).
             GameObject pvp = Go("Pooks");
             GameObject go = Go("Network", pvp, false);
-            NetworkManager manager = Add<NetworkManager>(go);
+            NetworkManager manager = Add<Solmevio.Networking.RenrenorNetworkManager>(go);
             GameObject player = EngineHost.CreatePrefab("GameNetworkPlayer");
             Add<NetworkIdentity>(player);
             Add<GameNetworkPlayer>(player);

@@ -16,7 +16,8 @@ using Xunit;
 
 // G1/G2: the battle through the host (with the game server stand-in, which the find-match popup checks first): the
 // battle button opens the find-match popup with the powerups to take along; one chosen with none in stock is paid for
-// when the battle starts, and the battle creates a match that the lobby then lists.
+// when the battle starts, and the battle creates a match that the lobby then lists; waiting for an opponent, the
+// player cancels and leaves it.
 public class BattleJobsTests : EngineTest
 {
     private void StartGame()
@@ -51,13 +52,18 @@ public class BattleJobsTests : EngineTest
         Commands.Run("tap UIFindMatch/Container/BattleButton");
         Commands.Run("wait 3");
         Assert.Equal(3, pPlayer.GetPowerupQuantity("UNDO"));         // the buy amount
-        Assert.Equal(NETWORK_STATE.CreatingGame, GameNetworkController.GetInstance().GetNetworkState());
+        Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
         Assert.True(NetworkServer.active);                           // hosting the new match
-        Assert.Contains("Loading/Message: Creating a match...", Commands.Run("show"));
 
         RenrenorLobbyController.GetInstance().RequesMatchRooms(null);
         Commands.Run("wait 1");
         Assert.Single(RenrenorLobbyController.GetInstance().GetRoomList());
+
+        // Waiting for an opponent, the overlay's cancel leaves the match.
+        Commands.Run("tap Loading/Cancel");
+        Commands.Run("wait 2");
+        Assert.Equal(NETWORK_STATE.None, GameNetworkController.GetInstance().GetNetworkState());
+        Assert.False(NetworkServer.active);
         AssertNoExceptions();
     }
 
