@@ -1,12 +1,13 @@
 // The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
-// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller) and the
-// battle book's own chapter screen that the match plays through; and the parts of the find-match popup (its prefab
-// comes from Popups.cs): the equipped powerups and the list to choose them from.
+// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller), there only
+// while the battle is chosen, and the battle book's own chapter screen that the match plays through; and the parts of
+// the find-match popup (its prefab comes from Popups.cs): the equipped powerups and the list to choose them from.
 using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
 using Solmevio.NGUI;
 using Solmevio.Networking;
+using Solmevio.Trigger;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -18,16 +19,15 @@ namespace PooksHost
         static void BuildBattle(GameObject books)
         {
             Add<UINetwork>(Go("UINetwork"));
-            // The match's network objects stay off: with the network controller in the scene the game counts every play as
-            // a network match (PooksUtility.IsNetworkMode: nothing sets its state to Disabled).
             GameObject pvp = Go("Pooks");
-            GameObject go = Go("Network", pvp, false);
+            GameObject go = EngineHost.CreatePrefab("Network");
+            Add<BattleNetwork>(pvp).m_pNetwork = go;
             NetworkManager manager = Add<Solmevio.Networking.RenrenorNetworkManager>(go);
             GameObject player = EngineHost.CreatePrefab("GameNetworkPlayer");
             Add<NetworkIdentity>(player);
             Add<GameNetworkPlayer>(player);
             manager.playerPrefab = player;
-            // Rooms are found through the matchmaker (the UNET stand-in in this process); the lobby's web-service rooms
+            // Rooms are found through the matchmaker (the UNET stand-in, on this machine); the lobby's web-service rooms
             // and LAN search stay off, its web-service address pointed at this machine.
             RenrenorLobbyController lobby = Add<RenrenorLobbyController>(go);
             lobby.m_bMatchMaking = true;
@@ -75,6 +75,46 @@ namespace PooksHost
             Set(view, "m_goEquipped", Go("Equipped", go, false));
             Set(view, "m_goLocked", Go("Locked", go, false));
             return view;
+        }
+    }
+
+    /// <summary>
+    /// The match's network objects, there from choosing the battle until the find-match popup closes with no match:
+    /// while the network controller is in the scene the game counts every play as a network match
+    /// (PooksUtility.IsNetworkMode; nothing sets its state to Disabled).
+    /// </summary>
+    public class BattleNetwork : MonoBehaviour
+    {
+        public GameObject m_pNetwork;
+        private GameObject m_pInstance;
+
+        void OnEnable()
+        {
+            PooksRenrenorTriggerManager.AddEvent(PooksAnalyticsEvents.OnGameModeSelected, OnGameModeSelected, 0);
+            RenrenorTriggerManager.AddEvent(NGUI_EVENT.OnPanelOnClose, OnPanelClose);
+        }
+
+        void OnDisable()
+        {
+            RenrenorTriggerManager.RemoveEvent(this);
+        }
+
+        void OnGameModeSelected(RenrenorTriggerEvent pEvent)
+        {
+            if (pEvent.GetParam<string>(0) == "PvP" && m_pInstance == null)
+            {
+                m_pInstance = (GameObject)Instantiate(m_pNetwork, transform);
+                m_pInstance.name = m_pNetwork.name;
+            }
+        }
+
+        void OnPanelClose(RenrenorTriggerEvent pEvent)
+        {
+            if (pEvent.GetParam<UIFindMatch>(0) != null && m_pInstance != null
+                && GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.None)
+            {
+                Destroy(m_pInstance);
+            }
         }
     }
 }

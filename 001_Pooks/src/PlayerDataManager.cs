@@ -62,6 +62,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IoC.IInitial
 		PooksRenrenorTriggerManager.AddEvent(PooksGameEvents.OnChapterCompleted, SyncAccount);
 		PooksRenrenorTriggerManager.AddEvent(PooksGameEvents.OnChapterFailed, SyncAccount);
 		RenrenorTriggerManager.AddEvent(PooksGameEvents.OnMainMenuOpen, OnMainMenuOpen);
+		PooksRenrenorTriggerManager.AddEvent(PooksAnalyticsEvents.OnGameModeSelected, OnGameModeSelected);
 
 	}
 	

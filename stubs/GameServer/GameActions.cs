@@ -171,7 +171,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The result is the save the game takes: the kept one, unless the one sent has more games played.
+        /// The result is the save the game takes: the kept one, unless the one sent has more games played. A player the
+        /// server doesn't know yet gets its number as id (the game sends ids as numbers), which the game keeps.
         /// </summary>
         private Reply ProcessVerifyAccountSynchronization(Dictionary<string, string> dParams)
         {
@@ -180,6 +181,11 @@ namespace GameServer
             if (sId == string.Empty)
             {
                 return Fail("INVALID_PLAYER");
+            }
+            if (!Table("players").ContainsKey(sId))
+            {
+                sId = NextId().ToString(CultureInfo.InvariantCulture);
+                Player(dSave)["id"] = sId;
             }
             Dictionary<string, object> dKept = Table("players").ContainsKey(sId) ? Table("players")[sId] as Dictionary<string, object> : null;
             if (dKept == null || GamesPlayed(dSave) > GamesPlayed(dKept))

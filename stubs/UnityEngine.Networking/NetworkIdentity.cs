@@ -46,6 +46,9 @@ namespace UnityEngine.Networking
         public NetworkInstanceId netId { get; internal set; }
 
         internal bool isLocalPlayer;
+        // On the server: the connection whose player this is, and the SyncVar values its clients last got.
+        internal NetworkConnection m_pOwner;
+        internal readonly System.Collections.Generic.Dictionary<string, byte[]> m_dSynced = new System.Collections.Generic.Dictionary<string, byte[]>();
     }
 
     public class NetworkBehaviour : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for UNET's NetworkManager (UnityEngine.Networking; outside engine service, not available here): starts and stops a host in this process (server plus its own client, which gets the player object); a client can reach only a server in this process.
+// Stand-in for UNET's NetworkManager (UnityEngine.Networking; outside engine service, not available here): starts and stops a host (server plus its own client, which gets the player object) or a client of a server in this process or of a match's host on this machine, and moves their messages each frame.
 using System.Collections;
 using UnityEngine.Networking.Match;
 
@@ -18,6 +18,25 @@ namespace UnityEngine.Networking
         protected virtual void Awake()
         {
             singleton = this;
+            Weaver.Patch();
+        }
+
+        private void Update()
+        {
+            NetworkServer.Update();
+            if (client == null || client.m_pLink == null)
+                return;
+            Link pLink = client.m_pLink;
+            if (client.connection == null && !pLink.IsClosed)
+            {
+                client.connection = new NetworkConnection(0, 1);
+                OnClientConnect(client.connection);
+            }
+            NetworkReader pReader;
+            while (client != null && client.m_pLink == pLink && pLink.TryReceive(out pReader))
+                ClientScene.Receive(pReader);
+            if (client != null && client.m_pLink == pLink && pLink.IsClosed)
+                OnClientDisconnect(client.connection ?? new NetworkConnection(0, 0));
         }
 
         public NetworkClient StartHost(MatchInfo info)
@@ -34,6 +53,8 @@ namespace UnityEngine.Networking
                 return null;
             }
             NetworkServer.Listen();
+            if (matchInfo != null)
+                NetworkMatch.SetPort(matchInfo.networkId, NetworkServer.port);
             isNetworkActive = true;
             OnStartServer();
             client = new NetworkClient();
@@ -49,9 +70,9 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>
-        /// The only server reachable from here is one running in this process without its own
-        /// client yet. Any other connection fails a frame later with a disconnect, as a refused
-        /// connection would.
+        /// Reaches a server running in this process without its own client yet, else the host of the
+        /// match on this machine (connected on the next frame). Any other connection fails a frame
+        /// later with a disconnect, as a refused connection would.
         /// </summary>
         public NetworkClient StartClient()
         {
@@ -60,6 +81,8 @@ namespace UnityEngine.Networking
             OnStartClient(client);
             if (NetworkServer.active && !NetworkServer.HasLocalConnection())
                 ConnectLocalClient();
+            else if (matchInfo != null && (client.m_pLink = Link.Connect(NetworkMatch.GetPort(matchInfo.networkId))) != null)
+                return client;
             else
                 StartCoroutine(RefuseConnection(client));
             return client;
@@ -88,6 +111,8 @@ namespace UnityEngine.Networking
         public void StopClient()
         {
             OnStopClient();
+            if (client != null && client.m_pLink != null)
+                client.m_pLink.Close();
             foreach (NetworkIdentity pIdentity in new System.Collections.Generic.List<NetworkIdentity>(ClientScene.objects.Values))
             {
                 if (pIdentity != null)
@@ -133,7 +158,14 @@ namespace UnityEngine.Networking
         /// </summary>
         public virtual void OnClientConnect(NetworkConnection conn)
         {
-            OnServerAddPlayer(conn, 0);
+            if (client != null && client.m_pLink != null)
+            {
+                NetworkWriter pWriter = new NetworkWriter();
+                pWriter.Write((byte)MessageType.AddPlayer);
+                client.m_pLink.Send(pWriter);
+            }
+            else
+                OnServerAddPlayer(conn, 0);
         }
 
         public virtual void OnClientDisconnect(NetworkConnection conn)
@@ -156,10 +188,11 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>
-        /// Only a remote client can disconnect from the server, and none reaches this process.
+        /// By default the player objects of a client that left are destroyed.
         /// </summary>
         public virtual void OnServerDisconnect(NetworkConnection conn)
         {
+            NetworkServer.DestroyPlayersForConnection(conn);
         }
     }
 }

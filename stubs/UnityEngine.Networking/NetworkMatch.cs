@@ -1,7 +1,8 @@
-// Stand-in for UNET's matchmaker (UnityEngine.Networking.Match; outside service, not available here): matches are kept in a list in this process; answers come on the next frame, as from the service.
+// Stand-in for UNET's matchmaker (UnityEngine.Networking.Match; outside service, not available here): matches are kept as one file each in a folder of this machine (EngineHost.MatchmakerFolder), so that games running here find each other's; answers come on the next frame, as from the service.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine.Networking.Types;
 
 namespace UnityEngine.Networking.Match
@@ -43,10 +44,35 @@ namespace UnityEngine.Networking.Match
             public string m_sPassword;
             public int m_iDomain;
             public NetworkAccessToken m_pToken;
+            // The loopback port its host listens on, once it does.
+            public int m_iPort;
+
+            internal string[] ToLines()
+            {
+                return new[]
+                {
+                    ((ulong)m_eId).ToString(), m_sName, m_iMaxSize.ToString(), m_iCurrentSize.ToString(), m_bListed.ToString(),
+                    m_sPassword, m_iDomain.ToString(), m_pToken.GetByteString(), m_iPort.ToString()
+                };
+            }
+
+            internal static LocalMatch FromLines(string[] vLines)
+            {
+                return new LocalMatch
+                {
+                    m_eId = (NetworkID)ulong.Parse(vLines[0]),
+                    m_sName = vLines[1],
+                    m_iMaxSize = int.Parse(vLines[2]),
+                    m_iCurrentSize = int.Parse(vLines[3]),
+                    m_bListed = bool.Parse(vLines[4]),
+                    m_sPassword = vLines[5],
+                    m_iDomain = int.Parse(vLines[6]),
+                    m_pToken = new NetworkAccessToken(vLines[7]),
+                    m_iPort = int.Parse(vLines[8])
+                };
+            }
         }
 
-        private static readonly List<LocalMatch> m_lMatches = new List<LocalMatch>();
-        private static ulong m_uLastId;
         private static readonly System.Random m_pRandom = new System.Random();
 
         public void CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForMatch, int requestDomain, DataResponseDelegate<MatchInfo> callback)
@@ -55,7 +81,7 @@ namespace UnityEngine.Networking.Match
             m_pRandom.NextBytes(vToken);
             LocalMatch pMatch = new LocalMatch
             {
-                m_eId = (NetworkID)(++m_uLastId),
+                m_eId = NewId(),
                 m_sName = matchName ?? string.Empty,
                 m_iMaxSize = (int)matchSize,
                 m_iCurrentSize = 1,
@@ -64,7 +90,7 @@ namespace UnityEngine.Networking.Match
                 m_iDomain = requestDomain,
                 m_pToken = new NetworkAccessToken(vToken)
             };
-            m_lMatches.Add(pMatch);
+            Save(pMatch);
             MatchInfo pInfo = new MatchInfo(pMatch.m_eId, pMatch.m_pToken);
             Respond(() => callback(true, string.Empty, pInfo));
         }
@@ -77,7 +103,7 @@ namespace UnityEngine.Networking.Match
         {
             List<MatchInfoSnapshot> lFound = new List<MatchInfoSnapshot>();
             int iSkip = startPageNumber * resultPageSize;
-            foreach (LocalMatch pMatch in m_lMatches)
+            foreach (LocalMatch pMatch in All())
             {
                 if (lFound.Count >= resultPageSize)
                     break;
@@ -114,6 +140,7 @@ namespace UnityEngine.Networking.Match
                 return;
             }
             pMatch.m_iCurrentSize++;
+            Save(pMatch);
             MatchInfo pInfo = new MatchInfo(pMatch.m_eId, pMatch.m_pToken);
             Respond(() => callback(true, string.Empty, pInfo));
         }
@@ -122,7 +149,7 @@ namespace UnityEngine.Networking.Match
         {
             LocalMatch pMatch = Find(netId, requestDomain);
             if (pMatch != null)
-                m_lMatches.Remove(pMatch);
+                File.Delete(PathOf(pMatch.m_eId));
             if (callback != null)
                 Respond(() => callback(pMatch != null, pMatch != null ? string.Empty : "Match not found"));
         }
@@ -131,14 +158,97 @@ namespace UnityEngine.Networking.Match
         {
             LocalMatch pMatch = Find(networkId, requestDomain);
             if (pMatch != null)
+            {
                 pMatch.m_bListed = isListed;
+                Save(pMatch);
+            }
             if (callback != null)
                 Respond(() => callback(pMatch != null, pMatch != null ? string.Empty : "Match not found"));
         }
 
         private static LocalMatch Find(NetworkID eId, int iDomain)
         {
-            return m_lMatches.Find(pMatch => pMatch.m_eId == eId && pMatch.m_iDomain == iDomain);
+            LocalMatch pMatch = Load(PathOf(eId));
+            return pMatch != null && pMatch.m_iDomain == iDomain ? pMatch : null;
+        }
+
+        // The host of a match listens on this port; 0 while it doesn't.
+        internal static void SetPort(NetworkID eId, int iPort)
+        {
+            LocalMatch pMatch = Load(PathOf(eId));
+            if (pMatch == null)
+                return;
+            pMatch.m_iPort = iPort;
+            Save(pMatch);
+        }
+
+        internal static int GetPort(NetworkID eId)
+        {
+            LocalMatch pMatch = Load(PathOf(eId));
+            return pMatch != null ? pMatch.m_iPort : 0;
+        }
+
+        /// <summary>
+        /// A new id, later than every one before it: taken by creating its file.
+        /// </summary>
+        private static NetworkID NewId()
+        {
+            Directory.CreateDirectory(EngineHost.MatchmakerFolder);
+            for (ulong uId = (ulong)DateTime.UtcNow.Ticks; ; uId++)
+            {
+                try
+                {
+                    using (new FileStream(PathOf((NetworkID)uId), FileMode.CreateNew)) { }
+                    return (NetworkID)uId;
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+
+        private static string PathOf(NetworkID eId)
+        {
+            return Path.Combine(EngineHost.MatchmakerFolder, ((ulong)eId).ToString("D20") + ".match");
+        }
+
+        private static List<LocalMatch> All()
+        {
+            List<LocalMatch> lMatches = new List<LocalMatch>();
+            if (!Directory.Exists(EngineHost.MatchmakerFolder))
+                return lMatches;
+            string[] vFiles = Directory.GetFiles(EngineHost.MatchmakerFolder, "*.match");
+            Array.Sort(vFiles, StringComparer.Ordinal);
+            foreach (string sFile in vFiles)
+            {
+                LocalMatch pMatch = Load(sFile);
+                if (pMatch != null)
+                    lMatches.Add(pMatch);
+            }
+            return lMatches;
+        }
+
+        // A match's file; null if it is gone (or is only being created).
+        private static LocalMatch Load(string sFile)
+        {
+            try
+            {
+                string[] vLines = File.ReadAllLines(sFile);
+                return vLines.Length >= 9 ? LocalMatch.FromLines(vLines) : null;
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+        }
+
+        // Written whole and moved into place, so that another game never reads half of it.
+        private static void Save(LocalMatch pMatch)
+        {
+            string sFile = PathOf(pMatch.m_eId);
+            string sTemporary = sFile + "." + Guid.NewGuid().ToString("N");
+            File.WriteAllLines(sTemporary, pMatch.ToLines());
+            File.Move(sTemporary, sFile, true);
         }
 
         private void Respond(Action dAnswer)

@@ -1,4 +1,4 @@
-// Stand-in for UNET's message reader and writer (UnityEngine.Networking; outside engine service, not available here): packed unsigned ints (7 bits a byte), 16-bit ints and length-prefixed UTF-8 strings.
+// Stand-in for UNET's message reader and writer (UnityEngine.Networking; outside engine service, not available here): packed unsigned ints (7 bits a byte), 16-bit ints, length-prefixed UTF-8 strings, and bytes for the transport's other values.
 using System.Collections.Generic;
 using System.Text;
 
@@ -11,6 +11,16 @@ namespace UnityEngine.Networking
         public byte[] ToArray()
         {
             return m_lBytes.ToArray();
+        }
+
+        internal void Write(byte value)
+        {
+            m_lBytes.Add(value);
+        }
+
+        internal void WriteBytes(byte[] vBytes)
+        {
+            m_lBytes.AddRange(vBytes);
         }
 
         public void WritePackedUInt32(uint value)
@@ -48,6 +58,19 @@ namespace UnityEngine.Networking
         public NetworkReader(byte[] buffer)
         {
             m_vBuffer = buffer;
+        }
+
+        internal byte ReadByte()
+        {
+            return m_vBuffer[m_iPosition++];
+        }
+
+        internal byte[] ReadBytes(int iCount)
+        {
+            byte[] vBytes = new byte[iCount];
+            System.Array.Copy(m_vBuffer, m_iPosition, vBytes, 0, iCount);
+            m_iPosition += iCount;
+            return vBytes;
         }
 
         public uint ReadPackedUInt32()

@@ -5,11 +5,14 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
 using PooksHost;
 using Solmevio.Networking;
+using Solmevio.NGUI;
 using Solmevio.Patterns;
+using Solmevio.Trigger;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -20,6 +23,11 @@ using Xunit;
 // player cancels and leaves it.
 public class BattleJobsTests : EngineTest
 {
+    public BattleJobsTests()
+    {
+        EngineHost.MatchmakerFolder = Path.Combine(DataFolder, "matches");
+    }
+
     private void StartGame()
     {
         int iPort = StartGameServer();
@@ -47,8 +55,6 @@ public class BattleJobsTests : EngineTest
         Assert.True(pPlayer.Data.GetPvpData().IsEquippedPowerup(PowerupType.UNDO));
         Assert.Equal(iCrystals - 300, pPlayer.GetPlayerCurrency());   // its price, held until the battle or the close
 
-        // The match's network objects, which the scene keeps off (see host/Battle.cs), switched on for the battle.
-        GameObject.Find("Pooks").transform.Find("Network").gameObject.SetActive(true);
         Commands.Run("tap UIFindMatch/Container/BattleButton");
         Commands.Run("wait 3");
         Assert.Equal(3, pPlayer.GetPowerupQuantity("UNDO"));         // the buy amount
@@ -67,8 +73,72 @@ public class BattleJobsTests : EngineTest
         AssertNoExceptions();
     }
 
+    /// <summary>
+    /// A second game on this machine (the host as its own process, with a copy of this player's data) chooses the
+    /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
+    /// by its command, and finishing first goes to the other game as a client call that answers by a command; then the
+    /// win and the summary of both players.
+    /// </summary>
+    [Fact]
+    public void A_second_game_joins_the_waiting_match_and_finishing_first_wins_it_with_the_summary()
+    {
+        int iPort = StartGameServer();
+        Player.Fresh();
+        StartGameWithServer(iPort);
+        Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
+        PlayerStatus pPlayer = PlayerStatus.Instance;
+        pPlayer.SaveUnblockedBook(2);
+        Play("tap OnlyOption");
+        pPlayer.Save();
+        PlayerPrefs.Save();
+        string sSecond = Directory.CreateDirectory(Path.Combine(DataFolder, "second")).FullName;
+        foreach (string sFile in Directory.GetFiles(DataFolder))
+        {
+            File.Copy(sFile, Path.Combine(sSecond, Path.GetFileName(sFile)));
+        }
+
+        Play("tap BattleButton", "tap UIFindMatch/Container/BattleButton", "wait 3");
+        Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
+
+        ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+        pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "PooksHost.dll"));
+        pStart.ArgumentList.Add(sSecond);
+        pStart.Environment["POOKS_SERVER"] = "http://127.0.0.1:" + iPort + "/serverlist/";
+        pStart.Environment["POOKS_MATCHES"] = EngineHost.MatchmakerFolder;
+        m_pSecondGame = Process.Start(pStart);
+        System.Text.StringBuilder pSecondSays = new System.Text.StringBuilder();
+        m_pSecondGame.OutputDataReceived += (o, e) => { lock (pSecondSays) pSecondSays.AppendLine(e.Data); };
+        m_pSecondGame.BeginOutputReadLine();
+        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 120" })
+        {
+            m_pSecondGame.StandardInput.WriteLine(sCommand);
+        }
+        m_pSecondGame.StandardInput.Flush();
+
+        Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Connected, 30 * 60, Frame), "no opponent joined; the second game said:\n" + pSecondSays);
+        Assert.Equal(2, ClientScene.objects.Count);
+        GameNetworkPlayer pOpponent = null;
+        Assert.True(EngineHost.RunUntil(() => (pOpponent = GameNetworkPlayer.GetEnemyPlayer()) != null && pOpponent.GetPlayerData().GetId() != "0", 30 * 10, Frame), "the opponent's profile did not come");
+        Assert.Equal(pPlayer.Data.GetId(), pOpponent.GetPlayerData().GetId());    // the copy's player
+
+        // Finishing first: the other game confirms it, and the first to finish wins.
+        EngineHost.RunSeconds(2f, Frame);
+        RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
+        UISummaryPopup pSummary = null;
+        Assert.True(EngineHost.RunUntil(() => (pSummary = UIPopupManager.GetPopup<UISummaryPopup>(true)) != null && pSummary.IsOpen(), 30 * 20, Frame), "no summary");
+        AssertNoExceptions();
+    }
+
+    private Process m_pSecondGame;
+
     public override void Dispose()
     {
+        if (m_pSecondGame != null)
+        {
+            m_pSecondGame.Kill();
+            m_pSecondGame.WaitForExit();
+            m_pSecondGame.Dispose();
+        }
         if (NetworkManager.singleton != null && NetworkServer.active)
         {
             NetworkManager.singleton.StopHost();

@@ -30,7 +30,7 @@ public class SocialJobs2Tests : EngineTest
         if (sServerData != null)
         {
             Directory.CreateDirectory(ServerFolder);
-            File.WriteAllText(Path.Combine(ServerFolder, "GameServer.json"), sServerData.Replace("<player>", pStatus.GetId()));
+            File.WriteAllText(Path.Combine(ServerFolder, "GameServer.json"), sServerData.Replace("<player>", pStatus.GetId()).Replace("<save>", pStatus.Data.ToJson()));
         }
         int iPort = StartGameServer();
         StartGameWithServer(iPort);
@@ -51,7 +51,7 @@ public class SocialJobs2Tests : EngineTest
     [Fact]
     public void E6_a_gift_the_server_announces_is_shown_and_given()
     {
-        PlayerStatus pStatus = StartGame("{\"next_id\": 10, \"gifts\": {\"<player>\": [{\"id\": 8, \"item_type\": \"pooks_crystal\", \"item_name\": \"crystals\","
+        PlayerStatus pStatus = StartGame("{\"next_id\": 10, \"players\": {\"<player>\": <save>}, \"gifts\": {\"<player>\": [{\"id\": 8, \"item_type\": \"pooks_crystal\", \"item_name\": \"crystals\","
             + " \"quantity\": 250, \"silent\": 0, \"sender_id\": 0, \"origin\": 0}]}}");
         int iCrystals = pStatus.GetPlayerCurrency();
 

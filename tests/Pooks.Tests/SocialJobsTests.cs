@@ -113,7 +113,7 @@ public class SocialJobsTests : EngineTest
         PlayerStatus pStatus = Player.Fresh();
         string sId = pStatus.GetId();
         int iCrystals = pStatus.GetPlayerCurrency();
-        ServerData = "{\"next_id\": 10, \"gifts\": {\"" + sId + "\": [{\"id\": 8, \"item_type\": \"pooks_crystal\", \"item_name\": \"crystals\", \"quantity\": 250, \"silent\": 1, \"sender_id\": 0, \"origin\": 0}]},"
+        ServerData = "{\"next_id\": 10, \"players\": {\"" + sId + "\": " + pStatus.Data.ToJson() + "}, \"gifts\": {\"" + sId + "\": [{\"id\": 8, \"item_type\": \"pooks_crystal\", \"item_name\": \"crystals\", \"quantity\": 250, \"silent\": 1, \"sender_id\": 0, \"origin\": 0}]},"
             + " \"migrations\": {\"" + sId + "\": [{\"action\": \"legacy-to-pvp-migration\", \"id\": 9}]}}";
         StartGame();
         Assert.True(WaitForDownload());

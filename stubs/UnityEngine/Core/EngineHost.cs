@@ -20,6 +20,9 @@ namespace UnityEngine
             set { s_DataFolder = value; PlayerPrefs.Forget(); }
         }
 
+        // The folder where the UNET matchmaker stand-in keeps the matches of every game on this machine.
+        public static string MatchmakerFolder { get; set; } = Path.Combine(Path.GetTempPath(), "unet-matches");
+
         public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
         public static bool LogToConsole = true;
 
@@ -53,11 +56,12 @@ namespace UnityEngine
         // One frame: scene loads, Start, FixedUpdate, mouse messages, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.
         public static void Step(float deltaTime) { Engine.Step(deltaTime); }
 
-        // The helpers below run frames as fast as they can, except while a WWW request is in flight:
-        // then each frame also takes its time in real time, so that the game's timeouts mean what they say.
+        // The helpers below run frames as fast as they can, except while a WWW request is in flight or the game is on
+        // the network: then each frame also takes its time in real time, so that the game's timeouts mean what they say.
         private static void PacedStep(float deltaTime)
         {
-            if (WWW.InFlight > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(deltaTime));
+            if (WWW.InFlight > 0 || Networking.Link.Open > 0 || Networking.NetworkServer.active)
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(deltaTime));
             Engine.Step(deltaTime);
         }
 
