@@ -33,12 +33,50 @@ namespace PooksHost
             lobby.m_bMatchMaking = true;
             lobby.m_sWebService = "http://127.0.0.1/";
             Add<GameNetworkController>(go);
+            BattleHud(go);
 
             // The battle book's chapter screen, found by the game (active) as "Pooks/ChapterSelectionScreen".
             ChapterSelectionScreen chapters = BuildChapterSelection(pvp, books);
             Set(chapters, "m_bNetwork", true);
             chapters.gameObject.SetActive(true);
             FindMatchParts();
+        }
+
+        // What the battle shows over the board: each player's name and chat bubble, and the chat bar with a button per
+        // quick message (the game's settings list them).
+        static void BattleHud(GameObject network)
+        {
+            GameObject hud = Go("Hud", network);
+            foreach (bool player in new[] { true, false })
+            {
+                GameObject side = Go(player ? "PlayerChat" : "EnemyChat", hud);
+                UIChatPlayer chat = Add<UIChatPlayer>(side);
+                Set(chat, "m_bPlayer", player);
+                Set(chat, "m_bAutoLoadProfile", true);
+                UIViewPlayerData view = Add<UIViewPlayerData>(Go("Profile", side));
+                Set(view, "m_labelName", Label("Name", view.gameObject));
+                GameObject bubble = Go("Bubble", side);
+                Add<Animation>(bubble).clip = new AnimationClip { name = "Bubble", length = 2f };
+                Set(chat, "m_pPlayerView", view);
+                Set(chat, "m_pChatItem", bubble);
+                Set(chat, "m_labelText", Add<UIRenrenorLabel>(Go("Text", bubble)));
+            }
+            GameObject barGo = Go("ChatBar", hud);
+            UIChatBar bar = Add<UIChatBar>(barGo);
+            NguiButton("ChatButton", barGo).onClick.Add(new EventDelegate(bar, "OnClickToggleChat"));
+            GameObject options = Go("ChatOptions", barGo, false);
+            UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(barGo);
+            toggle.activate = new System.Collections.Generic.List<GameObject> { options };
+            toggle.deactivate = new System.Collections.Generic.List<GameObject>();
+            Set(bar, "m_toggleChatOptions", toggle);
+            Set(bar, "m_gridOptions", Add<UIGrid>(options));
+            UIButton sample = NguiButton("ChatOption", barGo);
+            UIChatOption option = Add<UIChatOption>(sample.gameObject);
+            Set(option, "m_labelText", Add<UIRenrenorLabel>(Go("Label", sample.gameObject)));
+            EventDelegate send = new EventDelegate(bar, "OnClickChatOption");
+            send.parameters = new[] { new EventDelegate.Parameter(option, "m_sTextId") };
+            sample.onClick.Add(send);
+            Set(bar, "m_pSampleChatOption", option);
         }
 
         // The find-match popup: a slot per equippable powerup and the list of every powerup, each a view that a touch

@@ -76,11 +76,11 @@ public class BattleJobsTests : EngineTest
     /// <summary>
     /// A second game on this machine (the host as its own process, with a copy of this player's data) chooses the
     /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
-    /// by its command, and finishing first goes to the other game as a client call that answers by a command; then the
-    /// win and the summary of both players.
+    /// by its command, its quick message by a command that the server sends on as a client call, and finishing first
+    /// goes to the other game as a client call that answers by a command; then the win and the summary of both players.
     /// </summary>
     [Fact]
-    public void A_second_game_joins_the_waiting_match_and_finishing_first_wins_it_with_the_summary()
+    public void A_second_game_joins_the_waiting_match_chats_and_finishing_first_wins_it_with_the_summary()
     {
         int iPort = StartGameServer();
         Player.Fresh();
@@ -109,7 +109,7 @@ public class BattleJobsTests : EngineTest
         System.Text.StringBuilder pSecondSays = new System.Text.StringBuilder();
         m_pSecondGame.OutputDataReceived += (o, e) => { lock (pSecondSays) pSecondSays.AppendLine(e.Data); };
         m_pSecondGame.BeginOutputReadLine();
-        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 120" })
+        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "wait 120" })
         {
             m_pSecondGame.StandardInput.WriteLine(sCommand);
         }
@@ -121,8 +121,11 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => (pOpponent = GameNetworkPlayer.GetEnemyPlayer()) != null && pOpponent.GetPlayerData().GetId() != "0", 30 * 10, Frame), "the opponent's profile did not come");
         Assert.Equal(pPlayer.Data.GetId(), pOpponent.GetPlayerData().GetId());    // the copy's player
 
+        // The other game's first quick message, in the opponent's bubble.
+        UIRenrenorLabel pBubble = GameObject.Find("Pooks/Network/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();
+        Assert.True(EngineHost.RunUntil(() => pBubble.text == "Hello!", 30 * 20, Frame), "no chat; the second game said:\n" + pSecondSays);
+
         // Finishing first: the other game confirms it, and the first to finish wins.
-        EngineHost.RunSeconds(2f, Frame);
         RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
         UISummaryPopup pSummary = null;
         Assert.True(EngineHost.RunUntil(() => (pSummary = UIPopupManager.GetPopup<UISummaryPopup>(true)) != null && pSummary.IsOpen(), 30 * 20, Frame), "no summary");
