@@ -76,11 +76,11 @@ public class BattleJobsTests : EngineTest
     /// <summary>
     /// A second game on this machine (the host as its own process, with a copy of this player's data) chooses the
     /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
-    /// by its command, its quick message by a command that the server sends on as a client call, and finishing first
+    /// by its command, its quick message and its powerup by commands that the server sends on as client calls, and finishing first
     /// goes to the other game as a client call that answers by a command; then the win and the summary of both players.
     /// </summary>
     [Fact]
-    public void A_second_game_joins_the_waiting_match_chats_and_finishing_first_wins_it_with_the_summary()
+    public void A_second_game_joins_the_waiting_match_chats_uses_a_powerup_and_finishing_first_wins_it_with_the_summary()
     {
         int iPort = StartGameServer();
         Player.Fresh();
@@ -88,28 +88,40 @@ public class BattleJobsTests : EngineTest
         Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
         PlayerStatus pPlayer = PlayerStatus.Instance;
         pPlayer.SaveUnblockedBook(2);
-        Play("tap OnlyOption");
-        pPlayer.Save();
-        PlayerPrefs.Save();
+        pPlayer.SetPowerup("UNDO", 3, 1);               // undo unlocked, three in stock, taken to the battle
+        Play("tap OnlyOption", "tap BattleButton");
+        UIViewPvpPowerup pUndo = null;
+        Until(() => (pUndo = Array.Find(UnityEngine.Object.FindObjectsOfType<UIViewPvpPowerup>(),
+            v => v.transform.parent.name == "Options" && v.GetPowerupPvpData().GetPowerupType() == PowerupType.UNDO)) != null);
+        Play("tap " + pUndo.name, "tap UIFindMatch/Container/BattleButton", "wait 3");
+        Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
+        // A moment in the background sends the save to the server, which the copy's account check then gives back.
+        EngineHost.SetPaused(true);
+        EngineHost.SetPaused(false);
+        EngineHost.RunSeconds(1f, Frame);
         string sSecond = Directory.CreateDirectory(Path.Combine(DataFolder, "second")).FullName;
         foreach (string sFile in Directory.GetFiles(DataFolder))
         {
             File.Copy(sFile, Path.Combine(sSecond, Path.GetFileName(sFile)));
         }
 
-        Play("tap BattleButton", "tap UIFindMatch/Container/BattleButton", "wait 3");
-        Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
-
         ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
         pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "PooksHost.dll"));
         pStart.ArgumentList.Add(sSecond);
+        pStart.WorkingDirectory = RepoRoot();
         pStart.Environment["POOKS_SERVER"] = "http://127.0.0.1:" + iPort + "/serverlist/";
         pStart.Environment["POOKS_MATCHES"] = EngineHost.MatchmakerFolder;
+        PowerupType? eOpponentPowerup = null;
+        RenrenorTriggerEvent pPowerupUsed = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnGamePowerupUsed, e =>
+        {
+            if (e.GetParam<bool>(1)) eOpponentPowerup = e.GetParam<PowerupType>(0);
+        });
         m_pSecondGame = Process.Start(pStart);
         System.Text.StringBuilder pSecondSays = new System.Text.StringBuilder();
         m_pSecondGame.OutputDataReceived += (o, e) => { lock (pSecondSays) pSecondSays.AppendLine(e.Data); };
         m_pSecondGame.BeginOutputReadLine();
-        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "wait 120" })
+        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)",
+            "swipe left", "swipe right", "swipe up", "swipe down", "tap Undo", "wait 120" })
         {
             m_pSecondGame.StandardInput.WriteLine(sCommand);
         }
@@ -124,6 +136,11 @@ public class BattleJobsTests : EngineTest
         // The other game's first quick message, in the opponent's bubble.
         UIRenrenorLabel pBubble = GameObject.Find("Pooks/Network/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();
         Assert.True(EngineHost.RunUntil(() => pBubble.text == "Hello!", 30 * 20, Frame), "no chat; the second game said:\n" + pSecondSays);
+
+        // The other game's undo, used on its board, is told here as the opponent's.
+        Assert.True(EngineHost.RunUntil(() => eOpponentPowerup != null, 30 * 20, Frame), "no powerup; the second game said:\n" + pSecondSays);
+        pPowerupUsed.Cancel();
+        Assert.Equal(PowerupType.UNDO, eOpponentPowerup);
 
         // Finishing first: the other game confirms it, and the first to finish wins.
         RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
