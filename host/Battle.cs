@@ -1,7 +1,8 @@
 // The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
-// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller), there only
-// while the battle is chosen, and the battle book's own chapter screen that the match plays through; and the parts of
-// the find-match popup (its prefab comes from Popups.cs): the equipped powerups and the list to choose them from.
+// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller, the chat),
+// there only while the battle is chosen, and the battle book's own chapter screen that the match plays through; the
+// parts of the find-match popup (its prefab comes from Popups.cs): the equipped powerups and the list to choose them
+// from; and on the gameplay screen the opponent's board in small.
 using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
@@ -42,6 +43,32 @@ namespace PooksHost
             FindMatchParts();
         }
 
+        // ---- the gameplay scene ----
+        // The opponent's board in small: its potions as the other game sends them, its active powerup with the time
+        // left, and its losing states.
+        static void BuildMiniBoard(GameObject screen)
+        {
+            GameObject go = Go("MiniBoard", screen);
+            UIViewMiniBoard mini = Add<UIViewMiniBoard>(go);
+            SpriteRenderer background = Add<SpriteRenderer>(Go("Background", go));
+            background.sprite = BlankSprite("MiniBoardBackground");
+            Set(mini, "m_spriteBackground", background);
+            foreach (string state in new[] { "Dark", "Bomb" })
+            {
+                UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(Go(state, go));
+                toggle.activate = new System.Collections.Generic.List<GameObject> { Go(state + "Lose", toggle.gameObject, false) };
+                toggle.deactivate = new System.Collections.Generic.List<GameObject>();
+                Set(mini, "m_toggle" + state, toggle);
+            }
+            Set(mini, "m_activePowerupSprite", Add<SpriteRenderer>(Go("ActivePowerup", go)));
+            Set(mini, "m_activePowerupTime", Text("ActivePowerupTime", go));
+            foreach (string status in new[] { "Frozen", "Fixed", "Dark", "Bomb" })
+            {
+                Set(mini, "m_p" + status + "Status", Add<UIViewMiniPotionStatus>(EngineHost.CreatePrefab(status + "Status")));
+            }
+        }
+
+        // ---- the battle's network objects ----
         // What the battle shows over the board: each player's name and chat bubble, and the chat bar with a button per
         // quick message (the game's settings list them).
         static void BattleHud(GameObject network)

@@ -76,7 +76,7 @@ public class BattleJobsTests : EngineTest
     /// <summary>
     /// A second game on this machine (the host as its own process, with a copy of this player's data) chooses the
     /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
-    /// by its command, its quick message and its powerup by commands that the server sends on as client calls, and finishing first
+    /// by its command, its board by a command and a client call, its quick message and its powerup by commands that the server sends on as client calls, and finishing first
     /// goes to the other game as a client call that answers by a command; then the win and the summary of both players.
     /// </summary>
     [Fact]
@@ -132,6 +132,10 @@ public class BattleJobsTests : EngineTest
         GameNetworkPlayer pOpponent = null;
         Assert.True(EngineHost.RunUntil(() => (pOpponent = GameNetworkPlayer.GetEnemyPlayer()) != null && pOpponent.GetPlayerData().GetId() != "0", 30 * 10, Frame), "the opponent's profile did not come");
         Assert.Equal(pPlayer.Data.GetId(), pOpponent.GetPlayerData().GetId());    // the copy's player
+
+        // The other game's board, in small on this one's gameplay screen.
+        Transform pMiniBoard = GameObject.Find("Screens/GameScreen/MiniBoard").transform;
+        Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<PotionTile>().Length > 0, 30 * 10, Frame), "no opponent's board");
 
         // The other game's first quick message, in the opponent's bubble.
         UIRenrenorLabel pBubble = GameObject.Find("Pooks/Network/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();

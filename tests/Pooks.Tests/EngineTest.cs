@@ -63,12 +63,14 @@ public abstract class EngineTest : IDisposable
         {
             UnityEngine.Object.DestroyImmediate(pScreens.ChapterSelectionScreen.gameObject);
         }
-        // The scene's objects are switched off, as unloading it does, so that the event listeners they added go with them.
+        // The scene's objects are switched off and destroyed, as unloading it does, so that the event listeners they added
+        // go with them.
         foreach (Transform pObject in UnityEngine.Object.FindObjectsOfType<Transform>())
         {
             if (pObject != null && pObject.parent == null)
             {
                 pObject.gameObject.SetActive(false);
+                UnityEngine.Object.DestroyImmediate(pObject.gameObject);
             }
         }
         EngineHost.Reset();
