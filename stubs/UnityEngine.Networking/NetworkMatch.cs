@@ -1,4 +1,4 @@
-// Stand-in for UNET's matchmaker (UnityEngine.Networking.Match; outside service, not available here): matches are kept as one file each in a folder of this machine (EngineHost.MatchmakerFolder), so that games running here find each other's; answers come on the next frame, as from the service.
+// Stand-in for UNET's matchmaker (UnityEngine.Networking.Match; outside service, not available here): matches are kept as one file each in a folder of this machine (EngineHost.MatchmakerFolder), so that games running here find each other's, while their host runs; answers come on the next frame, as from the service.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,15 +44,16 @@ namespace UnityEngine.Networking.Match
             public string m_sPassword;
             public int m_iDomain;
             public NetworkAccessToken m_pToken;
-            // The loopback port its host listens on, once it does.
+            // The loopback port its host listens on, once it does, and the host's process.
             public int m_iPort;
+            public int m_iProcess = Environment.ProcessId;
 
             internal string[] ToLines()
             {
                 return new[]
                 {
                     ((ulong)m_eId).ToString(), m_sName, m_iMaxSize.ToString(), m_iCurrentSize.ToString(), m_bListed.ToString(),
-                    m_sPassword, m_iDomain.ToString(), m_pToken.GetByteString(), m_iPort.ToString()
+                    m_sPassword, m_iDomain.ToString(), m_pToken.GetByteString(), m_iPort.ToString(), m_iProcess.ToString()
                 };
             }
 
@@ -68,7 +69,8 @@ namespace UnityEngine.Networking.Match
                     m_sPassword = vLines[5],
                     m_iDomain = int.Parse(vLines[6]),
                     m_pToken = new NetworkAccessToken(vLines[7]),
-                    m_iPort = int.Parse(vLines[8])
+                    m_iPort = int.Parse(vLines[8]),
+                    m_iProcess = int.Parse(vLines[9])
                 };
             }
         }
@@ -222,10 +224,25 @@ namespace UnityEngine.Networking.Match
             foreach (string sFile in vFiles)
             {
                 LocalMatch pMatch = Load(sFile);
-                if (pMatch != null)
+                if (pMatch != null && HostRuns(pMatch))
                     lMatches.Add(pMatch);
             }
             return lMatches;
+        }
+
+        // As with the service, a match goes with its host: the match of a game that has ended is dropped.
+        private static bool HostRuns(LocalMatch pMatch)
+        {
+            try
+            {
+                using (System.Diagnostics.Process.GetProcessById(pMatch.m_iProcess))
+                    return true;
+            }
+            catch (ArgumentException)
+            {
+                File.Delete(PathOf(pMatch.m_eId));
+                return false;
+            }
         }
 
         // A match's file; null if it is gone (or is only being created).
@@ -234,7 +251,7 @@ namespace UnityEngine.Networking.Match
             try
             {
                 string[] vLines = File.ReadAllLines(sFile);
-                return vLines.Length >= 9 ? LocalMatch.FromLines(vLines) : null;
+                return vLines.Length >= 10 ? LocalMatch.FromLines(vLines) : null;
             }
             catch (IOException)
             {
