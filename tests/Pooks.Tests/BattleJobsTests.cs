@@ -146,11 +146,28 @@ public class BattleJobsTests : EngineTest
         pPowerupUsed.Cancel();
         Assert.Equal(PowerupType.UNDO, eOpponentPowerup);
 
+        Assert.True(pOpponent.GetScore() > 0);                              // its score, from its moves
+
         // Finishing first: the other game confirms it, and the first to finish wins.
         RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
         UISummaryPopup pSummary = null;
         Assert.True(EngineHost.RunUntil(() => (pSummary = UIPopupManager.GetPopup<UISummaryPopup>(true)) != null && pSummary.IsOpen(), 30 * 20, Frame), "no summary");
         AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// The winner sorts first: a win (its time) before a loss (minus its time) or no finish (0); of two wins the earlier,
+    /// of two losses the later; no finish before a loss.
+    /// </summary>
+    [Fact]
+    public void The_first_to_win_wins_the_battle_else_the_last_to_lose()
+    {
+        Assert.True(GameNetworkPlayer.SortResultTimes(5f, 8f) < 0);
+        Assert.True(GameNetworkPlayer.SortResultTimes(-5f, -8f) > 0);
+        Assert.True(GameNetworkPlayer.SortResultTimes(9f, -2f) < 0);
+        Assert.True(GameNetworkPlayer.SortResultTimes(0f, 3f) > 0);
+        Assert.True(GameNetworkPlayer.SortResultTimes(0f, -3f) < 0);
+        Assert.True(GameNetworkPlayer.SortResultTimes(-3f, 0f) > 0);
     }
 
     private Process m_pSecondGame;
