@@ -76,8 +76,9 @@ public class BattleJobsTests : EngineTest
     /// <summary>
     /// A second game on this machine (the host as its own process, with a copy of this player's data) chooses the
     /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
-    /// by its command, its board by a command and a client call, its quick message and its powerup by commands that the server sends on as client calls, and finishing first
-    /// goes to the other game as a client call that answers by a command; then the win and the summary of both players.
+    /// by its command, its board by a command and a client call, its quick message and its freeze (on this board) by
+    /// commands that the server sends on as client calls, and finishing first goes to the other game as a client call
+    /// that answers by a command; then the win and the summary of both players.
     /// </summary>
     [Fact]
     public void A_second_game_joins_the_waiting_match_chats_uses_a_powerup_and_finishing_first_wins_it_with_the_summary()
@@ -88,12 +89,12 @@ public class BattleJobsTests : EngineTest
         Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
         PlayerStatus pPlayer = PlayerStatus.Instance;
         pPlayer.SaveUnblockedBook(2);
-        pPlayer.SetPowerup("UNDO", 3, 1);               // undo unlocked, three in stock, taken to the battle
+        pPlayer.SetPowerup("FreezePotion", 3, 9);       // the freeze unlocked, three in stock, taken to the battle
         Play("tap OnlyOption", "tap BattleButton");
-        UIViewPvpPowerup pUndo = null;
-        Until(() => (pUndo = Array.Find(UnityEngine.Object.FindObjectsOfType<UIViewPvpPowerup>(),
-            v => v.transform.parent.name == "Options" && v.GetPowerupPvpData().GetPowerupType() == PowerupType.UNDO)) != null);
-        Play("tap " + pUndo.name, "tap UIFindMatch/Container/BattleButton", "wait 3");
+        UIViewPvpPowerup pFreeze = null;
+        Until(() => (pFreeze = Array.Find(UnityEngine.Object.FindObjectsOfType<UIViewPvpPowerup>(),
+            v => v.transform.parent.name == "Options" && v.GetPowerupPvpData().GetPowerupType() == PowerupType.FreezePotion)) != null);
+        Play("tap " + pFreeze.name, "tap UIFindMatch/Container/BattleButton", "wait 3");
         Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
         // A moment in the background sends the save to the server, which the copy's account check then gives back.
         EngineHost.SetPaused(true);
@@ -121,7 +122,7 @@ public class BattleJobsTests : EngineTest
         m_pSecondGame.OutputDataReceived += (o, e) => { lock (pSecondSays) pSecondSays.AppendLine(e.Data); };
         m_pSecondGame.BeginOutputReadLine();
         foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)",
-            "swipe left", "swipe right", "swipe up", "swipe down", "tap Undo", "wait 120" })
+            "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 120" })
         {
             m_pSecondGame.StandardInput.WriteLine(sCommand);
         }
@@ -141,10 +142,13 @@ public class BattleJobsTests : EngineTest
         UIRenrenorLabel pBubble = GameObject.Find("Pooks/Network/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();
         Assert.True(EngineHost.RunUntil(() => pBubble.text == "Hello!", 30 * 20, Frame), "no chat; the second game said:\n" + pSecondSays);
 
-        // The other game's undo, used on its board, is told here as the opponent's.
+        // The other game's freeze, cast from its board, is told here as the opponent's, and freezes a potion of this
+        // board a turn later.
         Assert.True(EngineHost.RunUntil(() => eOpponentPowerup != null, 30 * 20, Frame), "no powerup; the second game said:\n" + pSecondSays);
         pPowerupUsed.Cancel();
-        Assert.Equal(PowerupType.UNDO, eOpponentPowerup);
+        Assert.Equal(PowerupType.FreezePotion, eOpponentPowerup);
+        Play("swipe left", "swipe right", "swipe up", "wait 2");
+        Assert.Contains(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN);
 
         Assert.True(pOpponent.GetScore() > 0);                              // its score, from its moves
 
