@@ -2,7 +2,7 @@
 // objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller, the chat),
 // there only while the battle is chosen, and the battle book's own chapter screen that the match plays through; the
 // parts of the find-match popup (its prefab comes from Popups.cs): the equipped powerups and the list to choose them
-// from; and on the gameplay screen the opponent's board in small.
+// from; and on the gameplay screen the countdown, the opponent's board in small and its next attack.
 using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
@@ -44,10 +44,14 @@ namespace PooksHost
         }
 
         // ---- the gameplay scene ----
-        // The opponent's board in small: its potions as the other game sends them, its active powerup with the time
-        // left, and its losing states.
-        static void BuildMiniBoard(GameObject screen)
+        // What the battle adds to the gameplay screen: the countdown; the opponent's board in small, with its potions as
+        // the other game sends them, its active powerup with the time left, and its losing states; and the opponent's
+        // next attack, with the turns left before it lands.
+        static void BuildBattleScreen(GameObject screen)
         {
+            GameObject countdown = Go("Countdown", screen);
+            Set(Add<UINetworkCountdown>(countdown), "m_labelText", Add<UIRenrenorLabel>(Go("Text", countdown)));
+
             GameObject go = Go("MiniBoard", screen);
             UIViewMiniBoard mini = Add<UIViewMiniBoard>(go);
             SpriteRenderer background = Add<SpriteRenderer>(Go("Background", go));
@@ -55,10 +59,7 @@ namespace PooksHost
             Set(mini, "m_spriteBackground", background);
             foreach (string state in new[] { "Dark", "Bomb" })
             {
-                UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(Go(state, go));
-                toggle.activate = new System.Collections.Generic.List<GameObject> { Go(state + "Lose", toggle.gameObject, false) };
-                toggle.deactivate = new System.Collections.Generic.List<GameObject>();
-                Set(mini, "m_toggle" + state, toggle);
+                Set(mini, "m_toggle" + state, Toggled(Go(state, go), Go(state + "Lose", go, false)));
             }
             Set(mini, "m_activePowerupSprite", Add<SpriteRenderer>(Go("ActivePowerup", go)));
             Set(mini, "m_activePowerupTime", Text("ActivePowerupTime", go));
@@ -66,6 +67,26 @@ namespace PooksHost
             {
                 Set(mini, "m_p" + status + "Status", Add<UIViewMiniPotionStatus>(EngineHost.CreatePrefab(status + "Status")));
             }
+
+            GameObject upcomingGo = Go("UpcomingPowerup", screen);
+            UIUpcomingPowerup upcoming = Add<UIUpcomingPowerup>(upcomingGo);
+            GameObject next = Go("Next", upcomingGo, false);
+            Set(upcoming, "m_toggleNextPopwerup", Toggled(upcomingGo, next));
+            Set(upcoming, "m_tPowerupParent", next.transform);
+            Set(upcoming, "m_labelRemainingTurns", Text("Turns", next));
+            GameObject icon = Go("Icon", next);
+            PowerupSprite sprite = Add<PowerupSprite>(icon);
+            Set(sprite, "m_pSprite", Add<SpriteRenderer>(icon));
+            Set(upcoming, "m_pSpriteClone", sprite);
+        }
+
+        // Objects shown while the toggle is on.
+        static UIRenrenorToggledObjects Toggled(GameObject go, GameObject shown)
+        {
+            UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(go);
+            toggle.activate = new System.Collections.Generic.List<GameObject> { shown };
+            toggle.deactivate = new System.Collections.Generic.List<GameObject>();
+            return toggle;
         }
 
         // ---- the battle's network objects ----
@@ -92,10 +113,7 @@ namespace PooksHost
             UIChatBar bar = Add<UIChatBar>(barGo);
             NguiButton("ChatButton", barGo).onClick.Add(new EventDelegate(bar, "OnClickToggleChat"));
             GameObject options = Go("ChatOptions", barGo, false);
-            UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(barGo);
-            toggle.activate = new System.Collections.Generic.List<GameObject> { options };
-            toggle.deactivate = new System.Collections.Generic.List<GameObject>();
-            Set(bar, "m_toggleChatOptions", toggle);
+            Set(bar, "m_toggleChatOptions", Toggled(barGo, options));
             Set(bar, "m_gridOptions", Add<UIGrid>(options));
             UIButton sample = NguiButton("ChatOption", barGo);
             UIChatOption option = Add<UIChatOption>(sample.gameObject);

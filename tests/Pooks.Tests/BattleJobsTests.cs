@@ -122,7 +122,7 @@ public class BattleJobsTests : EngineTest
         m_pSecondGame.OutputDataReceived += (o, e) => { lock (pSecondSays) pSecondSays.AppendLine(e.Data); };
         m_pSecondGame.BeginOutputReadLine();
         foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)",
-            "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 120" })
+            "swipe left", "swipe right", "swipe up", "swipe down", "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 120" })
         {
             m_pSecondGame.StandardInput.WriteLine(sCommand);
         }
@@ -130,6 +130,8 @@ public class BattleJobsTests : EngineTest
 
         Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Connected, 30 * 60, Frame), "no opponent joined; the second game said:\n" + pSecondSays);
         Assert.Equal(2, ClientScene.objects.Count);
+        UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
+        Assert.True(EngineHost.RunUntil(() => pCountdown.text == "Go!", 30 * 10, Frame), "no countdown");
         GameNetworkPlayer pOpponent = null;
         Assert.True(EngineHost.RunUntil(() => (pOpponent = GameNetworkPlayer.GetEnemyPlayer()) != null && pOpponent.GetPlayerData().GetId() != "0", 30 * 10, Frame), "the opponent's profile did not come");
         Assert.Equal(pPlayer.Data.GetId(), pOpponent.GetPlayerData().GetId());    // the copy's player
@@ -147,10 +149,12 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => eOpponentPowerup != null, 30 * 20, Frame), "no powerup; the second game said:\n" + pSecondSays);
         pPowerupUsed.Cancel();
         Assert.Equal(PowerupType.FreezePotion, eOpponentPowerup);
+        GameObject pUpcoming = GameObject.Find("Screens/GameScreen/UpcomingPowerup").transform.Find("Next").gameObject;
+        Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 2, Frame), "the attack is not shown coming");
         Play("swipe left", "swipe right", "swipe up", "wait 2");
         Assert.Contains(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN);
 
-        Assert.True(pOpponent.GetScore() > 0);                              // its score, from its moves
+        Assert.True(EngineHost.RunUntil(() => pOpponent.GetScore() > 0, 30 * 5, Frame), "no opponent's score");   // from its moves
 
         // Finishing first: the other game confirms it, and the first to finish wins.
         RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
