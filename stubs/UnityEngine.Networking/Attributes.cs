@@ -1,4 +1,4 @@
-// Stand-in for UNET's attributes (UnityEngine.Networking; outside engine service, not available here): they mark commands, client calls and synced fields. With no weaver here, a marked method runs where it is called, which on a host is the server's own object.
+// Stand-in for UNET's attributes (UnityEngine.Networking; outside engine service, not available here): they mark commands, client calls and synced fields, which the weaver stand-in (Weaver.cs) sends across.
 using System;
 
 namespace UnityEngine.Networking
