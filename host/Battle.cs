@@ -95,20 +95,10 @@ namespace PooksHost
         static void BattleHud(GameObject network)
         {
             GameObject hud = Go("Hud", network);
-            foreach (bool player in new[] { true, false })
-            {
-                GameObject side = Go(player ? "PlayerChat" : "EnemyChat", hud);
-                UIChatPlayer chat = Add<UIChatPlayer>(side);
-                Set(chat, "m_bPlayer", player);
-                Set(chat, "m_bAutoLoadProfile", true);
-                UIViewPlayerData view = Add<UIViewPlayerData>(Go("Profile", side));
-                Set(view, "m_labelName", Label("Name", view.gameObject));
-                GameObject bubble = Go("Bubble", side);
-                Add<Animation>(bubble).clip = new AnimationClip { name = "Bubble", length = 2f };
-                Set(chat, "m_pPlayerView", view);
-                Set(chat, "m_pChatItem", bubble);
-                Set(chat, "m_labelText", Add<UIRenrenorLabel>(Go("Text", bubble)));
-            }
+            UIChatPlayer player = ChatPlayer("PlayerChat", hud);
+            Set(player, "m_bPlayer", true);
+            Set(player, "m_bAutoLoadProfile", true);
+            Set(ChatPlayer("EnemyChat", hud), "m_bAutoLoadProfile", true);
             GameObject barGo = Go("ChatBar", hud);
             UIChatBar bar = Add<UIChatBar>(barGo);
             NguiButton("ChatButton", barGo).onClick.Add(new EventDelegate(bar, "OnClickToggleChat"));
@@ -122,6 +112,32 @@ namespace PooksHost
             send.parameters = new[] { new EventDelegate.Parameter(option, "m_sTextId") };
             sample.onClick.Add(send);
             Set(bar, "m_pSampleChatOption", option);
+        }
+
+        // A player's name and chat bubble.
+        static UIChatPlayer ChatPlayer(string name, GameObject parent)
+        {
+            GameObject side = Go(name, parent);
+            UIChatPlayer chat = Add<UIChatPlayer>(side);
+            UIViewPlayerData view = Add<UIViewPlayerData>(Go("Profile", side));
+            Set(view, "m_labelName", Label("Name", view.gameObject));
+            GameObject bubble = Go("Bubble", side);
+            Add<Animation>(bubble).clip = new AnimationClip { name = "Bubble", length = 2f };
+            Set(chat, "m_pPlayerView", view);
+            Set(chat, "m_pChatItem", bubble);
+            Set(chat, "m_labelText", Add<UIRenrenorLabel>(Go("Text", bubble)));
+            return chat;
+        }
+
+        // The battle's summary: the winner and the loser, whether this player won, and the button that closes it.
+        static void SummaryPopupParts(GameObject prefab)
+        {
+            UISummaryPopup popup = prefab.GetComponent<UISummaryPopup>();
+            GameObject container = prefab.transform.Find("Container").gameObject;
+            Set(popup, "m_pPlayerWinner", ChatPlayer("Winner", container));
+            Set(popup, "m_pPlayerLoser", ChatPlayer("Loser", container));
+            Set(popup, "m_togglePlayerIsWinner", Toggled(Go("Result", container), Go("YouWon", container, false)));
+            NguiButton("ConfirmButton", container).onClick.Add(new EventDelegate(popup, "OnClickConfirm"));
         }
 
         // The find-match popup: a slot per equippable powerup and the list of every powerup, each a view that a touch

@@ -120,9 +120,12 @@ namespace PooksHost
             Add<UIPopupManager>(Go("UIPopupManager", uiRoot));
             TutorialPopupPrefab();
             NguiPopupPrefab<UIFindMatch>(UIPopupManager.POPUP_PATH);
-            NguiPopupPrefab<UISummaryPopup>(UIPopupManager.POPUP_PATH);
+            SummaryPopupParts(NguiPopupPrefab<UISummaryPopup>(UIPopupManager.POPUP_PATH));
             GiftsPopupPrefab();
             NguiPopupPrefab<UILoadingFrame>(UIFrameManager.FRAME_PATH);
+            // The battle's results ask for these two without loading them: the scene holds them.
+            UIPopupManager.GetPopup<UISummaryPopup>(true);
+            UIPopupManager.GetPopup<GiftsReceivedPopup>(true);
         }
 
         // A popup's prefab: its panel and, for the game's popups, the container and the close button.

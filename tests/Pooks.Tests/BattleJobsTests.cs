@@ -78,7 +78,8 @@ public class BattleJobsTests : EngineTest
     /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
     /// by its command, its board by a command and a client call, its quick message and its freeze (on this board) by
     /// commands that the server sends on as client calls, and finishing first goes to the other game as a client call
-    /// that answers by a command; then the win and the summary of both players.
+    /// that answers by a command; then the win, the summary of both players, the win's crystals and the find-match popup
+    /// again.
     /// </summary>
     [Fact]
     public void A_second_game_joins_the_waiting_match_chats_uses_a_powerup_and_finishing_first_wins_it_with_the_summary()
@@ -159,7 +160,17 @@ public class BattleJobsTests : EngineTest
         // Finishing first: the other game confirms it, and the first to finish wins.
         RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
         UISummaryPopup pSummary = null;
-        Assert.True(EngineHost.RunUntil(() => (pSummary = UIPopupManager.GetPopup<UISummaryPopup>(true)) != null && pSummary.IsOpen(), 30 * 20, Frame), "no summary");
+        Assert.True(EngineHost.RunUntil(() => (pSummary = UIPopupManager.GetPopup<UISummaryPopup>(false)).IsOpen(), 30 * 20, Frame), "no summary");
+        Assert.True(pSummary.transform.Find("Container/YouWon").gameObject.activeSelf);
+
+        // Closing it, the win's crystals are given; then the battle is left for the find-match popup.
+        int iCrystals = pPlayer.GetPlayerCurrency();
+        string sShown = Play("tap UISummaryPopup/Container/ConfirmButton", "wait 2", "show");
+        Assert.Contains("GiftsReceivedPopup/Container/Title: 20 Crystals", sShown);
+        Play("tap GiftsReceivedPopup/Container/NextButton", "wait 3");
+        Assert.Equal(iCrystals + 20, pPlayer.GetPlayerCurrency());
+        Assert.True(UIPopupManager.GetPopup<UIFindMatch>(false).IsOpen());
+        Assert.Equal(NETWORK_STATE.None, GameNetworkController.GetInstance().GetNetworkState());
         AssertNoExceptions();
     }
 
