@@ -74,15 +74,10 @@ public class BattleJobsTests : EngineTest
     }
 
     /// <summary>
-    /// A second game on this machine (the host as its own process, with a copy of this player's data) chooses the
-    /// battle too and joins the match this game waits in: both players are spawned here, the other's profile comes in
-    /// by its command, its board by a command and a client call, its quick message and its freeze (on this board) by
-    /// commands that the server sends on as client calls, and finishing first goes to the other game as a client call
-    /// that answers by a command; then the win, the summary of both players, the win's crystals and the find-match popup
-    /// again.
+    /// This game waits in a battle (the freeze taken along) that a second game on this machine joins: the host as its own
+    /// process, with a copy of this player's data, typing the given commands once it has chosen the battle.
     /// </summary>
-    [Fact]
-    public void A_second_game_joins_the_waiting_match_chats_uses_a_powerup_and_finishing_first_wins_it_with_the_summary()
+    private void StartBattleWithASecondGame(params string[] vSecondCommands)
     {
         int iPort = StartGameServer();
         Player.Fresh();
@@ -113,23 +108,39 @@ public class BattleJobsTests : EngineTest
         pStart.WorkingDirectory = RepoRoot();
         pStart.Environment["POOKS_SERVER"] = "http://127.0.0.1:" + iPort + "/serverlist/";
         pStart.Environment["POOKS_MATCHES"] = EngineHost.MatchmakerFolder;
+        m_pSecondGame = Process.Start(pStart);
+        m_pSecondGame.OutputDataReceived += (o, e) => { lock (m_pSecondSays) m_pSecondSays.AppendLine(e.Data); };
+        m_pSecondGame.BeginOutputReadLine();
+        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton" })
+        {
+            m_pSecondGame.StandardInput.WriteLine(sCommand);
+        }
+        foreach (string sCommand in vSecondCommands)
+        {
+            m_pSecondGame.StandardInput.WriteLine(sCommand);
+        }
+        m_pSecondGame.StandardInput.Flush();
+        Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Connected, 30 * 60, Frame), "no opponent joined; the second game said:\n" + m_pSecondSays);
+    }
+
+    /// <summary>
+    /// The second game joins the match this game waits in: both players are spawned here, the other's profile comes in
+    /// by its command, its board by a command and a client call, its quick message and its freeze (on this board) by
+    /// commands that the server sends on as client calls, and finishing first goes to the other game as a client call
+    /// that answers by a command; then the win, the summary of both players, the win's crystals and the find-match popup
+    /// again.
+    /// </summary>
+    [Fact]
+    public void A_second_game_joins_the_waiting_match_chats_uses_a_powerup_and_finishing_first_wins_it_with_the_summary()
+    {
         PowerupType? eOpponentPowerup = null;
         RenrenorTriggerEvent pPowerupUsed = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnGamePowerupUsed, e =>
         {
             if (e.GetParam<bool>(1)) eOpponentPowerup = e.GetParam<PowerupType>(0);
         });
-        m_pSecondGame = Process.Start(pStart);
-        System.Text.StringBuilder pSecondSays = new System.Text.StringBuilder();
-        m_pSecondGame.OutputDataReceived += (o, e) => { lock (pSecondSays) pSecondSays.AppendLine(e.Data); };
-        m_pSecondGame.BeginOutputReadLine();
-        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton", "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)",
-            "swipe left", "swipe right", "swipe up", "swipe down", "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 120" })
-        {
-            m_pSecondGame.StandardInput.WriteLine(sCommand);
-        }
-        m_pSecondGame.StandardInput.Flush();
-
-        Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Connected, 30 * 60, Frame), "no opponent joined; the second game said:\n" + pSecondSays);
+        StartBattleWithASecondGame("wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right",
+            "swipe up", "swipe down", "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 120");
+        PlayerStatus pPlayer = PlayerStatus.Instance;
         Assert.Equal(2, ClientScene.objects.Count);
         UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
         Assert.True(EngineHost.RunUntil(() => pCountdown.text == "Go!", 30 * 10, Frame), "no countdown");
@@ -143,11 +154,11 @@ public class BattleJobsTests : EngineTest
 
         // The other game's first quick message, in the opponent's bubble.
         UIRenrenorLabel pBubble = GameObject.Find("Pooks/Network/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();
-        Assert.True(EngineHost.RunUntil(() => pBubble.text == "Hello!", 30 * 20, Frame), "no chat; the second game said:\n" + pSecondSays);
+        Assert.True(EngineHost.RunUntil(() => pBubble.text == "Hello!", 30 * 20, Frame), "no chat; the second game said:\n" + m_pSecondSays);
 
         // The other game's freeze, cast from its board, is told here as the opponent's, and freezes a potion of this
         // board a turn later.
-        Assert.True(EngineHost.RunUntil(() => eOpponentPowerup != null, 30 * 20, Frame), "no powerup; the second game said:\n" + pSecondSays);
+        Assert.True(EngineHost.RunUntil(() => eOpponentPowerup != null, 30 * 20, Frame), "no powerup; the second game said:\n" + m_pSecondSays);
         pPowerupUsed.Cancel();
         Assert.Equal(PowerupType.FreezePotion, eOpponentPowerup);
         GameObject pUpcoming = GameObject.Find("Screens/GameScreen/UpcomingPowerup").transform.Find("Next").gameObject;
@@ -175,6 +186,23 @@ public class BattleJobsTests : EngineTest
     }
 
     /// <summary>
+    /// The other game leaves in the battle: this one waits for it to come back, as long as the lobby's reconnect time,
+    /// and with the game server still answering, wins.
+    /// </summary>
+    [Fact]
+    public void An_opponent_who_leaves_and_does_not_come_back_loses_the_battle()
+    {
+        StartBattleWithASecondGame("wait 8", "quit");
+        Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Reconnecting, 30 * 20, Frame), "the opponent did not leave");
+        Assert.Single(ClientScene.objects);                                  // its player went with it
+
+        UISummaryPopup pSummary = UIPopupManager.GetPopup<UISummaryPopup>(false);
+        Assert.True(EngineHost.RunUntil(() => pSummary.IsOpen(), 30 * 45, Frame), "no summary");
+        Assert.True(pSummary.transform.Find("Container/YouWon").gameObject.activeSelf);
+        AssertNoExceptions();
+    }
+
+    /// <summary>
     /// The winner sorts first: a win (its time) before a loss (minus its time) or no finish (0); of two wins the earlier,
     /// of two losses the later; no finish before a loss.
     /// </summary>
@@ -190,6 +218,7 @@ public class BattleJobsTests : EngineTest
     }
 
     private Process m_pSecondGame;
+    private readonly System.Text.StringBuilder m_pSecondSays = new System.Text.StringBuilder();
 
     public override void Dispose()
     {
