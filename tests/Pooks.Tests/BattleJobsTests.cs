@@ -20,7 +20,8 @@ using Xunit;
 // G1/G2: the battle through the host (with the game server stand-in, which the find-match popup checks first): the
 // battle button opens the find-match popup with the powerups to take along; one chosen with none in stock is paid for
 // when the battle starts, and the battle creates a match that the lobby then lists; waiting for an opponent, the
-// player cancels and leaves it.
+// player cancels and leaves it, and closing the popup leaves the battle. G1/G3/D2: a battle against a second game on
+// this machine.
 public class BattleJobsTests : EngineTest
 {
     public BattleJobsTests()
@@ -70,6 +71,10 @@ public class BattleJobsTests : EngineTest
         Commands.Run("wait 2");
         Assert.Equal(NETWORK_STATE.None, GameNetworkController.GetInstance().GetNetworkState());
         Assert.False(NetworkServer.active);
+
+        // Closing the find-match popup leaves the battle: plays are no network matches any more.
+        Play("tap UIFindMatch/CloseButton", "wait 1");
+        Assert.False(PooksUtility.IsNetworkMode());
         AssertNoExceptions();
     }
 
