@@ -168,8 +168,13 @@ public class BattleJobsTests : EngineTest
         Assert.Equal(PowerupType.FreezePotion, eOpponentPowerup);
         GameObject pUpcoming = GameObject.Find("Screens/GameScreen/UpcomingPowerup").transform.Find("Next").gameObject;
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 2, Frame), "the attack is not shown coming");
-        Play("swipe left", "swipe right", "swipe up", "wait 2");
-        Assert.Contains(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN);
+        Func<bool> bFrozen = () => Array.Exists(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN);
+        string[] vSwipes = { "left", "up", "right", "down" };
+        for (int i = 0; i < 12 && !bFrozen(); i++)
+        {
+            Play("swipe " + vSwipes[i % 4]);                                // a turn is a move that moves a potion
+        }
+        Assert.True(bFrozen(), "no frozen potion");
 
         Assert.True(EngineHost.RunUntil(() => pOpponent.GetScore() > 0, 30 * 5, Frame), "no opponent's score");   // from its moves
 
