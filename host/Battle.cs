@@ -80,15 +80,6 @@ namespace PooksHost
             Set(upcoming, "m_pSpriteClone", sprite);
         }
 
-        // Objects shown while the toggle is on.
-        static UIRenrenorToggledObjects Toggled(GameObject go, GameObject shown)
-        {
-            UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(go);
-            toggle.activate = new System.Collections.Generic.List<GameObject> { shown };
-            toggle.deactivate = new System.Collections.Generic.List<GameObject>();
-            return toggle;
-        }
-
         // ---- the battle's network objects ----
         // What the battle shows over the board: each player's name and chat bubble, and the chat bar with a button per
         // quick message (the game's settings list them).

@@ -49,10 +49,7 @@ namespace PooksHost
             Add<BoxCollider>(close);
             Add<Button>(close).Target = checkoutGo;
             close.GetComponent<Button>().Message = "OnCloseClick";
-            UIRenrenorToggledObjects toggle = Add<UIRenrenorToggledObjects>(checkoutGo);
-            toggle.activate = new List<GameObject> { close };
-            toggle.deactivate = new List<GameObject>();
-            Set(checkout, "m_pToggle", toggle);
+            Set(checkout, "m_pToggle", Toggled(checkoutGo, close));
 
             // A powerup's description (from the results' unlocked powerup).
             GameObject description = PopUpPrefab<PowerUpDescriptionPopUp>("PowerUpDescriptionPopUp");

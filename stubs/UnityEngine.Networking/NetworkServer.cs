@@ -151,12 +151,7 @@ namespace UnityEngine.Networking
             pIdentity.isLocalPlayer = conn.hostId == -1;
             pIdentity.m_pOwner = conn;
             m_dObjects[pIdentity.netId] = pIdentity;
-            NetworkBehaviour[] vBehaviours = player.GetComponents<NetworkBehaviour>();
-            for (int i = 0; i < vBehaviours.Length; i++)
-            {
-                foreach (FieldInfo pField in Weaver.SyncVars(vBehaviours[i].GetType()))
-                    pIdentity.m_dSynced[i + pField.Name] = Weaver.Value(vBehaviours[i], pField);
-            }
+            ForEachSyncVar(pIdentity, (i, pBehaviour, pField) => pIdentity.m_dSynced[i + pField.Name] = Weaver.Value(pBehaviour, pField));
             foreach (KeyValuePair<NetworkConnection, Link> pLink in m_dLinks)
                 pLink.Value.Send(Spawn(pIdentity, pLink.Key == conn));
             if (HasLocalConnection())
@@ -171,17 +166,20 @@ namespace UnityEngine.Networking
         {
             NetworkWriter pWriter = Weaver.Message(MessageType.Spawn, pIdentity.netId);
             pWriter.Write((byte)(bLocalPlayer ? 1 : 0));
+            pWriter.WritePackedUInt32((uint)pIdentity.m_dSynced.Count);
+            ForEachSyncVar(pIdentity, (i, pBehaviour, pField) => WriteSyncVar(pWriter, i, pField, Weaver.Value(pBehaviour, pField)));
+            return pWriter;
+        }
+
+        // Each SyncVar of the object: the index of its behaviour among the object's, the behaviour and the field.
+        private static void ForEachSyncVar(NetworkIdentity pIdentity, System.Action<int, NetworkBehaviour, FieldInfo> dVisit)
+        {
             NetworkBehaviour[] vBehaviours = pIdentity.GetComponents<NetworkBehaviour>();
-            uint uCount = 0;
-            foreach (NetworkBehaviour pBehaviour in vBehaviours)
-                uCount += (uint)Weaver.SyncVars(pBehaviour.GetType()).Length;
-            pWriter.WritePackedUInt32(uCount);
             for (int i = 0; i < vBehaviours.Length; i++)
             {
                 foreach (FieldInfo pField in Weaver.SyncVars(vBehaviours[i].GetType()))
-                    WriteSyncVar(pWriter, i, pField, Weaver.Value(vBehaviours[i], pField));
+                    dVisit(i, vBehaviours[i], pField);
             }
-            return pWriter;
         }
 
         private static void WriteSyncVar(NetworkWriter pWriter, int iBehaviour, FieldInfo pField, byte[] vValue)
@@ -247,23 +245,19 @@ namespace UnityEngine.Networking
             {
                 if (pIdentity == null)
                     continue;
-                NetworkBehaviour[] vBehaviours = pIdentity.GetComponents<NetworkBehaviour>();
-                for (int i = 0; i < vBehaviours.Length; i++)
+                ForEachSyncVar(pIdentity, (i, pBehaviour, pField) =>
                 {
-                    foreach (FieldInfo pField in Weaver.SyncVars(vBehaviours[i].GetType()))
-                    {
-                        byte[] vValue = Weaver.Value(vBehaviours[i], pField);
-                        byte[] vOld = pIdentity.m_dSynced[i + pField.Name];
-                        if (System.Linq.Enumerable.SequenceEqual(vOld, vValue))
-                            continue;
-                        pIdentity.m_dSynced[i + pField.Name] = vValue;
-                        NetworkWriter pWriter = Weaver.Message(MessageType.SyncVar, pIdentity.netId);
-                        WriteSyncVar(pWriter, i, pField, vValue);
-                        SendToRemote(pWriter);
-                        if (HasLocalConnection())
-                            Weaver.HostHook(vBehaviours[i], pField, vOld);
-                    }
-                }
+                    byte[] vValue = Weaver.Value(pBehaviour, pField);
+                    byte[] vOld = pIdentity.m_dSynced[i + pField.Name];
+                    if (System.Linq.Enumerable.SequenceEqual(vOld, vValue))
+                        return;
+                    pIdentity.m_dSynced[i + pField.Name] = vValue;
+                    NetworkWriter pWriter = Weaver.Message(MessageType.SyncVar, pIdentity.netId);
+                    WriteSyncVar(pWriter, i, pField, vValue);
+                    SendToRemote(pWriter);
+                    if (HasLocalConnection())
+                        Weaver.HostHook(pBehaviour, pField, vOld);
+                });
             }
         }
 

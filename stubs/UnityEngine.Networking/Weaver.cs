@@ -19,6 +19,7 @@ namespace UnityEngine.Networking
         private static MethodBase s_pReceived;
         private static Type s_tGeneratedCode;
         private static readonly Dictionary<Type, FieldInfo[]> s_dSyncVars = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Dictionary<string, MethodInfo> s_dGenerated = new Dictionary<string, MethodInfo>();
 
         internal static void Patch()
         {
@@ -266,9 +267,18 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>
-        /// The game's generated reader or writer of a type: _Write...(writer, value) or _Read...(reader).
+        /// The game's generated reader or writer of a type: _Write...(writer, value) or _Read...(reader); looked up once
+        /// (SyncVars are written every frame).
         /// </summary>
         private static MethodInfo Generated(string sPrefix, Type t)
+        {
+            MethodInfo pFound;
+            if (!s_dGenerated.TryGetValue(sPrefix + t.FullName, out pFound))
+                s_dGenerated[sPrefix + t.FullName] = pFound = FindGenerated(sPrefix, t);
+            return pFound;
+        }
+
+        private static MethodInfo FindGenerated(string sPrefix, Type t)
         {
             if (s_tGeneratedCode != null)
             {
