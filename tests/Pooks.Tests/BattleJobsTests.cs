@@ -48,9 +48,7 @@ public class BattleJobsTests : EngineTest
         Commands.Run("tap OnlyOption");
 
         Commands.Run("tap BattleButton");
-        UIViewPvpPowerup pUndo = null;
-        Until(() => (pUndo = Array.Find(UnityEngine.Object.FindObjectsOfType<UIViewPvpPowerup>(),
-            v => v.transform.parent.name == "Options" && v.GetPowerupPvpData().GetPowerupType() == PowerupType.UNDO)) != null);
+        UIViewPvpPowerup pUndo = Option(PowerupType.UNDO);
         Assert.NotNull(pUndo);
         Commands.Run("tap " + pUndo.name);
         Assert.True(pPlayer.Data.GetPvpData().IsEquippedPowerup(PowerupType.UNDO));
@@ -79,6 +77,17 @@ public class BattleJobsTests : EngineTest
     }
 
     /// <summary>
+    /// The find-match popup's option of the powerup, once the popup has listed it (null if it never does).
+    /// </summary>
+    private static UIViewPvpPowerup Option(PowerupType ePowerup)
+    {
+        UIViewPvpPowerup pOption = null;
+        Until(() => (pOption = Array.Find(UnityEngine.Object.FindObjectsOfType<UIViewPvpPowerup>(),
+            v => v.transform.parent.name == "Options" && v.GetPowerupPvpData().GetPowerupType() == ePowerup)) != null);
+        return pOption;
+    }
+
+    /// <summary>
     /// This game waits in a battle (the freeze taken along) that a second game on this machine joins: the host as its own
     /// process, with a copy of this player's data, typing the given commands once it has chosen the battle.
     /// </summary>
@@ -92,10 +101,7 @@ public class BattleJobsTests : EngineTest
         pPlayer.SaveUnblockedBook(2);
         pPlayer.SetPowerup("FreezePotion", 3, 9);       // the freeze unlocked, three in stock, taken to the battle
         Play("tap OnlyOption", "tap BattleButton");
-        UIViewPvpPowerup pFreeze = null;
-        Until(() => (pFreeze = Array.Find(UnityEngine.Object.FindObjectsOfType<UIViewPvpPowerup>(),
-            v => v.transform.parent.name == "Options" && v.GetPowerupPvpData().GetPowerupType() == PowerupType.FreezePotion)) != null);
-        Play("tap " + pFreeze.name, "tap UIFindMatch/Container/BattleButton", "wait 3");
+        Play("tap " + Option(PowerupType.FreezePotion).name, "tap UIFindMatch/Container/BattleButton", "wait 3");
         Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
         // A moment in the background sends the save to the server, which the copy's account check then gives back.
         EngineHost.SetPaused(true);
