@@ -1,5 +1,6 @@
 // The typed commands: a touch, a swipe or a key as the player's device would give them, a wait, and a look at what the
-// screen shows (nothing renders: the state of the objects). Each command then runs a second of frames.
+// screen shows (nothing renders: the state of the objects, and what the immediate-mode GUI drew last frame). Each command
+// then runs a second of frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -55,7 +56,13 @@ namespace PooksHost
         static string Tap(string path)
         {
             GameObject go = FindActive(path);
-            if (go == null) return "no active object '" + path + "'";
+            if (go == null)
+            {
+                // No object: a button of the immediate-mode GUI drawn with that label, if any.
+                if (!EngineHost.PressGuiButton(path)) return "no active object '" + path + "'";
+                Frames(AfterCommand);
+                return string.Empty;
+            }
             if (NGUITools.FindInParents<UIRect>(go) != null)
             {
                 UICamera.hoveredObject = go;
@@ -154,15 +161,18 @@ namespace PooksHost
             }
             buttons.Sort(StringComparer.Ordinal);
             sb.AppendLine("buttons: " + (buttons.Count > 0 ? string.Join(", ", buttons) : "(none)"));
+            if (EngineHost.GuiButtons.Count > 0) sb.AppendLine("gui buttons: " + string.Join(", ", EngineHost.GuiButtons));
 
             List<string> labels = new List<string>();
             foreach (tk2dTextMesh t in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()) AddLabel(labels, t, t.text);
             foreach (UILabel t in UnityEngine.Object.FindObjectsOfType<UILabel>()) AddLabel(labels, t, t.text);
             foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) AddLabel(labels, t, t.text);
             foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>()) AddLabel(labels, t, t.text);
+            foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) AddLabel(labels, t, t.text);
             labels.Sort(StringComparer.Ordinal);
             sb.AppendLine("labels:");
             foreach (string label in labels) sb.AppendLine("  " + label);
+            foreach (string label in EngineHost.GuiLabels) sb.AppendLine("  gui: " + label);
 
             // The results' stars: those whose lit part shows.
             foreach (StarsManager stars in UnityEngine.Object.FindObjectsOfType<StarsManager>())

@@ -18,7 +18,16 @@ public class UIConsole : SingletonComponent<UIConsole>
 
 	private void Start()
 	{
-		gameObject.SetActive(false);
+		m_Visual.SetActive(false);
+		if (m_UseApplicationReceiver)
+		{
+			Application.logMessageReceived += Application_logMessageReceived;
+		}
+	}
+
+	private void OnDestroy()
+	{
+		Application.logMessageReceived -= Application_logMessageReceived;
 	}
 
 	void Application_logMessageReceived(string condition, string stackTrace, LogType type)

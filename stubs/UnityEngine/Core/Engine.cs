@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop and object registry (engine not available here): frame steps, messages, coroutines, Invoke, Destroy, scenes.
+// Stand-in for the engine's player loop and object registry (engine not available here): frame steps, messages, one GUI pass, coroutines, Invoke, Destroy, scenes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,6 +82,8 @@ namespace UnityEngine
             s_TargetScene = ActiveScene;
             Time.Reset();
             Input.Reset();
+            GUI.BeginPass();
+            GUI.EndPass();
         }
 
         private static int NewScene(string name, int buildIndex)
@@ -541,6 +543,9 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines();
             CallStarted("LateUpdate");
+            GUI.BeginPass();
+            CallStarted("OnGUI");
+            GUI.EndPass();
             ResumeWaiting<WaitForEndOfFrame>();
 
             foreach (DestroyEntry e in s_Destroys.ToArray())

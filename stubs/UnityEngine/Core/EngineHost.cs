@@ -111,6 +111,20 @@ namespace UnityEngine
         }
 
         public static void MoveMouse(Vector2 position) { Input.s_MousePosition = position; }
+
+        // The immediate-mode GUI's buttons and labels drawn in the last frame (a line break shown as " / ").
+        public static IList<string> GuiButtons { get { return GUI.s_Buttons.AsReadOnly(); } }
+        public static IList<string> GuiLabels { get { return GUI.s_Labels.AsReadOnly(); } }
+
+        // A click on the immediate-mode button drawn last frame with this label: it answers true in the next frame's pass.
+        // False if no such button was drawn.
+        public static bool PressGuiButton(string label)
+        {
+            if (!GUI.s_Buttons.Contains(label)) return false;
+            GUI.s_Pressed = label;
+            return true;
+        }
+
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
         public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
 

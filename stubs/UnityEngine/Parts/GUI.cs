@@ -1,6 +1,8 @@
 // Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin; engine not available here):
-// nothing is drawn and no one clicks, so buttons answer false and fields give back what they were given.
+// nothing is drawn: each GUI pass keeps the labels and buttons it drew, and a button (or toggle) answers true in the pass
+// after the host pressed its label; fields give back what they were given.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -70,11 +72,39 @@ namespace UnityEngine
         public static Color contentColor { get; set; } = Color.white;
         public static int depth { get; set; }
 
-        public static bool Button(Rect position, string text) { return false; }
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Label(Rect position, GUIContent content) { }
-        public static void Box(Rect position, string text) { }
+        // What the last GUI pass drew, and the button label the host pressed for the next pass.
+        internal static readonly List<string> s_Buttons = new List<string>();
+        internal static readonly List<string> s_Labels = new List<string>();
+        internal static string s_Pressed;
+
+        internal static void BeginPass()
+        {
+            s_Buttons.Clear();
+            s_Labels.Clear();
+        }
+
+        // A press reaches one pass: the button drawn with its label in that pass answers true.
+        internal static void EndPass() { s_Pressed = null; }
+
+        internal static bool Drawn(string text)
+        {
+            string label = (text ?? string.Empty).Replace("\n", " / ");
+            s_Buttons.Add(label);
+            if (s_Pressed != label) return false;
+            s_Pressed = null;
+            return true;
+        }
+
+        internal static void Drew(string text)
+        {
+            if (!string.IsNullOrEmpty(text)) s_Labels.Add(text.Replace("\n", " / "));
+        }
+
+        public static bool Button(Rect position, string text) { return Drawn(text); }
+        public static void Label(Rect position, string text) { Drew(text); }
+        public static void Label(Rect position, string text, GUIStyle style) { Drew(text); }
+        public static void Label(Rect position, GUIContent content) { Drew(content.text); }
+        public static void Box(Rect position, string text) { Drew(text); }
         public static string TextArea(Rect position, string text) { return text; }
         public static void DragWindow(Rect position) { }
     }
@@ -91,12 +121,12 @@ namespace UnityEngine
             return screenRect;
         }
 
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return false; }
-        public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return value; }
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Drawn(text); }
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Drawn(content.text); }
+        public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Drawn(content.text) ? !value : value; }
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Drew(text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Drew(text); }
+        public static void Box(string text, params GUILayoutOption[] options) { GUI.Drew(text); }
         public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
         public static void Space(float pixels) { }
         public static void BeginArea(Rect screenRect) { }
