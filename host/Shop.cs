@@ -25,8 +25,9 @@ namespace PooksHost
             Set(random, "m_lGameObjects", new GameObject[0]);
             ButtonGo("WatchAdButton", free, free, "WatchAd");
 
-            // The lives shop: its packs (the last slot holds unlimited lives), and a life for watching an ad.
-            GameObject lives = ShopPopup<ShopMenuLives, ShopItemNoLives>(screens.transform.Find("PopupShopLivesMenu").gameObject, 3);
+            // The lives shop: its packs, lives for a time (shown as days; the last slot holds unlimited lives), and a life
+            // for watching an ad.
+            GameObject lives = ShopPopup<ShopMenuLives, ShopItem>(screens.transform.Find("PopupShopLivesMenu").gameObject, 3);
             GameObject adLife = Go("AdLife", lives);
             WatchAdWinLife watch = Add<WatchAdWinLife>(adLife);
             Set(watch, "m_labelRewardValue", Text("Reward", adLife));

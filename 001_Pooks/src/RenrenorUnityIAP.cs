@@ -152,10 +152,10 @@ public class RenrenorUnityIAP : RenrenorBaseStore, IStoreListener
 
         try
         {
-            Dictionary<string, object> pWrapper = Solmevio.JSON.MiniJSON.JsonDecode( sTransactionReceipt ) as Dictionary<string, object>;
+            System.Collections.Hashtable pWrapper = Solmevio.JSON.MiniJSON.JsonDecode( sTransactionReceipt ) as System.Collections.Hashtable;
             string sPayload = pWrapper[ "Payload" ].ToString();
 
-            Dictionary<string, object> pPayloadWrapper = Solmevio.JSON.MiniJSON.JsonDecode( sPayload ) as Dictionary<string, object>;
+            System.Collections.Hashtable pPayloadWrapper = Solmevio.JSON.MiniJSON.JsonDecode( sPayload ) as System.Collections.Hashtable;
 
             PurchaseValidationData pPDataWrapper = base.SavePurchaseValidationData( sProductIdentifier, sTransactionReceipt );
             pPDataWrapper.Add( RECEIPT, pPayloadWrapper[ "json" ].ToString() );

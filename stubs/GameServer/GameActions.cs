@@ -419,22 +419,24 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Process{PC,Apple,Google,WindowsStore}Receipt: the product is the player's last open store pre-order (or
-        /// the PC receipt's product_id). Not paid unless a test paid that product for that player (SetPaid); a paid
-        /// receipt gives the product's gifts as the result and keeps them as pending gifts until consumed.
+        /// Process{PC,Apple,Google,WindowsStore}Receipt: the product is the one the receipt names (Google's productId,
+        /// the PC receipt's product_id); its open store pre-order is paid with it. Not paid unless a test paid that
+        /// product for that player (SetPaid); a paid receipt gives the product's gifts as the result and keeps them as
+        /// pending gifts until consumed.
         /// </summary>
         private Reply ProcessReceipt(Dictionary<string, string> dParams)
         {
             string sPlayerId = Get(dParams, "player_id");
+            Dictionary<string, object> dReceipt = Json.Parse(Get(dParams, "receipt_data")) as Dictionary<string, object>;
+            string sProductId = Text(dReceipt, "productId") != string.Empty ? Text(dReceipt, "productId") : Text(dReceipt, "product_id");
             Dictionary<string, object> dOrder = null;
             foreach (Dictionary<string, object> dEach in List("orders"))
             {
-                if (Text(dEach, "player_id") == sPlayerId && Text(dEach, "store") == string.Empty && !true.Equals(Value(dEach, "paid")))
+                if (Text(dEach, "player_id") == sPlayerId && Text(dEach, "product_id") == sProductId && Text(dEach, "store") == string.Empty && !true.Equals(Value(dEach, "paid")))
                 {
                     dOrder = dEach;
                 }
             }
-            string sProductId = dOrder != null ? Text(dOrder, "product_id") : Text(Json.Parse(Get(dParams, "receipt_data")) as Dictionary<string, object>, "product_id");
 
             Dictionary<string, object> dCredit = null;
             foreach (Dictionary<string, object> dEach in List("credits"))

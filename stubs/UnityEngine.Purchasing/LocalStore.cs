@@ -1,8 +1,10 @@
-// Stand-in for the store behind Unity IAP (outside billing service, not available here): every purchase is declined as unpaid unless a test has called TestStore.SetPaid for that product.
+// Stand-in for the store behind Unity IAP (outside billing service, not available here): every purchase is declined as unpaid unless a test has called TestStore.SetPaid for that product; its catalogue prices the products as the project's product data does.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Xml.Linq;
 
 namespace UnityEngine.Purchasing
 {
@@ -49,8 +51,34 @@ namespace UnityEngine.Purchasing
             m_pListener = pListener;
             Product[] vProducts = new Product[lDefinitions.Count];
             for (int i = 0; i < vProducts.Length; i++)
-                vProducts[i] = new Product(lDefinitions[i]);
+                vProducts[i] = new Product(lDefinitions[i], Catalogue(lDefinitions[i].id));
             m_pProducts = new ProductCollection(vProducts);
+        }
+
+        /// <summary>
+        /// The store's catalogue holds the prices the developer gave the products: here the project's own product
+        /// data, IAPInfo (the name of an identifier) and ShoppingInfo (the price and currency of that name).
+        /// </summary>
+        private static ProductMetadata Catalogue(string sId)
+        {
+            string sName = null;
+            foreach (XElement pProduct in Settings("IAPInfo").Elements("Product"))
+            {
+                if ((string)pProduct.Attribute("identifier") == sId)
+                    sName = (string)pProduct.Attribute("name");
+            }
+            foreach (XElement pItem in Settings("ShoppingInfo").Elements("item"))
+            {
+                if (sName != null && (string)pItem.Attribute("product_name") == sName)
+                    return new ProductMetadata(sId, decimal.Parse((string)pItem.Attribute("price"), CultureInfo.InvariantCulture), (string)pItem.Attribute("currency"));
+            }
+            return new ProductMetadata(sId, 0m, string.Empty);
+        }
+
+        private static XElement Settings(string sFile)
+        {
+            TextAsset pText = Resources.Load<TextAsset>("GameSettings/" + sFile);
+            return pText != null ? XElement.Parse(pText.text) : new XElement(sFile);
         }
 
         public ProductCollection products

@@ -68,8 +68,8 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>
-    /// What the store tells about a product. This store has no catalogue of titles or prices, so
-    /// the title is the product id and the price is unknown (0, no currency).
+    /// What the store tells about a product: the title is the product id; the price and currency are
+    /// those of the store's catalogue (LocalStore), 0 and none for a product it does not price.
     /// </summary>
     public class ProductMetadata
     {
@@ -79,13 +79,13 @@ namespace UnityEngine.Purchasing
         public string isoCurrencyCode { get; private set; }
         public string localizedPriceString { get; private set; }
 
-        internal ProductMetadata(string sTitle)
+        internal ProductMetadata(string sTitle, decimal dPrice, string sCurrency)
         {
             localizedTitle = sTitle;
             localizedDescription = string.Empty;
-            localizedPrice = 0m;
-            isoCurrencyCode = string.Empty;
-            localizedPriceString = string.Empty;
+            localizedPrice = dPrice;
+            isoCurrencyCode = sCurrency;
+            localizedPriceString = sCurrency == string.Empty ? string.Empty : (sCurrency == "USD" ? "$" : sCurrency + " ") + dPrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -102,10 +102,10 @@ namespace UnityEngine.Purchasing
             get { return !string.IsNullOrEmpty(receipt); }
         }
 
-        internal Product(ProductDefinition pDefinition)
+        internal Product(ProductDefinition pDefinition, ProductMetadata pMetadata)
         {
             definition = pDefinition;
-            metadata = new ProductMetadata(pDefinition.id);
+            metadata = pMetadata;
             availableToPurchase = true;
         }
     }

@@ -74,7 +74,7 @@ public class ServiceJobsTests : EngineTest
 
         Assert.True(Until(() => GameObject.Find("WebView") != null));
         Assert.Matches(@"^https://checkout\.example/pooks/\?order=\d+&language=en$", GameObject.Find("WebView").GetComponent<UniWebView>().url);
-        Assert.Contains("\"paid\":false,\"platform\":\"Android\",\"player_id\":\"" + pPlayer.GetId() + "\",\"price\":\"0\",\"product_id\":\"pooks.crystal.pack1\",\"store\":\"BACALHAU\"", ServerData);
+        Assert.Contains("\"paid\":false,\"platform\":\"Android\",\"player_id\":\"" + pPlayer.GetId() + "\",\"price\":\"0.99\",\"product_id\":\"pooks.crystal.pack1\",\"store\":\"BACALHAU\"", ServerData);
         Assert.Equal(iCrystals, pPlayer.GetPlayerCurrency());
 
         string sPaid = s_pHttp.GetStringAsync("http://127.0.0.1:" + iPort + "/debug/SetPaid?player_id=" + pPlayer.GetId() + "&product_id=pooks.crystal.pack1").Result;

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using PooksHost;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 // D1/D3/E1/E2/E4/E8: the powerups on the board (taught by a chapter's tutorial, bought with crystals, offered again after
@@ -127,6 +128,88 @@ public class ShopJobsTests : EngineTest
 
         Assert.Contains("The purchase could not be completed.", sShown);
         Assert.Equal(iCrystals, pPlayer.GetPlayerCurrency());
+        AssertNoExceptions();
+    }
+
+    // The purchases the game keeps to send to the server (as the store manager reads them), empty when none.
+    private static string PendingReceipts()
+    {
+        string sData;
+        return Object.FindObjectOfType<Solmevio.FileSystem.RenrenorFileSystem>().TryLoadFileStringContent(Solmevio.Store.RenrenorBaseStore.ValidationDataFileName, "json", out sData) ? sData : string.Empty;
+    }
+
+    // The game with the server stand-in (--test), ready, for a new player; the store and then the server paid for the
+    // given products (the test's own calls).
+    private PlayerStatus StartPaid(out int iPort, params string[] vStorePaid)
+    {
+        iPort = StartGameServer(null, "--test");
+        PlayerStatus pPlayer = Player.Fresh();
+        StartGameWithServer(iPort);
+        Assert.True(EngineHost.RunUntil(() => GameWebService.GetInstance().IsReady(), 600, Frame));
+        foreach (string sProduct in vStorePaid)
+        {
+            TestStore.SetPaid(sProduct);
+        }
+        return pPlayer;
+    }
+
+    private static void ServerPays(int iPort, PlayerStatus pPlayer, string sProduct)
+    {
+        using (System.Net.Http.HttpClient pHttp = new System.Net.Http.HttpClient())
+        {
+            Assert.Contains("paid", pHttp.GetStringAsync("http://127.0.0.1:" + iPort + "/debug/SetPaid?player_id=" + pPlayer.GetId() + "&product_id=" + sProduct).Result);
+        }
+    }
+
+    [Fact]
+    public void A_purchase_paid_at_the_store_and_the_server_gives_its_crystals_once()
+    {
+        int iPort;
+        PlayerStatus pPlayer = StartPaid(out iPort, "pooks.crystal.pack1");
+        int iCrystals = pPlayer.GetPlayerCurrency();
+        Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddCrystals", "wait 2");
+        ServerPays(iPort, pPlayer, "pooks.crystal.pack1");
+
+        string sShown = Play("tap Item1", "wait 5", "key Escape", "wait 30", "show");
+        Assert.Equal(iCrystals + 500, pPlayer.GetPlayerCurrency());
+        Assert.DoesNotContain("Processing", sShown);
+        Assert.DoesNotContain("pooks.crystal", PendingReceipts());
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void Two_purchases_sent_together_each_credit_their_own_product()
+    {
+        // The first purchase is not paid on the server and waits; the server is paid for the second only, and the
+        // second purchase sends both.
+        int iPort;
+        PlayerStatus pPlayer = StartPaid(out iPort, "pooks.crystal.pack1", "pooks.crystal.pack2");
+        int iCrystals = pPlayer.GetPlayerCurrency();
+        Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddCrystals", "wait 2", "tap Item1", "wait 5", "tap OnlyOption");
+        Assert.Contains("pooks.crystal.pack1", PendingReceipts());
+        ServerPays(iPort, pPlayer, "pooks.crystal.pack2");
+
+        Play("tap Item2", "wait 5");
+        Assert.Equal(iCrystals + 1200, pPlayer.GetPlayerCurrency());
+        Assert.Contains("pooks.crystal.pack1", PendingReceipts());
+        Assert.DoesNotContain("pooks.crystal.pack2", PendingReceipts());
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void The_shops_show_the_store_prices_and_the_lives_shop_a_refill_as_time()
+    {
+        int iPort = StartGameServer();
+        Player.Fresh();
+        StartGameWithServer(iPort);
+        Assert.True(EngineHost.RunUntil(() => GameWebService.GetInstance().IsReady(), 600, Frame));
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddCrystals", "wait 2", "show");
+        Assert.Contains("PopupShopMenu/Available/Item1/Price: $0.99", sShown);
+        Assert.Contains("PopupShopMenu/Available/Item2/Price: $1.99", sShown);
+        sShown = Play("tap PopupShopMenu/CloseButton", "wait 2", "tap AddLives", "wait 2", "show");
+        Assert.Contains("PopupShopLivesMenu/Available/Item1/Price: $0.99", sShown);
+        Assert.Contains("PopupShopLivesMenu/Available/Item1/Reward: 1 day(s) of lives", sShown);
         AssertNoExceptions();
     }
 
