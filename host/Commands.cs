@@ -26,6 +26,9 @@ namespace PooksHost
             switch (parts[0].ToLowerInvariant())
             {
                 case "quit":
+                    // A phone's app is paused before it is closed, as the engine tells the game (which keeps its save then).
+                    EngineHost.SetPaused(true);
+                    Frames(AfterCommand);
                     return null;
                 case "show":
                     return Show();
