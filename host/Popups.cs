@@ -32,7 +32,8 @@ namespace PooksHost
             BuildNguiPopups();
         }
 
-        // The options: switches for sound effects, music and auto-buy, the language (its flag), the credits and the game services;
+        // The options: switches for sound effects, music and auto-buy, the language (its flag), the credits, the game services and
+        // Facebook;
         // in play (pause) also retry and leave the level.
         static GameObject OptionsGo(string name, GameObject screens, CreditsScreen credits, bool pause)
         {
@@ -58,6 +59,8 @@ namespace PooksHost
             Set(options, "m_txtGameCenter", Text("Label", gameCenter));
             Set(options, "m_goGooglePlay", googlePlay);
             Set(options, "m_txtGooglePlay", Text("Label", googlePlay));
+            // Facebook: shown while logged in; a touch logs out.
+            Set(options, "connectButton", Add<UnityEngine.UI.Button>(ButtonGo("FacebookButton", go, go, "Logout")));
             Set(options, "creditsScreen", credits);
             if (pause)
             {

@@ -1,5 +1,6 @@
-// Stand-in for the Facebook SDK's result types (Facebook.Unity; outside sign-in service, not available here): what each call hands back to its callback.
+// Stand-in for the Facebook SDK's result types (Facebook.Unity; outside sign-in service, not available here): what each call hands back to its callback, and the login's token, kept in the app's data folder.
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -77,9 +78,28 @@ namespace Facebook.Unity
         }
     }
 
+    /// <summary>
+    /// The login's token, kept on the device as the SDK keeps it (a file in the app's data folder): a login lasts until a
+    /// logout, across starts.
+    /// </summary>
     public class AccessToken
     {
-        public static AccessToken CurrentAccessToken { get; internal set; }
+        public static AccessToken CurrentAccessToken
+        {
+            get { return File.Exists(TokenFile) ? new AccessToken(File.ReadAllText(TokenFile)) : null; }
+            internal set
+            {
+                if (value == null)
+                    File.Delete(TokenFile);
+                else
+                    File.WriteAllText(TokenFile, value.UserId);
+            }
+        }
+
+        private static string TokenFile
+        {
+            get { return Path.Combine(Application.persistentDataPath, "facebook_token"); }
+        }
 
         public string UserId { get; private set; }
 

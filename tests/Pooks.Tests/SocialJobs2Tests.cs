@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Facebook.Unity;
@@ -46,6 +47,31 @@ public class SocialJobs2Tests : EngineTest
         Commands.Run("tap Book1/ConnectToViewRanking/ConnectButton");
         Commands.Run("wait 3");
         Commands.Run("tap OnlyOption");                 // "Connected to Facebook."
+    }
+
+    [Fact]
+    public void F3_a_login_lasts_to_the_next_start_and_the_options_log_out()
+    {
+        StartGame();
+        LoginFromTheBook();
+        Assert.Null(Commands.Run("quit"));
+
+        // The next start: the host again, on this data folder, as its own process.
+        ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+        pStart.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "PooksHost.dll"));
+        pStart.ArgumentList.Add(DataFolder);
+        pStart.WorkingDirectory = RepoRoot();
+        using (Process pNext = Process.Start(pStart))
+        {
+            pNext.StandardInput.Write("wait 3\ntap OptionsButton\nwait 3\nshow\ntap FacebookButton\nwait 3\nshow\nquit\n");
+            pNext.StandardInput.Flush();
+            string[] vShown = pNext.StandardOutput.ReadToEnd().Split("screens:");
+            Assert.True(pNext.WaitForExit(60000));
+            Assert.Contains("PopUpOptions/FacebookButton", vShown[vShown.Length - 2]);
+            Assert.DoesNotContain("PopUpOptions/FacebookButton", vShown[vShown.Length - 1]);
+        }
+        Assert.False(FB.IsLoggedIn);
+        AssertNoExceptions();
     }
 
     [Fact]
