@@ -73,6 +73,21 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
+    public void H1_Signing_in_from_the_options_sends_the_achievements_and_opens_their_screen()
+    {
+        StartGame();
+        string sShown = Play("tap StoryButton", "wait 5", "tap OptionsButton", "wait 2", "tap GooglePlayButton", "wait 3", "show");
+        Assert.Contains("PopUpOptions/GooglePlayButton/Label: Achievements", sShown);
+        UnityEngine.SocialPlatforms.IAchievement[] vSent = null;
+        Social.LoadAchievements(v => vSent = v);
+        Assert.Contains(vSent, a => a.id == "ACHIEVEMENT_SECOND_BOOK" && a.percentCompleted > 0);
+
+        Play("tap GooglePlayButton", "wait 1");
+        Assert.Equal(1, UnityEngine.SocialPlatforms.LocalPlatform.AchievementsShown);
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void H3_Sound_and_music_are_switched_off_and_stay_off()
     {
         StartGame();

@@ -114,7 +114,7 @@ namespace UnityEngine
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
         public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
 
-        // Forgets every object, scene, clock, input and cached asset (scene builders and folders stay).
+        // Forgets every object, scene, clock, input and cached asset, and the Social sign-in (scene builders and folders stay).
         public static void Reset()
         {
             Engine.Reset();
@@ -123,6 +123,7 @@ namespace UnityEngine
             Application.ResetCallbacks();
             Exceptions.Clear();
             OpenedUrls.Clear();
+            Social.Forget();
             QuitRequested = false;
         }
     }
