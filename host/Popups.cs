@@ -33,8 +33,7 @@ namespace PooksHost
         }
 
         // The options: switches for sound effects, music and auto-buy, the language (its flag), the credits, the game services and
-        // Facebook;
-        // in play (pause) also retry and leave the level.
+        // Facebook; in play (pause) also retry and leave the level.
         static GameObject OptionsGo(string name, GameObject screens, CreditsScreen credits, bool pause)
         {
             GameObject go = Go(name, screens, false);

@@ -85,6 +85,7 @@ namespace UnityEngine.Purchasing
             localizedDescription = string.Empty;
             localizedPrice = dPrice;
             isoCurrencyCode = sCurrency;
+            // As the store writes it for an English device: $0.99 (else the currency's code before the amount).
             localizedPriceString = sCurrency == string.Empty ? string.Empty : (sCurrency == "USD" ? "$" : sCurrency + " ") + dPrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
