@@ -32,8 +32,8 @@ namespace PooksHost
             BuildNguiPopups();
         }
 
-        // The options: switches for sound effects, music and auto-buy, the language (its flag), the credits and the game services;
-        // in play (pause) also retry and leave the level.
+        // The options: switches for sound effects, music and auto-buy, the language (its flag), the credits, the game services and
+        // Facebook; in play (pause) also retry and leave the level.
         static GameObject OptionsGo(string name, GameObject screens, CreditsScreen credits, bool pause)
         {
             GameObject go = Go(name, screens, false);
@@ -58,6 +58,8 @@ namespace PooksHost
             Set(options, "m_txtGameCenter", Text("Label", gameCenter));
             Set(options, "m_goGooglePlay", googlePlay);
             Set(options, "m_txtGooglePlay", Text("Label", googlePlay));
+            // Facebook: shown while logged in; a touch logs out.
+            Set(options, "connectButton", Add<UnityEngine.UI.Button>(ButtonGo("FacebookButton", go, go, "Logout")));
             Set(options, "creditsScreen", credits);
             if (pause)
             {
