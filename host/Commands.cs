@@ -176,6 +176,14 @@ namespace PooksHost
                 sb.AppendLine("stars lit: " + (lit.Count > 0 ? string.Join(", ", lit) : "none") + " (" + PathOf(stars.gameObject) + ")");
             }
 
+            // The board's background: the one of the game's backgrounds that shows.
+            GameObject backgrounds = GameObject.Find("GameScreen/Backgrounds");
+            if (backgrounds != null)
+            {
+                foreach (Transform background in backgrounds.transform)
+                    if (background.gameObject.activeSelf) sb.AppendLine("background: " + background.name);
+            }
+
             GameBoard board = GameBoard.Instance;
             if (board != null && board.isActiveAndEnabled && HasTiles(board.LogicalTilesPosition))
             {

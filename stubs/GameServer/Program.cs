@@ -3,7 +3,9 @@
 // a POST to the server address itself), the actions (a form POST to <server>/<Action> with an MD5 "sig" header over
 // action + parameter values + secret, long values GZip+base64 compressed when the "b" header counts any) and the
 // settings files under <server>/RequestConfigPath/<ci>/<segment>/<file> (GameDefs with its PNAddress pointed at the push
-// route <server>/push/, which keeps the device registrations PNManager sends). Replies are JSON {passed, time, result,
+// route <server>/push/, which keeps the device registrations PNManager sends) and the asset bundles under
+// <server>/RequestAssetbundle/<version>/<file> (the manifest and the bundles in AssetBundles/<version>/ beside this program,
+// shipped from stubs/GameServer/AssetBundles). Replies are JSON {passed, time, result,
 // sig}, signed the way GameWebService.GenerateResponseSigned checks them.
 // Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--version <current client version>] [--test]
 // --test also opens the test-only action /debug/SetPaid (player_id, product_id).
@@ -72,6 +74,8 @@ namespace GameServer
         public const string SERVER_LIST_FILE = "server.list.2.0.1";
         // The push registrations (GameDefs' PNAddress, as this server serves it).
         public const string PUSH_PATH = "/push/";
+        // The asset bundles (GameWebService.GetAssetbundleDownloadUrl).
+        public const string ASSETBUNDLE_PATH = "/RequestAssetbundle/";
 
         private readonly HttpListener m_pListener = new HttpListener();
         private readonly string m_sServerUrl;
@@ -154,6 +158,20 @@ namespace GameServer
             {
                 bool bRegistered = m_pActions.RegisterPush(sPath.Substring(PUSH_PATH.Length).Split('/'));
                 Send(pResponse, bRegistered ? 200 : 404, "text/plain", Encoding.UTF8.GetBytes(bRegistered ? "OK" : "Not Found"));
+                return;
+            }
+            if (sPath.StartsWith(ASSETBUNDLE_PATH, StringComparison.Ordinal))
+            {
+                string[] vParts = sPath.Substring(ASSETBUNDLE_PATH.Length).Split('/');
+                string sFile = vParts.Length == 2 && vParts[0] != ".." && vParts[1] != ".." ? Path.Combine(AppContext.BaseDirectory, "AssetBundles", vParts[0], vParts[1]) : null;
+                if (sFile == null || !File.Exists(sFile))
+                {
+                    Send(pResponse, 404, "text/plain", Encoding.UTF8.GetBytes("Not Found"));
+                }
+                else
+                {
+                    Send(pResponse, 200, "application/octet-stream", File.ReadAllBytes(sFile));
+                }
                 return;
             }
             if (m_bTest && sPath == "/debug/SetPaid")

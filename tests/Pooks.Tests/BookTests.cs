@@ -34,4 +34,23 @@ public class BookTests : EngineTest
         pPlayer.SetStars(pLoad.GetBookStars(7) - 1);
         Assert.Equal(0, pPlayer.GetBookToUnlock());
     }
+
+    [Fact]
+    public void The_event_book_and_its_background_come_in_the_servers_asset_bundle()
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.Data.GetTutorialData().SetCompleted("Welcome_Back", true);
+        pPlayer.Save();
+        StartGameWithServer(StartGameServer());
+        Assert.True(Until(() => Pooks.GameAssetBundles.IsReady()));
+
+        // Back from the shelf, the intro shows the event book's button; it opens the event book (first on the shelf), whose
+        // chapter plays on the bundle's background.
+        Play("tap OnlyOption", "tap StoryButton", "wait 5", "key Escape", "wait 3");
+        Assert.Contains("MainMenu/EventBookModelSlot/EventBook(Clone)", Play("show"));
+        string sShown = Play("tap EventBookButton", "wait 8", "tap PlayButton", "wait 8", "show");
+        Assert.Contains("background: Background_Event_6(Clone)", sShown);
+        Assert.Contains("board: score 0", sShown);
+        AssertNoExceptions();
+    }
 }

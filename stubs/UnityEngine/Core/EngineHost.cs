@@ -46,6 +46,10 @@ namespace UnityEngine
         // Makes Resources.Load(path) return this asset (a prefab built by the host), until the next Reset.
         public static void RegisterResource(string path, Object asset) { Resources.Register(path, asset); }
 
+        // Packs this asset (a prefab built by the host) in the asset bundle of that name, as an engine build does: a bundle
+        // of that name, once loaded, holds it if its bytes name it; until the next Reset.
+        public static void PackAsset(string bundleName, Object asset) { AssetBundle.Pack(bundleName, asset); }
+
         // Loads a scene now (not at the next frame), as the player does with the first scene.
         public static void LoadScene(string name)
         {
@@ -119,6 +123,7 @@ namespace UnityEngine
         {
             Engine.Reset();
             Resources.Forget();
+            AssetBundle.Forget();
             PlayerPrefs.Forget();
             Application.ResetCallbacks();
             Exceptions.Clear();
