@@ -32,12 +32,12 @@ namespace UnityEngine
         // Null when the bytes name no bundle.
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
-            string[] lines = Encoding.UTF8.GetString(binary ?? new byte[0]).Replace("\r", string.Empty).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            if (lines.Length == 0) return null;
-            string[] assetNames = new string[lines.Length - 1];
-            Array.Copy(lines, 1, assetNames, 0, assetNames.Length);
-            AssetBundle bundle = new AssetBundle(assetNames);
-            bundle.name = lines[0].Trim();
+            List<string> lines = new List<string>();
+            foreach (string line in Encoding.UTF8.GetString(binary ?? new byte[0]).Split('\n'))
+                if (line.Trim().Length > 0) lines.Add(line.Trim());
+            if (lines.Count == 0) return null;
+            AssetBundle bundle = new AssetBundle(lines.GetRange(1, lines.Count - 1).ToArray());
+            bundle.name = lines[0];
             return bundle;
         }
 
@@ -48,7 +48,7 @@ namespace UnityEngine
         {
             Dictionary<string, Object> assets;
             Object asset;
-            if (Array.FindIndex(m_AssetNames, n => string.Equals(n.Trim(), name, StringComparison.OrdinalIgnoreCase)) < 0
+            if (Array.FindIndex(m_AssetNames, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) < 0
                 || !s_Packed.TryGetValue(this.name, out assets) || !assets.TryGetValue(name, out asset) || !asset) return null;
             GameObject go = asset as GameObject;
             if (go != null && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
