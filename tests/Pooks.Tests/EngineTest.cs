@@ -80,7 +80,7 @@ public abstract class EngineTest : IDisposable
     /// <summary>
     /// What a new run of the app starts with: the game keeps some states once per process (statics), and each test is
     /// a run of its own. No Singleton has seen the app quit; no settings are downloaded, the download switch is not
-    /// looked up yet, the main menu has not told that it opened.
+    /// looked up yet, the main menu has not told that it opened, no asset bundle is loaded.
     /// </summary>
     private static void NewRun()
     {
@@ -95,6 +95,8 @@ public abstract class EngineTest : IDisposable
         GameDataDownloader.Clear();
         typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         typeof(Pooks.MainMenu).GetField("m_bAlreadyTriggered", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(Pooks.GameAssetBundles).GetField("m_bReady", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        Solmevio.AssetBundles.AssetBundleManager.Clear();
     }
 
     /// <summary>

@@ -95,15 +95,11 @@ public class SocialJobsTests : EngineTest
         Player.Fresh();
         StartGame();
         Assert.True(WaitForDownload());
-        EngineHost.Step(Frame);
-        Assert.True(GameAssetBundles.Instance.IsInitializing());
 
-        // The stand-in has no bundles: no manifest, so the loader gives up and the game keeps its own books.
-        EngineHost.RunSeconds(6f, Frame);
-
+        // The loader asks the game server for the manifest and the bundles it names, and is ready with them.
+        Assert.True(Until(() => GameAssetBundles.IsReady()));
         Assert.False(GameAssetBundles.Instance.IsInitializing());
-        Assert.False(GameAssetBundles.IsReady());
-        Assert.Null(GameAssetBundles.LoadBook("Book_Event"));
+        Assert.NotNull(GameAssetBundles.LoadBook("EventBook"));
         AssertNoExceptions();
     }
 
