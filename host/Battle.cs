@@ -1,6 +1,6 @@
 // The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
 // objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller, the chat),
-// there only while the battle is chosen, and the battle book's own chapter screen that the match plays through; the
+// and the battle book's own chapter screen that the match plays through; the
 // parts of the find-match popup (its prefab comes from Popups.cs): the equipped powerups and the list to choose them
 // from; and on the gameplay screen the countdown, the opponent's board in small and its next attack.
 using Gartetec.Networking;
@@ -21,18 +21,17 @@ namespace PooksHost
         {
             Add<UINetwork>(Go("UINetwork"));
             GameObject pvp = Go("Pooks");
-            GameObject go = EngineHost.CreatePrefab("Network");
-            Add<BattleNetwork>(pvp).m_pNetwork = go;
+            GameObject go = Go("Network", pvp);
             NetworkManager manager = Add<Solmevio.Networking.RenrenorNetworkManager>(go);
             GameObject player = EngineHost.CreatePrefab("GameNetworkPlayer");
             Add<NetworkIdentity>(player);
             Add<GameNetworkPlayer>(player);
             manager.playerPrefab = player;
             // Rooms are found through the matchmaker (the UNET stand-in, on this machine); the lobby's web-service rooms
-            // and LAN search stay off, its web-service address pointed at this machine.
+            // and LAN search stay off; its web-service address (which tells the host its public address) is the setting's.
             RenrenorLobbyController lobby = Add<RenrenorLobbyController>(go);
             lobby.m_bMatchMaking = true;
-            lobby.m_sWebService = "http://127.0.0.1/";
+            lobby.m_sWebService = LobbyUrl ?? string.Empty;
             Add<GameNetworkController>(go);
             BattleHud(go);
 
@@ -71,6 +70,7 @@ namespace PooksHost
             GameObject upcomingGo = Go("UpcomingPowerup", screen);
             UIUpcomingPowerup upcoming = Add<UIUpcomingPowerup>(upcomingGo);
             GameObject next = Go("Next", upcomingGo, false);
+            Add<Animation>(next).clip = new AnimationClip { name = "UsePowerup", length = 1f };   // the attack's landing
             Set(upcoming, "m_toggleNextPopwerup", Toggled(upcomingGo, next));
             Set(upcoming, "m_tPowerupParent", next.transform);
             Set(upcoming, "m_labelRemainingTurns", Text("Turns", next));
@@ -165,46 +165,6 @@ namespace PooksHost
             Set(view, "m_goEquipped", Go("Equipped", go, false));
             Set(view, "m_goLocked", Go("Locked", go, false));
             return view;
-        }
-    }
-
-    /// <summary>
-    /// The match's network objects, there from choosing the battle until the find-match popup closes with no match:
-    /// while the network controller is in the scene the game counts every play as a network match
-    /// (PooksUtility.IsNetworkMode; nothing sets its state to Disabled).
-    /// </summary>
-    public class BattleNetwork : MonoBehaviour
-    {
-        public GameObject m_pNetwork;
-        private GameObject m_pInstance;
-
-        void OnEnable()
-        {
-            PooksRenrenorTriggerManager.AddEvent(PooksAnalyticsEvents.OnGameModeSelected, OnGameModeSelected, 0);
-            RenrenorTriggerManager.AddEvent(NGUI_EVENT.OnPanelOnClose, OnPanelClose);
-        }
-
-        void OnDisable()
-        {
-            RenrenorTriggerManager.RemoveEvent(this);
-        }
-
-        void OnGameModeSelected(RenrenorTriggerEvent pEvent)
-        {
-            if (pEvent.GetParam<string>(0) == "PvP" && m_pInstance == null)
-            {
-                m_pInstance = (GameObject)Instantiate(m_pNetwork, transform);
-                m_pInstance.name = m_pNetwork.name;
-            }
-        }
-
-        void OnPanelClose(RenrenorTriggerEvent pEvent)
-        {
-            if (pEvent.GetParam<UIFindMatch>(0) != null && m_pInstance != null
-                && GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.None)
-            {
-                Destroy(m_pInstance);
-            }
         }
     }
 }

@@ -17,6 +17,7 @@ namespace PooksHost
             // The matchmaker's folder, where the games on this machine list their battles (else the engine's default).
             string matches = Environment.GetEnvironmentVariable("POOKS_MATCHES");
             if (!string.IsNullOrEmpty(matches)) EngineHost.MatchmakerFolder = matches;
+            Scenes.LobbyUrl = Environment.GetEnvironmentVariable("POOKS_LOBBY");
             Start(root, data, Environment.GetEnvironmentVariable("POOKS_SERVER"));
             Console.WriteLine("Pooks is running. Commands: tap <object path>, swipe left|right|up|down, key <KeyCode>, wait <seconds>, show, quit");
             string line;

@@ -3,7 +3,8 @@
 // a POST to the server address itself), the actions (a form POST to <server>/<Action> with an MD5 "sig" header over
 // action + parameter values + secret, long values GZip+base64 compressed when the "b" header counts any) and the
 // settings files under <server>/RequestConfigPath/<ci>/<segment>/<file> (GameDefs with its PNAddress pointed at the push
-// route <server>/push/, which keeps the device registrations PNManager sends). Replies are JSON {passed, time, result,
+// route <server>/push/, which keeps the device registrations PNManager sends), and the battle lobby's public-address
+// request (<server>/lobby/ProcessTestGetPublicIp, answered with the caller's address). Replies are JSON {passed, time, result,
 // sig}, signed the way GameWebService.GenerateResponseSigned checks them.
 // Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--version <current client version>] [--test]
 // --test also opens the test-only action /debug/SetPaid (player_id, product_id).
@@ -154,6 +155,13 @@ namespace GameServer
             {
                 bool bRegistered = m_pActions.RegisterPush(sPath.Substring(PUSH_PATH.Length).Split('/'));
                 Send(pResponse, bRegistered ? 200 : 404, "text/plain", Encoding.UTF8.GetBytes(bRegistered ? "OK" : "Not Found"));
+                return;
+            }
+            // The battle lobby's web service (its address the host's POOKS_LOBBY): tells a game hosting a battle its address.
+            if (sPath == "/lobby/ProcessTestGetPublicIp")
+            {
+                string sAddress = pRequest.RemoteEndPoint.Address.ToString();
+                Send(pResponse, 200, "application/json", Encoding.UTF8.GetBytes(Json.Encode(new Dictionary<string, object> { { "result", sAddress } })));
                 return;
             }
             if (m_bTest && sPath == "/debug/SetPaid")

@@ -36,7 +36,13 @@ namespace UnityEngine.Networking
             while (client != null && client.m_pLink == pLink && pLink.TryReceive(out pReader))
                 ClientScene.Receive(pReader);
             if (client != null && client.m_pLink == pLink && pLink.IsClosed)
-                OnClientDisconnect(client.connection ?? new NetworkConnection(0, 0));
+            {
+                // A disconnect is told once; the client stays until it is stopped.
+                NetworkConnection pConnection = client.connection ?? new NetworkConnection(0, 0);
+                client.m_pLink = null;
+                client.connection = null;
+                OnClientDisconnect(pConnection);
+            }
         }
 
         public NetworkClient StartHost(MatchInfo info)

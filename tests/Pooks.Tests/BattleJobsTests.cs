@@ -46,6 +46,8 @@ public class BattleJobsTests : EngineTest
         pPlayer.SetPowerup("UNDO", 0, 1);               // undo unlocked (its unlock stage), none in stock
         int iCrystals = pPlayer.GetPlayerCurrency();
         Commands.Run("tap OnlyOption");
+        // The scene holds the battle's network objects; outside a battle plays are no network matches.
+        Assert.Equal(NETWORK_STATE.Disabled, GameNetworkController.GetInstance().GetNetworkState());
 
         Commands.Run("tap BattleButton");
         UIViewPvpPowerup pUndo = Option(PowerupType.UNDO);
@@ -88,21 +90,28 @@ public class BattleJobsTests : EngineTest
     }
 
     /// <summary>
-    /// This game waits in a battle (the freeze taken along) that a second game on this machine joins: the host as its own
-    /// process, with a copy of this player's data, typing the given commands once it has chosen the battle.
+    /// This game waits in a battle (the freeze and the shield taken along) that a second game on this machine joins (or,
+    /// bSecondHosts, joins the battle the second game waits in): the host as its own process, with a copy of this
+    /// player's data, typing the given commands once it has chosen the battle.
     /// </summary>
-    private void StartBattleWithASecondGame(params string[] vSecondCommands)
+    private void StartBattleWithASecondGame(bool bSecondHosts, params string[] vSecondCommands)
     {
         int iPort = StartGameServer();
         Player.Fresh();
+        Scenes.LobbyUrl = "http://127.0.0.1:" + iPort + "/lobby/";
         StartGameWithServer(iPort);
         Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
         PlayerStatus pPlayer = PlayerStatus.Instance;
         pPlayer.SaveUnblockedBook(2);
-        pPlayer.SetPowerup("FreezePotion", 3, 9);       // the freeze unlocked, three in stock, taken to the battle
+        pPlayer.SetPowerup("FreezePotion", 3, 9);       // the freeze and the shield unlocked, in stock, taken to the battle
+        pPlayer.SetPowerup("BlockingPower", 2, 8);
         Play("tap OnlyOption", "tap BattleButton");
-        Play("tap " + Option(PowerupType.FreezePotion).name, "tap UIFindMatch/Container/BattleButton", "wait 3");
-        Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
+        Play("tap " + Option(PowerupType.FreezePotion).name, "tap " + Option(PowerupType.BlockingPower).name);
+        if (!bSecondHosts)
+        {
+            Play("tap UIFindMatch/Container/BattleButton", "wait 3");
+            Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
+        }
         // A moment in the background sends the save to the server, which the copy's account check then gives back.
         EngineHost.SetPaused(true);
         EngineHost.SetPaused(false);
@@ -119,6 +128,7 @@ public class BattleJobsTests : EngineTest
         pStart.WorkingDirectory = RepoRoot();
         pStart.Environment["POOKS_SERVER"] = "http://127.0.0.1:" + iPort + "/serverlist/";
         pStart.Environment["POOKS_MATCHES"] = EngineHost.MatchmakerFolder;
+        pStart.Environment["POOKS_LOBBY"] = Scenes.LobbyUrl;
         m_pSecondGame = Process.Start(pStart);
         m_pSecondGame.OutputDataReceived += (o, e) => { lock (m_pSecondSays) m_pSecondSays.AppendLine(e.Data); };
         m_pSecondGame.BeginOutputReadLine();
@@ -131,6 +141,14 @@ public class BattleJobsTests : EngineTest
             m_pSecondGame.StandardInput.WriteLine(sCommand);
         }
         m_pSecondGame.StandardInput.Flush();
+        if (bSecondHosts)
+        {
+            for (int i = 0; i < 600 && !(Directory.Exists(EngineHost.MatchmakerFolder) && Directory.GetFiles(EngineHost.MatchmakerFolder, "*.match").Length > 0); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Play("tap UIFindMatch/Container/BattleButton");
+        }
         Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Connected, 30 * 60, Frame), "no opponent joined; the second game said:\n" + m_pSecondSays);
     }
 
@@ -149,8 +167,10 @@ public class BattleJobsTests : EngineTest
         {
             if (e.GetParam<bool>(1)) eOpponentPowerup = e.GetParam<PowerupType>(0);
         });
-        StartBattleWithASecondGame("wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right",
-            "swipe up", "swipe down", "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 120");
+        StartBattleWithASecondGame(false, "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right",
+            "swipe up", "swipe down", "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 25", "tap FreezePotion",
+            "wait 3", "swipe left", "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 3", "swipe left",
+            "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 120");
         PlayerStatus pPlayer = PlayerStatus.Instance;
         Assert.Equal(2, ClientScene.objects.Count);
         UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
@@ -174,13 +194,32 @@ public class BattleJobsTests : EngineTest
         Assert.Equal(PowerupType.FreezePotion, eOpponentPowerup);
         GameObject pUpcoming = GameObject.Find("Screens/GameScreen/UpcomingPowerup").transform.Find("Next").gameObject;
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 2, Frame), "the attack is not shown coming");
-        Func<bool> bFrozen = () => Array.Exists(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN);
+        Func<int> iFrozen = () => Array.FindAll(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN).Length;
         string[] vSwipes = { "left", "up", "right", "down" };
-        for (int i = 0; i < 12 && !bFrozen(); i++)
+        for (int i = 0; i < 12 && iFrozen() == 0; i++)
         {
             Play("swipe " + vSwipes[i % 4]);                                // a turn is a move that moves a potion
         }
-        Assert.True(bFrozen(), "no frozen potion");
+        Assert.True(iFrozen() > 0, "no frozen potion");
+
+        // This player's freeze lands on the other board only (shown here in small); this one's shield blocks the other
+        // game's second freeze.
+        int iFrozenHere = iFrozen();
+        Play("tap FreezePotion", "wait 1");
+        Assert.Equal(iFrozenHere, iFrozen());
+        Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0, 30 * 60, Frame), "the freeze did not reach the other board");
+        Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 60, Frame), "no second attack");
+        bool bBlocked = false;
+        RenrenorTriggerEvent pBlocked = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnPowerupBlocked, e => bBlocked = true);
+        Play("tap BlockingPower", "wait 1");
+        Assert.True(PowerupsManager.Instance.bBlockingPowerupEnabled);
+        for (int i = 0; i < 12 && !bBlocked; i++)
+        {
+            Play("swipe " + vSwipes[i % 4]);
+        }
+        pBlocked.Cancel();
+        Assert.True(bBlocked, "the attack was not blocked");
+        Assert.Equal(iFrozenHere, iFrozen());
 
         Assert.True(EngineHost.RunUntil(() => pOpponent.GetScore() > 0, 30 * 5, Frame), "no opponent's score");   // from its moves
 
@@ -208,9 +247,55 @@ public class BattleJobsTests : EngineTest
     [Fact]
     public void An_opponent_who_leaves_and_does_not_come_back_loses_the_battle()
     {
-        StartBattleWithASecondGame("wait 8", "quit");
+        StartBattleWithASecondGame(false, "wait 30", "quit");
+
+        // Each battle powerup of the data acts on this board: the opponent's attacks as they arrive, this player's own as
+        // cast; the unblocks clear what the attacks left.
+        UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
+        Assert.True(EngineHost.RunUntil(() => pCountdown.text == "Go!", 30 * 10, Frame), "no countdown");
+        GameBoard pBoard = GameBoard.Instance;
+        PowerupsManager pPowerups = PowerupsManager.Instance;
+        Func<PotionTile.Status, int> iTiles = e => Array.FindAll(pBoard.GetNonNullTiles(), d => d.GetNewStatus() == e).Length;
+        Action<PowerupType, bool, Func<bool>> Cast = (e, bArrives, bActs) =>
+        {
+            Assert.True(EngineHost.RunUntil(() => pPowerups.CastingPowerupType == null && pBoard.IsWaitingInput(), 30 * 5, Frame));
+            Powerup pPowerup = pPowerups.GetPowerup(e, true);
+            if (bArrives) pPowerups.ActivePowerupRemote(e); else pPowerup.Activate();
+            Assert.True(EngineHost.RunUntil(bActs, 30 * 5, Frame), e + " did not act");
+            pPowerup.CancelPowerup();                                       // a lasting one ends
+            EngineHost.RunSeconds(0.5f, Frame);
+        };
+        Cast(PowerupType.Block, true, () => iTiles(PotionTile.Status.OBSTACLE) == 2);
+        Cast(PowerupType.SuperUnblock, false, () => iTiles(PotionTile.Status.OBSTACLE) == 0);
+        Cast(PowerupType.FixedPotion, true, () => iTiles(PotionTile.Status.FIXED) == 1);
+        Cast(PowerupType.Unblock, false, () => iTiles(PotionTile.Status.FIXED) == 0);
+        Cast(PowerupType.DarkPotion, true, () => iTiles(PotionTile.Status.DARK) == 2);
+        int iPotions = pBoard.GetNonNullTiles().Length;
+        Cast(PowerupType.SpawnPotion, false, () => pBoard.GetNonNullTiles().Length == iPotions + 2);
+        Cast(PowerupType.SilencePower, true, () => pPowerups.bSilencePowerupEnabled);
+        Cast(PowerupType.HiddenBlockingPower, false, () => pPowerups.bBlockingPowerupEnabled);
+        Cast(PowerupType.LevelUp, false, () => pBoard.bLevelUpPowerupEnabled);
+        Cast(PowerupType.RainingPotion, false, () => pBoard.m_bRainingPotionPowerupEnabled);
+
         Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Reconnecting, 30 * 20, Frame), "the opponent did not leave");
         Assert.Single(ClientScene.objects);                                  // its player went with it
+
+        UISummaryPopup pSummary = UIPopupManager.GetPopup<UISummaryPopup>(false);
+        Assert.True(EngineHost.RunUntil(() => pSummary.IsOpen(), 30 * 45, Frame), "no summary");
+        Assert.True(pSummary.transform.Find("Container/YouWon").gameObject.activeSelf);
+        AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// The game that hosts the battle quits in it: this one, its client, waits for it to come back as long as the lobby's
+    /// reconnect time, and then has the result and the summary.
+    /// </summary>
+    [Fact]
+    public void A_host_who_quits_the_battle_leaves_its_opponent_with_the_result()
+    {
+        StartBattleWithASecondGame(true, "wait 12", "quit");
+        Assert.False(NetworkServer.active);                                  // this game is the client
+        Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Reconnecting, 30 * 30, Frame), "the host did not leave");
 
         UISummaryPopup pSummary = UIPopupManager.GetPopup<UISummaryPopup>(false);
         Assert.True(EngineHost.RunUntil(() => pSummary.IsOpen(), 30 * 45, Frame), "no summary");
@@ -248,6 +333,7 @@ public class BattleJobsTests : EngineTest
         {
             NetworkManager.singleton.StopHost();
         }
+        Scenes.LobbyUrl = null;
         Loading.CloseLoading("UINetwork", true);
         foreach (ChapterSelectionScreen pScreen in UnityEngine.Object.FindObjectsOfType<ChapterSelectionScreen>())
         {

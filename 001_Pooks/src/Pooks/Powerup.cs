@@ -355,7 +355,8 @@ namespace Pooks
 
 		/// <summary>
 		/// Stock is only spent for local activations. A remote activation only plays the effect,
-		/// and in network mode a local self-target cast skips the cast step.
+		/// and in network mode a local cast at the opponent skips the cast step: it lands on the
+		/// opponent's board, where it comes as a remote activation.
 		/// </summary>
 		protected virtual IEnumerator ActivateCoroutine(bool bRemote)
 		{
@@ -368,7 +369,7 @@ namespace Pooks
 					bSelfCast = true;
 				} else {
 					PowerupPvpData pData = this.m_pPvpData;
-					if (pData.GetCastTarget() == PowerupCastTarget.Self) {
+					if (pData.GetCastTarget() == PowerupCastTarget.Enemy) {
 						bSelfCast = false; // No need to do cast thing.
 					}
 				}
@@ -581,7 +582,7 @@ namespace Pooks
 		{
 			if (bRemote) {
 				if (this is PowerupWithLifetime &&
-				    m_pPvpData.GetCastTarget() == PowerupCastTarget.Self) { // Self casting for remote player.
+				    m_pPvpData.GetCastTarget() == PowerupCastTarget.Enemy) { // Self casting for remote player.
 					StartLifeTime();
 				}
 			}
@@ -610,7 +611,7 @@ namespace Pooks
 				yield break;
 			}
 
-			if (m_pPvpData.GetCastTarget() == PowerupCastTarget.Self) {
+			if (m_pPvpData.GetCastTarget() == PowerupCastTarget.Enemy) {
 				// We need wait some cast powerups to finish and continue.
 				int iListenerCount = RenrenorTriggerManager.TriggerEvent("_Internal_Powerup_WaitAnimation", this);
 

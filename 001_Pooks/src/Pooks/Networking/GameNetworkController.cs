@@ -1,4 +1,5 @@
 using Solmevio.Networking;
+using Solmevio.NGUI;
 using Solmevio.Patterns;
 using Solmevio.Trigger;
 using Solmevio.Utils;
@@ -28,6 +29,11 @@ namespace Pooks.Networking
 			RenrenorTriggerManager.AddEvent( NETWORK_EVENT.ClientReconnect, 			OnReconnect );
 			RenrenorTriggerManager.AddEvent( NETWORK_EVENT.DisconnectedFromServer, 	OnServerDisconnect );
 			RenrenorTriggerManager.AddEvent( RenrenorWebServiceEvents.OnServerDataDownloaded.ToString(), OnServerDataDownloaded );
+			PooksRenrenorTriggerManager.AddEvent( PooksAnalyticsEvents.OnGameModeSelected, OnGameModeSelected, 0 );
+			RenrenorTriggerManager.AddEvent( NGUI_EVENT.OnPanelOnClose, OnPanelClose );
+
+			// Outside a battle plays are no network matches (PooksUtility.IsNetworkMode).
+			SetNetworkState( NETWORK_STATE.Disabled );
 
 
 			RenrenorLobbyController.SetRequestDomain( LobbyRequestDomain.KOK );
@@ -338,6 +344,25 @@ namespace Pooks.Networking
 			{
 				Debug.Log( "Stop server.. " );
 				RenrenorLobbyController.GetInstance().StopConnection();
+			}
+		}
+
+		/// <summary>
+		/// Choosing the battle readies the network (FindMatch starts from None); any other mode leaves it disabled.
+		/// </summary>
+		protected void OnGameModeSelected( RenrenorTriggerEvent pEvent )
+		{
+			SetNetworkState( pEvent.GetParam<string>( 0 ) == "PvP" ? NETWORK_STATE.None : NETWORK_STATE.Disabled );
+		}
+
+		/// <summary>
+		/// Closing the find-match popup with no match leaves the battle.
+		/// </summary>
+		protected void OnPanelClose( RenrenorTriggerEvent pEvent )
+		{
+			if ( pEvent.GetParam<UIFindMatch>( 0 ) != null && m_eCurrentState == NETWORK_STATE.None )
+			{
+				SetNetworkState( NETWORK_STATE.Disabled );
 			}
 		}
 

@@ -41,9 +41,12 @@ namespace Solmevio.Networking
             RenrenorTriggerManager.TriggerEvent(NETWORK_EVENT.ClientJoined, pConnection);
         }
 
+        /// <summary>
+        /// The client is not stopped here (UNET's default): the lobby tries to reconnect and stops it when that ends,
+        /// and the game stops it itself once the results are confirmed.
+        /// </summary>
         public override void OnClientDisconnect(NetworkConnection pConnection)
         {
-            base.OnClientDisconnect(pConnection);
             RenrenorTriggerManager.TriggerEvent(NETWORK_EVENT.OnClientDisconnect, pConnection);
         }
 
