@@ -29,12 +29,17 @@ public class BattleJobsTests : EngineTest
         EngineHost.MatchmakerFolder = Path.Combine(DataFolder, "matches");
     }
 
-    private void StartGame()
+    /// <summary>
+    /// The game with the game server stand-in, which also answers as the lobby's web service; its port.
+    /// </summary>
+    private int StartGame()
     {
         int iPort = StartGameServer();
         Player.Fresh();
+        Scenes.LobbyUrl = "http://127.0.0.1:" + iPort + "/lobby/";
         StartGameWithServer(iPort);
         Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
+        return iPort;
     }
 
     [Fact]
@@ -61,6 +66,10 @@ public class BattleJobsTests : EngineTest
         Assert.Equal(3, pPlayer.GetPowerupQuantity("UNDO"));         // the buy amount
         Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
         Assert.True(NetworkServer.active);                           // hosting the new match
+        // The lobby's web service, at the setting's address, tells the hosting game its address.
+        RenrenorLobbyController pLobby = RenrenorLobbyController.GetInstance();
+        pLobby.StartCoroutine("GetPublicIp");
+        Assert.True(Until(() => "127.0.0.1".Equals(typeof(RenrenorLobbyController).GetField("m_sPublicIP", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pLobby))));
 
         RenrenorLobbyController.GetInstance().RequesMatchRooms(null);
         Commands.Run("wait 1");
@@ -96,11 +105,7 @@ public class BattleJobsTests : EngineTest
     /// </summary>
     private void StartBattleWithASecondGame(bool bSecondHosts, params string[] vSecondCommands)
     {
-        int iPort = StartGameServer();
-        Player.Fresh();
-        Scenes.LobbyUrl = "http://127.0.0.1:" + iPort + "/lobby/";
-        StartGameWithServer(iPort);
-        Until(() => SingletonClass<PlayerDataManager>.GetInstance().IsSyncDone());
+        int iPort = StartGame();
         PlayerStatus pPlayer = PlayerStatus.Instance;
         pPlayer.SaveUnblockedBook(2);
         pPlayer.SetPowerup("FreezePotion", 3, 9);       // the freeze and the shield unlocked, in stock, taken to the battle
