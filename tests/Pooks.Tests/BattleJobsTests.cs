@@ -57,6 +57,11 @@ public class BattleJobsTests : EngineTest
         Commands.Run("tap BattleButton");
         UIViewPvpPowerup pUndo = Option(PowerupType.UNDO);
         Assert.NotNull(pUndo);
+        foreach (PowerupType e in new[] { PowerupType.HiddenBlockingPower, PowerupType.Unblock, PowerupType.SuperUnblock, PowerupType.SpawnPotion,
+            PowerupType.LevelUp, PowerupType.FixedPotion, PowerupType.DarkPotion, PowerupType.RainingPotion, PowerupType.SilencePower })
+        {
+            Assert.NotNull(Option(e));                                      // every battle powerup is offered to take along
+        }
         Commands.Run("tap " + pUndo.name);
         Assert.True(pPlayer.Data.GetPvpData().IsEquippedPowerup(PowerupType.UNDO));
         Assert.Equal(iCrystals - 300, pPlayer.GetPlayerCurrency());   // its price, held until the battle or the close
