@@ -1,14 +1,13 @@
 // The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
-// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller, the chat),
-// and the battle book's own chapter screen that the match plays through; the
-// parts of the find-match popup (its prefab comes from Popups.cs): the equipped powerups and the list to choose them
-// from; and on the gameplay screen the countdown, the opponent's board in small and its next attack.
+// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller, the chat)
+// and the battle book's own chapter screen that the match plays through; the parts of the find-match popup (its prefab
+// comes from Popups.cs): the equipped powerups and the list to choose them from; and on the gameplay screen the
+// countdown, the opponent's board in small and its next attack.
 using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
 using Solmevio.NGUI;
 using Solmevio.Networking;
-using Solmevio.Trigger;
 using UnityEngine;
 using UnityEngine.Networking;
 

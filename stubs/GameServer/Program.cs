@@ -4,8 +4,8 @@
 // action + parameter values + secret, long values GZip+base64 compressed when the "b" header counts any) and the
 // settings files under <server>/RequestConfigPath/<ci>/<segment>/<file> (GameDefs with its PNAddress pointed at the push
 // route <server>/push/, which keeps the device registrations PNManager sends), and the battle lobby's public-address
-// request (<server>/lobby/ProcessTestGetPublicIp, answered with the caller's address). Replies are JSON {passed, time, result,
-// sig}, signed the way GameWebService.GenerateResponseSigned checks them.
+// request (<server>/lobby/ProcessTestGetPublicIp, answered with the caller's address). Replies are JSON {passed, time,
+// result, sig}, signed the way GameWebService.GenerateResponseSigned checks them.
 // Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--version <current client version>] [--test]
 // --test also opens the test-only action /debug/SetPaid (player_id, product_id).
 using System;

@@ -42,8 +42,8 @@ namespace Solmevio.Networking
         }
 
         /// <summary>
-        /// The client is not stopped here (UNET's default): the lobby tries to reconnect and stops it when that ends,
-        /// and the game stops it itself once the results are confirmed.
+        /// Unlike UNET's default, the client is not stopped here: the lobby tries to reconnect and stops it when that
+        /// ends, and the game stops it itself once the results are confirmed.
         /// </summary>
         public override void OnClientDisconnect(NetworkConnection pConnection)
         {
