@@ -21,6 +21,7 @@ namespace PooksHost
             // The development build (-c Development): the scenes get the game's development tools.
             Scenes.Development = true;
 #endif
+            Scenes.LobbyUrl = Environment.GetEnvironmentVariable("POOKS_LOBBY");
             Start(root, data, Environment.GetEnvironmentVariable("POOKS_SERVER"));
             Console.WriteLine("Pooks is running. Commands: tap <object path>, swipe left|right|up|down, key <KeyCode>, wait <seconds>, show, quit");
             string line;

@@ -3,10 +3,11 @@
 // a POST to the server address itself), the actions (a form POST to <server>/<Action> with an MD5 "sig" header over
 // action + parameter values + secret, long values GZip+base64 compressed when the "b" header counts any) and the
 // settings files under <server>/RequestConfigPath/<ci>/<segment>/<file> (GameDefs with its PNAddress pointed at the push
-// route <server>/push/, which keeps the device registrations PNManager sends) and the asset bundles under
+// route <server>/push/, which keeps the device registrations PNManager sends), the asset bundles under
 // <server>/RequestAssetbundle/<version>/<file> (the manifest and the bundles in AssetBundles/<version>/ beside this program,
-// shipped from stubs/GameServer/AssetBundles). Replies are JSON {passed, time, result,
-// sig}, signed the way GameWebService.GenerateResponseSigned checks them.
+// shipped from stubs/GameServer/AssetBundles), and the battle lobby's public-address request
+// (<server>/lobby/ProcessTestGetPublicIp, answered with the caller's address). Replies are JSON {passed, time,
+// result, sig}, signed the way GameWebService.GenerateResponseSigned checks them.
 // Usage: GameServer [port=8787] [settings folder] [data folder] [--secret <secret>] [--version <current client version>] [--test]
 // --test also opens the test-only action /debug/SetPaid (player_id, product_id).
 using System;
@@ -172,6 +173,13 @@ namespace GameServer
                 {
                     Send(pResponse, 200, "application/octet-stream", File.ReadAllBytes(sFile));
                 }
+                return;
+            }
+            // The battle lobby's web service (its address the host's POOKS_LOBBY): tells a game hosting a battle its address.
+            if (sPath == "/lobby/ProcessTestGetPublicIp")
+            {
+                string sAddress = pRequest.RemoteEndPoint.Address.ToString();
+                Send(pResponse, 200, "application/json", Encoding.UTF8.GetBytes(Json.Encode(new Dictionary<string, object> { { "result", sAddress } })));
                 return;
             }
             if (m_bTest && sPath == "/debug/SetPaid")
