@@ -72,6 +72,28 @@ public class ShopJobsTests : EngineTest
     }
 
     [Fact]
+    public void A_powerup_bought_with_too_few_crystals_shows_the_lack_and_offers_the_crystal_shop()
+    {
+        PlayerStatus pPlayer = PlayerAtChapter(2);
+        pPlayer.CompleteTutorial("tutorial_moves");
+        pPlayer.SetPowerupAvailable("MOVES", true);
+        pPlayer.SubtractCurrency(pPlayer.GetPlayerCurrency() - 200, false);
+        pPlayer.Save();
+        Program.Start(RepoRoot(), DataFolder, null);
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap Chapter2", "tap PlayButton", "wait 8", "tap ExtraMoves", "wait 1", "tap BuyButton", "wait 1", "show");
+        Assert.Contains("CurrencyNeeded(Clone)/Value: 300", sShown);
+        sShown = Play("key Escape", "wait 1", "show");
+        Assert.DoesNotContain("CurrencyNeeded", sShown);
+
+        sShown = Play("tap ExtraMoves", "wait 1", "tap BuyButton", "wait 1", "tap OptionTwo", "wait 1", "show");
+        Assert.DoesNotContain("CurrencyNeeded", sShown);
+        Assert.Contains("PopupShopMenu", sShown);
+        Assert.Equal(200, pPlayer.GetPlayerCurrency());
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void Running_out_of_time_offers_another_chance_for_a_rewarded_ad()
     {
         PlayerStatus pPlayer = PlayerAtChapter(3);
