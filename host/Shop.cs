@@ -110,6 +110,35 @@ namespace PooksHost
             List<Pooks.Tutorial> prefabs = (List<Pooks.Tutorial>)field.GetValue(tutorials) ?? new List<Pooks.Tutorial>();
             prefabs.Add(PowerupTutorial("tutorial_moves", PowerupType.MOVES, focus));
             prefabs.Add(PowerupTutorial("tutorial_time", PowerupType.TIME, focus));
+
+            // Undo: a word some seconds in (touched away), a swipe to the left, then the undo of that move.
+            Pooks.Tutorial undo = Tutorial("tutorial_undo");
+            Set(Step<CountSecondsTutorialStep>(undo, "SecondsIn"), "m_fNumSeconds", 118f);
+            Step<TutorialSwipeStep>(undo, "SwipeLeft").m_eRequiredSwipe = FingerGestures.SwipeDirection.Left;
+            PowerupStep(undo, PowerupType.UNDO, focus, true);
+            prefabs.Add(undo);
+
+            // Shuffle: a word after two moves, then the shuffle.
+            Pooks.Tutorial shuffle = Tutorial("tutorial_shuffle");
+            Set(Step<CountMovesTutorialStep>(shuffle, "MovesMade"), "m_iNumMoves", 2);
+            PowerupStep(shuffle, PowerupType.SHUFFLE, focus, true);
+            prefabs.Add(shuffle);
+
+            // Switch: a word once a move is spent, then the switch taken and its two potions picked.
+            Pooks.Tutorial sw = Tutorial("tutorial_switch");
+            Set(Step<RemainingMovesTutorialStep>(sw, "MovesLeft"), "m_iRemainingMoves", 29);
+            PowerupStep(sw, PowerupType.SWITCH, focus, false);
+            Set(Step<AwaitEventTutorialStep>(sw, "PickTwo"), "m_sEventType", PooksGameEvents.EndActivatePowerup.ToString());
+            prefabs.Add(sw);
+
+            // Vanish: a word after the first move, then the vanish taken and the obstacle it points at touched.
+            Pooks.Tutorial vanish = Tutorial("tutorial_vanish");
+            Set(Step<OnEventTutorialStep>(vanish, "FirstMove"), "m_sEventType", PooksGameEvents.EndTileMovement.ToString());
+            PowerupStep(vanish, PowerupType.VANISH, focus, false);
+            AwaitVanishTutorialStep obstacle = Step<AwaitVanishTutorialStep>(vanish, "PickObstacle");
+            Set(obstacle, "m_sEventType", PooksGameEvents.EndActivatePowerup.ToString());
+            Set(obstacle, "m_pFocus", Go("ObstacleFocus", screen, false));
+            prefabs.Add(vanish);
             Set(tutorials, "tutorialPrefabs", prefabs);
 
             // The results' unlocked powerup, touched, describes it.
@@ -121,13 +150,29 @@ namespace PooksHost
 
         static Pooks.Tutorial PowerupTutorial(string name, PowerupType type, GameObject focus)
         {
-            GameObject prefab = EngineHost.CreatePrefab(name);
-            Pooks.Tutorial tutorial = Add<Pooks.Tutorial>(prefab);
-            GameObject step = Go("UsePowerup", prefab, false);
-            PowerupTutorialStep pStep = Add<PowerupTutorialStep>(step);
+            Pooks.Tutorial tutorial = Tutorial(name);
+            PowerupStep(tutorial, type, focus, true);
+            return tutorial;
+        }
+
+        static Pooks.Tutorial Tutorial(string name)
+        {
+            return Add<Pooks.Tutorial>(EngineHost.CreatePrefab(name));
+        }
+
+        // A tutorial's step: its steps run in the order of its children.
+        static T Step<T>(Pooks.Tutorial tutorial, string name) where T : TutorialStep
+        {
+            return Add<T>(Go(name, tutorial.gameObject, false));
+        }
+
+        // The step that offers the powerup: done once it is used (or, not awaited, once it is taken).
+        static void PowerupStep(Pooks.Tutorial tutorial, PowerupType type, GameObject focus, bool awaitActivation)
+        {
+            PowerupTutorialStep pStep = Step<PowerupTutorialStep>(tutorial, "UsePowerup");
             Set(pStep, "m_ePowerupType", type);
             Set(pStep, "m_bFocus", focus);
-            return tutorial;
+            Set(pStep, "m_bAwaitActivation", awaitActivation);
         }
     }
 }

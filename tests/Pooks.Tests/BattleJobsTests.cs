@@ -43,7 +43,7 @@ public class BattleJobsTests : EngineTest
         StartGame();
         PlayerStatus pPlayer = PlayerStatus.Instance;
         pPlayer.SaveUnblockedBook(2);                   // battle opens with the book after Book_PvP's UnlockBook
-        pPlayer.SetPowerup("UNDO", 0, 1);               // undo unlocked (its unlock stage), none in stock
+        pPlayer.SetPowerup("UNDO", 0, 11);              // undo unlocked (its unlock stage), none in stock
         int iCrystals = pPlayer.GetPlayerCurrency();
         Commands.Run("tap OnlyOption");
 

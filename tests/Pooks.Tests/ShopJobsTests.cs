@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Pooks;
 using PooksHost;
 using UnityEngine;
 using Xunit;
@@ -46,6 +48,57 @@ public class ShopJobsTests : EngineTest
         sShown = Play("tap ExtraMoves", "wait 3", "show");
         Assert.Contains("(30 left)", sShown);
         Assert.Equal(iStock - 1, pPlayer.GetPowerupQuantity("MOVES"));
+        AssertNoExceptions();
+    }
+
+    // Each solo powerup has its chapter's tutorial (the chapter whose win unlocks it): its steps are played (a word
+    // touched away, a swipe, moves or seconds waited for), the powerup is used and does its job, and stays the player's.
+    [Theory]
+    [InlineData(4, "SHUFFLE", "swipe left;swipe right;wait 2;key Mouse0;tap Shuffle")]
+    [InlineData(5, "SWITCH", "swipe left;wait 2;key Mouse0;tap Switch;pick two")]
+    [InlineData(6, "VANISH", "swipe left;wait 2;key Mouse0;tap Vanish;tap Block_Pool/Block")]
+    [InlineData(11, "UNDO", "wait 3;key Mouse0;swipe left;tap Undo")]
+    public void Each_solo_powerup_is_taught_in_the_chapter_that_unlocks_it(int iChapter, string sPowerup, string sCommands)
+    {
+        PlayerStatus pPlayer = iChapter > 6 ? Player.Fresh() : PlayerAtChapter(iChapter);
+        pPlayer.SaveUnblockedBook(2);
+        pPlayer.SaveUnblockedLevel(iChapter);
+        Program.Start(RepoRoot(), DataFolder, null);
+        Play("tap OnlyOption", "tap StoryButton", "wait 5");
+        Play(iChapter > 6 ? "key DownArrow" : "wait 1", "wait 2", "tap Book" + (iChapter > 6 ? 2 : 1) + "/BookModel", "wait 3");
+        Play("tap Chapter" + ((iChapter - 1) % 6 + 1), "tap PlayButton", "wait 8");
+        Assert.Equal(iChapter, GameBoard.Instance.LevelID);
+        Assert.False(pPlayer.GetPowerupAvailable(sPowerup));
+
+        List<PotionTile> lPicked = new List<PotionTile>();
+        foreach (string sCommand in sCommands.Split(';'))
+        {
+            if (sCommand != "pick two")
+            {
+                Play(sCommand, "wait 1");
+                continue;
+            }
+            foreach (PotionTile pTile in GameBoard.Instance.ActiveTiles.ToArray())
+            {
+                if (lPicked.Count < 2 && pTile.IsMovable() && (lPicked.Count == 0 || lPicked[0].PotionValue != pTile.PotionValue))
+                {
+                    lPicked.Add(pTile);
+                }
+            }
+            Coordinate pFirst = lPicked[0].Coordinates;
+            lPicked[0].SendMessage("OnMouseUpAsButton");  // what a tap on a potion does (their names repeat)
+            lPicked[1].SendMessage("OnMouseUpAsButton");
+            Play("wait 2");
+            Assert.Equal(pFirst.Line, lPicked[1].Coordinates.Line);
+            Assert.Equal(pFirst.Column, lPicked[1].Coordinates.Column);
+        }
+        string sShown = Play("wait 2", "show");
+
+        Assert.True(pPlayer.IsTutorialCompleted("tutorial_" + sPowerup.ToLowerInvariant()));
+        Assert.True(pPlayer.GetPowerupAvailable(sPowerup));
+        Assert.Equal(5, pPlayer.GetPowerupQuantity(sPowerup));       // one of the six given to try used
+        if (sPowerup == "VANISH") Assert.DoesNotContain("#", sShown);
+        if (sPowerup == "UNDO") Assert.Contains("moves 0", sShown);
         AssertNoExceptions();
     }
 
