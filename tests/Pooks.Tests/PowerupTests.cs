@@ -1,3 +1,5 @@
+using Pooks;
+using PooksHost;
 using Xunit;
 
 // D4: powerups unlock at the stage their data (PowerupPvp) names once the player has scored that chapter.
@@ -16,5 +18,37 @@ public class PowerupTests : EngineTest
         Assert.Equal(3, pPlayer.GetPowerupLevel("TIME"));
         Assert.Equal(1, pPlayer.GetPowerupLevel("SHUFFLE"));   // unlocks at chapter 4
         Assert.Equal(2, pPlayer.GetPowerupQuantity("MOVES"));
+    }
+
+    // The chapter that unlocks Undo (book 2's fifth), won twice through the host: the power is announced and stocked once.
+    [Fact]
+    public void A_power_is_unlocked_once_however_often_its_chapter_is_won()
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.SaveUnblockedBook(2);
+        pPlayer.SaveUnblockedLevel(11);
+        pPlayer.CompleteTutorial("tutorial_undo");
+        Program.Start(RepoRoot(), DataFolder, null);
+        Play("tap OnlyOption", "tap StoryButton", "wait 5", "key DownArrow", "wait 2", "tap Book2/BookModel", "wait 3", "tap Chapter5", "tap PlayButton", "wait 8");
+
+        string[] vShown = new string[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameBoard pBoard = GameBoard.Instance;
+            foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
+            {
+                pBoard.SetTile(pTile.Coordinates, null);
+                pBoard.Despawn(pTile);
+            }
+            pBoard.InstantiateTile(PotionValue.VALUE_64, new Coordinate(0, 2));
+            pBoard.InstantiateTile(PotionValue.VALUE_64, new Coordinate(0, 3));
+            vShown[i] = Play("swipe left", "wait 125", "show");             // 128 points when the time is up: won
+            Play("tap OnlyOption", "wait 4", "tap PlayAgainButton", "wait 8");
+        }
+
+        Assert.Contains("PowerUpName: Undo", vShown[0]);
+        Assert.DoesNotContain("PowerUpName: Undo", vShown[1]);
+        Assert.Equal(3, pPlayer.GetPowerupQuantity("UNDO"));
+        AssertNoExceptions();
     }
 }
