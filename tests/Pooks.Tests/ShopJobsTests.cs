@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Pooks;
 using PooksHost;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -50,6 +52,57 @@ public class ShopJobsTests : EngineTest
         AssertNoExceptions();
     }
 
+    // Each solo powerup has its chapter's tutorial (the chapter whose win unlocks it): its steps are played (a word
+    // touched away, a swipe, moves or seconds waited for), the powerup is used and does its job, and stays the player's.
+    [Theory]
+    [InlineData(4, "SHUFFLE", "swipe left;swipe right;wait 2;key Mouse0;tap Shuffle")]
+    [InlineData(5, "SWITCH", "swipe left;wait 2;key Mouse0;tap Switch;pick two")]
+    [InlineData(6, "VANISH", "swipe left;wait 2;key Mouse0;tap Vanish;tap Block_Pool/Block")]
+    [InlineData(11, "UNDO", "wait 3;key Mouse0;swipe left;tap Undo")]
+    public void Each_solo_powerup_is_taught_in_the_chapter_that_unlocks_it(int iChapter, string sPowerup, string sCommands)
+    {
+        PlayerStatus pPlayer = iChapter > 6 ? Player.Fresh() : PlayerAtChapter(iChapter);
+        pPlayer.SaveUnblockedBook(2);
+        pPlayer.SaveUnblockedLevel(iChapter);
+        Program.Start(RepoRoot(), DataFolder, null);
+        Play("tap OnlyOption", "tap StoryButton", "wait 5");
+        Play(iChapter > 6 ? "key DownArrow" : "wait 1", "wait 2", "tap Book" + (iChapter > 6 ? 2 : 1) + "/BookModel", "wait 3");
+        Play("tap Chapter" + ((iChapter - 1) % 6 + 1), "tap PlayButton", "wait 8");
+        Assert.Equal(iChapter, GameBoard.Instance.LevelID);
+        Assert.False(pPlayer.GetPowerupAvailable(sPowerup));
+
+        List<PotionTile> lPicked = new List<PotionTile>();
+        foreach (string sCommand in sCommands.Split(';'))
+        {
+            if (sCommand != "pick two")
+            {
+                Play(sCommand, "wait 1");
+                continue;
+            }
+            foreach (PotionTile pTile in GameBoard.Instance.ActiveTiles.ToArray())
+            {
+                if (lPicked.Count < 2 && pTile.IsMovable() && (lPicked.Count == 0 || lPicked[0].PotionValue != pTile.PotionValue))
+                {
+                    lPicked.Add(pTile);
+                }
+            }
+            Coordinate pFirst = lPicked[0].Coordinates;
+            lPicked[0].SendMessage("OnMouseUpAsButton");  // what a tap on a potion does (their names repeat)
+            lPicked[1].SendMessage("OnMouseUpAsButton");
+            Play("wait 2");
+            Assert.Equal(pFirst.Line, lPicked[1].Coordinates.Line);
+            Assert.Equal(pFirst.Column, lPicked[1].Coordinates.Column);
+        }
+        string sShown = Play("wait 2", "show");
+
+        Assert.True(pPlayer.IsTutorialCompleted("tutorial_" + sPowerup.ToLowerInvariant()));
+        Assert.True(pPlayer.GetPowerupAvailable(sPowerup));
+        Assert.Equal(5, pPlayer.GetPowerupQuantity(sPowerup));       // one of the six given to try used
+        if (sPowerup == "VANISH") Assert.DoesNotContain("#", sShown);
+        if (sPowerup == "UNDO") Assert.Contains("moves 0", sShown);
+        AssertNoExceptions();
+    }
+
     [Fact]
     public void A_powerup_out_of_stock_is_bought_with_crystals_on_the_board()
     {
@@ -69,6 +122,28 @@ public class ShopJobsTests : EngineTest
         Assert.Equal(iCrystals - 500, pPlayer.GetPlayerCurrency());
         Assert.Equal(4, pPlayer.GetPowerupQuantity("MOVES"));
         Assert.Contains("Powerups/ExtraMoves/Quantity: 4", sShown);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void A_powerup_bought_with_too_few_crystals_shows_the_lack_and_offers_the_crystal_shop()
+    {
+        PlayerStatus pPlayer = PlayerAtChapter(2);
+        pPlayer.CompleteTutorial("tutorial_moves");
+        pPlayer.SetPowerupAvailable("MOVES", true);
+        pPlayer.SubtractCurrency(pPlayer.GetPlayerCurrency() - 200, false);
+        pPlayer.Save();
+        Program.Start(RepoRoot(), DataFolder, null);
+
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap Chapter2", "tap PlayButton", "wait 8", "tap ExtraMoves", "wait 1", "tap BuyButton", "wait 1", "show");
+        Assert.Contains("CurrencyNeeded(Clone)/Value: 300", sShown);
+        sShown = Play("key Escape", "wait 1", "show");
+        Assert.DoesNotContain("CurrencyNeeded", sShown);
+
+        sShown = Play("tap ExtraMoves", "wait 1", "tap BuyButton", "wait 1", "tap OptionTwo", "wait 1", "show");
+        Assert.DoesNotContain("CurrencyNeeded", sShown);
+        Assert.Contains("PopupShopMenu", sShown);
+        Assert.Equal(200, pPlayer.GetPlayerCurrency());
         AssertNoExceptions();
     }
 
