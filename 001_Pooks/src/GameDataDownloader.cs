@@ -991,7 +991,7 @@ public class GameDataDownloader : IConfigFileFetcher
 				JsonObjectHelper jsonHelper = new JsonObjectHelper(@out);
 				if (jsonHelper.IsInitialized())
 				{
-					ArrayList textures = jsonHelper.ToArray();
+					Hashtable[] textures = jsonHelper.ToArray();
 					foreach (Hashtable texture in textures)
 					{
 						string sName = texture["name"].ToString();

@@ -75,7 +75,7 @@ public class RenrenorAchievementsManager : Singleton<RenrenorAchievementsManager
             if (pJsonHelper.IsInitialized() == true)
             {
                 // Enumerate the parsed array:
-                ArrayList pAchievementsArray = pJsonHelper.ToArray();
+                Hashtable[] pAchievementsArray = pJsonHelper.ToArray();
 
                 // Create dictionary object
                 m_dAchievements = new Dictionary<int, IRenrenorAchievement>();

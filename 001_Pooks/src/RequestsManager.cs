@@ -209,7 +209,7 @@ public class RequestsManager : Singleton<RequestsManager>
 				{
 					string sSenderFbId = fbRequest.From.fbId;
 					RenrenorFBRequestType requestType = fbRequest.GetRequestType();
-					if (requestType == RenrenorFBRequestType.Sent || requestType == RenrenorFBRequestType.AskFor)
+					if (requestType == RenrenorFBRequestType.SEND_OBJECT || requestType == RenrenorFBRequestType.ASK_FOR_OBJECT)
 					{
 						// Null means no answer yet; the callback sets true or false.
 						bool? bRequestWasDeleted = default(bool?);
@@ -228,7 +228,7 @@ public class RequestsManager : Singleton<RequestsManager>
 						}
 						if (bRequestWasDeleted.HasValue && bRequestWasDeleted.Value)
 						{
-							if (requestType == RenrenorFBRequestType.Sent)
+							if (requestType == RenrenorFBRequestType.SEND_OBJECT)
 							{
 								// One entry per sender, up to the cap. A repeat from the same
 								// friend, or one past the cap, is not stored even though it was

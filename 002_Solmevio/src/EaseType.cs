@@ -10,6 +10,7 @@ public enum EaseType
     CubeIn,
     CubeOut,
     CubeInOut,
+    QuintOut,
     BackIn,
     BackOut,
     BackInOut,

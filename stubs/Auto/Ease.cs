@@ -18,6 +18,7 @@ public static class Ease
             case EaseType.CubeIn:       return t => t * t * t;
             case EaseType.CubeOut:      return t => Out(t, u => u * u * u);
             case EaseType.CubeInOut:    return t => InOut(t, u => u * u * u);
+            case EaseType.QuintOut:     return t => Out(t, u => u * u * u * u * u);
             case EaseType.BackIn:       return BackIn;
             case EaseType.BackOut:      return t => Out(t, BackIn);
             case EaseType.BackInOut:    return t => InOut(t, BackIn);

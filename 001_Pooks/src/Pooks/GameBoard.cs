@@ -46,7 +46,7 @@ namespace Pooks {
         [SerializeField] private float                          undoMovementSpeed       = 2000.0f;
         [SerializeField] private iTween.EaseType                undoMovementEaseType    = iTween.EaseType.linear;
         [SerializeField] private float                          endAnimationDuration    = 0.5f;
-        [SerializeField] private EaseType                       endAnimationEaseType    = EaseType.CubeOut;
+        [SerializeField] private EaseType                       endAnimationEaseType    = EaseType.QuintOut;
         [SerializeField] private GameObject                     frenzyModeFeedback      = null;
 
         public int                                              undoTimesUsed;

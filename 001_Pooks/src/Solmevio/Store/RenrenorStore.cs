@@ -17,6 +17,7 @@ namespace Solmevio.Store
     public class RenrenorStore : Solmevio.SDK.BaseSDKBehaviour
     {
 
+        public delegate void OnRequestProductCallback ( bool bError, string sMessage );
         public delegate void StoreValidationDelegate ( RenrenorWebRequestCallback callback, params object[] args ); 
 
         #region Variables

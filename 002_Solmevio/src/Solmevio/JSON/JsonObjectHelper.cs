@@ -118,11 +118,12 @@ namespace Solmevio.JSON
         }
 
         /// <summary>
-        /// The array this helper was made from.
+        /// The array this helper was made from; the game reads it as an ArrayList (the server list's
+        /// texts) or as Hashtable[] (an array of objects).
         /// </summary>
-        public ArrayList ToArray()
+        public JsonArray ToArray()
         {
-            return m_pArray;
+            return m_pArray != null ? new JsonArray(m_pArray) : null;
         }
 
         public ArrayList ToArray(string sKey)
@@ -162,6 +163,30 @@ namespace Solmevio.JSON
         #endregion
 
         #region Arrays of objects
+        public class JsonArray : ArrayList
+        {
+            public JsonArray(ICollection pItems) : base(pItems)
+            {
+            }
+
+            /// <summary>
+            /// The objects of the array (null for an element that is not an object).
+            /// </summary>
+            public static implicit operator Hashtable[](JsonArray pArray)
+            {
+                if (pArray == null)
+                {
+                    return null;
+                }
+                Hashtable[] vResult = new Hashtable[pArray.Count];
+                for (int i = 0; i < vResult.Length; i++)
+                {
+                    vResult[i] = pArray[i] as Hashtable;
+                }
+                return vResult;
+            }
+        }
+
         /// <summary>
         /// Builds one T per element of a JSON array (text or a decoded ArrayList). Each element
         /// object is read by JsonObjectData.FromJsonObject, IHashtableObject.FromHashtable, or
