@@ -1080,8 +1080,10 @@ public class ChapterSelectionScreen : MonoBehaviour {
 			break;
 		case GameModeId.MADNESS:
 
-			// Reloads the chapter's data by its id to use the same defaults as Init.
-			JSONNode pChapterData = LoadManager.Instance.GetChapterDataWithId(levelBeingPlayed.LevelID);
+			// ChapterNumber is parsed as the chapter id to reload its data and use the same
+			// defaults as Init.
+			int chapterNumber = int.Parse(levelBeingPlayed.ChapterNumber);
+			JSONNode pChapterData = LoadManager.Instance.GetChapterDataWithId(chapterNumber);
 			int num_spawns;
 			int num_spawns_no_comb;
 
@@ -1101,7 +1103,8 @@ public class ChapterSelectionScreen : MonoBehaviour {
 			break;
 		case GameModeId.GIVE_AND_TAKE:
 
-			JSONNode pChapterDataGnT = LoadManager.Instance.GetChapterDataWithId(levelBeingPlayed.LevelID);
+			int chapterNumberGnT = int.Parse(levelBeingPlayed.ChapterNumber);
+			JSONNode pChapterDataGnT = LoadManager.Instance.GetChapterDataWithId(chapterNumberGnT);
 			
 			int num_spawnsGnT;
 			int num_removesGnT;
