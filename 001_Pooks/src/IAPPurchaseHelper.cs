@@ -65,7 +65,7 @@ public class IAPPurchaseHelper {
 			if( ePurchaseResult == PurchaseValidationResult.SUCCESS ) {
                 RenrenorStoreProduct pBoughtProduct = RenrenorDirect.Store.GetProductByIdentifier(pData.ProductIdentifier);
 
-				if (pBoughtProduct.ProductType == RenrenorProductType.NonConsumable)
+				if (pBoughtProduct.ProductType == RenrenorProductType.INAPPIAB)
 				{
                     Debug.Log("product: " + pBoughtProduct.ToString());
                     if (pBoughtProduct.Name == "bikepowerup")

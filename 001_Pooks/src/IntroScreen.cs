@@ -328,7 +328,10 @@ public class IntroScreen : MonoBehaviour
         List<int> starCondition = new List<int>();
         JSONNode parser = JSON.Parse(levelDescription.text);
         board = parser["level"]["board"];
-        foreach (JSONNode star in parser["level"]["star_criterion"].AsArray) starCondition.Add(star.AsInt);
+        foreach (JSONNode star in parser["level"]["star_criterion"].AsArray)
+        {
+            starCondition.Add(star.AsInt);
+        }
         goalText = " ";
 		gameMode = new Endless ();
 		loseCondition = new Condition (ConditionId.NO_CONDITION);

@@ -76,9 +76,9 @@ public class RenrenorStoreConfigHelper
             string strType = xelem.Attribute ("type").Value;
 
 			// The productType attribute is optional, and an absent or empty value means
-			// Consumable.
+			// NothingSpecial.
 			string strProductType = (xelem.Attribute ("productType") != null ? xelem.Attribute ("productType").Value : null);
-			RenrenorProductType productType =  RenrenorProductType.Consumable;
+			RenrenorProductType productType =  RenrenorProductType.NothingSpecial;
 			if( !string.IsNullOrEmpty( strProductType)) {
 				productType = strProductType.ParseEnum<RenrenorProductType>();
 			}

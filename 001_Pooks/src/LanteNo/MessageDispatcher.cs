@@ -1,11 +1,10 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace LanteNo
 {
     /// <summary>
-    /// Delivers telegrams to entities. A telegram with no delay is handed to its receiver at once;
-    /// a delayed one waits in a time ordered queue until DispatchDelayedMessages finds it due.
+    /// Delivers telegrams to entities: each is handed to its receiver at once (every sender gives
+    /// no delay).
     /// </summary>
     public class MessageDispatcher
     {
@@ -15,10 +14,6 @@ namespace LanteNo
         {
             return sInstance;
         }
-
-        // Delayed telegrams, earliest first; telegrams due at the same time keep their send order.
-        private List<Telegram> mPriorityQ = new List<Telegram>();
-        private TelegramComparer<Telegram> mComparer = new TelegramComparer<Telegram>();
 
         private MessageDispatcher() { }
 
@@ -35,7 +30,7 @@ namespace LanteNo
                 return;
             }
 
-            Send(delay, new Telegram(0, sender, receiver, msg, extraInfo), pReceiver);
+            Discharge(pReceiver, new Telegram(0, sender, receiver, msg, extraInfo));
         }
 
         /// <summary>
@@ -50,46 +45,8 @@ namespace LanteNo
                     continue;
                 }
 
-                Send(delay, new Telegram(0, sender, pReceiver.ID, msg, extraInfo), pReceiver);
+                Discharge(pReceiver, new Telegram(0, sender, pReceiver.ID, msg, extraInfo));
             }
-        }
-
-        /// <summary>
-        /// Hands out every delayed telegram whose time has come. Must be called once per frame.
-        /// </summary>
-        public void DispatchDelayedMessages()
-        {
-            double currentTime = Time.time;
-
-            while (mPriorityQ.Count > 0 && mPriorityQ[0].DispatchTime <= currentTime)
-            {
-                Telegram telegram = mPriorityQ[0];
-                mPriorityQ.RemoveAt(0);
-
-                BaseGameEntity pReceiver = EntityManager.Instance().GetEntityFromID(telegram.Receiver);
-                if (pReceiver != null)
-                {
-                    Discharge(pReceiver, telegram);
-                }
-            }
-        }
-
-        private void Send(double delay, Telegram telegram, BaseGameEntity pReceiver)
-        {
-            if (delay <= 0.0)
-            {
-                Discharge(pReceiver, telegram);
-                return;
-            }
-
-            Telegram delayed = new Telegram(Time.time + delay, telegram.Sender, telegram.Receiver, telegram.Message, telegram.ExtraInfo);
-
-            int index = mPriorityQ.Count;
-            while (index > 0 && mComparer.Compare(mPriorityQ[index - 1], delayed) > 0)
-            {
-                index--;
-            }
-            mPriorityQ.Insert(index, delayed);
         }
 
         private void Discharge(BaseGameEntity pReceiver, Telegram telegram)

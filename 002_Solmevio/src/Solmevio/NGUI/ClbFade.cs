@@ -15,7 +15,6 @@ namespace Solmevio.NGUI
 
         protected float m_fStartAlpha;
         protected float m_fEndAlpha;
-        protected Color m_cStart;
         protected Color m_cEnd;
 
         // Per target start and end, settled when the fade begins.
