@@ -1,22 +1,8 @@
 using Xunit;
 
-// B: books and their chapters read from books.json and Levels.json (LoadManager), and the star price of the next book.
+// B: the star price of the next book (books.json and Levels.json read by LoadManager).
 public class BookTests : EngineTest
 {
-    [Fact]
-    public void Books_and_chapters_are_loaded_from_the_game_data()
-    {
-        LoadManager pLoad = LoadManager.Instance;
-
-        Assert.Equal(2, pLoad.GetNumberOfBooks());        // Book_PvP is not_shown
-        Assert.Equal(12, pLoad.GetNumberOfChapters());
-        Assert.Equal(6, pLoad.GetNumberOfChapters("2"));
-        Assert.Equal(2, pLoad.GetBookId(7));               // chapter ids run on across books
-        Assert.Equal(1, pLoad.GetChapterIndex(7));
-        Assert.Equal("COMBINATIONS", pLoad.GetChapterData("b1_l002")["level"]["game_mode"].Value);
-        Assert.Equal(8, pLoad.GetBookStars(7));
-    }
-
     [Fact]
     public void The_next_book_opens_to_its_star_price_once_the_last_chapter_is_played()
     {

@@ -1,3 +1,5 @@
+using PooksHost;
+using UnityEngine;
 using Xunit;
 
 // E4/E5: crystals spent on a price; lives bought as a reward (unlimited lives for a time).
@@ -20,13 +22,13 @@ public class EconomyTests : EngineTest
     public void A_bought_day_of_lives_makes_lives_unlimited_and_a_second_day_adds_on()
     {
         PlayerStatus pPlayer = Player.Fresh();
-        tk2dTextMesh pLives, pTimer;
-        BuildMenu(out pLives, out pTimer);
+        Program.Start(RepoRoot(), DataFolder, null);
+        Transform pLives = GameObject.Find("Menu/Lives/LivesCount").transform;
         pPlayer.ConsumeEnergy(pPlayer.GetEnergy());
 
         Assert.True(PlayerDataManager.GetInstance().GiveReward(ITEM_TYPE.pooks_energy, "life.refill1", 86400));
         Assert.True(pPlayer.HasEnoughEnergy(1));
-        Assert.True(pLives.transform.Find("infinite_symbol").gameObject.activeSelf);
+        Assert.True(pLives.Find("infinite_symbol").gameObject.activeSelf);
 
         PlayerDataManager.GetInstance().GiveReward(ITEM_TYPE.pooks_energy, "life.refill1", 86400);
         Assert.InRange(pPlayer.UnlimitedLifeDaysRemaining(), 1.99, 2.0);

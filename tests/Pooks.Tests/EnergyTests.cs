@@ -1,3 +1,4 @@
+using PooksHost;
 using UnityEngine;
 using Xunit;
 
@@ -8,8 +9,9 @@ public class EnergyTests : EngineTest
     public void A_spent_life_comes_back_after_the_cooldown_while_the_menu_runs()
     {
         PlayerStatus pPlayer = Player.Fresh();
-        tk2dTextMesh pLives, pTimer;
-        BuildMenu(out pLives, out pTimer);
+        Program.Start(RepoRoot(), DataFolder, null);
+        tk2dTextMesh pLives = GameObject.Find("Menu/Lives/LivesCount").GetComponent<tk2dTextMesh>();
+        tk2dTextMesh pTimer = GameObject.Find("Menu/Lives/LifeTimer").GetComponent<tk2dTextMesh>();
         int iFull = pPlayer.GetEnergy();
 
         pPlayer.ConsumeEnergy(1);

@@ -7,8 +7,6 @@ using System.Net;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Solmevio.FileSystem;
-using Solmevio.Store;
 using UnityEngine;
 using Xunit;
 
@@ -201,13 +199,6 @@ public abstract class EngineTest : IDisposable
         return pObject;
     }
 
-    protected static GameObject Child(GameObject pParent, string sName)
-    {
-        GameObject pObject = new GameObject(sName);
-        pObject.transform.parent = pParent.transform;
-        return pObject;
-    }
-
     /// <summary>
     /// Sets a serialized field, as the scene file would.
     /// </summary>
@@ -223,47 +214,6 @@ public abstract class EngineTest : IDisposable
             }
         }
         throw new MissingFieldException(pTarget.GetType().Name, sField);
-    }
-
-    // ---- pieces of the menu scene, built from the game's real components as the scene file would hold them ----
-
-    /// <summary>
-    /// The top bar: Menu with its counters and the lives and refill-timer labels.
-    /// </summary>
-    protected Menu BuildMenu(out tk2dTextMesh pLives, out tk2dTextMesh pTimer)
-    {
-        GameObject pRoot = Root("Menu");
-        pLives = Child(pRoot, "LivesCount").AddComponent<tk2dTextMesh>();
-        Child(pLives.gameObject, "infinite_symbol");
-        pTimer = Child(pRoot, "LifeTimer").AddComponent<tk2dTextMesh>();
-        Menu pMenu = pRoot.AddComponent<Menu>();
-        Set(pMenu, "totalCurrencyLabel", Child(pRoot, "Currency"));
-        Set(pMenu, "m_pLifeContainer", Child(pRoot, "Lives"));
-        Set(pMenu, "m_pStarsContainer", Child(pRoot, "Stars"));
-        Set(pMenu, "m_labelLivesCount", pLives);
-        Set(pMenu, "m_labelLifeTimer", pTimer);
-        pRoot.SetActive(true);
-        return pMenu;
-    }
-
-    /// <summary>
-    /// The web service (offline: no server list), the file system with its initialisation node, and the store manager
-    /// with the Unity IAP store under it and the shop initializer beside it; inactive until the test activates them.
-    /// </summary>
-    protected GameObject[] BuildStore()
-    {
-        GameObject pWeb = Root("WebService");
-        pWeb.AddComponent<GameWebService>();
-
-        GameObject pFiles = Root("FileSystem");
-        pFiles.AddComponent<RenrenorFileSystem>();
-        pFiles.AddComponent<FileSystemInitilaizationNode>();
-
-        GameObject pStore = Root("Store");
-        pStore.AddComponent<RenrenorStoreManager>();
-        Child(pStore, "UnityIAP").AddComponent<RenrenorUnityIAP>();
-        pStore.AddComponent<ShopInitializer>();
-        return new GameObject[] { pWeb, pFiles, pStore };
     }
 
     /// <summary>

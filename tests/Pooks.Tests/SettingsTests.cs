@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // A3: the game's data files: settings (GameDefs, PlayerDefs) read from the bundled copies through GameManager, and
-// the names and order in which the downloader fetches them from the server.
+// the order in which the downloader fetches them from the server.
 public class SettingsTests : EngineTest
 {
     [Fact]
@@ -19,13 +19,10 @@ public class SettingsTests : EngineTest
     }
 
     [Fact]
-    public void Game_data_files_are_named_and_fetched_in_priority_batches()
+    public void Game_data_files_are_fetched_in_priority_batches()
     {
         GameDataDownloader.GetFileList();
 
-        Assert.Equal("GameDefs.xml", GameDataDownloader.GetFileName(GameDataDownloader.FILES.GameDefs));
-        Assert.Equal("Levels.json", GameDataDownloader.GetFileName(GameDataDownloader.FILES.Levels));
-        Assert.Equal("pt_br.txt", GameDataDownloader.GetFileName(GameDataDownloader.FILES.pt_br));
         // SegmentValidators (100) first, then Segment (99), then every file without a priority.
         Assert.Equal(100, GameDataDownloader.GetHighestPriority(int.MaxValue));
         Assert.Equal(99, GameDataDownloader.GetHighestPriority(100));

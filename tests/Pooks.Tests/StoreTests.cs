@@ -1,4 +1,5 @@
 using System.IO;
+using PooksHost;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -9,7 +10,7 @@ public class StoreTests : EngineTest
 {
     private void StartStore()
     {
-        foreach (GameObject pRoot in BuildStore()) pRoot.SetActive(true);
+        Program.Start(RepoRoot(), DataFolder, null);
         Assert.True(EngineHost.RunUntil(() => RenrenorDirect.Store.IsInitialized, 30, Frame));
     }
 
