@@ -11,7 +11,7 @@ using UnityEngine;
 using Solmevio.Web;
 using Solmevio.Managers;
  
-public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> {
+public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>, IRenrenorAsynchronousWebServer {
 	bool m_bReady;
 	bool m_bRequestingReady;
 	
@@ -41,6 +41,9 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 	
 	
 	 protected List<RenrenorServerConfig> m_lServers = new List<RenrenorServerConfig>();
+
+	// The requests sent and not yet answered (their callbacks not yet called); a stopped request leaves it.
+	protected List<RenrenorWebRequest> m_lRequests = new List<RenrenorWebRequest>();
 	
 	  protected Dictionary<string, RenrenorWebRequestCallback> m_lCallbacks = new Dictionary<string, RenrenorWebRequestCallback>();
 	public Dictionary<string, RenrenorWebRequestCallback> Callbacks{ get{return m_lCallbacks;} set{m_lCallbacks = value;}}
@@ -144,6 +147,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 		
 			
 			
+			m_lRequests.Remove(pRequest);
 			TriggerCallback(RenrenorWSStandardCallback.OnRequestFinish.ToString(), pRequest);
 			
 			 pRequest.Callback();
@@ -248,6 +252,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 	
 	protected void OnRequestResponseDone(RenrenorWebRequest pRequest ){
 		
+		m_lRequests.Remove(pRequest);
 		m_CacheManager.CacheIt(pRequest.RequestData.sAct, pRequest.RequestData.sSignature, pRequest.RequestResponse);
 		
 		
@@ -276,6 +281,9 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 			if(pRequest.RequestResponse.Completed()){
 				break;
 			}
+			if(!m_lRequests.Contains(pRequest)){ // stopped
+				break;
+			}
 			
 			
 			if(pRequest.MayShowLoading(0.1f)){
@@ -292,6 +300,9 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 	}
 	
     protected virtual void ProcessRequest(RenrenorWebRequest pRequest, string sResponseData) {
+		if(!m_lRequests.Contains(pRequest)){ // stopped
+			return;
+		}
 		
 		
 		
@@ -472,6 +483,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 		
 		IEnumerator pRequestRoutine = WaitRequestResponse(pRequest);
 		pRequest.SetRequestRoutine(pRequestRoutine);
+		m_lRequests.Add(pRequest);
 		
 		 StartCoroutine(pRequestRoutine);
 		return pRequest;
@@ -488,6 +500,34 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase> 
 		}
 		
 		
+	}
+
+	public void ClearServers() {
+		Servers.Clear();
+		m_pSelectedServer.Reset();
+	}
+
+	public void StopRequest(string sAct) {
+		foreach(RenrenorWebRequest pRequest in m_lRequests.ToArray()){
+			if(pRequest.RequestData.sAct == sAct){
+				StopRequest(pRequest);
+			}
+		}
+	}
+
+	public void StopAllRequests() {
+		foreach(RenrenorWebRequest pRequest in m_lRequests.ToArray()){
+			StopRequest(pRequest);
+		}
+	}
+
+	// Its answer is no longer waited for and its callbacks are not called.
+	protected void StopRequest(RenrenorWebRequest pRequest) {
+		m_lRequests.Remove(pRequest);
+		StopCoroutine(pRequest.GetRequestRoutine());
+		if(pRequest.RequestData.bCloseLoadScreen && pRequest.ShowingLoading){
+			CloseLoadingScreen();
+		}
 	}
 
 	public void Init(RenrenorWebServerConfig pConfig) {
