@@ -19,9 +19,6 @@ public abstract class UITweener : MonoBehaviour
     bool mStarted = false;
     float mDelayLeft = 0f;
 
-    /// <summary>How far along the tween is, 0 to 1.</summary>
-    public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
-
     // Samples the start value before the first frame (unless Play already did).
     void Start()
     {

@@ -45,11 +45,6 @@ namespace SimpleJSON
             get { return (int)AsDouble; }
         }
 
-        public float AsFloat
-        {
-            get { return (float)AsDouble; }
-        }
-
         public double AsDouble
         {
             get

@@ -27,9 +27,6 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return m_Handle; } }
         public string name { get { return Data != null ? Data.Name : null; } }
         public int buildIndex { get { return Data != null ? Data.BuildIndex : -1; } }
-        public bool isLoaded { get { return Data != null; } }
-        public bool IsValid() { return Data != null; }
-        public GameObject[] GetRootGameObjects() { return Engine.Roots(m_Handle).ToArray(); }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
@@ -57,14 +54,6 @@ namespace UnityEngine.SceneManagement
                 return true;
             }
             return false;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            if (!UnloadScene(sceneName)) return null;
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
         }
     }
 }

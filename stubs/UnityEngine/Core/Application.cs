@@ -49,13 +49,7 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return EngineHost.Platform; } }
 
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.WP8Player; }
-        }
-
         public static string persistentDataPath { get { return EngineHost.DataFolder; } }
-        public static string dataPath { get { return EngineHost.ResourcesFolder; } }
 
         public static int targetFrameRate { get; set; }
         public static bool runInBackground { get; set; }

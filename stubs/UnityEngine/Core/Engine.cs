@@ -16,7 +16,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Method;
             public double At;
-            public float Rate;
         }
 
         private sealed class DestroyEntry
@@ -130,8 +129,6 @@ namespace UnityEngine
                 if (go.m_Transform.m_Parent == null && go.m_SceneHandle == scene) roots.Add(go);
             return roots;
         }
-
-        internal static int RootIndex(GameObject go) { return Roots(go.m_SceneHandle).IndexOf(go); }
 
         internal static void SetScene(GameObject go, int scene, bool asset)
         {
@@ -415,9 +412,9 @@ namespace UnityEngine
         }
 
         // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, At = Time.s_Time + delay, Rate = rate });
+            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, At = Time.s_Time + delay });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -425,18 +422,13 @@ namespace UnityEngine
             s_Invokes.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Exists(e => e.Owner == (object)owner && (method == null || e.Method == method));
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeEntry e in s_Invokes.ToArray())
             {
                 if (!s_Invokes.Contains(e) || Time.s_Time < e.At) continue;
-                if (e.Rate > 0f) e.At += e.Rate; else s_Invokes.Remove(e);
-                if (e.Owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
+                s_Invokes.Remove(e);
+                if (e.Owner.m_Destroyed) continue;
                 if (!Call(e.Owner, e.Method, null, false, false))
                     Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
             }

@@ -111,8 +111,6 @@ namespace UnityEngine
         }
 
         public static void MoveMouse(Vector2 position) { Input.s_MousePosition = position; }
-        public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
-        public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
 
         // Forgets every object, scene, clock, input and cached asset (scene builders and folders stay).
         public static void Reset()

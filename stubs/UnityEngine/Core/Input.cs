@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input, KeyCode, Touch and TouchPhase (engine not available here): keys, mouse, touches and axes fed by the host (EngineHost).
+// Stand-in for the engine's Input and KeyCode (engine not available here): keys and mouse fed by the host (EngineHost); no axes, no touches.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,37 +17,16 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
     }
 
-    public enum TouchPhase
-    {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
-    }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
-        internal static Touch[] s_Touches = new Touch[0];
         internal static Vector3 s_MousePosition;
 
         internal static void Reset()
         {
-            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_Axes.Clear();
-            s_Touches = new Touch[0];
+            s_Held.Clear(); s_Down.Clear(); s_Up.Clear();
             s_MousePosition = Vector3.zero;
         }
 
@@ -60,8 +39,6 @@ namespace UnityEngine
         {
             if (s_Held.Remove(key)) s_Up.Add(key);
         }
-
-        internal static void SetAxis(string name, float value) { s_Axes[name] = value; }
 
         // Presses and releases count for one frame only.
         internal static void EndFrame()
@@ -78,14 +55,8 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-        public static float GetAxis(string axisName)
-        {
-            float v;
-            return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
-        }
+        public static float GetAxis(string axisName) { return 0f; }
 
-        public static int touchCount { get { return s_Touches.Length; } }
-        public static Touch GetTouch(int index) { return s_Touches[index]; }
-        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
+        public static int touchCount { get { return 0; } }
     }
 }

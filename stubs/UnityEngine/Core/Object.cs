@@ -106,7 +106,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj)
         {
             if (IsNull(obj)) return;

@@ -6,12 +6,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        public Object asset { get { return m_Asset; } }
-    }
-
     public static class Resources
     {
         private static readonly HashSet<string> TextExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -50,25 +44,6 @@ namespace UnityEngine
             asset = MakeAsset(file, systemTypeInstance);
             if (asset != null) s_Loaded[key] = asset;
             return asset;
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest();
-            r.m_Asset = Load(path, type);
-            r.Finish();
-            return r;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
         }
 
         private static bool IsText(string file) { return TextExtensions.Contains(Path.GetExtension(file)); }

@@ -30,7 +30,6 @@ namespace UnityEngine
 
         public static float time { get { return (float)s_Time; } }
         public static float deltaTime { get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; } }
-        public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
         public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
         public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
@@ -40,12 +39,6 @@ namespace UnityEngine
         {
             get { return s_TimeScale; }
             set { s_TimeScale = value < 0f ? 0f : value; }
-        }
-
-        public static float fixedDeltaTime
-        {
-            get { return s_FixedDeltaTime; }
-            set { s_FixedDeltaTime = value; }
         }
     }
 }

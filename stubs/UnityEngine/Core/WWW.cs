@@ -21,7 +21,6 @@ namespace UnityEngine
         private volatile bool m_Done;
         private byte[] m_Bytes = new byte[0];
         private string m_Error;
-        private Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         private Texture2D m_Texture;
 
         public WWW(string url) : this(url, null, null) { }
@@ -65,11 +64,6 @@ namespace UnityEngine
                 using (HttpResponseMessage response = s_Client.SendAsync(request).GetAwaiter().GetResult())
                 {
                     byte[] body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-                    Dictionary<string, string> received = new Dictionary<string, string>();
-                    received["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    m_Headers = received;
                     m_Bytes = body;
                     if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
@@ -93,7 +87,6 @@ namespace UnityEngine
         public string url { get { return m_Url; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
-        public Dictionary<string, string> responseHeaders { get { return m_Done ? m_Headers : new Dictionary<string, string>(); } }
 
         public string text
         {
@@ -124,34 +117,22 @@ namespace UnityEngine
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
     }
 
     public class WWWForm
     {
         private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
-        private readonly List<string[]> m_Files = new List<string[]>();
-        private readonly List<byte[]> m_FileData = new List<byte[]>();
-        private readonly string m_Boundary = Guid.NewGuid().ToString("N");
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            m_Files.Add(new[] { fieldName, fileName ?? "file.dat", mimeType ?? "application/octet-stream" });
-            m_FileData.Add(contents);
-        }
 
         public Dictionary<string, string> headers
         {
             get
             {
                 Dictionary<string, string> h = new Dictionary<string, string>();
-                h["Content-Type"] = m_Files.Count > 0 ? "multipart/form-data; boundary=\"" + m_Boundary + "\"" : "application/x-www-form-urlencoded";
+                h["Content-Type"] = "application/x-www-form-urlencoded";
                 return h;
             }
         }
@@ -160,34 +141,14 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Files.Count == 0)
-                {
-                    StringBuilder sb = new StringBuilder();
-                    foreach (KeyValuePair<string, string> f in m_Fields)
-                    {
-                        if (sb.Length > 0) sb.Append('&');
-                        sb.Append(WWW.EscapeURL(f.Key)).Append('=').Append(WWW.EscapeURL(f.Value));
-                    }
-                    return Encoding.UTF8.GetBytes(sb.ToString());
-                }
-                MemoryStream ms = new MemoryStream();
+                StringBuilder sb = new StringBuilder();
                 foreach (KeyValuePair<string, string> f in m_Fields)
-                    Write(ms, "--" + m_Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"\r\n\r\n" + f.Value + "\r\n");
-                for (int i = 0; i < m_Files.Count; i++)
                 {
-                    Write(ms, "--" + m_Boundary + "\r\nContent-Disposition: form-data; name=\"" + m_Files[i][0] + "\"; filename=\"" + m_Files[i][1] + "\"\r\nContent-Type: " + m_Files[i][2] + "\r\n\r\n");
-                    ms.Write(m_FileData[i], 0, m_FileData[i].Length);
-                    Write(ms, "\r\n");
+                    if (sb.Length > 0) sb.Append('&');
+                    sb.Append(WWW.EscapeURL(f.Key)).Append('=').Append(WWW.EscapeURL(f.Value));
                 }
-                Write(ms, "--" + m_Boundary + "--\r\n");
-                return ms.ToArray();
+                return Encoding.UTF8.GetBytes(sb.ToString());
             }
-        }
-
-        private static void Write(Stream s, string text)
-        {
-            byte[] b = Encoding.UTF8.GetBytes(text);
-            s.Write(b, 0, b.Length);
         }
     }
 }

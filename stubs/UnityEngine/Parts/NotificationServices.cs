@@ -9,8 +9,6 @@ namespace UnityEngine
         // Fire time by notification id.
         static readonly Dictionary<int, DateTime> s_Scheduled = new Dictionary<int, DateTime>();
 
-        public static int localNotificationCount { get { return s_Scheduled.Count; } }
-
         // Schedules a notification delaySeconds from now; one with the same id is replaced.
         public static void ScheduleNotification(int id, long delaySeconds, string title, string text, bool sound, bool vibrate, bool lights)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Screen and SleepTimeout (engine not available here): the size of a screen that does not exist,
-// a phone held upright until SetResolution says otherwise.
+// a phone held upright.
 namespace UnityEngine
 {
     public static class SleepTimeout
@@ -10,14 +10,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
     }
 }
