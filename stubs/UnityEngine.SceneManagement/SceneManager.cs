@@ -24,9 +24,7 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public int handle { get { return m_Handle; } }
         public string name { get { return Data != null ? Data.Name : null; } }
-        public int buildIndex { get { return Data != null ? Data.BuildIndex : -1; } }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
@@ -42,7 +40,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestLoad(sceneName, mode, false); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.RequestLoad(sceneName, mode, true); }
 
         public static bool UnloadScene(string sceneName)

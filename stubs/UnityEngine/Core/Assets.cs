@@ -12,8 +12,6 @@ namespace UnityEngine
         public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; m_Name = ""; }
 
-        public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
-
         public string text
         {
             get

@@ -28,7 +28,6 @@ namespace UnityEngine
         {
             public int Handle;
             public string Name;
-            public int BuildIndex;
         }
 
         private sealed class LoadRequest
@@ -75,18 +74,18 @@ namespace UnityEngine
             Deferring = 0;
             s_FixedAccumulator = 0;
             s_MouseTarget = null;
-            Scenes[DontDestroyOnLoadScene] = new SceneData { Handle = DontDestroyOnLoadScene, Name = "DontDestroyOnLoad", BuildIndex = -1 };
+            Scenes[DontDestroyOnLoadScene] = new SceneData { Handle = DontDestroyOnLoadScene, Name = "DontDestroyOnLoad" };
             s_NextScene = 1;
-            ActiveScene = NewScene("", -1);
+            ActiveScene = NewScene("");
             s_TargetScene = ActiveScene;
             Time.Reset();
             Input.Reset();
         }
 
-        private static int NewScene(string name, int buildIndex)
+        private static int NewScene(string name)
         {
             int handle = s_NextScene++;
-            Scenes[handle] = new SceneData { Handle = handle, Name = name, BuildIndex = buildIndex };
+            Scenes[handle] = new SceneData { Handle = handle, Name = name };
             return handle;
         }
 
@@ -454,7 +453,6 @@ namespace UnityEngine
                 LoadRequest r = s_Loads[0];
                 if (r.Operation != null && !r.Operation.allowSceneActivation)
                 {
-                    r.Operation.m_Progress = 0.9f;
                     return;
                 }
                 s_Loads.RemoveAt(0);
@@ -470,7 +468,7 @@ namespace UnityEngine
                 foreach (int handle in new List<int>(Scenes.Keys))
                     if (handle != DontDestroyOnLoadScene) UnloadNow(handle);
             }
-            int scene = NewScene(name, SceneOrder.IndexOf(name));
+            int scene = NewScene(name);
             if (mode == LoadSceneMode.Single)
             {
                 ActiveScene = scene;
@@ -503,7 +501,7 @@ namespace UnityEngine
             {
                 ActiveScene = 0;
                 foreach (int h in Scenes.Keys) if (h != DontDestroyOnLoadScene) { ActiveScene = h; break; }
-                if (ActiveScene == 0) ActiveScene = NewScene("", -1);
+                if (ActiveScene == 0) ActiveScene = NewScene("");
             }
             s_TargetScene = ActiveScene;
         }

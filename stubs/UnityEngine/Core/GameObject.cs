@@ -36,7 +36,6 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
-        public Scene scene { get { return new Scene(m_SceneHandle); } }
 
         public string tag
         {
@@ -102,29 +101,14 @@ namespace UnityEngine
         public T GetComponent<T>() { return First<T>(Own(typeof(T))); }
         public Component GetComponent(Type type) { return First<Component>(Own(type)); }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-            {
-                for (Type t = c.GetType(); t != null; t = t.BaseType)
-                    if (t.Name == type || t.FullName == type) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>() { return All<T>(Own(typeof(T))); }
-        public Component[] GetComponents(Type type) { return All<Component>(Own(type)); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return First<T>(Engine.ComponentsInChildren(this, typeof(T), includeInactive)); }
-        public Component GetComponentInChildren(Type type) { return First<Component>(Engine.ComponentsInChildren(this, type, false)); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return All<T>(Engine.ComponentsInChildren(this, typeof(T), includeInactive)); }
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return All<Component>(Engine.ComponentsInChildren(this, type, includeInactive)); }
         public T GetComponentInParent<T>() { return First<T>(Engine.ComponentsInParent(this, typeof(T), false)); }
-        public Component GetComponentInParent(Type type) { return First<Component>(Engine.ComponentsInParent(this, type, false)); }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return All<T>(Engine.ComponentsInParent(this, typeof(T), includeInactive)); }
 
         // ---- messages ----
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
@@ -137,8 +121,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
         // Requests not yet answered (the host keeps frames in step with real time while there are some).
         internal static int InFlight { get { return s_InFlight; } }
 
-        private readonly string m_Url;
         private volatile bool m_Done;
         private byte[] m_Bytes = new byte[0];
         private string m_Error;
@@ -31,7 +30,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            m_Url = url;
             System.Threading.Interlocked.Increment(ref s_InFlight);
             Task.Run(() => Run(url, postData, headers));
         }
@@ -84,7 +82,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_Done; } }
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public string url { get { return m_Url; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 
@@ -124,8 +121,6 @@ namespace UnityEngine
         private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
         public Dictionary<string, string> headers
         {

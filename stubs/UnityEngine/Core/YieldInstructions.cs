@@ -66,12 +66,9 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
-        internal float m_Progress;
         private bool m_AllowSceneActivation = true;
 
         public bool isDone { get { return m_IsDone; } }
-        public float progress { get { return m_Progress; } }
-        public int priority { get; set; }
 
         public bool allowSceneActivation
         {
@@ -81,7 +78,6 @@ namespace UnityEngine
 
         internal void Finish()
         {
-            m_Progress = 1f;
             m_IsDone = true;
         }
     }

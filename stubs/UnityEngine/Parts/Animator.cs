@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public struct AnimatorClipInfo
     {
-        public AnimationClip clip { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -44,12 +43,6 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
-
-        public bool GetBool(string name)
-        {
-            object value;
-            return m_Parameters.TryGetValue(name, out value) && value is bool && (bool)value;
-        }
 
         // The clips playing on a layer: none without a controller.
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)

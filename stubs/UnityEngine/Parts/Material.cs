@@ -55,12 +55,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
 
-        public float GetFloat(string name)
-        {
-            object value;
-            return m_Properties.TryGetValue(name, out value) && value is float ? (float)value : 0f;
-        }
-
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
 
         public Texture GetTexture(string name)
