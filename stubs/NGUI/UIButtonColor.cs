@@ -22,8 +22,6 @@ public class UIButtonColor : MonoBehaviour
     protected UIWidget mWidget;
     protected bool mInitDone = false;
 
-    public State state { get { return mState; } set { SetState(value, false); } }
-
     public virtual bool isEnabled { get { return enabled; } set { enabled = value; } }
 
     protected virtual void OnInit()
