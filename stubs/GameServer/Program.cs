@@ -89,8 +89,6 @@ namespace GameServer
             m_pListener.Prefixes.Add(m_sServerUrl + "/");
         }
 
-        public GameActions Actions { get { return m_pActions; } }
-
         public void Run()
         {
             m_pListener.Start();
@@ -108,11 +106,6 @@ namespace GameServer
                     Send(pContext.Response, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
                 }
             }
-        }
-
-        public void Stop()
-        {
-            m_pListener.Stop();
         }
 
         private void Handle(HttpListenerContext pContext)
