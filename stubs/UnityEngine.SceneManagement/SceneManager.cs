@@ -24,12 +24,7 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public int handle { get { return m_Handle; } }
         public string name { get { return Data != null ? Data.Name : null; } }
-        public int buildIndex { get { return Data != null ? Data.BuildIndex : -1; } }
-        public bool isLoaded { get { return Data != null; } }
-        public bool IsValid() { return Data != null; }
-        public GameObject[] GetRootGameObjects() { return Engine.Roots(m_Handle).ToArray(); }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
@@ -45,7 +40,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestLoad(sceneName, mode, false); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.RequestLoad(sceneName, mode, true); }
 
         public static bool UnloadScene(string sceneName)
@@ -57,14 +51,6 @@ namespace UnityEngine.SceneManagement
                 return true;
             }
             return false;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            if (!UnloadScene(sceneName)) return null;
-            AsyncOperation op = new AsyncOperation();
-            op.Finish();
-            return op;
         }
     }
 }

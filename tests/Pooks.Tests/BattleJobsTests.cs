@@ -229,7 +229,7 @@ public class BattleJobsTests : EngineTest
         }
         pBlocked.Cancel();
         Assert.True(bBlocked, "the attack was not blocked");
-        Assert.Equal(iFrozenHere, iFrozen());
+        Assert.True(iFrozen() <= iFrozenHere, "the blocked freeze froze a potion");   // the first one may thaw meanwhile
 
         Assert.True(EngineHost.RunUntil(() => pOpponent.GetScore() > 0, 30 * 5, Frame), "no opponent's score");   // from its moves
 

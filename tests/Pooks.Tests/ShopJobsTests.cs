@@ -87,8 +87,8 @@ public class ShopJobsTests : EngineTest
                 }
             }
             Coordinate pFirst = lPicked[0].Coordinates;
-            lPicked[0].SendMessage("OnMouseUpAsButton");  // what a tap on a potion does (their names repeat)
-            lPicked[1].SendMessage("OnMouseUpAsButton");
+            lPicked[0].gameObject.SendMessage("OnMouseUpAsButton");  // what a tap on a potion does (their names repeat)
+            lPicked[1].gameObject.SendMessage("OnMouseUpAsButton");
             Play("wait 2");
             Assert.Equal(pFirst.Line, lPicked[1].Coordinates.Line);
             Assert.Equal(pFirst.Column, lPicked[1].Coordinates.Column);

@@ -16,7 +16,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Method;
             public double At;
-            public float Rate;
         }
 
         private sealed class DestroyEntry
@@ -29,7 +28,6 @@ namespace UnityEngine
         {
             public int Handle;
             public string Name;
-            public int BuildIndex;
         }
 
         private sealed class LoadRequest
@@ -76,9 +74,9 @@ namespace UnityEngine
             Deferring = 0;
             s_FixedAccumulator = 0;
             s_MouseTarget = null;
-            Scenes[DontDestroyOnLoadScene] = new SceneData { Handle = DontDestroyOnLoadScene, Name = "DontDestroyOnLoad", BuildIndex = -1 };
+            Scenes[DontDestroyOnLoadScene] = new SceneData { Handle = DontDestroyOnLoadScene, Name = "DontDestroyOnLoad" };
             s_NextScene = 1;
-            ActiveScene = NewScene("", -1);
+            ActiveScene = NewScene("");
             s_TargetScene = ActiveScene;
             Time.Reset();
             Input.Reset();
@@ -86,10 +84,10 @@ namespace UnityEngine
             GUI.EndPass();
         }
 
-        private static int NewScene(string name, int buildIndex)
+        private static int NewScene(string name)
         {
             int handle = s_NextScene++;
-            Scenes[handle] = new SceneData { Handle = handle, Name = name, BuildIndex = buildIndex };
+            Scenes[handle] = new SceneData { Handle = handle, Name = name };
             return handle;
         }
 
@@ -132,8 +130,6 @@ namespace UnityEngine
                 if (go.m_Transform.m_Parent == null && go.m_SceneHandle == scene) roots.Add(go);
             return roots;
         }
-
-        internal static int RootIndex(GameObject go) { return Roots(go.m_SceneHandle).IndexOf(go); }
 
         internal static void SetScene(GameObject go, int scene, bool asset)
         {
@@ -417,9 +413,9 @@ namespace UnityEngine
         }
 
         // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, At = Time.s_Time + delay, Rate = rate });
+            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, At = Time.s_Time + delay });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -427,18 +423,13 @@ namespace UnityEngine
             s_Invokes.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Exists(e => e.Owner == (object)owner && (method == null || e.Method == method));
-        }
-
         private static void RunInvokes()
         {
             foreach (InvokeEntry e in s_Invokes.ToArray())
             {
                 if (!s_Invokes.Contains(e) || Time.s_Time < e.At) continue;
-                if (e.Rate > 0f) e.At += e.Rate; else s_Invokes.Remove(e);
-                if (e.Owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
+                s_Invokes.Remove(e);
+                if (e.Owner.m_Destroyed) continue;
                 if (!Call(e.Owner, e.Method, null, false, false))
                     Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
             }
@@ -464,7 +455,6 @@ namespace UnityEngine
                 LoadRequest r = s_Loads[0];
                 if (r.Operation != null && !r.Operation.allowSceneActivation)
                 {
-                    r.Operation.m_Progress = 0.9f;
                     return;
                 }
                 s_Loads.RemoveAt(0);
@@ -480,7 +470,7 @@ namespace UnityEngine
                 foreach (int handle in new List<int>(Scenes.Keys))
                     if (handle != DontDestroyOnLoadScene) UnloadNow(handle);
             }
-            int scene = NewScene(name, SceneOrder.IndexOf(name));
+            int scene = NewScene(name);
             if (mode == LoadSceneMode.Single)
             {
                 ActiveScene = scene;
@@ -513,7 +503,7 @@ namespace UnityEngine
             {
                 ActiveScene = 0;
                 foreach (int h in Scenes.Keys) if (h != DontDestroyOnLoadScene) { ActiveScene = h; break; }
-                if (ActiveScene == 0) ActiveScene = NewScene("", -1);
+                if (ActiveScene == 0) ActiveScene = NewScene("");
             }
             s_TargetScene = ActiveScene;
         }

@@ -129,9 +129,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
-        public static void SetTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
-
         // Forgets every object, scene, clock, input and cached asset, and the Social sign-in (scene builders and folders stay).
         public static void Reset()
         {

@@ -36,7 +36,6 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
-        public Scene scene { get { return new Scene(m_SceneHandle); } }
 
         public string tag
         {
@@ -102,29 +101,14 @@ namespace UnityEngine
         public T GetComponent<T>() { return First<T>(Own(typeof(T))); }
         public Component GetComponent(Type type) { return First<Component>(Own(type)); }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-            {
-                for (Type t = c.GetType(); t != null; t = t.BaseType)
-                    if (t.Name == type || t.FullName == type) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>() { return All<T>(Own(typeof(T))); }
-        public Component[] GetComponents(Type type) { return All<Component>(Own(type)); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return First<T>(Engine.ComponentsInChildren(this, typeof(T), includeInactive)); }
-        public Component GetComponentInChildren(Type type) { return First<Component>(Engine.ComponentsInChildren(this, type, false)); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return All<T>(Engine.ComponentsInChildren(this, typeof(T), includeInactive)); }
         public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return All<Component>(Engine.ComponentsInChildren(this, type, includeInactive)); }
         public T GetComponentInParent<T>() { return First<T>(Engine.ComponentsInParent(this, typeof(T), false)); }
-        public Component GetComponentInParent(Type type) { return First<Component>(Engine.ComponentsInParent(this, type, false)); }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return All<T>(Engine.ComponentsInParent(this, typeof(T), includeInactive)); }
 
         // ---- messages ----
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
@@ -137,8 +121,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
@@ -147,17 +129,6 @@ namespace UnityEngine
                 received |= Engine.SendMessageTo(go, methodName, parameter);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                received |= Engine.SendMessageTo(t.m_GameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // ---- finding ----
@@ -180,15 +151,6 @@ namespace UnityEngine
                 if (ok && rooted && t.m_Parent != null) ok = false;
                 if (ok) return go;
             }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.LiveGameObjects())
-                if (go.activeInHierarchy && go.m_Tag == tag) return go;
             return null;
         }
 
