@@ -108,17 +108,26 @@ namespace PooksHost
             return string.Empty;
         }
 
-        // A point of the screen with no collider under it (the board's area), so that the finger touches no button.
+        // A point of the screen with no collider under it (the board's area), or else one whose collider takes no touch (the
+        // shelf's), so that the finger touches no button.
         static Vector2 FreeSpot()
         {
             Camera camera = Camera.main;
             RaycastHit hit;
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < 32; i++)
             {
-                Vector2 spot = new Vector2(Screen.width * (0.5f + 0.05f * (i % 4)), Screen.height * (0.5f - 0.05f * (i / 4)));
+                Vector2 spot = new Vector2(Screen.width * (0.5f + 0.05f * (i % 4)), Screen.height * (0.5f - 0.05f * (i % 16 / 4)));
                 if (camera == null || !Physics.Raycast(camera.ScreenPointToRay(spot), out hit)) return spot;
+                if (i >= 16 && !HasMethod(hit.collider.GetComponents<MonoBehaviour>(), "OnMouseUpAsButton")) return spot;
             }
             return new Vector2(Screen.width / 2f, Screen.height / 2f);
+        }
+
+        static bool HasMethod(MonoBehaviour[] behaviours, string name)
+        {
+            foreach (MonoBehaviour b in behaviours)
+                if (b != null && HasMethod(b.GetType(), name)) return true;
+            return false;
         }
 
         static string Key(string name)

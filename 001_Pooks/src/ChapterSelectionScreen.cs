@@ -393,11 +393,11 @@ public class ChapterSelectionScreen : MonoBehaviour {
 					JSONNode row = m_lBoards[0].AsArray[a];
 					for (int j = 0; j < row.AsArray.Count; j++)
 					{
-						//just register tiles with special contents
+						//just register tiles with a value to deliver (a seal letter is no delivery)
 						if (row [j].Value.Contains ("/")) {
 							string[] tileValue = row [j].Value.Split ('/');
 							string tileContent = tileValue [1];
-							if (tileContent.ToUpper ().IndexOfAny (GameBoard.SPECIAL_TILES) != -1) {
+							if (tileContent.ToUpper ().IndexOfAny (GameBoard.SPECIAL_TILES) == -1) {
 								coordinatesAndValues.Add (new Coordinate(a,j), (PotionValue) ((int) (Mathf.Log ((float) int.Parse(tileContent), 2)) - 1));
 							}
 						}
@@ -1581,7 +1581,8 @@ public class ChapterSelectionScreen : MonoBehaviour {
 		RenrenorBackButton.Instance.RemoveCallback (Screens.Instance.OpenPause);
 		PooksRenrenorTriggerManager.TriggerEvent(PooksGameEvents.ExitStage);
 
-		if( m_bNetwork == true )
+		// A play started from the intro (the battle, the endless mode) goes back to the intro.
+		if( m_bNetwork == true || Screens.Instance.PreviousScreen == Screens.ScreensEnum.INTRO )
         {
 			StopAllCoroutines();
 
@@ -1590,6 +1591,11 @@ public class ChapterSelectionScreen : MonoBehaviour {
             // scene; without bForceNew the old, finished operation would be returned.
             GetGameplaySceneOperation(true).allowSceneActivation = false;
 
+            // The intro left by its door (the endless mode) is built again, as the way back from the shelf does.
+            if (m_bNetwork == false)
+            {
+                Singleton<Screens>.Instance.BackToIntroScreen();
+            }
             Singleton<Screens>.Instance.IntroScreen.gameObject.SetActive(true);
             
             if (tk2dUIManager.Instance.UICamera != null)

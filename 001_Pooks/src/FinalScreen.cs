@@ -326,7 +326,11 @@ public class FinalScreen : Singleton<FinalScreen>
         endGameLabel.SetActive(false);
         popup.SetActive(true);
 
-        if (resultInit == GameConstants.WIN_RESULT)
+        if (gameModeInit.Id == GameModeId.ENDLESS)
+        {
+            EndlessScreen(resultInit, scoreInit, scoreBonusInit, timeInit, movesInit, gameModeInit, starConditionInit, loseReasonInit, bookNameInit, levelPlayedInit, 0, progressBarInit, undoTimesUsedInit, highestPotionCombinedInit);
+        }
+        else if (resultInit == GameConstants.WIN_RESULT)
         {
             SetupNextLevel();
 
@@ -610,6 +614,14 @@ public class FinalScreen : Singleton<FinalScreen>
         // than before.
         numberOfNewStars = numberOfNewStars >= 0 ? numberOfNewStars : 0;
 
+        // The crystals of each new star go to the player, shown on the game screen's crystals.
+        int iGainedCurrency = CalculateGainedCurrency(strResult, currencyGained, scoreTotal, oldNumberOfStars, numberOfNewStars);
+        if (iGainedCurrency > 0)
+        {
+            PlayerStatus.Instance.AddCurrency(iGainedCurrency);
+            GameObject.Find(Hive.ScreensIds.GAME_SCREEN).GetComponent<GameScreen>().ShowTotalCurrencyLabel();
+        }
+
         starsNumber.text = PlayerStatus.Instance.GetNumberOfStars().ToString();
 
         // levelScore was read before SaveLevelScore below, so this compares against the previous
@@ -763,7 +775,17 @@ public class FinalScreen : Singleton<FinalScreen>
 
         highScoreText.text = PlayerStatus.Instance.GetScorePerLevel(chapterSelectionScreen.LevelBeingPlayed.LevelID).ToString();
 
+        scoreTotal = int.Parse(strScore);
+        scoreTotalText.gameObject.SetActive(true);
+        highScoreText.gameObject.SetActive(true);
+        this.loseReason.gameObject.SetActive(false);
         scoreTotalText.gameObject.GetComponent<ScoreCountAnimation>().SetScore(scoreTotal, highScoreText, OnAchieveHighScore);
+
+        // The page and its buttons come in as on the lose page, the score counts up as on the win page.
+        StartCoroutine(StartLoseAnimations());
+        StartCoroutine(CurrentScoreAnimation());
+        StartCoroutine(CurrentScoreCountAnimation());
+        StartCoroutine(HighScoreAnimation());
 
         StartCoroutine(StringTable.ReplaceTextsCoroutine(gameObject, true));
 
@@ -781,6 +803,9 @@ public class FinalScreen : Singleton<FinalScreen>
         {
             debugTextsContainer.SetActive(false);
         }
+
+        Singleton<RenrenorBackButton>.Instance.AddCallback(GoBackToGameplay);
+        Singleton<Screens>.Instance.EnableInput(true, "GameLost");
     }
 
     private void DisableAllAnimators()

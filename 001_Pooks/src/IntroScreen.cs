@@ -339,6 +339,11 @@ public class IntroScreen : MonoBehaviour
         yield return async;
 		
 		gameObject.SetActive(false);
+		// As the story's start does: the menu hides, the gameplay screen is recorded and the back
+		// key opens the pause.
+		Menu.Instance.gameObject.SetActive(false);
+		Screens.Instance.UpdateActualScreen(Screens.ScreensEnum.GAMEPLAY);
+		RenrenorBackButton.Instance.AddCallback(Screens.Instance.OpenPause);
 		GameObject chapterSelection = Singleton<Screens>.Instance.ChapterSelectionScreen.gameObject;
 		// The endless level is played as the first chapter card, built from the parsed board.
 		Gartetec.Chapter chapter = chapterSelection.GetComponentInChildren<Gartetec.Chapter>(true);

@@ -9,8 +9,8 @@ public class BookTests : EngineTest
         LoadManager pLoad = LoadManager.Instance;
 
         Assert.Equal(2, pLoad.GetNumberOfBooks());        // Book_PvP is not_shown
-        Assert.Equal(12, pLoad.GetNumberOfChapters());
-        Assert.Equal(6, pLoad.GetNumberOfChapters("2"));
+        Assert.Equal(13, pLoad.GetNumberOfChapters());
+        Assert.Equal(7, pLoad.GetNumberOfChapters("2"));
         Assert.Equal(2, pLoad.GetBookId(7));               // chapter ids run on across books
         Assert.Equal(1, pLoad.GetChapterIndex(7));
         Assert.Equal("COMBINATIONS", pLoad.GetChapterData("b1_l002")["level"]["game_mode"].Value);

@@ -559,11 +559,11 @@ namespace Pooks {
                     }
 
                     var testValue = jsonLine[col].Value.ToUpper();
-                    // A "value/…" entry with no seal letter marks the cell as a delivery target
-                    // for that value. Seal entries that also contain "/" are handled by the seal
-                    // branch instead.
+                    // A "tile/value" entry with no seal letter marks the cell as a delivery target
+                    // for the value after the slash. Seal entries that also contain "/" are handled
+                    // by the seal branch instead.
                     if (testValue.Contains('/') && testValue.IndexOfAny(SPECIAL_TILES) == -1) {
-                        var s = testValue.Split('/').FirstOrDefault();
+                        var s = testValue.Split('/').LastOrDefault();
                         bg.EnableDeliveryMark(PotionTile.GetPotionValuePerIntegerValue(int.Parse(s)));
                     }
 
@@ -1810,6 +1810,33 @@ namespace Pooks {
                 case GameModeId.PAINT_BOARD:
                     ((PaintBoard)GameModeManager.Instance.CurrentGameMode).UpdateGameMode(combinationsCoordinates);
                     gameBoardHistory.UpdatePaintBoardGameModeProgress(combinationsCoordinates);
+
+                    return GameModeManager.Instance.PlayerWinTheGame() && bScoreReached;
+
+                case GameModeId.POTIONS_ON_BOARD:
+                    List<PotionValue> lBoardValues = new List<PotionValue>();
+                    List<PotionTile> lBoardTiles = new List<PotionTile>();
+                    foreach (PotionTile pTile in logicalTilesPosition) {
+                        if (pTile != null) {
+                            lBoardValues.Add(pTile.PotionValue);
+                            lBoardTiles.Add(pTile);
+                        }
+                    }
+                    ((PotionBoard)GameModeManager.Instance.CurrentGameMode).UpdateGameMode(lBoardValues, lBoardTiles);
+                    gameBoardHistory.UpdatePotionsOnBoardGameModeProgress(lBoardValues, lBoardTiles);
+
+                    return GameModeManager.Instance.PlayerWinTheGame() && bScoreReached;
+
+                case GameModeId.DELIVER_POTION:
+                    List<List<PotionValue>> lBoardPotions = new List<List<PotionValue>>();
+                    for (int line = 0; line < NumberOfLines; line++) {
+                        lBoardPotions.Add(new List<PotionValue>());
+                        for (int col = 0; col < NumberOfColumns; col++) {
+                            lBoardPotions[line].Add(logicalTilesPosition[line, col] != null ? logicalTilesPosition[line, col].PotionValue : PotionValue.NON_VALUE);
+                        }
+                    }
+                    ((DeliverPotion)GameModeManager.Instance.CurrentGameMode).UpdateGameMode(lBoardPotions);
+                    gameBoardHistory.UpdateDeliverPotionGameModeProgress(lBoardPotions);
 
                     return GameModeManager.Instance.PlayerWinTheGame() && bScoreReached;
                 case GameModeId.ENDLESS:
@@ -3452,20 +3479,25 @@ namespace Pooks {
                     ApplyStatus(ref pPotionTile, eStatus, iTurnsParam);
                     m_pActiveTiles.Add(pPotionTile);
                 }
+            }
 
-                // The turn counters are set directly only on the fresh-instance path. Pooled
-                // candles still get TurnsToExplode through ApplyStatus when the status is CANDLE.
-                if (iTurnsParam > 0) {
-                    if (pPotionTile.GetType() == typeof(ExplosivePotionTile)) {
-                        ((ExplosivePotionTile)pPotionTile).TurnsToExplode = iTurnsParam;
-                    }
-                    else if (pPotionTile.GetType() == typeof(ProtectedPotionTile)) {
-                        ((ProtectedPotionTile)pPotionTile).TurnsToUnblock = iTurnsParam;
-                    }
-                    else if (pPotionTile.GetType() == typeof(CrescentPotionTile)) {
-                        ((CrescentPotionTile)pPotionTile).TurnsToIncreaseValue = iTurnsParam;
-                    }
+            // The turn counters are set on a new and a pooled tile alike.
+            if (iTurnsParam > 0) {
+                if (pPotionTile.GetType() == typeof(ExplosivePotionTile)) {
+                    ((ExplosivePotionTile)pPotionTile).TurnsToExplode = iTurnsParam;
                 }
+                else if (pPotionTile.GetType() == typeof(ProtectedPotionTile)) {
+                    ((ProtectedPotionTile)pPotionTile).TurnsToUnblock = iTurnsParam;
+                }
+                else if (pPotionTile.GetType() == typeof(CrescentPotionTile)) {
+                    ((CrescentPotionTile)pPotionTile).TurnsToIncreaseValue = iTurnsParam;
+                }
+            }
+
+            // A pooled tile started in its first use: its own start (the turn labels, a protected
+            // tile's lock) runs again, as it does for a new tile.
+            if (bFromPool) {
+                pPotionTile.Start();
             }
 
             // Obstacle-status tiles are always added to the active list, even when bAddToList was
