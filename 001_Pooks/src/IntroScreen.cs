@@ -335,7 +335,9 @@ public class IntroScreen : MonoBehaviour
 		
 		// Gameplay is loaded additively so the menu scene stays loaded; this screen hides only
 		// after loading ends.
-		AsyncOperation async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("01_Gameplay", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+		// The story's load of it, which a way back from play leaves waiting to be let through.
+		AsyncOperation async = ChapterSelectionScreen.GetGameplaySceneOperation(false);
+		async.allowSceneActivation = true;
         yield return async;
 		
 		gameObject.SetActive(false);

@@ -130,6 +130,9 @@ public class StoryPlayTests : EngineTest
         sShown = Commands.Run("show");
         Assert.Contains("screens: IntroScreen", sShown);
         Assert.Contains("IntroScreen/MainMenu/StoryButton", sShown);
+
+        Commands.Run("tap EndlessButton");              // and plays again
+        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
         AssertNoExceptions();
     }
 
