@@ -338,10 +338,17 @@ public class IntroScreen : MonoBehaviour
 		
 		// Gameplay is loaded additively so the menu scene stays loaded; this screen hides only
 		// after loading ends.
-		AsyncOperation async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("01_Gameplay", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+		// The story's load of it, which a way back from play leaves waiting to be let through.
+		AsyncOperation async = ChapterSelectionScreen.GetGameplaySceneOperation(false);
+		async.allowSceneActivation = true;
         yield return async;
 		
 		gameObject.SetActive(false);
+		// As the story's start does: the menu hides, the gameplay screen is recorded and the back
+		// key opens the pause.
+		Menu.Instance.gameObject.SetActive(false);
+		Screens.Instance.UpdateActualScreen(Screens.ScreensEnum.GAMEPLAY);
+		RenrenorBackButton.Instance.AddCallback(Screens.Instance.OpenPause);
 		GameObject chapterSelection = Singleton<Screens>.Instance.ChapterSelectionScreen.gameObject;
 		// The endless level is played as the first chapter card, built from the parsed board.
 		Gartetec.Chapter chapter = chapterSelection.GetComponentInChildren<Gartetec.Chapter>(true);
