@@ -48,9 +48,9 @@ public class Singleton<T> : MonoBehaviour
         }
     }
 
-    protected virtual void OnDestroy()
+    protected virtual void OnApplicationQuit()
     {
-        // Set when any instance is destroyed, after which Instance no longer creates replacements.
+        // Set when the application quits, after which Instance no longer creates replacements.
         IsApplicationQuitting = true;
     }
 }

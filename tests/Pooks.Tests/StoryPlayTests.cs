@@ -134,6 +134,18 @@ public class StoryPlayTests : EngineTest
         Commands.Run("tap EndlessButton");              // and plays again
         Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
         AssertNoExceptions();
+
+        Commands.Run("key Escape");                     // then leaves for a chapter of the story (the board's own
+        Commands.Run("tap PopUpPause/LeaveButton");     // progress bar gone with its scene)
+        Commands.Run("wait 5");
+        Commands.Run("tap StoryButton");
+        Commands.Run("wait 5");
+        Commands.Run("tap Book1/BookModel");
+        Commands.Run("wait 3");
+        Commands.Run("tap Chapter1");
+        Commands.Run("tap PlayButton");
+        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
+        AssertNoExceptions();
     }
 
     [Fact]
