@@ -163,6 +163,7 @@ namespace PooksHost
                     if (child != null && child.gameObject.activeSelf) screens.Add(child.name);
             }
             foreach (PopUp popUp in UnityEngine.Object.FindObjectsOfType<PopUp>()) screens.Add("popup " + PathOf(popUp.gameObject));
+            if (UnityEngine.SocialPlatforms.LocalPlatform.AchievementsShown > 0) screens.Add("the platform's achievements");
             sb.AppendLine("screens: " + (screens.Count > 0 ? string.Join(", ", screens) : "(none)"));
 
             List<string> buttons = new List<string>();

@@ -16,7 +16,7 @@ namespace UnityEngine.SocialPlatforms
     }
 
     /// <summary>
-    /// Stand-in only: what the platform was shown, for the host and tests: how many times its achievements screen opened.
+    /// Stand-in only: what the platform was shown, for the host's show: how many times its achievements screen opened.
     /// </summary>
     public static class LocalPlatform
     {

@@ -30,9 +30,11 @@ public class BookTests : EngineTest
         StartGameWithServer(StartGameServer());
         Assert.True(Until(() => Pooks.GameAssetBundles.IsReady()));
 
-        // Back from the shelf, the intro shows the event book's button; it opens the event book (first on the shelf), whose
-        // chapter plays on the bundle's background.
-        Play("tap OnlyOption", "tap StoryButton", "wait 5", "key Escape", "wait 3");
+        // The shelf holds the event book; back from it, the intro shows the event book's button; it opens the event book,
+        // whose chapter plays on the bundle's background.
+        Play("tap OnlyOption", "tap StoryButton", "wait 5");
+        Assert.NotNull(UnityEngine.GameObject.Find("Screens/BookSelectionScreen/VerticalMenu/EventBook(Clone)"));   // on the shelf
+        Play("key Escape", "wait 3");
         Assert.Contains("MainMenu/EventBookModelSlot/EventBook(Clone)", Play("show"));
         string sShown = Play("tap EventBookButton", "wait 8", "tap PlayButton", "wait 8", "show");
         Assert.Contains("background: Background_Event_6(Clone)", sShown);

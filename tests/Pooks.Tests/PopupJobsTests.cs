@@ -82,8 +82,7 @@ public class PopupJobsTests : EngineTest
         Social.LoadAchievements(v => vSent = v);
         Assert.Contains(vSent, a => a.id == "ACHIEVEMENT_SECOND_BOOK" && a.percentCompleted > 0);
 
-        Play("tap GooglePlayButton", "wait 1");
-        Assert.Equal(1, UnityEngine.SocialPlatforms.LocalPlatform.AchievementsShown);
+        Assert.Contains("the platform's achievements", Play("tap GooglePlayButton", "wait 1", "show"));
         AssertNoExceptions();
     }
 

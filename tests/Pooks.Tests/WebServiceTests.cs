@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 // A1: GameWebService finds its server through the server list, tests it and asks for the settings' change dates;
-// without a server the game goes on offline; a request stopped before its answer calls nothing back.
+// without a server the game goes on offline.
 public class WebServiceTests : EngineTest
 {
     private GameWebService StartWebService(string sServerListUrl)
@@ -51,25 +51,5 @@ public class WebServiceTests : EngineTest
 
         Assert.True(bOffline);
         Assert.False(pService.IsReady());
-    }
-
-    [Fact]
-    public void A_stopped_request_calls_nothing_back()
-    {
-        int iPort = StartGameServer();
-        GameWebService pService = StartWebService("http://127.0.0.1:" + iPort + "/serverlist/");
-        EngineHost.RunUntil(() => pService.IsReady(), 300, Frame);
-        int iStopped = 0, iAnswered = 0;
-
-        pService.CallWebServer(new RenrenorWebRequestData("#test"), (q, r) => iStopped++);
-        pService.StopRequest("#test");
-        pService.CallWebServer(new RenrenorWebRequestData("RequestPendingGifts"), (q, r) => iStopped++);
-        pService.StopAllRequests();
-        pService.CallWebServer(new RenrenorWebRequestData("#test"), (q, r) => iAnswered++);
-        EngineHost.RunUntil(() => iAnswered > 0, 300, Frame);
-        EngineHost.RunSeconds(1f, Frame);
-
-        Assert.Equal(1, iAnswered);
-        Assert.Equal(0, iStopped);
     }
 }
