@@ -76,7 +76,9 @@ public class ShopJobsTests : EngineTest
         {
             if (sCommand != "pick two")
             {
+                string sPlaces = string.Join(" ", GameBoard.Instance.ActiveTiles.ConvertAll(t => t.Coordinates));
                 Play(sCommand, "wait 1");
+                if (sCommand == "tap Shuffle") Assert.NotEqual(sPlaces, string.Join(" ", GameBoard.Instance.ActiveTiles.ConvertAll(t => t.Coordinates)));
                 continue;
             }
             foreach (PotionTile pTile in GameBoard.Instance.ActiveTiles.ToArray())
