@@ -1,8 +1,8 @@
 // The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
-// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller, the chat)
+// objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller)
 // and the battle book's own chapter screen that the match plays through; the parts of the find-match popup (its prefab
 // comes from Popups.cs): the equipped powerups and the list to choose them from; and on the gameplay screen the
-// countdown, the opponent's board in small and its next attack.
+// countdown, the opponent's board in small, its next attack and the chat.
 using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
@@ -32,7 +32,6 @@ namespace PooksHost
             lobby.m_bMatchMaking = true;
             lobby.m_sWebService = LobbyUrl ?? string.Empty;
             Add<GameNetworkController>(go);
-            BattleHud(go);
 
             // The battle book's chapter screen, found by the game (active) as "Pooks/ChapterSelectionScreen".
             ChapterSelectionScreen chapters = BuildChapterSelection(pvp, books);
@@ -44,7 +43,7 @@ namespace PooksHost
         // ---- the gameplay scene ----
         // What the battle adds to the gameplay screen: the countdown; the opponent's board in small, with its potions as
         // the other game sends them, its active powerup with the time left, and its losing states; and the opponent's
-        // next attack, with the turns left before it lands.
+        // next attack, with the turns left before it lands; the chat.
         static void BuildBattleScreen(GameObject screen)
         {
             GameObject countdown = Go("Countdown", screen);
@@ -77,14 +76,14 @@ namespace PooksHost
             PowerupSprite sprite = Add<PowerupSprite>(icon);
             Set(sprite, "m_pSprite", Add<SpriteRenderer>(icon));
             Set(upcoming, "m_pSpriteClone", sprite);
+            BattleHud(screen);
         }
 
-        // ---- the battle's network objects ----
         // What the battle shows over the board: each player's name and chat bubble, and the chat bar with a button per
         // quick message (the game's settings list them).
-        static void BattleHud(GameObject network)
+        static void BattleHud(GameObject screen)
         {
-            GameObject hud = Go("Hud", network);
+            GameObject hud = Go("Hud", screen);
             UIChatPlayer player = ChatPlayer("PlayerChat", hud);
             Set(player, "m_bPlayer", true);
             Set(player, "m_bAutoLoadProfile", true);

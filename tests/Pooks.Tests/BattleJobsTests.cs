@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -104,19 +105,23 @@ public class BattleJobsTests : EngineTest
     }
 
     /// <summary>
-    /// This game waits in a battle (the freeze and the shield taken along) that a second game on this machine joins (or,
+    /// This game waits in a battle (with the powerups vMine taken along) that a second game on this machine joins (or,
     /// bSecondHosts, joins the battle the second game waits in): the host as its own process, with a copy of this
-    /// player's data, typing the given commands once it has chosen the battle.
+    /// player's data, taking vSecond along and typing the given commands once it has chosen the battle.
     /// </summary>
-    private void StartBattleWithASecondGame(bool bSecondHosts, params string[] vSecondCommands)
+    private void StartBattleWithASecondGame(bool bSecondHosts, PowerupType[] vMine, PowerupType[] vSecond, params string[] vSecondCommands)
     {
         int iPort = StartGame();
         PlayerStatus pPlayer = PlayerStatus.Instance;
         pPlayer.SaveUnblockedBook(2);
-        pPlayer.SetPowerup("FreezePotion", 3, 9);       // the freeze and the shield unlocked, in stock, taken to the battle
-        pPlayer.SetPowerup("BlockingPower", 2, 8);
+        foreach (PowerupType e in vMine.Union(vSecond))
+        {
+            pPlayer.SetPowerup(e.ToString(), 3, GamedataReaderUtility.GetPowerupPvpData(e).GetUnlockStage());  // unlocked, in stock
+        }
         Play("tap OnlyOption", "tap BattleButton");
-        Play("tap " + Option(PowerupType.FreezePotion).name, "tap " + Option(PowerupType.BlockingPower).name);
+        Play(vMine.Select(e => "tap " + Option(e).name).ToArray());
+        // The copy takes off this player's powerups that it leaves and takes its own.
+        string[] vSecondLoadout = vMine.Except(vSecond).Concat(vSecond.Except(vMine)).Select(e => "tap " + Option(e).name).ToArray();
         if (!bSecondHosts)
         {
             Play("tap UIFindMatch/Container/BattleButton", "wait 3");
@@ -142,7 +147,7 @@ public class BattleJobsTests : EngineTest
         m_pSecondGame = Process.Start(pStart);
         m_pSecondGame.OutputDataReceived += (o, e) => { lock (m_pSecondSays) m_pSecondSays.AppendLine(e.Data); };
         m_pSecondGame.BeginOutputReadLine();
-        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3", "tap UIFindMatch/Container/BattleButton" })
+        foreach (string sCommand in new[] { "wait 3", "tap BattleButton", "wait 3" }.Concat(vSecondLoadout).Concat(new[] { "tap UIFindMatch/Container/BattleButton" }))
         {
             m_pSecondGame.StandardInput.WriteLine(sCommand);
         }
@@ -175,10 +180,11 @@ public class BattleJobsTests : EngineTest
         PowerupType? eOpponentPowerup = null;
         RenrenorTriggerEvent pPowerupUsed = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnGamePowerupUsed, e =>
         {
-            if (e.GetParam<bool>(1)) eOpponentPowerup = e.GetParam<PowerupType>(0);
+            if (e.GetParam<bool>(1) && eOpponentPowerup == null) eOpponentPowerup = e.GetParam<PowerupType>(0);
         });
-        StartBattleWithASecondGame(false, "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right",
-            "swipe up", "swipe down", "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 25", "tap FreezePotion",
+        StartBattleWithASecondGame(false, new[] { PowerupType.FreezePotion, PowerupType.HiddenBlockingPower }, new[] { PowerupType.FreezePotion, PowerupType.RainingPotion },
+            "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down", "swipe left",
+            "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion", "wait 23", "tap FreezePotion",
             "wait 3", "swipe left", "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 3", "swipe left",
             "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 120");
         PlayerStatus pPlayer = PlayerStatus.Instance;
@@ -194,7 +200,7 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<PotionTile>().Length > 0, 30 * 10, Frame), "no opponent's board");
 
         // The other game's first quick message, in the opponent's bubble.
-        UIRenrenorLabel pBubble = GameObject.Find("Pooks/Network/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();
+        UIRenrenorLabel pBubble = GameObject.Find("Screens/GameScreen/Hud/EnemyChat").transform.Find("Bubble/Text").GetComponent<UIRenrenorLabel>();
         Assert.True(EngineHost.RunUntil(() => pBubble.text == "Hello!", 30 * 20, Frame), "no chat; the second game said:\n" + m_pSecondSays);
 
         // The other game's freeze, cast from its board, is told here as the opponent's, and freezes a potion of this
@@ -202,6 +208,9 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => eOpponentPowerup != null, 30 * 20, Frame), "no powerup; the second game said:\n" + m_pSecondSays);
         pPowerupUsed.Cancel();
         Assert.Equal(PowerupType.FreezePotion, eOpponentPowerup);
+        // Its rain acts on its own board (its active powerup shown with the small board here), not on this one.
+        Assert.True(EngineHost.RunUntil(() => GameNetworkPlayer.GetLocalPlayer().GetEnemyActivePowerup()?.m_ePowerupType == PowerupType.RainingPotion, 30 * 10, Frame), "no rain");
+        Assert.False(GameBoard.Instance.m_bRainingPotionPowerupEnabled);
         GameObject pUpcoming = GameObject.Find("Screens/GameScreen/UpcomingPowerup").transform.Find("Next").gameObject;
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 2, Frame), "the attack is not shown coming");
         Func<int> iFrozen = () => Array.FindAll(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.FROZEN).Length;
@@ -221,7 +230,7 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 60, Frame), "no second attack");
         bool bBlocked = false;
         RenrenorTriggerEvent pBlocked = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnPowerupBlocked, e => bBlocked = true);
-        Play("tap BlockingPower", "wait 1");
+        Play("tap HiddenBlockingPower", "wait 1");
         Assert.True(PowerupsManager.Instance.bBlockingPowerupEnabled);
         for (int i = 0; i < 12 && !bBlocked; i++)
         {
@@ -257,35 +266,16 @@ public class BattleJobsTests : EngineTest
     [Fact]
     public void An_opponent_who_leaves_and_does_not_come_back_loses_the_battle()
     {
-        StartBattleWithASecondGame(false, "wait 30", "quit");
-
-        // Each battle powerup of the data acts on this board: the opponent's attacks as they arrive, this player's own as
-        // cast; the unblocks clear what the attacks left.
-        UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
-        Assert.True(EngineHost.RunUntil(() => pCountdown.text == "Go!", 30 * 10, Frame), "no countdown");
-        GameBoard pBoard = GameBoard.Instance;
-        PowerupsManager pPowerups = PowerupsManager.Instance;
-        Func<PotionTile.Status, int> iTiles = e => Array.FindAll(pBoard.GetNonNullTiles(), d => d.GetNewStatus() == e).Length;
-        Action<PowerupType, bool, Func<bool>> Cast = (e, bArrives, bActs) =>
-        {
-            Assert.True(EngineHost.RunUntil(() => pPowerups.CastingPowerupType == null && pBoard.IsWaitingInput(), 30 * 5, Frame));
-            Powerup pPowerup = pPowerups.GetPowerup(e, true);
-            if (bArrives) pPowerups.ActivePowerupRemote(e); else pPowerup.Activate();
-            Assert.True(EngineHost.RunUntil(bActs, 30 * 5, Frame), e + " did not act");
-            pPowerup.CancelPowerup();                                       // a lasting one ends
-            EngineHost.RunSeconds(0.5f, Frame);
-        };
-        Cast(PowerupType.Block, true, () => iTiles(PotionTile.Status.OBSTACLE) == 2);
-        Cast(PowerupType.SuperUnblock, false, () => iTiles(PotionTile.Status.OBSTACLE) == 0);
-        Cast(PowerupType.FixedPotion, true, () => iTiles(PotionTile.Status.FIXED) == 1);
-        Cast(PowerupType.Unblock, false, () => iTiles(PotionTile.Status.FIXED) == 0);
-        Cast(PowerupType.DarkPotion, true, () => iTiles(PotionTile.Status.DARK) == 2);
-        int iPotions = pBoard.GetNonNullTiles().Length;
-        Cast(PowerupType.SpawnPotion, false, () => pBoard.GetNonNullTiles().Length == iPotions + 2);
-        Cast(PowerupType.SilencePower, true, () => pPowerups.bSilencePowerupEnabled);
-        Cast(PowerupType.HiddenBlockingPower, false, () => pPowerups.bBlockingPowerupEnabled);
-        Cast(PowerupType.LevelUp, false, () => pBoard.bLevelUpPowerupEnabled);
-        Cast(PowerupType.RainingPotion, false, () => pBoard.m_bRainingPotionPowerupEnabled);
+        // Before it leaves, its attacks land on this board at this player's turn, and this player's unblocks clear them.
+        StartBattleWithASecondGame(false, new[] { PowerupType.Unblock, PowerupType.SuperUnblock }, new[] { PowerupType.FixedPotion, PowerupType.DarkPotion },
+            "wait 18", "tap FixedPotion", "wait 20", "tap DarkPotion", "wait 20", "quit");
+        Func<PotionTile.Status, int> iTiles = e => Array.FindAll(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == e).Length;
+        Land(() => iTiles(PotionTile.Status.FIXED) == 1);
+        Play("tap Unblock", "wait 1");
+        Assert.Equal(0, iTiles(PotionTile.Status.FIXED));
+        Land(() => iTiles(PotionTile.Status.DARK) == 2);
+        Play("tap SuperUnblock", "wait 1");
+        Assert.Equal(0, iTiles(PotionTile.Status.DARK));
 
         Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Reconnecting, 30 * 20, Frame), "the opponent did not leave");
         Assert.Single(ClientScene.objects);                                  // its player went with it
@@ -303,14 +293,41 @@ public class BattleJobsTests : EngineTest
     [Fact]
     public void A_host_who_quits_the_battle_leaves_its_opponent_with_the_result()
     {
-        StartBattleWithASecondGame(true, "wait 12", "quit");
+        StartBattleWithASecondGame(true, new[] { PowerupType.SpawnPotion, PowerupType.LevelUp }, new[] { PowerupType.Block, PowerupType.SilencePower },
+            "wait 20", "tap Block", "wait 5", "tap SilencePower", "wait 15", "quit");
         Assert.False(NetworkServer.active);                                  // this game is the client
+        // Its attacks land on this board; this player's own powerups act on this board.
+        UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
+        Assert.True(EngineHost.RunUntil(() => pCountdown.text == "Go!", 30 * 10, Frame), "no countdown");
+        GameBoard pBoard = GameBoard.Instance;
+        int iPotions = pBoard.GetNonNullTiles().Length;
+        Play("wait 11", "tap SpawnPotion", "wait 1");
+        Assert.Equal(iPotions + 2, pBoard.GetNonNullTiles().Length);
+        Play("tap LevelUp", "wait 1");
+        Assert.True(pBoard.bLevelUpPowerupEnabled);
+        Land(() => Array.FindAll(pBoard.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.OBSTACLE).Length == 2);
+        Land(() => PowerupsManager.Instance.bSilencePowerupEnabled);
         Assert.True(EngineHost.RunUntil(() => GameNetworkController.GetInstance().GetNetworkState() == NETWORK_STATE.Reconnecting, 30 * 30, Frame), "the host did not leave");
 
         UISummaryPopup pSummary = UIPopupManager.GetPopup<UISummaryPopup>(false);
         Assert.True(EngineHost.RunUntil(() => pSummary.IsOpen(), 30 * 45, Frame), "no summary");
         Assert.True(pSummary.transform.Find("Container/YouWon").gameObject.activeSelf);
         AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// Once the opponent's attack is shown coming, this player moves until it has landed.
+    /// </summary>
+    private static void Land(Func<bool> bLanded)
+    {
+        GameObject pUpcoming = GameObject.Find("Screens/GameScreen/UpcomingPowerup").transform.Find("Next").gameObject;
+        Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf || bLanded(), 30 * 60, Frame), "no attack coming");
+        string[] vSwipes = { "left", "up", "right", "down" };
+        for (int i = 0; i < 12 && !bLanded(); i++)
+        {
+            Play("swipe " + vSwipes[i % 4], "wait 1");
+        }
+        Assert.True(bLanded(), "the attack did not land");
     }
 
     /// <summary>

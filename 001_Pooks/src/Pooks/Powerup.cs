@@ -578,6 +578,9 @@ namespace Pooks
 			}
 		}
 
+		/// <summary>
+		/// A remote cast at the Enemy is one that lands on the receiver's own board, so its lifetime starts here.
+		/// </summary>
 		private void Network_Activate(bool bRemote)
 		{
 			if (bRemote) {
