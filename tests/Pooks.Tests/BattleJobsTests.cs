@@ -186,7 +186,8 @@ public class BattleJobsTests : EngineTest
             "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down", "swipe left",
             "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion", "wait 23", "tap FreezePotion",
             "wait 3", "swipe left", "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 3", "swipe left",
-            "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 120");
+            "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 5", "swipe left", "wait 5", "swipe up", "wait 5",
+            "swipe right", "wait 5", "swipe down", "wait 5", "swipe left", "wait 5", "swipe up", "wait 90");    // turns that this game's freeze lands at
         PlayerStatus pPlayer = PlayerStatus.Instance;
         Assert.Equal(2, ClientScene.objects.Count);
         UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
