@@ -62,6 +62,12 @@ public class ShopJobsTests : EngineTest
     public void Each_solo_powerup_is_taught_in_the_chapter_that_unlocks_it(int iChapter, string sPowerup, string sCommands)
     {
         PlayerStatus pPlayer = iChapter > 6 ? Player.Fresh() : PlayerAtChapter(iChapter);
+        foreach (string sOther in new[] { "MOVES", "TIME", "SHUFFLE", "SWITCH" })
+        {
+            if (sOther == sPowerup) continue;
+            pPlayer.SetPowerupAvailable(sOther, true);     // the bar as play fills it, in stock: the word's touch lands on none
+            pPlayer.SetPowerup(sOther, 3);
+        }
         pPlayer.SaveUnblockedBook(2);
         pPlayer.SaveUnblockedLevel(iChapter);
         Program.Start(RepoRoot(), DataFolder, null);
