@@ -225,12 +225,14 @@ public class BattleJobsTests : EngineTest
         // This player's freeze lands on the other board only (shown here in small); this one's shield blocks the other
         // game's second freeze.
         int iFrozenHere = iFrozen();
+        Usable("FreezePotion");
         Play("tap FreezePotion", "wait 1");
         Assert.Equal(iFrozenHere, iFrozen());
         Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0, 30 * 60, Frame), "the freeze did not reach the other board");
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 60, Frame), "no second attack");
         bool bBlocked = false;
         RenrenorTriggerEvent pBlocked = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnPowerupBlocked, e => bBlocked = true);
+        Usable("HiddenBlockingPower");
         Play("tap HiddenBlockingPower", "wait 1");
         Assert.True(PowerupsManager.Instance.bBlockingPowerupEnabled);
         for (int i = 0; i < 12 && !bBlocked; i++)
@@ -272,9 +274,11 @@ public class BattleJobsTests : EngineTest
             "wait 18", "tap FixedPotion", "wait 20", "tap DarkPotion", "wait 20", "quit");
         Func<PotionTile.Status, int> iTiles = e => Array.FindAll(GameBoard.Instance.GetNonNullTiles(), d => d.GetNewStatus() == e).Length;
         Land(() => iTiles(PotionTile.Status.FIXED) == 1);
+        Usable("Unblock");
         Play("tap Unblock", "wait 1");
         Assert.Equal(0, iTiles(PotionTile.Status.FIXED));
         Land(() => iTiles(PotionTile.Status.DARK) == 2);
+        Usable("SuperUnblock");
         Play("tap SuperUnblock", "wait 1");
         Assert.Equal(0, iTiles(PotionTile.Status.DARK));
 
@@ -302,8 +306,11 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => pCountdown.text == "Go!", 30 * 10, Frame), "no countdown");
         GameBoard pBoard = GameBoard.Instance;
         int iPotions = pBoard.GetNonNullTiles().Length;
-        Play("wait 11", "tap SpawnPotion", "wait 1");
+        Play("wait 11");
+        Usable("SpawnPotion");
+        Play("tap SpawnPotion", "wait 1");
         Assert.Equal(iPotions + 2, pBoard.GetNonNullTiles().Length);
+        Usable("LevelUp");
         Play("tap LevelUp", "wait 1");
         Assert.True(pBoard.bLevelUpPowerupEnabled);
         Land(() => Array.FindAll(pBoard.GetNonNullTiles(), d => d.GetNewStatus() == PotionTile.Status.OBSTACLE).Length == 2);
@@ -314,6 +321,15 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => pSummary.IsOpen(), 30 * 45, Frame), "no summary");
         Assert.True(pSummary.transform.Find("Container/YouWon").gameObject.activeSelf);
         AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// Waits until the bar's powerup takes a touch (the attack that landed has finished its own cast).
+    /// </summary>
+    private static void Usable(string sPowerup)
+    {
+        Powerup pPowerup = GameObject.Find("Screens/GameScreen/Powerups/" + sPowerup).GetComponent<Powerup>();
+        Assert.True(EngineHost.RunUntil(() => pPowerup.FinalCanUse(), 30 * 10, Frame), sPowerup + " can't be used");
     }
 
     /// <summary>
