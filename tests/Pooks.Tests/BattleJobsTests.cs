@@ -183,11 +183,11 @@ public class BattleJobsTests : EngineTest
             if (e.GetParam<bool>(1) && eOpponentPowerup == null) eOpponentPowerup = e.GetParam<PowerupType>(0);
         });
         StartBattleWithASecondGame(false, new[] { PowerupType.FreezePotion, PowerupType.HiddenBlockingPower }, new[] { PowerupType.FreezePotion, PowerupType.RainingPotion },
-            "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down", "swipe left",
-            "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion", "wait 23", "tap FreezePotion",
+            new[] { "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down",
+            "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion", "wait 23", "tap FreezePotion",
             "wait 3", "swipe left", "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 3", "swipe left",
-            "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 5", "swipe left", "wait 5", "swipe up", "wait 5",
-            "swipe right", "wait 5", "swipe down", "wait 5", "swipe left", "wait 5", "swipe up", "wait 90");    // turns that this game's freeze lands at
+            "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down"
+        }.Concat(Enumerable.Repeat(new[] { "wait 4", "swipe left", "wait 4", "swipe up", "wait 4", "swipe right", "wait 4", "swipe down" }, 6).SelectMany(v => v)).ToArray());    // turns that this game's freeze lands at
         PlayerStatus pPlayer = PlayerStatus.Instance;
         Assert.Equal(2, ClientScene.objects.Count);
         UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
@@ -228,7 +228,7 @@ public class BattleJobsTests : EngineTest
         Usable("FreezePotion");
         Play("tap FreezePotion", "wait 1");
         Assert.Equal(iFrozenHere, iFrozen());
-        Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0, 30 * 60, Frame), "the freeze did not reach the other board");
+        Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0, 30 * 60, Frame), "the freeze did not reach the other board; the second game said:\n" + m_pSecondSays);
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 60, Frame), "no second attack");
         bool bBlocked = false;
         RenrenorTriggerEvent pBlocked = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnPowerupBlocked, e => bBlocked = true);
