@@ -128,16 +128,9 @@ namespace PooksHost
             {
                 Vector2 spot = new Vector2(Screen.width * (0.5f + 0.05f * (i % 4)), Screen.height * (0.5f - 0.05f * (i % 16 / 4)));
                 if (camera == null || !Physics.Raycast(camera.ScreenPointToRay(spot), out hit)) return spot;
-                if (i >= 16 && !HasMethod(hit.collider.GetComponents<MonoBehaviour>(), "OnMouseUpAsButton")) return spot;
+                if (i >= 16 && !Array.Exists(hit.collider.GetComponents<MonoBehaviour>(), Touchable)) return spot;
             }
             return new Vector2(Screen.width / 2f, Screen.height / 2f);
-        }
-
-        static bool HasMethod(MonoBehaviour[] behaviours, string name)
-        {
-            foreach (MonoBehaviour b in behaviours)
-                if (b != null && HasMethod(b.GetType(), name)) return true;
-            return false;
         }
 
         static string Key(string name)

@@ -619,7 +619,7 @@ public class FinalScreen : Singleton<FinalScreen>
         if (iGainedCurrency > 0)
         {
             PlayerStatus.Instance.AddCurrency(iGainedCurrency);
-            GameObject.Find(Hive.ScreensIds.GAME_SCREEN).GetComponent<GameScreen>().ShowTotalCurrencyLabel();
+            Pooks.GameBoard.Instance.GameScreen.ShowTotalCurrencyLabel();
         }
 
         starsNumber.text = PlayerStatus.Instance.GetNumberOfStars().ToString();

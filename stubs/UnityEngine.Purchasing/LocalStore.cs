@@ -50,8 +50,10 @@ namespace UnityEngine.Purchasing
         {
             m_pListener = pListener;
             Product[] vProducts = new Product[lDefinitions.Count];
+            XElement pIAPInfo = Settings("IAPInfo");
+            XElement pShoppingInfo = Settings("ShoppingInfo");
             for (int i = 0; i < vProducts.Length; i++)
-                vProducts[i] = new Product(lDefinitions[i], Catalogue(lDefinitions[i].id));
+                vProducts[i] = new Product(lDefinitions[i], Catalogue(lDefinitions[i].id, pIAPInfo, pShoppingInfo));
             m_pProducts = new ProductCollection(vProducts);
         }
 
@@ -59,15 +61,15 @@ namespace UnityEngine.Purchasing
         /// The store's catalogue holds the prices the developer gave the products: here the project's own product
         /// data, IAPInfo (the name of an identifier) and ShoppingInfo (the price and currency of that name).
         /// </summary>
-        private static ProductMetadata Catalogue(string sId)
+        private static ProductMetadata Catalogue(string sId, XElement pIAPInfo, XElement pShoppingInfo)
         {
             string sName = null;
-            foreach (XElement pProduct in Settings("IAPInfo").Elements("Product"))
+            foreach (XElement pProduct in pIAPInfo.Elements("Product"))
             {
                 if ((string)pProduct.Attribute("identifier") == sId)
                     sName = (string)pProduct.Attribute("name");
             }
-            foreach (XElement pItem in Settings("ShoppingInfo").Elements("item"))
+            foreach (XElement pItem in pShoppingInfo.Elements("item"))
             {
                 if (sName != null && (string)pItem.Attribute("product_name") == sName)
                     return new ProductMetadata(sId, decimal.Parse((string)pItem.Attribute("price"), CultureInfo.InvariantCulture), (string)pItem.Attribute("currency"));
