@@ -7,6 +7,8 @@ using System.Net;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Pooks;
+using PooksHost;
 using UnityEngine;
 using Xunit;
 
@@ -216,6 +218,34 @@ public abstract class EngineTest : IDisposable
             }
         }
         throw new MissingFieldException(pTarget.GetType().Name, sField);
+    }
+
+    // The menu scene for a player who has opened this chapter, then the chapter until its board waits for input.
+    protected GameBoard PlayChapter(int iBook, int iChapter)
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.SaveUnblockedBook(iBook);
+        pPlayer.SaveUnblockedLevel(6 * (iBook - 1) + iChapter);
+        string sTutorial = LoadManager.Instance.GetChapterData("b" + iBook + "_l" + iChapter.ToString("000"))["level"]["tutorial_prefab"].Value;
+        if (!string.IsNullOrEmpty(sTutorial))
+        {
+            pPlayer.CompleteTutorial(sTutorial);        // its tutorial seen
+        }
+        Program.Start(RepoRoot(), DataFolder, null);
+        Commands.Run("tap OnlyOption");
+        Commands.Run("tap StoryButton");
+        Commands.Run("wait 5");
+        if (iBook == 2)
+        {
+            Commands.Run("swipe up");                   // the shelf's next book
+            Commands.Run("wait 2");
+        }
+        Commands.Run("tap Book" + iBook + "/BookModel");
+        Commands.Run("wait 3");
+        Commands.Run("tap Chapter" + iChapter);
+        Commands.Run("tap PlayButton");
+        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.CanReset && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
+        return GameBoard.Instance;
     }
 
     /// <summary>

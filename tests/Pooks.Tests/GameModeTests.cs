@@ -8,30 +8,10 @@ using Xunit;
 // an "eliminate potions" level, won by emptying the board.
 public class GameModeTests : EngineTest
 {
-    // The menu scene for a player who has opened book 2, then the chapter of book 2 until its board waits for input.
-    private GameBoard PlayBookTwo(int iChapter)
-    {
-        PlayerStatus pPlayer = Player.Fresh();
-        pPlayer.SaveUnblockedBook(2);
-        pPlayer.SaveUnblockedLevel(6 + iChapter);
-        Program.Start(RepoRoot(), DataFolder, null);
-        Commands.Run("tap OnlyOption");
-        Commands.Run("tap StoryButton");
-        Commands.Run("wait 5");
-        Commands.Run("key DownArrow");                  // the shelf's next book
-        Commands.Run("wait 2");
-        Commands.Run("tap Book2/BookModel");
-        Commands.Run("wait 3");
-        Commands.Run("tap Chapter" + iChapter);
-        Commands.Run("tap PlayButton");
-        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.CanReset && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
-        return GameBoard.Instance;
-    }
-
     [Fact]
     public void Special_potions_come_with_their_effects_and_a_bomb_that_goes_off_loses_the_chapter()
     {
-        GameBoard pBoard = PlayBookTwo(5);               // "2d" and "2xe8t": a dark potion and a bomb of 8 turns
+        GameBoard pBoard = PlayChapter(2, 5);              // "2d" and "2xe8t": a dark potion and a bomb of 8 turns
 
         PotionTileDarkStatus pDark = pBoard.LogicalTilesPosition[1, 1].GetComponent<PotionTileDarkStatus>();
         PotionTileBombStatus pBomb = pBoard.LogicalTilesPosition[2, 2].GetComponent<PotionTileBombStatus>();
@@ -50,7 +30,7 @@ public class GameModeTests : EngineTest
     [Fact]
     public void An_eliminate_potions_chapter_is_won_by_emptying_the_board()
     {
-        GameBoard pBoard = PlayBookTwo(2);
+        GameBoard pBoard = PlayChapter(2, 2);
         foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
         {
             pBoard.SetTile(pTile.Coordinates, null);

@@ -8,34 +8,6 @@ using Xunit;
 // from the intro ends on its results page and goes back to the intro; the objective before a level and the shelf's drag.
 public class StoryPlayTests : EngineTest
 {
-    // The menu scene for a player who has opened this chapter, then the chapter until its board waits for input.
-    private GameBoard PlayChapter(int iBook, int iChapter)
-    {
-        PlayerStatus pPlayer = Player.Fresh();
-        pPlayer.SaveUnblockedBook(iBook);
-        pPlayer.SaveUnblockedLevel(6 * (iBook - 1) + iChapter);
-        string sTutorial = LoadManager.Instance.GetChapterData("b" + iBook + "_l" + iChapter.ToString("000"))["level"]["tutorial_prefab"].Value;
-        if (!string.IsNullOrEmpty(sTutorial))
-        {
-            pPlayer.CompleteTutorial(sTutorial);        // its tutorial seen
-        }
-        Program.Start(RepoRoot(), DataFolder, null);
-        Commands.Run("tap OnlyOption");
-        Commands.Run("tap StoryButton");
-        Commands.Run("wait 5");
-        if (iBook == 2)
-        {
-            Commands.Run("swipe up");                   // the shelf's next book
-            Commands.Run("wait 2");
-        }
-        Commands.Run("tap Book" + iBook + "/BookModel");
-        Commands.Run("wait 3");
-        Commands.Run("tap Chapter" + iChapter);
-        Commands.Run("tap PlayButton");
-        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.CanReset && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
-        return GameBoard.Instance;
-    }
-
     // Only these potions on the board.
     private static void SetBoard(GameBoard pBoard, PotionValue eValue, params Coordinate[] vCells)
     {
