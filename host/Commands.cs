@@ -44,6 +44,8 @@ namespace PooksHost
                     return Swipe(arg);
                 case "key":
                     return Key(arg);
+                case "type":
+                    return Type(arg);
                 default:
                     return "unknown command '" + parts[0] + "'; " + Help;
             }
@@ -140,6 +142,14 @@ namespace PooksHost
             EngineHost.KeyDown(key);
             EngineHost.Step(Program.FrameTime);
             EngineHost.KeyUp(key);
+            Frames(AfterCommand);
+            return string.Empty;
+        }
+
+        // Text typed on the keyboard: the immediate-mode GUI's text box takes it.
+        static string Type(string text)
+        {
+            if (!EngineHost.TypeGuiText(text)) return "no text box to type in";
             Frames(AfterCommand);
             return string.Empty;
         }

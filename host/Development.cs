@@ -1,7 +1,8 @@
 // The scenes' objects of the development build only (the host started with `-c Development`, which defines the game's
-// RENRENOR_DEBUG): the tester panel (F1), the log consoles (backquote, and Q with its visual, scroll and entry template),
-// the error log written to the data folder, the speed and auto-play switches, the save inspector, and on the board the
-// input overlay (which hides itself as it starts). The release build has none of them.
+// RENRENOR_DEBUG): the tester panel (F1), the log consoles (backquote, and Q with its visual, scroll, entry template and
+// buttons), the error log written to the data folder, the speed and auto-play switches, the save inspector, the
+// frame-time overlay, and on the board the input overlay (which hides itself as it starts). The release build has none
+// of them.
 using Pooks;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,6 +21,7 @@ namespace PooksHost
             Add<ErrorExceptionHandler>(Go("ErrorExceptionHandler"));
             Add<FasterTest>(Go("FasterTest"));
             Add<DebugPlayerStatusComponent>(Go("DebugPlayerStatus"));
+            Add<FPSBehaviour>(Go("FPSBehaviour"));
 
             GameObject console = Go("UIConsole");
             UIConsole pConsole = Add<UIConsole>(console);
@@ -27,9 +29,18 @@ namespace PooksHost
             GameObject scrollGo = Go("Scroll", visual);
             ScrollRect scroll = Add<ScrollRect>(scrollGo);
             scroll.verticalScrollbar = Add<Scrollbar>(Go("Scrollbar", scrollGo));
-            GameObject template = Go("LogTemplate", Go("Content", scrollGo), false);
-            Set(Add<UIConsoleLog>(template), "m_Text", Add<Text>(Go("Text", template)));
+            // A line is a button that opens its details.
+            UIButton line = NguiButton("LogTemplate", Go("Content", scrollGo));
+            GameObject template = line.gameObject;
+            template.SetActive(false);
+            UIConsoleLog log = Add<UIConsoleLog>(template);
+            Set(log, "m_Text", Add<Text>(Go("Text", template)));
+            line.onClick.Add(new EventDelegate(log, "OnClickDetails"));
             GameObject details = Go("LogDetails", visual, false);
+            NguiButton("OpenButton", console).onClick.Add(new EventDelegate(pConsole, "OnClickOpen"));
+            NguiButton("CloseButton", visual).onClick.Add(new EventDelegate(pConsole, "OnClickClose"));
+            NguiButton("ClearButton", visual).onClick.Add(new EventDelegate(pConsole, "OnClickClear"));
+            NguiButton("CloseButton", details).onClick.Add(new EventDelegate(pConsole, "OnClickCloseDetails"));
             pConsole.m_Visual = visual;
             pConsole.m_Scroll = scroll;
             pConsole.m_LogTemplate = template;

@@ -1,7 +1,8 @@
 // Stand-in for the AssetBundleManager sample library (namespace as its callers import it; outside library, not available
 // here): loads the manifest and the bundles over HTTP from the URL the game gives it. The manifest is the file named
 // after the platform (e.g. "Android"), text: the name of each bundle, one a line; Initialize loads it and then every
-// bundle it names (the file of the bundle's name, read by the engine's AssetBundle.LoadFromMemory).
+// bundle it names (the file of the bundle's name, through the engine's cache for the version the game asks for: the last
+// folder of its URL, e.g. .../2/; read by the engine's AssetBundle.LoadFromMemory).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,6 +117,7 @@ namespace Solmevio.AssetBundles
     public static class AssetBundleManager
     {
         private static string s_sBaseDownloadingUrl;
+        private static int s_iVersion;
         private static string[] s_vManifest;
         private static readonly Dictionary<string, LoadedAssetBundle> s_dLoaded = new Dictionary<string, LoadedAssetBundle>();
         private static readonly Dictionary<string, WWW> s_dDownloading = new Dictionary<string, WWW>();
@@ -124,6 +126,7 @@ namespace Solmevio.AssetBundles
         public static void SetSourceAssetBundleURL(string absolutePath)
         {
             s_sBaseDownloadingUrl = absolutePath;
+            int.TryParse(System.IO.Path.GetFileName(absolutePath.TrimEnd('/')), out s_iVersion);
         }
 
         /// <summary>
@@ -204,7 +207,7 @@ namespace Solmevio.AssetBundles
             else if (!s_dLoaded.ContainsKey(sBundle) && !s_dDownloading.ContainsKey(sBundle))
             {
                 s_dErrors.Remove(sBundle);
-                s_dDownloading[sBundle] = new WWW(s_sBaseDownloadingUrl + sBundle);
+                s_dDownloading[sBundle] = WWW.LoadFromCacheOrDownload(s_sBaseDownloadingUrl + sBundle, s_iVersion);
             }
         }
 

@@ -129,6 +129,14 @@ namespace UnityEngine
             return true;
         }
 
+        // Text typed on the keyboard: the first text area of the next frame's pass takes it. False if none was drawn last frame.
+        public static bool TypeGuiText(string text)
+        {
+            if (GUI.s_TextAreas == 0) return false;
+            GUI.s_Typed = text;
+            return true;
+        }
+
         // Forgets every object, scene, clock, input and cached asset, and the Social sign-in (scene builders and folders stay).
         public static void Reset()
         {

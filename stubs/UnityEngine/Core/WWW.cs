@@ -1,4 +1,5 @@
-// Stand-in for the engine's WWW and WWWForm (engine not available here): real HTTP requests run in the background with System.Net.Http.
+// Stand-in for the engine's WWW and WWWForm (engine not available here): real HTTP requests run in the background with System.Net.Http;
+// an asset bundle's download goes through the cache (Caching).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,17 +30,30 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
+
+        private WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
         {
             m_Url = url;
             System.Threading.Interlocked.Increment(ref s_InFlight);
-            Task.Run(() => Run(url, postData, headers));
+            Task.Run(() => Run(url, postData, headers, cacheFile));
         }
 
-        private void Run(string url, byte[] postData, Dictionary<string, string> headers)
+        // An asset bundle's download: read from the cache if it keeps the bundle for that version, else downloaded and kept.
+        public static WWW LoadFromCacheOrDownload(string url, int version)
+        {
+            return new WWW(url, null, null, Caching.FileOf(url, version));
+        }
+
+        private void Run(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
         {
             try
             {
+                if (File.Exists(cacheFile))
+                {
+                    m_Bytes = File.ReadAllBytes(cacheFile);
+                    return;
+                }
                 Uri uri = new Uri(url);
                 if (uri.IsFile)
                 {
@@ -66,6 +80,11 @@ namespace UnityEngine
                     byte[] body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                     m_Bytes = body;
                     if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    else if (cacheFile != null)
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
+                        File.WriteAllBytes(cacheFile, body);
+                    }
                 }
             }
             catch (Exception e)

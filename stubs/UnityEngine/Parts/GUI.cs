@@ -1,6 +1,7 @@
 // Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin; engine not available here):
 // nothing is drawn: each GUI pass keeps the labels and buttons it drew, and a button (or toggle) answers true in the pass
-// after the host pressed its label; fields give back what they were given.
+// after the host pressed its label; a text area shows its text as a label, and the first one drawn (the one the keyboard
+// types in) takes the text the host typed in the pass after.
 using System;
 using System.Collections.Generic;
 
@@ -76,15 +77,27 @@ namespace UnityEngine
         internal static readonly List<string> s_Buttons = new List<string>();
         internal static readonly List<string> s_Labels = new List<string>();
         internal static string s_Pressed;
+        // The text the host typed for the next pass, and the text areas the last pass drew.
+        internal static string s_Typed;
+        internal static int s_TextAreas;
 
         internal static void BeginPass()
         {
             s_Buttons.Clear();
             s_Labels.Clear();
+            s_TextAreas = 0;
         }
 
-        // A press reaches one pass: the button drawn with its label in that pass answers true.
-        internal static void EndPass() { s_Pressed = null; }
+        // A press or a typed text reaches one pass: the button drawn with its label, the first text area, in that pass.
+        internal static void EndPass() { s_Pressed = null; s_Typed = null; }
+
+        internal static string Typed(string text)
+        {
+            if (s_TextAreas++ == 0 && s_Typed != null) text += s_Typed;
+            s_Typed = null;
+            Drew(text);
+            return text;
+        }
 
         internal static bool Drawn(string text)
         {
@@ -105,7 +118,7 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { Drew(text); }
         public static void Label(Rect position, GUIContent content) { Drew(content.text); }
         public static void Box(Rect position, string text) { Drew(text); }
-        public static string TextArea(Rect position, string text) { return text; }
+        public static string TextArea(Rect position, string text) { return Typed(text); }
         public static void DragWindow(Rect position) { }
     }
 
@@ -127,7 +140,7 @@ namespace UnityEngine
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Drew(text); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Drew(text); }
         public static void Box(string text, params GUILayoutOption[] options) { GUI.Drew(text); }
-        public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
+        public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.Typed(text); }
         public static void Space(float pixels) { }
         public static void BeginArea(Rect screenRect) { }
         public static void EndArea() { }
