@@ -18,10 +18,7 @@ namespace PooksHost
             Set(pScreens, "popUpPause", OptionsGo("PopUpPause", screens, credits, true));
             Set(Object.FindObjectOfType<PopUpManager>(), "rateMePopUp", PopUpPrefab<RateMePopUp>("RateMePopUp"));
 
-            // Back from the shelf: a fade in over the screen, which then rebuilds the intro and the shelf from their prefabs.
-            GameObject fade = books.transform.Find("FadeIn").gameObject;
-            Add<SpriteRenderer>(Go("Black", fade));
-            Set(Add<FadeIn>(fade), "fadeInTime", 0.5f);
+            // Back from the shelf: the intro and the shelf are rebuilt from their prefabs.
             GameObject prefabs = EngineHost.CreatePrefab("ScreenPrefabs");
             IntroScreen intro = BuildIntro(prefabs);
             Set(pScreens, "introScreensPrefab", intro.gameObject);

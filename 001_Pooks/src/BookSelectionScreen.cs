@@ -370,7 +370,7 @@ public class BookSelectionScreen : MonoBehaviour{
 		int numBooks = SingletonClass<GameManager>.GetInstance().GameDefs.GetInt("NumBooks", 6);
 
 		if (RenrenorDirect.Facebook.IsLogged () && pResponse.Passed ()) {
-			List<PlayerData>[] authorRankingData = new List<PlayerData>[booksList.Count];
+			List<PlayerData>[] authorRankingData = new List<PlayerData>[numBooks];
 
 			JsonObjectHelper d = GameWebService.GetJsonObjectResult (pResponse);
 			foreach (Hashtable pDataHashtable in d.ToArray("list")){
@@ -415,10 +415,11 @@ public class BookSelectionScreen : MonoBehaviour{
 				authorRankingData [i].Sort ();
 			}
 
-			// Rankings are handed out by slot, so the first sorted book receives the ranking for
-			// book number 1.
+			// Each book gets its own book's ranking; a book past numBooks (the event book) ranks the
+			// local player alone.
 			for (int i = 0; i < booksList.Count; i++) {
-				booksList [i].SetupRanking (authorRankingData[i]);
+				int iBook = booksList [i].BookId;
+				booksList [i].SetupRanking (iBook <= numBooks ? authorRankingData[iBook - 1] : new List<PlayerData> { PlayerStatus.Instance.ToBookRankingPlayer(iBook) });
 			}
 		}
 	}

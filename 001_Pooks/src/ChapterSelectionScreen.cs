@@ -115,10 +115,6 @@ public class ChapterSelectionScreen : MonoBehaviour {
 	Dictionary<Coordinate, PotionValue> coordinatesAndValues = new Dictionary<Coordinate, PotionValue>();
 	Dictionary<string, int> specialTiles = new Dictionary<string, int>();
 	Dictionary<Coordinate, SealType> lSeals = new Dictionary<Coordinate, SealType>();
-	/// <summary>
-	/// currencyOnWin is never replaced in Init, so values from every parsed chapter accumulate in
-	/// the one list that all chapters receive.
-	/// </summary>
 	List<int> currencyOnWin = new List<int>();
 	public string m_sElementsAudioSettings = "0,2,3,5,7"; // Indexes
     private int iChapterCount = 0;
@@ -219,6 +215,7 @@ public class ChapterSelectionScreen : MonoBehaviour {
 			// hold.
 			starCondition = new List<int> ();
 			potionsBoardWin = new Dictionary<PotionValue, int> ();
+			currencyOnWin = new List<int> ();
 			combinationAmountPairs = new List<Vector2>();
 			lSeals = new Dictionary<Coordinate, SealType> ();
 			coordinatesAndValues = new Dictionary<Coordinate, PotionValue> ();

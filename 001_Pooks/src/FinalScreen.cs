@@ -776,6 +776,7 @@ public class FinalScreen : Singleton<FinalScreen>
         highScoreText.text = PlayerStatus.Instance.GetScorePerLevel(chapterSelectionScreen.LevelBeingPlayed.LevelID).ToString();
 
         scoreTotal = int.Parse(strScore);
+        chapterSelectionScreen.SaveLevelScore(scoreTotal);
         scoreTotalText.gameObject.SetActive(true);
         highScoreText.gameObject.SetActive(true);
         this.loseReason.gameObject.SetActive(false);

@@ -30,12 +30,15 @@ public class BookTests : EngineTest
         StartGameWithServer(StartGameServer());
         Assert.True(Until(() => Pooks.GameAssetBundles.IsReady()));
 
-        // The shelf holds the event book; back from it, the intro shows the event book's button; it opens the event book,
-        // whose chapter plays on the bundle's background.
+        // The shelf holds the event book; back from it, the intro shows the event book's button; it opens the event book
+        // (and again after a second way back from the shelf, built again from its prefab), whose chapter plays on the
+        // bundle's background.
         Play("tap OnlyOption", "tap StoryButton", "wait 5");
         Assert.NotNull(UnityEngine.GameObject.Find("Screens/BookSelectionScreen/VerticalMenu/EventBook(Clone)"));   // on the shelf
         Play("key Escape", "wait 3");
         Assert.Contains("MainMenu/EventBookModelSlot/EventBook(Clone)", Play("show"));
+        Play("tap EventBookButton", "wait 8", "key Escape", "wait 5", "key Escape", "wait 4");
+        Assert.Contains("screens: IntroScreen", Play("show"));
         string sShown = Play("tap EventBookButton", "wait 8", "tap PlayButton", "wait 8", "show");
         Assert.Contains("background: Background_Event_6(Clone)", sShown);
         Assert.Contains("board: score 0", sShown);

@@ -160,11 +160,16 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void F3_F5_a_Facebook_login_from_the_book_shows_the_friends_ranking()
+    public void F3_F5_a_Facebook_login_from_the_book_shows_the_friends_ranking_of_each_book_with_the_event_book()
     {
-        Player.Fresh();
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.Data.GetTutorialData().SetCompleted("Welcome_Back", true);   // the event book on the shelf
+        pPlayer.SetBookPoints(1, 111);
+        pPlayer.SetBookPoints(1002, 333);
+        pPlayer.Save();
         StartGame();
         Assert.True(WaitForDownload());
+        Assert.True(Until(() => GameAssetBundles.IsReady()));
         Commands.Run("tap OnlyOption");
         Commands.Run("tap StoryButton");
         Commands.Run("wait 5");
@@ -175,6 +180,8 @@ public class SocialJobsTests : EngineTest
         string sShown = Commands.Run("show");
         Assert.Contains("Connected to Facebook.", sShown);
         Assert.Contains("Book1(Clone)/Ranking/Player1/Name: Local Player", sShown);
+        Assert.Contains("Book1(Clone)/Ranking/Player1/Score: 111", sShown);
+        Assert.Contains("EventBook(Clone)/Ranking/Player1/Score: 333", Play("swipe down", "wait 2", "show"));
         Assert.Contains("\"fb_id\":\"100000000000001\"", ServerData.Replace(" ", string.Empty));
         AssertNoExceptions();
     }

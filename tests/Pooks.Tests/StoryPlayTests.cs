@@ -4,8 +4,9 @@ using UnityEngine;
 using Xunit;
 
 // S: story and endless play through the host: the potions-on-board and deliver-potion chapters are won by play, a win
-// pays the crystals of its new stars, a retried chapter's special tiles start as the data gives them, the endless mode
-// from the intro ends on its results page and goes back to the intro; the objective before a level and the shelf's drag.
+// pays its chapter's crystals of its new stars, a retried chapter's special tiles start as the data gives them, the
+// endless mode from the intro ends on its results page (with the best of the earlier runs) and goes back to the intro;
+// the objective before a level and the shelf's drag.
 public class StoryPlayTests : EngineTest
 {
     // Only these potions on the board.
@@ -25,7 +26,8 @@ public class StoryPlayTests : EngineTest
     [Fact]
     public void A_potions_on_board_chapter_is_won_by_holding_its_potions_and_the_win_pays_the_crystals_of_its_new_star()
     {
-        GameBoard pBoard = PlayChapter(1, 3);           // "have a 16 on the board", one star at 16 points, 10 crystals
+        LoadManager.Instance.GetChapterData("b1_l003")["level"]["currency_on_win"][0].Value = "100";   // not chapter 1's 10
+        GameBoard pBoard = PlayChapter(1, 3);           // "have a 16 on the board", one star at 16 points, 100 crystals
         int iCrystals = PlayerStatus.Instance.GetPlayerCurrency();
         SetBoard(pBoard, PotionValue.VALUE_8, new Coordinate(3, 2), new Coordinate(3, 3));
 
@@ -36,8 +38,8 @@ public class StoryPlayTests : EngineTest
         Commands.Run("wait 4");
         Commands.Run("tap OnlyOption");                 // a power unlocked by the win, if any
         Commands.Run("wait 4");
-        Assert.Equal(iCrystals + 10, PlayerStatus.Instance.GetPlayerCurrency());
-        Assert.Contains("GameScreen/TotalCurrency/Value: " + (iCrystals + 10), Commands.Run("show"));
+        Assert.Equal(iCrystals + 100, PlayerStatus.Instance.GetPlayerCurrency());
+        Assert.Contains("GameScreen/TotalCurrency/Value: " + (iCrystals + 100), Commands.Run("show"));
         AssertNoExceptions();
     }
 
@@ -90,6 +92,8 @@ public class StoryPlayTests : EngineTest
         Assert.Contains("PopUpPause", Commands.Run("show"));
         Commands.Run("tap PopUpPause/CloseButton");
         Commands.Run("wait 1");
+        SetBoard(GameBoard.Instance, PotionValue.VALUE_8, new Coordinate(3, 2), new Coordinate(3, 3));
+        Commands.Run("swipe right");                    // 16 points
 
         GameBoard.Instance.GoToLosingState();           // the play ends
         Commands.Run("wait 6");
@@ -103,7 +107,14 @@ public class StoryPlayTests : EngineTest
         Assert.Contains("screens: IntroScreen", sShown);
         Assert.Contains("IntroScreen/MainMenu/StoryButton", sShown);
 
-        Commands.Run("tap EndlessButton");              // and plays again
+        Commands.Run("tap EndlessButton");              // and plays again: its page shows the best of the earlier runs
+        Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
+        GameBoard.Instance.GoToLosingState();
+        Commands.Run("wait 6");
+        Assert.Contains("Popup/highScoreText: 16", Commands.Run("show"));
+        Commands.Run("tap ContinueButton");
+        Commands.Run("wait 3");
+        Commands.Run("tap EndlessButton");
         Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
         AssertNoExceptions();
 
