@@ -171,8 +171,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The result is the save the game takes: the kept one, unless the one sent has more games played. A player the
-        /// server doesn't know yet gets its number as id (the game sends ids as numbers), which the game keeps.
+        /// The result is the save the game takes: the kept one, unless the one sent has as many games played or more (a
+        /// tie is the same player's newer copy). A player the server doesn't know yet gets its number as id (the game sends ids as numbers), which the game keeps.
         /// </summary>
         private Reply ProcessVerifyAccountSynchronization(Dictionary<string, string> dParams)
         {
@@ -188,7 +188,7 @@ namespace GameServer
                 Player(dSave)["id"] = sId;
             }
             Dictionary<string, object> dKept = Table("players").ContainsKey(sId) ? Table("players")[sId] as Dictionary<string, object> : null;
-            if (dKept == null || GamesPlayed(dSave) > GamesPlayed(dKept))
+            if (dKept == null || GamesPlayed(dSave) >= GamesPlayed(dKept))
             {
                 Table("players")[sId] = dSave;
                 Save();

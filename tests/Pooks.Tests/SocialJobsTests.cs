@@ -145,6 +145,23 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
+    public void F1_a_returning_players_own_newer_save_is_kept_at_a_tie_in_games_played()
+    {
+        // The server keeps this player's last save; since then 7 crystals came in, with as many games played.
+        PlayerStatus pStatus = Player.Fresh();
+        ServerData = "{\"players\": {\"" + pStatus.GetId() + "\": " + pStatus.Data.ToJson() + "}}";
+        pStatus.AddCurrency(7);
+        int iCrystals = pStatus.GetPlayerCurrency();
+        StartGame();
+        Assert.True(WaitForDownload());
+        Commands.Run("tap OnlyOption");
+
+        Assert.True(Until(() => PlayerDataManager.GetInstance().IsSyncDone()));
+        Assert.Equal(iCrystals, pStatus.GetPlayerCurrency());
+        AssertNoExceptions();
+    }
+
+    [Fact]
     public void F1_crystals_won_outside_a_chapter_reach_the_server_when_the_game_quits()
     {
         PlayerStatus pStatus = Player.Fresh();
