@@ -156,12 +156,14 @@ public class ShopJobsTests : EngineTest
     }
 
     [Fact]
-    public void Running_out_of_time_offers_another_chance_for_a_rewarded_ad()
+    public void Running_out_of_time_offers_another_chance_for_a_rewarded_ad_then_for_crystals()
     {
         PlayerStatus pPlayer = PlayerAtChapter(3);
         pPlayer.CompleteTutorial("tutorial_time");
         pPlayer.SetPowerupAvailable("TIME", true);
         pPlayer.Save();
+        string sNow = RenrenorTimerUtility.GetServerTimeDate().Ticks.ToString();
+        PlayerPrefsX.SetStringArray("Reward AdsDisplayCount", new[] { sNow, sNow, sNow, sNow });    // four rewarded ads seen today
         Program.Start(RepoRoot(), DataFolder, null);
 
         string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap Chapter3", "tap PlayButton", "wait 8", "wait 130", "show");
@@ -173,6 +175,17 @@ public class ShopJobsTests : EngineTest
         Assert.DoesNotContain("AcquirePowerups/", sShown);
         Assert.DoesNotContain("GameOverScreen", sShown);
         Assert.Matches(@"Clock/Counter: 1[0-5]\b", sShown);
+        Assert.Equal(0, pPlayer.GetPowerupQuantity("TIME"));            // the unit won by the ad is the one used
+
+        // That was the day's fifth rewarded ad: the next chance is bought, one unit at its price in crystals.
+        int iCrystals = pPlayer.GetPlayerCurrency();
+        sShown = Play("wait 20", "tap PlayAgainButton", "wait 8", "wait 130", "show");
+        Assert.DoesNotContain("AcquirePowerups/WatchAdButton", sShown);
+        int iPrice = int.Parse(System.Text.RegularExpressions.Regex.Match(sShown, @"AcquirePowerups/Price/Value: (\d+)").Groups[1].Value);
+        sShown = Play("tap BuyButton", "wait 3", "show");
+        Assert.Matches(@"Clock/Counter: 1[0-5]\b", sShown);
+        Assert.Equal(iCrystals - iPrice, pPlayer.GetPlayerCurrency());
+        Assert.Equal(0, pPlayer.GetPowerupQuantity("TIME"));
         AssertNoExceptions();
     }
 

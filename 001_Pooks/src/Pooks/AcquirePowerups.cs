@@ -149,6 +149,7 @@ namespace Pooks
 				// In case the player has the powerup, it is not necessary to buy it
 				if( PowerupToAcquire.Quantity.Value > 0 || m_pPrice.TryBuy( gameObject, "RefuseOffer" ) )
 				{
+					if( PowerupToAcquire.Quantity.Value <= 0 ) PowerupToAcquire.Quantity.Value++;	// the unit paid for is the one used
 					CloseWithCallback( () =>
 					{
 						PowerupToAcquire.Activate();
@@ -232,6 +233,7 @@ namespace Pooks
         {
             if( AnotherChance )
             {
+                PowerupToAcquire.Quantity.Value++;	// the unit won by the ad is the one used
                 PowerupToAcquire.Activate();
             }
 
