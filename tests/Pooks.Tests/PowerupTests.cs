@@ -51,4 +51,34 @@ public class PowerupTests : EngineTest
         Assert.Equal(3, pPlayer.GetPowerupQuantity("UNDO"));
         AssertNoExceptions();
     }
+
+    // Undo in a combinations chapter (book 1's second: combine 8 three times) takes back the turn's combination: the
+    // goal's count and the score shown are those before it.
+    [Fact]
+    public void Undo_takes_back_a_combinations_goal_and_the_shown_score()
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.SetPowerupAvailable("UNDO", true);
+        pPlayer.SetPowerup("UNDO", 3);
+        pPlayer.SaveUnblockedLevel(2);
+        pPlayer.CompleteTutorial("tutorial_moves");
+        Program.Start(RepoRoot(), DataFolder, null);
+        Play("tap OnlyOption", "tap StoryButton", "wait 5", "tap Book1/BookModel", "wait 3", "tap Chapter2", "tap PlayButton", "wait 8");
+        GameBoard pBoard = GameBoard.Instance;
+        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
+        {
+            pBoard.SetTile(pTile.Coordinates, null);
+            pBoard.Despawn(pTile);
+        }
+        pBoard.InstantiateTile(PotionValue.VALUE_4, new Coordinate(0, 2));
+        pBoard.InstantiateTile(PotionValue.VALUE_4, new Coordinate(0, 3));
+        string sShown = Play("swipe left", "wait 2", "show");
+        Assert.Contains("Infometer/Goal1/Quantity: 2", sShown);
+        Assert.Contains("Infometer/Score: 8", sShown);
+
+        sShown = Play("tap Undo", "wait 3", "show");
+        Assert.Contains("Infometer/Goal1/Quantity: 3", sShown);
+        Assert.Contains("Infometer/Score: 0", sShown);
+        AssertNoExceptions();
+    }
 }

@@ -3059,6 +3059,7 @@ namespace Pooks {
                 if (!recentlyUndoneActions) {
                     SetCurrentScore(gameBoardHistory.PopLastScore());
                     CurrentBoardIndex = gameBoardHistory.PopLastBoardIndex();
+                    scoreObject.UpdateScore(currentScore);
                     infometer.currentPontuation = currentScore;
                 }
 
@@ -3129,6 +3130,10 @@ namespace Pooks {
             List<PotionValue>        combinationModeProgressHistory = gameBoardHistory.PopLastCombinationsModeProgressHistory();
             int                      scoreModeProgressHistory       = gameBoardHistory.PopLastScoreModeProgressHistory();
             GameModeManager.Instance.UndoGameMode(paintBoardModeProgressHistory, combinationModeProgressHistory, CurrentMoves, CurrentTime, scoreModeProgressHistory);
+            if (GameModeManager.Instance.CurrentGameMode.Id == GameModeId.COMBINATIONS) {
+                ((Combinations)GameModeManager.Instance.CurrentGameMode).UndoProgress(combinationModeProgressHistory);
+                infometer.UpdateCombinations(((Combinations)GameModeManager.Instance.CurrentGameMode).CombinationAmountMatches);
+            }
 
             combinationsCoordinates.IntersectWith(paintBoardModeProgressHistory);
         }
