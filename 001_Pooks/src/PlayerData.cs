@@ -319,9 +319,9 @@ public class PlayerData : IRenrenorHashObject, IJsonObject, IRenrenorHashedData,
 				int iSort = lAchievements[i].Sort;
 				m_dAchievements.Add(iSort, new AchievementData(iSort));
 			}
-
-            // The unlock listener is added only on the first fill, because of the empty-dictionary
-            // check above.
+        }
+        if(lAchievements != null)
+        {
             RenrenorTriggerManager.AddEvent("OKTLIB_ON_ACHIEVEMENT_UNLOCKED", this.OnAchievementUnlocked);
 
             RenrenorSocialGameCenter pGameCenter = SingletonComponent<RenrenorSocialGameCenter>.GetInstance();

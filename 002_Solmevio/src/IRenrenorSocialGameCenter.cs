@@ -23,7 +23,7 @@ public interface IRenrenorSocialGameCenter
     void PushScore(string sLeaderboardId, long iScore);
 
     /// <summary>
-    /// fPercent is the completion percentage of the achievement.
+    /// fPercent is the achievement's completion, from 0 to 1.
     /// </summary>
     void PushAchievement(string sAchievementIdentifier, float fPercent);
 

@@ -61,7 +61,7 @@ public abstract class RenrenorSocialPlatform : IRenrenorSocialGameCenter
 
     public void PushAchievement(string sAchievementIdentifier, float fPercent)
     {
-        Social.ReportProgress(sAchievementIdentifier, fPercent, bSuccess => { });
+        Social.ReportProgress(sAchievementIdentifier, fPercent * 100f, bSuccess => { });
     }
 
     public void ShowAchievements()

@@ -26,4 +26,29 @@ public class AchievementTests : EngineTest
 
         Assert.Equal(new[] { "ACHIEVEMENT_THREE_STARS 0.67", "ACHIEVEMENT_THREE_STARS 1.00", "ACHIEVEMENT_SECOND_BOOK 1.00" }, lUnlocked);
     }
+
+    [Fact]
+    public void A_returning_players_three_star_win_is_recorded_and_reaches_the_platform_complete()
+    {
+        // A first session: the save keeps the achievements' progress.
+        GameObject pRoot = Root("FirstSession");
+        pRoot.AddComponent<RenrenorSocialGameCenter>();
+        RenrenorAchievementsManager pManager = pRoot.AddComponent<RenrenorAchievementsManager>();
+        pRoot.SetActive(true);
+        Assert.True(EngineHost.RunUntil(() => pManager.Initialized, 10, Frame));
+        Player.Fresh().Save();
+        Object.DestroyImmediate(pRoot);
+
+        // A later session started by the host: signed in from the options, then a chapter won with 3 stars.
+        PlayerStatus pPlayer = Player.Fresh();
+        PooksHost.Program.Start(RepoRoot(), DataFolder, null);
+        PooksHost.Commands.Run("tap OnlyOption");
+        Assert.Contains("Label: Achievements", Play("tap StoryButton", "wait 5", "tap OptionsButton", "wait 2", "tap GooglePlayButton", "wait 3", "show"));
+        PooksRenrenorTriggerManager.TriggerEvent(PooksGameEvents.OnChapterCompleted, 3);
+
+        Assert.True(pPlayer.Data.IsAchievementUnlocked(1));
+        UnityEngine.SocialPlatforms.IAchievement[] vSent = null;
+        Social.LoadAchievements(v => vSent = v);
+        Assert.Contains(vSent, a => a.id == "ACHIEVEMENT_THREE_STARS" && a.percentCompleted == 100);
+    }
 }
