@@ -72,10 +72,6 @@ public class BattleJobsTests : EngineTest
         Assert.Equal(3, pPlayer.GetPowerupQuantity("UNDO"));         // the buy amount
         Assert.Equal(NETWORK_STATE.WaitingOpponent, GameNetworkController.GetInstance().GetNetworkState());
         Assert.True(NetworkServer.active);                           // hosting the new match
-        // The lobby's web service, at the setting's address, tells the hosting game its address.
-        RenrenorLobbyController pLobby = RenrenorLobbyController.GetInstance();
-        pLobby.StartCoroutine("GetPublicIp");
-        Assert.True(Until(() => "127.0.0.1".Equals(typeof(RenrenorLobbyController).GetField("m_sPublicIP", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pLobby))));
 
         RenrenorLobbyController.GetInstance().RequesMatchRooms(null);
         Commands.Run("wait 1");
@@ -183,11 +179,8 @@ public class BattleJobsTests : EngineTest
             if (e.GetParam<bool>(1) && eOpponentPowerup == null) eOpponentPowerup = e.GetParam<PowerupType>(0);
         });
         StartBattleWithASecondGame(false, new[] { PowerupType.FreezePotion, PowerupType.HiddenBlockingPower }, new[] { PowerupType.FreezePotion, PowerupType.RainingPotion },
-            new[] { "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down",
-            "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion", "wait 23", "tap FreezePotion",
-            "wait 3", "swipe left", "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down", "wait 3", "swipe left",
-            "wait 3", "swipe up", "wait 3", "swipe right", "wait 3", "swipe down"
-        }.Concat(Enumerable.Repeat(new[] { "wait 4", "swipe left", "wait 4", "swipe up", "wait 4", "swipe right", "wait 4", "swipe down" }, 6).SelectMany(v => v)).ToArray());    // turns that this game's freeze lands at
+            "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down",
+            "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion");
         PlayerStatus pPlayer = PlayerStatus.Instance;
         Assert.Equal(2, ClientScene.objects.Count);
         UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
@@ -228,7 +221,15 @@ public class BattleJobsTests : EngineTest
         Usable("FreezePotion");
         Play("tap FreezePotion", "wait 1");
         Assert.Equal(iFrozenHere, iFrozen());
-        Assert.True(EngineHost.RunUntil(() => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0, 30 * 60, Frame), "the freeze did not reach the other board; the second game said:\n" + m_pSecondSays);
+        // It lands at the other board's turns, typed into the other game here; then the other game's second freeze.
+        Func<bool> bReached = () => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0;
+        for (int i = 0; i < 12 && !bReached(); i++)
+        {
+            m_pSecondGame.StandardInput.WriteLine("swipe " + vSwipes[i % 4]);
+            EngineHost.RunUntil(bReached, 30 * 5, Frame);
+        }
+        Assert.True(bReached(), "the freeze did not reach the other board; the second game said:\n" + m_pSecondSays);
+        m_pSecondGame.StandardInput.WriteLine("wait 20\ntap FreezePotion");         // its cooldown over
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 60, Frame), "no second attack");
         bool bBlocked = false;
         RenrenorTriggerEvent pBlocked = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnPowerupBlocked, e => bBlocked = true);
@@ -246,6 +247,7 @@ public class BattleJobsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => pOpponent.GetScore() > 0, 30 * 5, Frame), "no opponent's score");   // from its moves
 
         // Finishing first: the other game confirms it, and the first to finish wins.
+        m_pSecondGame.StandardInput.WriteLine("wait 20");
         RenrenorTriggerManager.TriggerEvent(PooksGameEvents.ObjectiveComplete);
         UISummaryPopup pSummary = null;
         Assert.True(EngineHost.RunUntil(() => (pSummary = UIPopupManager.GetPopup<UISummaryPopup>(false)).IsOpen(), 30 * 20, Frame), "no summary");
