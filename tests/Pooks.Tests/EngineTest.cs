@@ -203,23 +203,6 @@ public abstract class EngineTest : IDisposable
         return pObject;
     }
 
-    /// <summary>
-    /// Sets a serialized field, as the scene file would.
-    /// </summary>
-    protected static void Set(object pTarget, string sField, object pValue)
-    {
-        for (Type t = pTarget.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo pField = t.GetField(sField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (pField != null)
-            {
-                pField.SetValue(pTarget, pValue);
-                return;
-            }
-        }
-        throw new MissingFieldException(pTarget.GetType().Name, sField);
-    }
-
     // The menu scene for a player who has opened this chapter, then the chapter until its board waits for input.
     protected GameBoard PlayChapter(int iBook, int iChapter)
     {
@@ -246,6 +229,20 @@ public abstract class EngineTest : IDisposable
         Commands.Run("tap PlayButton");
         Assert.True(EngineHost.RunUntil(() => GameBoard.Instance != null && GameBoard.Instance.CanReset && GameBoard.Instance.IsWaitingInput(), 600, Program.FrameTime));
         return GameBoard.Instance;
+    }
+
+    // Only these potions on the board.
+    protected static void SetBoard(GameBoard pBoard, PotionValue eValue, params Coordinate[] vCells)
+    {
+        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
+        {
+            pBoard.SetTile(pTile.Coordinates, null);
+            pBoard.Despawn(pTile);
+        }
+        foreach (Coordinate pCell in vCells)
+        {
+            pBoard.InstantiateTile(eValue, pCell);
+        }
     }
 
     /// <summary>

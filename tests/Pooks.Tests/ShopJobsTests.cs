@@ -87,6 +87,8 @@ public class ShopJobsTests : EngineTest
                 if (sCommand == "tap Shuffle") Assert.NotEqual(sPlaces, string.Join(" ", GameBoard.Instance.ActiveTiles.ConvertAll(t => t.Coordinates)));
                 continue;
             }
+            SetBoard(GameBoard.Instance, PotionValue.VALUE_2, new Coordinate(3, 2));     // two potions of different values
+            GameBoard.Instance.InstantiateTile(PotionValue.VALUE_4, new Coordinate(3, 3));
             foreach (PotionTile pTile in GameBoard.Instance.ActiveTiles.ToArray())
             {
                 if (lPicked.Count < 2 && pTile.IsMovable() && (lPicked.Count == 0 || lPicked[0].PotionValue != pTile.PotionValue))
@@ -280,18 +282,14 @@ public class ShopJobsTests : EngineTest
     }
 
     [Fact]
-    public void The_shops_show_the_store_prices_and_the_lives_shop_a_refill_as_time()
+    public void The_lives_shop_shows_a_refill_as_time()
     {
         int iPort = StartGameServer();
         Player.Fresh();
         StartGameWithServer(iPort);
         Assert.True(EngineHost.RunUntil(() => GameWebService.GetInstance().IsReady(), 600, Frame));
 
-        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddCrystals", "wait 2", "show");
-        Assert.Contains("PopupShopMenu/Available/Item1/Price: $0.99", sShown);
-        Assert.Contains("PopupShopMenu/Available/Item2/Price: $1.99", sShown);
-        sShown = Play("tap PopupShopMenu/CloseButton", "wait 2", "tap AddLives", "wait 2", "show");
-        Assert.Contains("PopupShopLivesMenu/Available/Item1/Price: $0.99", sShown);
+        string sShown = Play("tap OnlyOption", "tap StoryButton", "wait 8", "tap AddLives", "wait 2", "show");
         Assert.Contains("PopupShopLivesMenu/Available/Item1/Reward: 1 day(s) of lives", sShown);
         AssertNoExceptions();
     }

@@ -8,20 +8,6 @@ using Xunit;
 // from the intro ends on its results page and goes back to the intro; the objective before a level and the shelf's drag.
 public class StoryPlayTests : EngineTest
 {
-    // Only these potions on the board.
-    private static void SetBoard(GameBoard pBoard, PotionValue eValue, params Coordinate[] vCells)
-    {
-        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
-        {
-            pBoard.SetTile(pTile.Coordinates, null);
-            pBoard.Despawn(pTile);
-        }
-        foreach (Coordinate pCell in vCells)
-        {
-            pBoard.InstantiateTile(eValue, pCell);
-        }
-    }
-
     [Fact]
     public void A_potions_on_board_chapter_is_won_by_holding_its_potions_and_the_win_pays_the_crystals_of_its_new_star()
     {
