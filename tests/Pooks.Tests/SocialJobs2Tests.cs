@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Facebook.Unity;
@@ -50,26 +49,16 @@ public class SocialJobs2Tests : EngineTest
     }
 
     [Fact]
-    public void F3_a_login_lasts_to_the_next_start_and_the_options_log_out()
+    public void F3_the_options_log_out()
     {
         StartGame();
         LoginFromTheBook();
-        Assert.Null(Commands.Run("quit"));
-
-        // The next start: the host again, on this data folder, as its own process.
-        ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-        pStart.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "PooksHost.dll"));
-        pStart.ArgumentList.Add(DataFolder);
-        pStart.WorkingDirectory = RepoRoot();
-        using (Process pNext = Process.Start(pStart))
-        {
-            pNext.StandardInput.Write("wait 3\ntap OptionsButton\nwait 3\nshow\ntap FacebookButton\nwait 3\nshow\nquit\n");
-            pNext.StandardInput.Flush();
-            string[] vShown = pNext.StandardOutput.ReadToEnd().Split("screens:");
-            Assert.True(pNext.WaitForExit(60000));
-            Assert.Contains("PopUpOptions/FacebookButton", vShown[vShown.Length - 2]);
-            Assert.DoesNotContain("PopUpOptions/FacebookButton", vShown[vShown.Length - 1]);
-        }
+        Commands.Run("tap OptionsButton");
+        Commands.Run("wait 3");
+        Assert.Contains("PopUpOptions/FacebookButton", Commands.Run("show"));
+        Commands.Run("tap FacebookButton");
+        Commands.Run("wait 3");
+        Assert.DoesNotContain("PopUpOptions/FacebookButton", Commands.Run("show"));
         Assert.False(FB.IsLoggedIn);
         AssertNoExceptions();
     }

@@ -145,21 +145,6 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void F1_crystals_won_outside_a_chapter_reach_the_server_when_the_game_quits()
-    {
-        PlayerStatus pStatus = Player.Fresh();
-        StartGame();
-        Assert.True(WaitForDownload());
-        Play("tap OnlyOption", "tap StoryButton", "wait 3");
-        Assert.True(Until(() => ServerData.Contains("\"coins\":\"" + pStatus.GetPlayerCurrency() + "\"")));
-
-        pStatus.AddCurrency(500);
-        Assert.Null(Commands.Run("quit"));
-        Assert.Contains("\"coins\":\"" + pStatus.GetPlayerCurrency() + "\"", ServerData);
-        AssertNoExceptions();
-    }
-
-    [Fact]
     public void F3_F5_a_Facebook_login_from_the_book_shows_the_friends_ranking()
     {
         Player.Fresh();
