@@ -42,7 +42,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 	
 	 protected List<RenrenorServerConfig> m_lServers = new List<RenrenorServerConfig>();
 
-	// The requests sent and not yet answered (their callbacks not yet called); a stopped request leaves it.
+	// The requests waiting for their answers, each with its routine, which a stop ends.
 	protected List<RenrenorWebRequest> m_lRequests = new List<RenrenorWebRequest>();
 	
 	  protected Dictionary<string, RenrenorWebRequestCallback> m_lCallbacks = new Dictionary<string, RenrenorWebRequestCallback>();
@@ -147,7 +147,6 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 		
 			
 			
-			m_lRequests.Remove(pRequest);
 			TriggerCallback(RenrenorWSStandardCallback.OnRequestFinish.ToString(), pRequest);
 			
 			 pRequest.Callback();
@@ -252,7 +251,6 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 	
 	protected void OnRequestResponseDone(RenrenorWebRequest pRequest ){
 		
-		m_lRequests.Remove(pRequest);
 		m_CacheManager.CacheIt(pRequest.RequestData.sAct, pRequest.RequestData.sSignature, pRequest.RequestResponse);
 		
 		
@@ -281,9 +279,6 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 			if(pRequest.RequestResponse.Completed()){
 				break;
 			}
-			if(!m_lRequests.Contains(pRequest)){ // stopped
-				break;
-			}
 			
 			
 			if(pRequest.MayShowLoading(0.1f)){
@@ -300,9 +295,6 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 	}
 	
     protected virtual void ProcessRequest(RenrenorWebRequest pRequest, string sResponseData) {
-		if(!m_lRequests.Contains(pRequest)){ // stopped
-			return;
-		}
 		
 		
 		
@@ -483,6 +475,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 		
 		IEnumerator pRequestRoutine = WaitRequestResponse(pRequest);
 		pRequest.SetRequestRoutine(pRequestRoutine);
+		m_lRequests.RemoveAll(p => p.RequestResponse.Completed());
 		m_lRequests.Add(pRequest);
 		
 		 StartCoroutine(pRequestRoutine);
@@ -507,27 +500,22 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 		m_pSelectedServer.Reset();
 	}
 
+	// Its requests wait no more for their answers: their routines end.
 	public void StopRequest(string sAct) {
-		foreach(RenrenorWebRequest pRequest in m_lRequests.ToArray()){
-			if(pRequest.RequestData.sAct == sAct){
-				StopRequest(pRequest);
+		foreach(RenrenorWebRequest pRequest in m_lRequests.FindAll(p => p.RequestData.sAct == sAct && !p.RequestResponse.Completed())){
+			m_lRequests.Remove(pRequest);
+			StopCoroutine(pRequest.GetRequestRoutine());
+			if(pRequest.RequestData.bCloseLoadScreen && pRequest.ShowingLoading){
+				CloseLoadingScreen();
 			}
 		}
 	}
 
+	// Every routine of this service is a request's (its answer, its timeout, its loading screen): none goes on.
 	public void StopAllRequests() {
-		foreach(RenrenorWebRequest pRequest in m_lRequests.ToArray()){
-			StopRequest(pRequest);
-		}
-	}
-
-	// Its answer is no longer waited for and its callbacks are not called.
-	protected void StopRequest(RenrenorWebRequest pRequest) {
-		m_lRequests.Remove(pRequest);
-		StopCoroutine(pRequest.GetRequestRoutine());
-		if(pRequest.RequestData.bCloseLoadScreen && pRequest.ShowingLoading){
-			CloseLoadingScreen();
-		}
+		StopAllCoroutines();
+		m_lRequests.Clear();
+		CloseLoadingScreen();
 	}
 
 	public void Init(RenrenorWebServerConfig pConfig) {
