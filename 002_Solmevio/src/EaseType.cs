@@ -10,7 +10,6 @@ public enum EaseType
     CubeIn,
     CubeOut,
     CubeInOut,
-    QuintOut,
     BackIn,
     BackOut,
     BackInOut,
@@ -22,5 +21,6 @@ public enum EaseType
     SineInOut,
     ElasticIn,
     ElasticOut,
-    ElasticInOut
+    ElasticInOut,
+    QuintOut
 }

@@ -585,7 +585,7 @@ namespace Pooks
 		{
 			if (bRemote) {
 				if (this is PowerupWithLifetime &&
-				    m_pPvpData.GetCastTarget() == PowerupCastTarget.Enemy) { // Self casting for remote player.
+				    m_pPvpData.GetCastTarget() == PowerupCastTarget.Enemy) { // The remote player's attack, on this board.
 					StartLifeTime();
 				}
 			}
