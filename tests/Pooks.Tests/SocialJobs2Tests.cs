@@ -53,12 +53,8 @@ public class SocialJobs2Tests : EngineTest
     {
         StartGame();
         LoginFromTheBook();
-        Commands.Run("tap OptionsButton");
-        Commands.Run("wait 3");
-        Assert.Contains("PopUpOptions/FacebookButton", Commands.Run("show"));
-        Commands.Run("tap FacebookButton");
-        Commands.Run("wait 3");
-        Assert.DoesNotContain("PopUpOptions/FacebookButton", Commands.Run("show"));
+        Assert.Contains("PopUpOptions/FacebookButton", Play("tap OptionsButton", "wait 3", "show"));
+        Assert.DoesNotContain("PopUpOptions/FacebookButton", Play("tap FacebookButton", "wait 3", "show"));
         Assert.False(FB.IsLoggedIn);
         AssertNoExceptions();
     }
