@@ -221,15 +221,16 @@ public class BattleJobsTests : EngineTest
         Usable("FreezePotion");
         Play("tap FreezePotion", "wait 1");
         Assert.Equal(iFrozenHere, iFrozen());
-        // It lands at the other board's turns, typed into the other game here; then the other game's second freeze.
+        // It lands at the other board's turns, typed into the other game here (each with a moment to send its board);
+        // then the other game's second freeze.
         Func<bool> bReached = () => pMiniBoard.GetComponentsInChildren<UIViewMiniPotionStatus>().Length > 0;
         for (int i = 0; i < 12 && !bReached(); i++)
         {
-            m_pSecondGame.StandardInput.WriteLine("swipe " + vSwipes[i % 4]);
+            m_pSecondGame.StandardInput.WriteLine("swipe " + vSwipes[i % 4] + "\nwait 2");
             EngineHost.RunUntil(bReached, 30 * 5, Frame);
         }
         Assert.True(bReached(), "the freeze did not reach the other board; the second game said:\n" + m_pSecondSays);
-        m_pSecondGame.StandardInput.WriteLine("wait 20\ntap FreezePotion");         // its cooldown over
+        m_pSecondGame.StandardInput.WriteLine("wait 15\ntap FreezePotion");         // its cooldown over
         Assert.True(EngineHost.RunUntil(() => pUpcoming.activeSelf, 30 * 60, Frame), "no second attack");
         bool bBlocked = false;
         RenrenorTriggerEvent pBlocked = RenrenorTriggerManager.AddEvent(PooksGameEvents.OnPowerupBlocked, e => bBlocked = true);
