@@ -10,11 +10,7 @@ public class AchievementTests : EngineTest
     [Fact]
     public void An_achievement_follows_its_event_to_its_target()
     {
-        GameObject pRoot = Root("Achievements");
-        pRoot.AddComponent<RenrenorSocialGameCenter>();
-        RenrenorAchievementsManager pManager = pRoot.AddComponent<RenrenorAchievementsManager>();
-        pRoot.SetActive(true);
-        Assert.True(EngineHost.RunUntil(() => pManager.Initialized, 10, Frame));
+        Initialized("Achievements");
         List<string> lUnlocked = new List<string>();
         RenrenorTriggerEvent pListener = RenrenorTriggerManager.AddEvent("OKTLIB_ON_ACHIEVEMENT_UNLOCKED",
             e => lUnlocked.Add(e.GetParam<IRenrenorAchievement>(0).NameId + " " + e.GetParam<float>(1).ToString("0.00")));
@@ -31,11 +27,7 @@ public class AchievementTests : EngineTest
     public void A_returning_players_three_star_win_is_recorded_and_reaches_the_platform_complete()
     {
         // A first session: the save keeps the achievements' progress.
-        GameObject pRoot = Root("FirstSession");
-        pRoot.AddComponent<RenrenorSocialGameCenter>();
-        RenrenorAchievementsManager pManager = pRoot.AddComponent<RenrenorAchievementsManager>();
-        pRoot.SetActive(true);
-        Assert.True(EngineHost.RunUntil(() => pManager.Initialized, 10, Frame));
+        GameObject pRoot = Initialized("FirstSession");
         Player.Fresh().Save();
         Object.DestroyImmediate(pRoot);
 
@@ -50,5 +42,16 @@ public class AchievementTests : EngineTest
         UnityEngine.SocialPlatforms.IAchievement[] vSent = null;
         Social.LoadAchievements(v => vSent = v);
         Assert.Contains(vSent, a => a.id == "ACHIEVEMENT_THREE_STARS" && a.percentCompleted == 100);
+    }
+
+    // The achievements manager, with the social platform it waits for, once it has read the achievements.
+    private GameObject Initialized(string sRoot)
+    {
+        GameObject pRoot = Root(sRoot);
+        pRoot.AddComponent<RenrenorSocialGameCenter>();
+        RenrenorAchievementsManager pManager = pRoot.AddComponent<RenrenorAchievementsManager>();
+        pRoot.SetActive(true);
+        Assert.True(EngineHost.RunUntil(() => pManager.Initialized, 10, Frame));
+        return pRoot;
     }
 }

@@ -25,13 +25,7 @@ public class BoardTests : EngineTest
     // Only two potions of the value, at the right of the top line.
     private static void Place(GameBoard pBoard, PotionValue eValue)
     {
-        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
-        {
-            pBoard.SetTile(pTile.Coordinates, null);
-            pBoard.Despawn(pTile);
-        }
-        pBoard.InstantiateTile(eValue, new Coordinate(0, 2));
-        pBoard.InstantiateTile(eValue, new Coordinate(0, 3));
+        SetBoard(pBoard, eValue, new Coordinate(0, 2), new Coordinate(0, 3));
     }
 
     [Fact]

@@ -31,13 +31,7 @@ public class GameModeTests : EngineTest
     public void An_eliminate_potions_chapter_is_won_by_emptying_the_board()
     {
         GameBoard pBoard = PlayChapter(2, 2);
-        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
-        {
-            pBoard.SetTile(pTile.Coordinates, null);
-            pBoard.Despawn(pTile);
-        }
-        pBoard.InstantiateTile(PotionValue.VALUE_8, new Coordinate(0, 2));
-        pBoard.InstantiateTile(PotionValue.VALUE_8, new Coordinate(0, 3));
+        SetBoard(pBoard, PotionValue.VALUE_8, new Coordinate(0, 2), new Coordinate(0, 3));
 
         Commands.Run("swipe left");                     // the two combine and leave the board: nothing spawns
         Assert.True(pBoard.HasNoPotionLeft());

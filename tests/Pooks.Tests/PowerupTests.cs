@@ -35,13 +35,7 @@ public class PowerupTests : EngineTest
         for (int i = 0; i < 2; i++)
         {
             GameBoard pBoard = GameBoard.Instance;
-            foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
-            {
-                pBoard.SetTile(pTile.Coordinates, null);
-                pBoard.Despawn(pTile);
-            }
-            pBoard.InstantiateTile(PotionValue.VALUE_64, new Coordinate(0, 2));
-            pBoard.InstantiateTile(PotionValue.VALUE_64, new Coordinate(0, 3));
+            SetBoard(pBoard, PotionValue.VALUE_64, new Coordinate(0, 2), new Coordinate(0, 3));
             vShown[i] = Play("swipe left", "wait 125", "show");             // 128 points when the time is up: won
             Play("tap OnlyOption", "wait 4", "tap PlayAgainButton", "wait 8");
         }
@@ -65,13 +59,7 @@ public class PowerupTests : EngineTest
         Program.Start(RepoRoot(), DataFolder, null);
         Play("tap OnlyOption", "tap StoryButton", "wait 5", "tap Book1/BookModel", "wait 3", "tap Chapter2", "tap PlayButton", "wait 8");
         GameBoard pBoard = GameBoard.Instance;
-        foreach (PotionTile pTile in pBoard.ActiveTiles.ToArray())
-        {
-            pBoard.SetTile(pTile.Coordinates, null);
-            pBoard.Despawn(pTile);
-        }
-        pBoard.InstantiateTile(PotionValue.VALUE_4, new Coordinate(0, 2));
-        pBoard.InstantiateTile(PotionValue.VALUE_4, new Coordinate(0, 3));
+        SetBoard(pBoard, PotionValue.VALUE_4, new Coordinate(0, 2), new Coordinate(0, 3));
         string sShown = Play("swipe left", "wait 2", "show");
         Assert.Contains("Infometer/Goal1/Quantity: 2", sShown);
         Assert.Contains("Infometer/Score: 8", sShown);
