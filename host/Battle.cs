@@ -1,8 +1,8 @@
 // The online battle (PvP) as the menu scene holds it: the match's flow (UINetwork); under the root "Pooks" the network
 // objects (UNET's manager with the player's prefab, the framework's lobby, the game's network controller)
 // and the battle book's own chapter screen that the match plays through; the parts of the find-match popup (its prefab
-// comes from Popups.cs): the equipped powerups and the list to choose them from; and on the gameplay screen the
-// countdown, the opponent's board in small, its next attack and the chat.
+// comes from Popups.cs): the equipped powerups and the list to choose them from, the loading part and the retry; and on
+// the gameplay screen the countdown, the opponent's board in small, its next attack and the chat.
 using Gartetec.Networking;
 using Pooks;
 using Pooks.Networking;
@@ -146,6 +146,12 @@ namespace PooksHost
             Set(popup, "m_pSampleOptions", PowerupView("OptionSample", samples, false));
             UIButton battle = NguiButton("BattleButton", container);
             battle.onClick.Add(new EventDelegate(popup, "OnClickBattle"));
+            // Beside the container (hidden until the popup has loaded): the loading part, and the retry after a failed
+            // check of the settings or the server.
+            Set(popup, "m_toggleLoading", Toggled(prefab, Go("Loading", prefab, false)));
+            GameObject retry = Go("Retry", prefab, false);
+            Set(popup, "m_toggleRetry", Toggled(prefab, retry));
+            NguiButton("RetryButton", retry).onClick.Add(new EventDelegate(popup, "OnClickRetry"));
         }
 
         static UIViewPvpPowerup PowerupView(string name, GameObject parent, bool chosen)

@@ -21,7 +21,8 @@ using Xunit;
 // G1/G2: the battle through the host (with the game server stand-in, which the find-match popup checks first): the
 // battle button opens the find-match popup with the powerups to take along; one chosen with none in stock is paid for
 // when the battle starts, and the battle creates a match that the lobby then lists; waiting for an opponent, the
-// player cancels and leaves it, and closing the popup leaves the battle. G1/G3/D2: a battle against a second game on
+// player cancels and leaves it, and closing the popup leaves the battle; it is locked until book 1 is finished, and
+// offline the popup offers a retry that finds the server once it answers. G1/G3/D2: a battle against a second game on
 // this machine.
 public class BattleJobsTests : EngineTest
 {
@@ -87,6 +88,37 @@ public class BattleJobsTests : EngineTest
         Play("tap UIFindMatch/CloseButton", "wait 1");
         Assert.False(PooksUtility.IsNetworkMode());
         AssertNoExceptions();
+    }
+
+    [Fact]
+    public void The_battle_opens_after_book_one_and_offline_its_popup_retries_until_the_server_answers()
+    {
+        int iPort = FreePort();
+        PlayerStatus pPlayer = Player.Fresh();
+        StartGameWithServer(iPort);                     // nothing answers there yet
+        Assert.Contains("Battle mode opens after book 1.", Play("tap OnlyOption", "tap BattleButton", "show"));
+
+        pPlayer.SaveUnblockedBook(2);
+        string sShown = Play("tap OnlyOption", "tap BattleButton", "wait 3", "show");
+        Assert.Contains("UIFindMatch/Retry/RetryButton", sShown);
+        Assert.DoesNotContain("UIFindMatch/Container/BattleButton", sShown);
+        Assert.True(LoadingShown());
+
+        // The first retry connects (the account's sync asks for a connected service), the second syncs and loads.
+        StartGameServerOn(iPort);
+        Play("tap RetryButton", "wait 5", "tap RetryButton");
+        Assert.NotNull(Option(PowerupType.UNDO));
+        sShown = Play("wait 1", "show");
+        Assert.Contains("UIFindMatch/Container/BattleButton", sShown);
+        Assert.DoesNotContain("RetryButton", sShown);
+        Assert.False(LoadingShown());
+        AssertNoExceptions();
+    }
+
+    // The find-match popup's loading part is shown.
+    private static bool LoadingShown()
+    {
+        return UnityEngine.Object.FindObjectOfType<UIFindMatch>().transform.Find("Loading").gameObject.activeSelf;
     }
 
     /// <summary>

@@ -127,7 +127,11 @@ public abstract class EngineTest : IDisposable
     /// </summary>
     protected int StartGameServer(string sSettingsFolder = null, params string[] vOptions)
     {
-        int iPort = FreePort();
+        return StartGameServerOn(FreePort(), sSettingsFolder, vOptions);
+    }
+
+    protected int StartGameServerOn(int iPort, string sSettingsFolder = null, params string[] vOptions)
+    {
         ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
         pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
         pStart.ArgumentList.Add(iPort.ToString());
