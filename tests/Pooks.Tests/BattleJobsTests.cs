@@ -212,7 +212,7 @@ public class BattleJobsTests : EngineTest
         });
         StartBattleWithASecondGame(false, new[] { PowerupType.FreezePotion, PowerupType.HiddenBlockingPower }, new[] { PowerupType.FreezePotion, PowerupType.RainingPotion },
             "wait 12", "tap ChatButton", "tap ChatOptions/ChatOption(Clone)", "swipe left", "swipe right", "swipe up", "swipe down",
-            "swipe left", "swipe right", "swipe up", "swipe down", "tap FreezePotion", "wait 2", "tap RainingPotion");
+            "swipe left", "swipe right", "swipe up", "swipe down", "wait 4", "tap FreezePotion", "wait 2", "tap RainingPotion");
         PlayerStatus pPlayer = PlayerStatus.Instance;
         Assert.Equal(2, ClientScene.objects.Count);
         UIRenrenorLabel pCountdown = GameObject.Find("Screens/GameScreen/Countdown").transform.Find("Text").GetComponent<UIRenrenorLabel>();
@@ -361,10 +361,14 @@ public class BattleJobsTests : EngineTest
     /// <summary>
     /// Waits until the bar's powerup takes a touch (the attack that landed has finished its own cast).
     /// </summary>
+    /// <summary>
+    /// Waits until the powerup takes a tap: a tap while the opponent's cast of the same powerup still runs on this board
+    /// would cancel that cast instead.
+    /// </summary>
     private static void Usable(string sPowerup)
     {
         Powerup pPowerup = GameObject.Find("Screens/GameScreen/Powerups/" + sPowerup).GetComponent<Powerup>();
-        Assert.True(EngineHost.RunUntil(() => pPowerup.FinalCanUse() && pPowerup.GetComponent<Collider>().enabled, 30 * 10, Frame), sPowerup + " can't be used");
+        Assert.True(EngineHost.RunUntil(() => pPowerup.FinalCanUse() && pPowerup.GetComponent<Collider>().enabled && PowerupsManager.Instance.CastingPowerupType == null, 30 * 10, Frame), sPowerup + " can't be used");
     }
 
     /// <summary>
