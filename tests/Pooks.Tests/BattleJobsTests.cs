@@ -359,11 +359,8 @@ public class BattleJobsTests : EngineTest
     }
 
     /// <summary>
-    /// Waits until the bar's powerup takes a touch (the attack that landed has finished its own cast).
-    /// </summary>
-    /// <summary>
-    /// Waits until the powerup takes a tap: a tap while the opponent's cast of the same powerup still runs on this board
-    /// would cancel that cast instead.
+    /// Waits until the bar's powerup takes a touch (the attack that landed has finished its own cast: a tap while the
+    /// opponent's cast of the same powerup still runs on this board would cancel that cast instead).
     /// </summary>
     private static void Usable(string sPowerup)
     {
