@@ -34,9 +34,9 @@ public class AndroidObbDownloader : MonoBehaviour
 			Debug.Log("Main = ..." + (mainPath == null ? " NOT AVAILABLE" : mainPath.Substring(expPath.Length)));
 			Debug.Log("Patch = ..." + (patchPath == null ? " NOT AVAILABLE" : patchPath.Substring(expPath.Length)));
 
-			// Downloads only when neither the main nor the patch file is present; either one is
-			// enough to load the game.
-			if (mainPath == null && patchPath == null)
+			// Downloads when the main file is not present; the main file is
+			// required to load the game.
+			if (mainPath == null)
             {
 				GooglePlayDownloader.FetchOBB();
             }
