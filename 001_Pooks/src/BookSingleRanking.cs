@@ -88,10 +88,9 @@ public class BookSingleRanking : MonoBehaviour
 	{
 		if (img != null)
 		{
-			// The sprite rect is a fixed 60x60 region starting at the avatar's local position, not
-			// the full texture.
-			Rect rect = new Rect(avatar.transform.localPosition.x, avatar.transform.localPosition.y, 
-				60, 60);
+			// The sprite rect covers the full texture.
+			Rect rect = new Rect(0, 0, 
+				img.width, img.height);
 			
 			Vector2 pivot = new Vector2(0.5f, 0.5f);
 			Sprite sprite = Sprite.Create(img, rect, pivot);
