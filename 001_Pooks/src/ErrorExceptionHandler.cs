@@ -103,9 +103,12 @@ public class ErrorExceptionHandler : MonoBehaviour {
 		}
 		
 		string sLogFileContent = string.Empty;
-		StreamReader pFile = new StreamReader(sFileName);
-		sLogFileContent = pFile.ReadToEnd();
-		pFile.Close();
+		if(File.Exists(sFileName))
+		{
+			StreamReader pFile = new StreamReader(sFileName);
+			sLogFileContent = pFile.ReadToEnd();
+			pFile.Close();
+		}
 		
 		ClearLog();
 		return sLogFileContent;
