@@ -392,6 +392,10 @@ public class GameDataDownloader : IConfigFileFetcher
 					{
 						// If current one DownloadSuccess is not ready, break this loop!
 						m_bAllFilesDone = false;
+						if (pXmlToDownload.GetDownloader() == null)
+						{
+							continue;
+						}
 						break;
 					}
 				}
@@ -416,7 +420,7 @@ public class GameDataDownloader : IConfigFileFetcher
 			{
 				continue;
 			}
-			if (pXmlToDownload.bSaved) // already saved
+			if (pXmlToDownload.bSaved && pXmlToDownload.bLoaded) // already saved
 			{
 				continue;
 			}
@@ -460,6 +464,7 @@ public class GameDataDownloader : IConfigFileFetcher
 					
 					// save in specific place
 					pXmlToDownload.Save();
+					pXmlToDownload.bLoaded = true;
 					
 					// notify all who wants to know this case
 					OnFileDownloaded(pXmlToDownload, GetSuccessDownloadProgress());
