@@ -53,6 +53,7 @@ public class GameScreen : BaseScreen
         // Drops every trigger this object registered before it is destroyed, so no event reaches a
         // dead object.
         Solmevio.Trigger.RenrenorTriggerManager.RemoveEvent( this );
+        PlayerStatus.Instance.OnPlayerBalanceChanged -= OnPlayerCurrencyChanged;
 
         // Scenes are taken out of the screen manager before being destroyed so no stale references
         // remain.
