@@ -86,6 +86,18 @@ public class GameWebService : RenrenorWebServiceBase
         return true;
     }
 
+    private bool AllServersTested(int iCount)
+    {
+        for (int i = 0; i < iCount; i++)
+        {
+            if (!this.m_lServerIndexTested.Contains(i))
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
     protected void OnSelectServerTimeout()
     {
         StopCoroutine("SelectServer");
@@ -113,6 +125,8 @@ public class GameWebService : RenrenorWebServiceBase
                     m_iSelectServerAttempts++;
                     yield return new WaitForSeconds(1f);
                     yield return StartCoroutine(SelectServer());
+                    StopCoroutine(pTimeOutHandler);
+                    yield break;
                 }
                 else
                 {
@@ -137,11 +151,15 @@ public class GameWebService : RenrenorWebServiceBase
             int iServer = 0;
             if (vServers.Count > 1)
             {
-                iServer = UnityEngine.Random.Range(0, vServers.Count - 1);
+                if (AllServersTested(vServers.Count))
+                {
+                    this.m_lServerIndexTested.Clear();
+                }
+                iServer = UnityEngine.Random.Range(0, vServers.Count);
                 while (this.m_lServerIndexTested.Contains(iServer))
                 {
                     Debug.Log("repeated index:" + iServer);
-                    iServer = UnityEngine.Random.Range(0, vServers.Count - 1);
+                    iServer = UnityEngine.Random.Range(0, vServers.Count);
                 }
             }
 
@@ -296,11 +314,15 @@ public class GameWebService : RenrenorWebServiceBase
             int iServer = 0;
             if (vServers.Count > 1)
             {
-                iServer = UnityEngine.Random.Range(0, vServers.Count - 1);
+                if (AllServersTested(vServers.Count))
+                {
+                    this.m_lServerIndexTested.Clear();
+                }
+                iServer = UnityEngine.Random.Range(0, vServers.Count);
                 while (this.m_lServerIndexTested.Contains(iServer))
                 {
                     Debug.Log("repeated index:" + iServer);
-                    iServer = UnityEngine.Random.Range(0, vServers.Count - 1);
+                    iServer = UnityEngine.Random.Range(0, vServers.Count);
                 }
             }
 
