@@ -267,7 +267,7 @@ public class Chapter : MonoBehaviour
             this.starAced.SetActive(!value);
         }
 
-        if (this.starList[0].transform.parent.gameObject.activeSelf)
+        if (this.starList != null && this.starList.Count > 0 && this.starList[0].transform.parent.gameObject.activeSelf)
         {
             this.starList[0].transform.parent.gameObject.SetActive(!value);
         }
