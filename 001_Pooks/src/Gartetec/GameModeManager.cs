@@ -64,6 +64,9 @@ namespace Gartetec
             if (gameMode != null)
                 gameMode.UndoGameMode(lTurnCoordinates, lTurnCombinations, currentMoves, currentTime, iScore);
 
+            if (condition != null)
+                condition.UndoGameMode(lTurnCoordinates, lTurnCombinations, currentMoves, currentTime, iScore);
+
             for (int i = 0; i < m_lAdditionalConditions.Count; i++)
             {
                 m_lAdditionalConditions[i].UndoGameMode(lTurnCoordinates, lTurnCombinations, currentMoves, currentTime, iScore);
