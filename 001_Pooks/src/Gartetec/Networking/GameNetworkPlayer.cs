@@ -604,7 +604,7 @@ namespace Gartetec.Networking
                     }
 
                     int iTemp = pBuff.GetRemainingTurn( iCurrentTurn );
-                    if ( iTemp < iRemainingTime )
+                    if ( pPowerup == null || iTemp < iRemainingTime )
                     {
                         pPowerup = pBuff;
                         iRemainingTime = iTemp;
