@@ -16,9 +16,6 @@ public class InitTutorialNode : MonoBehaviour
         RenrenorTriggerManager.AddEvent(GameDataDownloader.GameDataDownloaderEvents.OnFileDownloaded.ToString(), OnFileDownloaded);
         RenrenorTriggerManager.AddEvent(PooksGameEvents.OnTutorialStarted, OnTutorialStarted);
         RenrenorTriggerManager.AddEvent(PooksGameEvents.OnTutorialCompleted, OnTutorialCompleted);
-
-		// Resets this tutorial's completed flag each time this node starts, so it can run again.
-		PlayerStatus.Instance.Data.GetTutorialData().SetCompleted("Get_Started_2", false);
 	}
 
 	protected void OnDestroy()
