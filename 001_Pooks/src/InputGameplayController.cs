@@ -211,6 +211,10 @@ public class InputGameplayController : MonoBehaviour
 	{
 		//Nos suscribimos al evento de FN.
 		m_DragRecognizer.OnGesture += m_DragRecognizer_OnGesture;
+		if (m_SwipeRecognizer != null)
+		{
+			m_SwipeRecognizer.OnGesture += m_SwipeRecognizer_OnGesture;
+		}
 
 		// Settings from GameDefs override the defaults, and must be read before MinDistance is
 		// computed from them.
@@ -597,7 +601,7 @@ public class InputGameplayController : MonoBehaviour
 
 		//Obtenemos la posicion actual y nos fijamos si hay un elemento del hud ahi.
 		// conversión a pixels mobile
-		Vector3 vecPosCam = Camera.main.transform.position;
+		Vector3 vecPosCam = Vector3.zero;
 
 		vecPosCam.x += pGesture.StartPosition.x;
 		vecPosCam.y += pGesture.StartPosition.y;
