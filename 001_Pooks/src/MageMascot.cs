@@ -295,9 +295,10 @@ public class MageMascot : Singleton<MageMascot>
 
 		if(m_pCallbackAction != null)
 		{
-			m_pCallbackAction.Invoke();
-			// Cleared after the call so a callback runs for one move only.
+			System.Action callback = m_pCallbackAction;
+			// Cleared before the call so a callback runs for one move only.
 			m_pCallbackAction = null;
+			callback.Invoke();
 		}
 	}
 	#endregion
