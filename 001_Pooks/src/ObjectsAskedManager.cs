@@ -32,11 +32,15 @@ public class ObjectsAskedManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Fills the panel at once and refreshes it whenever the requests list changes; the listener is
-	/// added with no matching removal here.
+	/// removed when the panel is destroyed.
 	/// </summary>
 	protected virtual void Awake() {
 		GetRequests();
 		PooksRenrenorTriggerManager.AddEvent(PooksGameEvents.OnFacebookRequestsUpdate, pEvent => { GetRequests(); }, 0);
+	}
+
+	protected void OnDestroy() {
+		RenrenorTriggerManager.RemoveEvent(this);
 	}
 	
 	public void ClearRequests() {
@@ -98,8 +102,8 @@ public class ObjectsAskedManager : MonoBehaviour {
 			Rect rect = new Rect(0f, 0f, tex.width, tex.height);
 			Vector2 pivot = new Vector2(0.5f, 0.5f);
 			// Scales the sprite to the default portrait's width: a 200 px texture against a 100 px
-			// default gives 2 pixels per unit, the same world size.
-			float pixelsPerUnit = tex.width / m_pDefaultPortrait.rect.width;
+			// default gives twice the default's pixels per unit, the same world size.
+			float pixelsPerUnit = tex.width * m_pDefaultPortrait.pixelsPerUnit / m_pDefaultPortrait.rect.width;
 			target.sprite = Sprite.Create(tex, rect, pivot, pixelsPerUnit);
 		}
 	}
