@@ -38,6 +38,7 @@ namespace Pooks
 				numberOfNeededMatches += (int)vect.y;
 				m_vGoalKeys[i++] = combinationValue;
 			}
+			ammountOfCombinations = numberOfNeededMatches;
 			Singleton<ProgressBar>.Instance.ObjectiveGoal = numberOfNeededMatches;
 		}
 
