@@ -21,7 +21,7 @@ namespace Pooks
 		}
 		public Coroutine StartInitializations(bool bAutoRetry)
 		{
-			return base.StartCoroutine(this.StartInitializationsCoroutine(false));
+			return base.StartCoroutine(this.StartInitializationsCoroutine(bAutoRetry));
 		}
 		/// <summary>
 		/// Makes one attempt without auto-retry. With auto-retry it loops until a manifest loads
