@@ -399,11 +399,11 @@ namespace Pooks.Networking
 
 		protected void CancelFindMatch( bool bFromUserInput )
 		{
-			RenrenorTriggerManager.RemoveEvent( OnPlayerJoined );
 			// Leaving is allowed only while waiting for an opponent, which is the hosting side.
-			// Any other state just logs a warning.
+			// Any other state just logs a warning, and a join under way goes on.
 			if ( m_eCurrentState == NETWORK_STATE.WaitingOpponent )
 			{
+				RenrenorTriggerManager.RemoveEvent( OnPlayerJoined );
 				SetNetworkState( NETWORK_STATE.LeavingGame );
 				RenrenorLobbyController.GetInstance().StopConnection();
 				if( bFromUserInput == true )
