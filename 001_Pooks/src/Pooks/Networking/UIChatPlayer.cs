@@ -107,7 +107,7 @@ namespace Pooks.Networking
             ChatItem pMessage = null;
             // Peeking leaves the queue and the timer untouched. Dequeuing restarts the cooldown
             // for the message now shown.
-            if (m_qItemsToShow != null && m_qItemsToShow.Count > 0 && !m_pTimerMessage.IsInCooldown())
+            if (m_qItemsToShow != null && m_qItemsToShow.Count > 0 && (m_pTimerMessage == null || !m_pTimerMessage.IsInCooldown()))
             {
                 if (bOnlyPeek)
                 {
@@ -116,7 +116,10 @@ namespace Pooks.Networking
                 else
                 {
                     pMessage = m_qItemsToShow.Dequeue();
-                    m_pTimerMessage.Reset();
+                    if (m_pTimerMessage != null)
+                    {
+                        m_pTimerMessage.Reset();
+                    }
                 }
             }
 
