@@ -35,6 +35,8 @@ namespace Pooks.Networking
 		
 		protected Coroutine m_pUsePowerupAnimation;
 		
+		private bool m_bUsePowerupAnimationRunning;
+		
 		protected void Start()
 		{
 			// Starts after GameBoard.Start
@@ -144,7 +146,13 @@ namespace Pooks.Networking
 			
 			if( pPowerup != null )
 			{
-				m_pUsePowerupAnimation = StartCoroutine( AnimatePowerupUse( pPowerup ) );
+				m_bUsePowerupAnimationRunning = true;
+				Coroutine pRoutine = StartCoroutine( AnimatePowerupUse( pPowerup ) );
+				// The coroutine may already have finished on this same call.
+				if( m_bUsePowerupAnimationRunning )
+				{
+					m_pUsePowerupAnimation = pRoutine;
+				}
 			}
 			else
 			{
@@ -187,6 +195,7 @@ namespace Pooks.Networking
 			TriggerFinishAnimation();
 			
 			// Cleared last so Update does not poll while the animation is still running.
+			m_bUsePowerupAnimationRunning = false;
 			m_pUsePowerupAnimation = null;
 		}
 		
