@@ -320,7 +320,7 @@ namespace Pooks.Networking
 			}
 
 			// We keep track of the changes of the board
-			m_vLatestData = vData;
+			m_vLatestData = m_pGameBoard != null ? vData : null;
 
 		} // method: ProcessChanges
 
@@ -451,6 +451,7 @@ namespace Pooks.Networking
 
 				Scheduler.Execute(() => 
 				{
+					pUI.CachedTransform.localScale = Vector3.one; // As we calculated a scale originally, we need to reset it here
 					m_pGameBoard.Despawn(pUI, true);
 				}, 0.5f);
 
@@ -478,8 +479,8 @@ namespace Pooks.Networking
 		//------------------------------------------------------------
 		protected void InstantChanges(BoardChangeData[] vData)
 		{
-			// Before Init the board is null and the change set is dropped, yet the caller still
-			// stores it as the latest data.
+			// Before Init the board is null and the change set is dropped, and the caller keeps
+			// no latest data.
 			if(m_pGameBoard == null)
 			{
 				Debug.LogWarning("null m_pGameBoard...");
