@@ -135,6 +135,7 @@ namespace Pooks
 				m_pFirstSelected = null;
 				m_pSecondSelected = null;
 				m_pFirstHand = null;
+				ObjectPool.RecycleAll(this.m_pHand);
 				Canceled = true;
 
 				m_pFX.gameObject.SetActive(false);
