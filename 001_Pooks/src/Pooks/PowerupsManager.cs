@@ -338,6 +338,7 @@ namespace Pooks
             // By default inactive child objects are skipped. The array keeps hierarchy order,
             // which is the order every loop here uses.
             m_lPowerups = GetComponentsInChildren<Powerup>();
+            m_pGameObject = gameObject;
         }
 
         //Unity
@@ -386,6 +387,7 @@ namespace Pooks
 					m_pGameObject.SetActive(true);
 				}
 				ResetHelpText();
+				m_bLockBoardInput = false;
 				m_bRestart = false;
 			}
 		}
