@@ -62,10 +62,15 @@ namespace Pooks
                         m_lSilencedOverlayObjects.Add(fxScript);
                     }
                     m_lSilencedOverlayObjects[iCount].transform.position = powerup.transform.position;
-                    // On disable, unused overlays from a larger earlier count stay as they were.
+                    // Unused overlays from a larger earlier count are deactivated after this loop.
                     m_lSilencedOverlayObjects[iCount].gameObject.SetActive(bValue);
                     ++iCount;
                 }
+            }
+
+            for (int i = iCount; i < m_lSilencedOverlayObjects.size; ++i)
+            {
+                m_lSilencedOverlayObjects[i].gameObject.SetActive(false);
             }
 
             if (bValue) 
