@@ -42,7 +42,7 @@ namespace Pooks
 
 			// Stops early when the game result is a loss; Finished is then set only if no steps
 			// remain.
-			while (m_pEnumerator.MoveNext() && GameBoard.Instance.GameResult != GameConstants.LOSE_RESULT)
+			while (GameBoard.Instance.GameResult != GameConstants.LOSE_RESULT && m_pEnumerator.MoveNext())
 			{
 				var tutorialStep = m_pEnumerator.Current;
 
