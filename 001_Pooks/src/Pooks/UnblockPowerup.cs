@@ -173,6 +173,28 @@ namespace Pooks
 			}
 		}
 
+		private void PlaceHands()
+		{
+			for (int i = 0; i < m_vHands.Length; i++)
+			{
+				if (m_vHands[i] == null)
+				{
+					continue;
+				}
+				if (i < m_lSelectedPotions.size && m_lSelectedPotions[i] != null)
+				{
+					Vector3 pos = m_lSelectedPotions[i].transform.position;
+					pos.z = m_pHand.transform.position.z;
+					m_vHands[i].transform.position = pos;
+					m_vHands[i].SetActive(true);
+				}
+				else
+				{
+					m_vHands[i].SetActive(false);
+				}
+			}
+		}
+
 		private void RemoveTiles(BetterList<PotionTile> lPotions)
 		{
 			for (int i = 0; i < lPotions.size; i++)
@@ -217,8 +239,8 @@ namespace Pooks
 					{
 						if (p == pPotionTile)
 						{
-							m_vHands[index].SetActive(false);
 							m_lSelectedPotions.Remove(pPotionTile);
+							PlaceHands();
 							
 							PowerupsManager.Instance.UpdateHelpText(HelpText);
 							SoundManager.PlayBtnB();
