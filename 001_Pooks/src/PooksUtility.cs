@@ -277,10 +277,10 @@ public abstract class PooksUtility {
 	}
 
 	/// <summary>
-	/// Uses equality, so only a level exactly equal to the unlock stage counts as unlocked.
+	/// A level equal to or above the unlock stage counts as unlocked.
 	/// </summary>
 	public static bool IsPowerupUnlocked( PowerupPvpData pData ){
-		return PlayerStatus.Instance.GetPowerupLevel( pData.GetPowerupType().ToString() ) == pData.GetUnlockStage();
+		return PlayerStatus.Instance.GetPowerupLevel( pData.GetPowerupType().ToString() ) >= pData.GetUnlockStage();
 	}
 
 	public static bool IsPowerupEquipped( PowerupType ePowerup ){
@@ -359,7 +359,8 @@ public abstract class PooksUtility {
 	/// </summary>
 	public static ChapterSelectionScreen GetPvpChapterSelectionScreen() {
 		if( m_pPvpChapterSelelection == null ){ 
-			ChapterSelectionScreen pChapterScreen = GameObject.Find( "Pooks/ChapterSelectionScreen" ).GetComponent< ChapterSelectionScreen >();
+			GameObject pChapterScreenGO = GameObject.Find( "Pooks/ChapterSelectionScreen" );
+			ChapterSelectionScreen pChapterScreen = pChapterScreenGO != null ? pChapterScreenGO.GetComponent< ChapterSelectionScreen >() : null;
 			if( pChapterScreen != null ){
 				pChapterScreen.Init( "Book_PvP", null, false );
 				pChapterScreen.SetChapterChoosen( 0 );
