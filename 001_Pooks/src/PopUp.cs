@@ -175,6 +175,9 @@ public class PopUp : MonoBehaviour
         this.singleOptionTarget = target;
         this.singleOptionName   = methodName;
         SingleButtonSetup(optionText);
+        m_delOptionOne   = null;
+        m_delOptionTwo   = null;
+        m_delSingleOption= null;
         SetupDynamicContent(content, param1, param2, param3);
         gameObject.name = "POPUP_SINGLE_BUTTON_" + content.ToString();
         CloseOnUnfocus = true;
