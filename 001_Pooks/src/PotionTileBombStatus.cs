@@ -137,9 +137,9 @@ public class PotionTileBombStatus : PotionTileStatus
 
         if(m_pCountdownText != null)
         {
-            // The label is written before the zero default is applied, so a fresh bomb may show
-            // the old value until the next update.
-            m_pCountdownText.text = Countdown.ToString();
+            // The label is written before the zero default is applied, so it shows the default
+            // itself when the count was never set.
+            m_pCountdownText.text = (Countdown <= 0 ? DEFAULT_COUNTDOWN : Countdown).ToString();
         }
 
         // Zero or a negative count means the value was never set, so the bomb starts at
