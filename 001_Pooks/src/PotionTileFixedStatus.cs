@@ -92,6 +92,7 @@ public class PotionTileFixedStatus : PotionTileStatus
         if(m_pPotionTile != null)
         {
             m_pPotionTile.OnTileCombined -= OnTileCombined;
+            m_pPotionTile.ForcedImmovable = false;
         }
     }
 
