@@ -65,7 +65,7 @@ public class PotionTileFrozenStatus : PotionTileStatus
     }
 
     /// <summary>
-    /// OnStatusDisable does not reset ForcedImmovable or IsCombinable, so both stay set after the
+    /// OnStatusDisable resets ForcedImmovable but not IsCombinable, so IsCombinable stays set after the
     /// status goes away.
     /// </summary>
     protected override void OnStatusEnable()
@@ -93,6 +93,8 @@ public class PotionTileFrozenStatus : PotionTileStatus
 
     protected override void OnStatusDisable()
     {
+        m_pPotionTile.ForcedImmovable = false;
+
         if(m_pFrozenInstance != null)
         {
             m_pFrozenInstance.SetActive(false);
