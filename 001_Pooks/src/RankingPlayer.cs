@@ -140,8 +140,8 @@ public class RankingPlayer : MonoBehaviour
 		Vector2 pivot	= new Vector2(0.5f, 0.5f);
 
 		// Pixels-per-unit is chosen so the picture shows at the default portrait's size; e.g. a
-		// 200 px texture over a 100 px portrait gives 2.
-		float fRatio	= tex.width / m_pDefaultPortrait.rect.width;
+		// 200 px texture over a 100 px portrait gives twice the portrait's pixels-per-unit.
+		float fRatio	= tex.width * m_pDefaultPortrait.pixelsPerUnit / m_pDefaultPortrait.rect.width;
 		
 		return Sprite.Create(tex, rect, pivot, fRatio);
 	}
