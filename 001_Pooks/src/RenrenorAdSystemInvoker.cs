@@ -29,10 +29,11 @@ public class RenrenorAdSystemInvoker : MonoBehaviour
         // overwrites it with null.
         m_pAdSystem = GetComponent<RenrenorAdSystem>(); //Could be on the same game object or on a separated one
         m_pInstance = this;
-        if (m_pAdSystem != null && !m_pAdSystem.IsInitialized)
+        if (m_pAdSystem != null)
         {
             // A bad or missing config file must not stop the game; the exception is logged and no
             // triggers are registered, so ads stay off.
+            if (!m_pAdSystem.IsInitialized)
             try
             {
                 string sFileContent = GameDataDownloader.GetInstance().GetFile(GameDataDownloader.FILES.AdSystemConfig);
