@@ -291,7 +291,8 @@ public class RenrenorAdmob : MonoBehaviour, IRenrenorAdvertisement, IRenrenorBan
             m_bIsPreloadingBanner = true;
             m_dOnBannerAvailabilityResponse = dOnBannerAvailabilityResponse;
 
-            // A new view replaces any previous one without destroying it.
+            // Any previous view is destroyed before a new one replaces it.
+            HideBanner();
             m_pBannerView = new GoogleMobileAds.Api.BannerView(pZoneId, GoogleMobileAds.Api.AdSize.SmartBanner, GoogleMobileAds.Api.AdPosition.Bottom);
 
             // Called when an ad request has successfully loaded.
@@ -315,11 +316,16 @@ public class RenrenorAdmob : MonoBehaviour, IRenrenorAdvertisement, IRenrenorBan
 
     /// <summary>
     /// The banner is hidden right after loading so it only appears when ShowBanner is called. The
-    /// response callback is kept and fires again on later loads.
+    /// response callback is kept and fires again on later loads while the banner is not showing;
+    /// refreshes of a showing banner are ignored.
     /// </summary>
     private void OnBannerLoaded(object sender, EventArgs args)
     {
         m_bIsPreloadingBanner = false;
+        if (m_bIsPlayingBanner)
+        {
+            return;
+        }
         m_bIsBannerLoaded = true;
         m_pBannerView.Hide();
         if (m_dOnBannerAvailabilityResponse != null)
