@@ -127,7 +127,7 @@ public class RenrenorFacebookUnity : IFBImplementation
     }
 
     /// <summary>
-    /// Both delegates are kept for a single use; authResponse is accepted but never passed to
+    /// The init delegate is kept for a single use; authResponse is accepted but never passed to
     /// FB.Init.
     /// </summary>
     public void Init(System.Action initDelegate, System.Action<bool> onHideUnityDelegate = null, string authResponse = "")
@@ -154,12 +154,10 @@ public class RenrenorFacebookUnity : IFBImplementation
     {
         Log("Is game showing? " + isGameShown);
 
-        // The hide-unity delegate is cleared after the first visibility change, so later show or
-        // hide events reach only the log.
+        // The hide-unity delegate is kept, so every show or hide event is forwarded.
         if (this.m_delOnHideUnityDelegate != null)
         {
             this.m_delOnHideUnityDelegate(isGameShown);
-            this.m_delOnHideUnityDelegate = null;
         }
 
     }
@@ -356,11 +354,10 @@ public class RenrenorFacebookUnity : IFBImplementation
                      Dictionary<string, string[]> properties = null,
                      System.Action<string, string> callback = null)
     {
-        // new Uri throws on the empty-string defaults, so link and picture must be absolute URIs
-        // even though they look optional. actionName, ActionLink, reference and properties are
-        // never used.
-        System.Uri uri = new System.Uri(link);
-        System.Uri pic = new System.Uri(picture);
+        // An empty link or picture is passed on as null; otherwise it must be an absolute URI.
+        // actionName, ActionLink, reference and properties are never used.
+        System.Uri uri = string.IsNullOrEmpty(link) ? null : new System.Uri(link);
+        System.Uri pic = string.IsNullOrEmpty(picture) ? null : new System.Uri(picture);
         FB.FeedShare(toId , uri, linkName, linkCaption, linkDescription, pic, mediaSource,
                      (IShareResult result) =>
         {
