@@ -219,9 +219,9 @@ public class RenrenorQualitySettings
         // default set.
         set.blendWeights            = (BlendWeights)Int(pNode, "blendWeights",1);
         set.vSyncCount              = (VSyncCount)Int(pNode, "vSyncCount",0);
-        set.lodBias                 = Float(pNode, "lodBias",0);
+        set.lodBias                 = Float(pNode, "lodBias",set.lodBias);
         set.maximumLODLevel         = Int(pNode, "maximumLODLevel",0);
-        set.particleRaycastBudget   = Int(pNode, "particleRaycastBudget",0);
+        set.particleRaycastBudget   = Int(pNode, "particleRaycastBudget",set.particleRaycastBudget);
         set.metalParticles          = Convert.ToBoolean( pNode.Attributes["metalParticles"].Value );
 
         m_pQualityList.Add(set);
