@@ -25,6 +25,7 @@ public class RenrenorStoreConfigHelper
         if (string.IsNullOrEmpty (strShoppingInfo) || string.IsNullOrEmpty (strIAPInfo)) {
             Debug.LogError("---------------------------------");
             Debug.LogError("shopping info or IAP info is null");
+            return null;
         }
 
         // Every non-ADS item must carry all the attributes read below, because a missing attribute
