@@ -30,7 +30,7 @@ public class RenrenorUnityAds : MonoBehaviour, IRenrenorAdvertisement
         AdNetworkConfig pAdNetworkConfig;
         // Initialization is skipped when there is no "UnityAdsNetwork" entry or the platform is
         // not supported. In that case m_pAdNetworkConfig may stay null, and AreAdsAvailable and
-        // ShowAd would then throw.
+        // ShowAd then report no ads.
         if (pConfiguration != null && pConfiguration.AdNetworks.TryGetValue (ZONE_ID_KEY, out pAdNetworkConfig))
         {
             m_pAdNetworkConfig      = pAdNetworkConfig;
@@ -74,7 +74,7 @@ public class RenrenorUnityAds : MonoBehaviour, IRenrenorAdvertisement
         string sZoneName = String.Empty;
         // The event's zone name is mapped to this network's placement id. An event with no mapped
         // zone is never available.
-        if (m_pAdNetworkConfig.Zones.TryGetValue (pAdEvent.ZoneName, out sZoneName))
+        if (m_pAdNetworkConfig != null && m_pAdNetworkConfig.Zones.TryGetValue (pAdEvent.ZoneName, out sZoneName))
             return Advertisement.IsReady(sZoneName);
         return false;
     }
@@ -85,9 +85,8 @@ public class RenrenorUnityAds : MonoBehaviour, IRenrenorAdvertisement
     public void ShowAd(AdEvent pAdEvent, Action<RenrenorAdSystem.AdResult> OnAdFinished)
     {
         string sZoneName = String.Empty;
-        // When the ad is not ready, OnAdFinished is never called, unlike the summary says. Callers
-        // get no result at all.
-        if (m_pAdNetworkConfig.Zones.TryGetValue (pAdEvent.ZoneName, out sZoneName) && Advertisement.IsReady(sZoneName))
+        // When the ad is not ready, OnAdFinished is called with UNAVAILABLE, as the summary says.
+        if (m_pAdNetworkConfig != null && m_pAdNetworkConfig.Zones.TryGetValue (pAdEvent.ZoneName, out sZoneName) && Advertisement.IsReady(sZoneName))
         {
             ShowOptions pOptions = new ShowOptions();
             pOptions.resultCallback = delegate(ShowResult eResult)
@@ -112,6 +111,10 @@ public class RenrenorUnityAds : MonoBehaviour, IRenrenorAdvertisement
             };
 
             Advertisement.Show (sZoneName, pOptions);
+        }
+        else if (OnAdFinished != null)
+        {
+            OnAdFinished (RenrenorAdSystem.AdResult.UNAVAILABLE);
         }
     }
 
