@@ -221,7 +221,8 @@ public class RenrenorWebRequest {
 			
 			if(pRequestRaw != null){
 				JsonObjectHelper pRequestResonse = new JsonObjectHelper(pRequestRaw);
-				 m_RequestResponse.ResultCode = (RenrenorWebRequestResponseCode)pRequestResonse.GetInt("resultcode", -1);
+				string sResultCode = pRequestResonse.GetString("resultcode");
+				 m_RequestResponse.ResultCode = string.IsNullOrEmpty(sResultCode) ? (RenrenorWebRequestResponseCode)(-1) : (RenrenorWebRequestResponseCode)Enum.Parse(typeof(RenrenorWebRequestResponseCode), sResultCode);
                 m_RequestResponse.sResponse = pRequestResonse.GetString("response");
 			}
 			
