@@ -140,7 +140,9 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 			
 			
 			TriggerCallback(RenrenorWSStandardCallback.OnRetry.ToString(), pRequest);
-			StartCoroutine(WaitRequestResponse(pRequest));
+			IEnumerator pRetryRoutine = WaitRequestResponse(pRequest);
+			pRequest.SetRequestRoutine(pRetryRoutine);
+			StartCoroutine(pRetryRoutine);
 		}
 		else{
 		
@@ -161,7 +163,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
 			if (www.error == null) {
 				
 				
-				pResult.sResponse = www.text;
+				pResult.sResponse = ParseResponse(www);
 			
 			}
 			
@@ -175,6 +177,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
  
 		if(!pResponse.Passed()){ //if failed then probably has been connected to the wrong server
 			TestServer();
+			return;
 		}
 
 		
@@ -224,6 +227,7 @@ public class RenrenorWebServiceBase: SingletonComponent<RenrenorWebServiceBase>,
             {
              sResponse =  GetCompressionUtility().UnCompress(sResponse);
             }
+            return sResponse;
 		} else {
             sError = www.error;
         }
