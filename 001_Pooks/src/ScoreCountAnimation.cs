@@ -62,6 +62,7 @@ public class ScoreCountAnimation : MonoBehaviour {
         this.highScoreCallback = highScoreCallback;
 
         this.textHighScore = textHighScore;
+        isHighScore = false;
         if (textHighScore)
         {
             // The high-score label must hold a plain integer, or int.Parse throws.
