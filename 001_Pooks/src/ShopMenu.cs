@@ -185,7 +185,11 @@ public class ShopMenu : AutoReferenceMonoBehaviour
 		}
 
 		var items = GetItemsList(POOKS_CURRENCY_ID);
-		items.OrderBy(x => x["quantity"]);
+		if (items == null)
+		{
+			return;
+		}
+		items = items.OrderBy(x => x["quantity"]).ToList();
 		SetShopItems(items);
 	}
 
