@@ -36,7 +36,7 @@ public class ShopMenuLives : ShopMenu
 		// slot; slots beyond the product count keep their prior state.
 		vProducts = vProducts.OrderBy(x => x["quantity"]).ToList();
 		
-		for (int i = 0; i < vProducts.Count; i++)
+		for (int i = 0; i < vProducts.Count && i < m_pShopItems.Length - (unlimited != null ? 1 : 0); i++)
 		{
 			CustomSetItem(vProducts[i], m_pShopItems[i]);
 		}
