@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Xml.Linq;
 using UnityEngine;
 
@@ -43,9 +44,9 @@ namespace Solmevio.AdSystem.Config
 			{
 				string sConversionRate = xElemConversionRate.Value;
 				float fConversionRate = -1;
-				// Parsing uses the current culture, so the decimal separator in the XML must match
-				// it.
-				if (float.TryParse (sConversionRate, out fConversionRate)) {
+				// Parsing uses the invariant culture, so the XML must use a dot as the decimal
+				// separator.
+				if (float.TryParse (sConversionRate, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fConversionRate)) {
 					AdConversionRate = fConversionRate;
 				}
 				else {
@@ -179,7 +180,7 @@ namespace Solmevio.AdSystem.Config
 				XElement xElemAdCooldown = xElemAdEvent.Element(XML_KEY_AD_COOLDOWN);
 				if(xElemAdCooldown != null) {
 					double dAdCooldown = 0;
-					if(double.TryParse(xElemAdCooldown.Value, out dAdCooldown)) {
+					if(double.TryParse(xElemAdCooldown.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dAdCooldown)) {
 						adEventConfig.AdCooldown = dAdCooldown;
 					}
 				}
@@ -189,7 +190,7 @@ namespace Solmevio.AdSystem.Config
 				if(xElemStartupAdCooldown != null)
 				{
 					double dStartupAdCooldown = 0;
-					if(double.TryParse(xElemStartupAdCooldown.Value, out dStartupAdCooldown)) {
+					if(double.TryParse(xElemStartupAdCooldown.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dStartupAdCooldown)) {
 						adEventConfig.StartupAdCooldown = dStartupAdCooldown;
 					}
 				}
