@@ -63,8 +63,8 @@ public class SpawnRules {
 					// Clamp Values
 					int iMax = Mathf.Min(pInterval.Max, i_MinimumMoves);
 					int iMin = Mathf.Max(0, pInterval.Min);
-					// Keeps iMin below iMax so Random.Range has at least one value to choose.
-					iMin = Mathf.Min(iMin, iMax - 1);
+					// Keeps iMin no higher than iMax so the interval holds at least one move.
+					iMin = Mathf.Min(iMin, iMax);
 
 					// Insert into the order list, 
 					InsertValue( sTileCode, iMin, iMax );
@@ -90,9 +90,9 @@ public class SpawnRules {
 
 	private void InsertValue( string sKey, int iMinMove, int iMaxMove )
 	{
-		// Random.Range on ints excludes iMaxMove, and the -1 turns the one-based move into a slot
-		// index; e.g. 3-5 yields slots 2 or 3.
-		int iValue = UnityEngine.Random.Range( iMinMove, iMaxMove ) - 1;
+		// Random.Range on ints excludes its upper bound, hence iMaxMove + 1, and the -1 turns the
+		// one-based move into a slot index; e.g. 3-5 yields slots 2, 3 or 4.
+		int iValue = UnityEngine.Random.Range( iMinMove, iMaxMove + 1 ) - 1;
 
 		if( string.IsNullOrEmpty(m_vPotionsSpawnOrder[iValue]) || m_vPotionsSpawnOrder[iValue] == "0" )
 		{
@@ -107,10 +107,10 @@ public class SpawnRules {
 			while( i < iTarget )
 			{
 				iAux ++;
-				// Wraps past iMaxMove, then the clamp lifts the wrapped value back to iMinMove,
-				// keeping the probe inside the interval.
-				iAux %= (iMaxMove + 1);
-				iAux = Mathf.Clamp( iAux, iMinMove, iMaxMove );
+				// Wraps past the last slot of the interval, then the clamp lifts the wrapped value back
+				// to its first slot, keeping the probe inside the interval.
+				iAux %= iMaxMove;
+				iAux = Mathf.Clamp( iAux, iMinMove - 1, iMaxMove - 1 );
 				if( string.IsNullOrEmpty(m_vPotionsSpawnOrder[iAux]) || m_vPotionsSpawnOrder[iAux] == "0" )
 				{
 					m_vPotionsSpawnOrder[iAux] = sKey; 
@@ -245,14 +245,14 @@ public class SpawnRules {
 	[StructLayout(LayoutKind.Sequential)]
 	public struct PotionCandidate{
 		/// <summary>
-		/// vValues is ["N%", "a-b" or "a", ...]; with no "%" entry the first element is still
-		/// skipped as an interval.
+		/// vValues is ["N%", "a-b" or "a", ...]; with no "%" entry every element is read as an
+		/// interval.
 		/// </summary>
 		public PotionCandidate(string sTileCode, string[] vValues) : this()
 		{
 			Value = 0;
 			TileCode = sTileCode;
-			Intervals = null;
+			Intervals = new Interval[0];
 			OverallRawChance = 0;
 
 			if( vValues != null && vValues.Length > 0 )
@@ -263,7 +263,7 @@ public class SpawnRules {
 				Value = iValue;
 				
 				// Candidate Raw
-				int iPathPos = 1;
+				int iPathPos = 0;
 				if( vValues.Length > 0 && vValues[0].Contains("%") )
 				{
 					// int.Parse throws on a non-numeric chance such as "x%".
@@ -275,7 +275,7 @@ public class SpawnRules {
 					OverallRawChance = 0;
 				}
 
-				// Interval count is the entry count minus the leading slot.
+				// Interval count is the entry count minus the chance entry, if any.
 				Intervals = new Interval[ vValues.Length - iPathPos ]; 
 				for( int i = iPathPos; i < vValues.Length; i++ )
 				{
