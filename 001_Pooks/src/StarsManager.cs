@@ -86,14 +86,14 @@ public class StarsManager : Singleton<StarsManager>
             float fDelay = 0.7f;
 
             // Walks from the aced flag down to star one, staggering by 0.2s: 0.7, 0.9, 1.1, 1.3.
-            // Every new entry starts the third shiny animation, so the callback may fire several
+            // Every new entry starts its own shiny animation, so the callback may fire several
             // times.
             for (int i = bStarsObtained.Length - 1; i >= 0; i--)
             {
                 // Play shiny star animation when the emblem is new
                 if (bStarsObtained[i] == true)
                 {
-                    StartCoroutine(StartShinyStarAnimation3(0.0f, fDelay));
+                    StartCoroutine(i == 0 ? StartShinyStarAnimation1(0.0f, fDelay) : i == 1 ? StartShinyStarAnimation2(0.0f, fDelay) : i == 2 ? StartShinyStarAnimation3(0.0f, fDelay) : StartShinyStarAnimationAced(0.0f, fDelay));
                 }
 
                 fDelay += 0.2f;
