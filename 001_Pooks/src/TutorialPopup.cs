@@ -944,10 +944,10 @@ public class TutorialPopup : UIPopup
 
     protected void OnFinishEvent(RenrenorTriggerEvent pEvent)
     {
-        // Assumes a current step exists; SetTutorialStep removes this listener before each new
+        // Ignored when no step is current; SetTutorialStep removes this listener before each new
         // step, but the last step's listeners stay registered after the final Finish until OnClose
         // removes all events for this popup.
-        if (m_pCurrentTutorial.IsValidated(pEvent))
+        if (m_pCurrentTutorial != null && m_pCurrentTutorial.IsValidated(pEvent))
         {
             Finish();
 
