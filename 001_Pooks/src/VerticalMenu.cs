@@ -140,7 +140,7 @@ public class VerticalMenu : Singleton<VerticalMenu>
 			iLastPlayedLevel = 1;
 		}
 
-		int selectedBook = GetLastUnlockedBook();
+		int selectedBook = books[GetLastUnlockedBook()].BookId;
 
 		int iOpenSpecialBook = PlayerPrefs.GetInt("SpecialBook", 0);
 		// A value of 1 opens the first book after the entering animation; a value of 2 opens it at
@@ -679,8 +679,8 @@ public class VerticalMenu : Singleton<VerticalMenu>
 	void OnDisable()
 	{
 		m_pDragGesture = null;
-		// GetBookIndex returns a 0-based index, stored here in the 1-based ActualWorld.
-		ActualWorld = GetBookIndex(1);
+		// GetBookIndex returns a 0-based index, converted here to the 1-based ActualWorld.
+		ActualWorld = GetBookIndex(1) + 1;
 		m_iNextWorld = ActualWorld;
 		RenrenorTriggerManager.RemoveEvent("OKTLIB_ON_SAVE_RESTORED", OnSaveRestored);
 	}

@@ -72,7 +72,11 @@ public class ShopJobsTests : EngineTest
         pPlayer.SaveUnblockedLevel(iChapter);
         Program.Start(RepoRoot(), DataFolder, null);
         Play("tap OnlyOption", "tap StoryButton", "wait 5");
-        Play(iChapter > 6 ? "key DownArrow" : "wait 1", "wait 2", "tap Book" + (iChapter > 6 ? 2 : 1) + "/BookModel", "wait 3");
+        if (iChapter <= 6)
+        {
+            Play("wait 3", "key Escape", "wait 2", "key UpArrow");     // the shelf opens the last unlocked book, 2: back to book 1
+        }
+        Play("wait 2", "tap Book" + (iChapter > 6 ? 2 : 1) + "/BookModel", "wait 3");
         Play("tap Chapter" + ((iChapter - 1) % 6 + 1), "tap PlayButton", "wait 8");
         Assert.Equal(iChapter, GameBoard.Instance.LevelID);
         Assert.False(pPlayer.GetPowerupAvailable(sPowerup));
