@@ -46,6 +46,7 @@ public class WorldData : IJsonObject
     public WorldData(string sJson)
     {
         FromJson(sJson);
+        m_iIndex = m_iId;
     }
 
     public bool IsLoaded()
