@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 public abstract class BaseSettingsData {
 
@@ -36,14 +37,14 @@ public abstract class BaseSettingsData {
 	public float GetFloat (string sKey, float fDefault=0) {
 		float fRes;
 		string sValue = GetKeyValue(sKey);
-		if (sValue != null && float.TryParse(sValue, out fRes)) { return fRes; }
+		if (sValue != null && float.TryParse(sValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fRes)) { return fRes; }
 		return fDefault;
 	}
 
 	public double GetDouble (string sKey, double dDefault=0) {
 		double dRes;
 		string sValue = GetKeyValue(sKey);
-		if (sValue != null && double.TryParse(sValue, out dRes)) { return dRes; }
+		if (sValue != null && double.TryParse(sValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dRes)) { return dRes; }
 		return dDefault;
 	}
 
