@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Solmevio.Utils;
 
@@ -325,7 +326,7 @@ namespace Solmevio.NGUI {
 				float fVal;
 				// A field that fails to parse (empty, or text) counts as 0 but still takes its
 				// slot. So ",5" gives (0,5,0).
-				if( float.TryParse( substr, out fVal ) ){
+				if( float.TryParse( substr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fVal ) ){
 
 				}else{
 					fVal		= 0;
