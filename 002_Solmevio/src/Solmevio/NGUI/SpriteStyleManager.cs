@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.Xml;
 using UnityEngine;
@@ -183,7 +184,7 @@ namespace Solmevio.NGUI
 								{
 									float fDuration;
 									// An unparsable Duration is skipped without a warning.
-									if(float.TryParse(sDuration, out fDuration))
+									if(float.TryParse(sDuration, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fDuration))
 									{
 										pStyle.AddDuration(fDuration);
 									}
