@@ -8,14 +8,14 @@ namespace Solmevio.NGUI
         [SerializeField][HideInInspector] protected int m_iSampleAmount = 0;
 
         /// <summary>
-        /// Index 0 is never looked up here, so it always returns null, as does a missing child or
+        /// Returns null for a negative index, as it does for a missing child or
         /// component.
         /// </summary>
         public T GetChild<T>(int iIndex) where T : Component
         {
             var pItem = default(T);
 
-            if (iIndex > 0)
+            if (iIndex >= 0)
             {
                 var pChild = this.GetChild(iIndex);
                 if (pChild != null)
