@@ -29,13 +29,16 @@ namespace Solmevio.NGUI
             base.OnStart();
 
             // The default tab is applied through the scheduler, not during OnStart itself.
-            if(!m_bInitalizedDefaultTab && m_defaultTab != null)
+            if(!m_bInitalizedDefaultTab)
             {
                 m_bInitalizedDefaultTab = true;
-                Solmevio.Utils.Scheduler.Execute(() =>
+                if (m_defaultTab != null)
                 {
-                    SetTabEnabled(m_defaultTab);
-                }, null);
+                    Solmevio.Utils.Scheduler.Execute(() =>
+                    {
+                        SetTabEnabled(m_defaultTab);
+                    }, null);
+                }
             }
         }
 
