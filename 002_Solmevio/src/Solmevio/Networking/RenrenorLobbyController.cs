@@ -257,7 +257,8 @@ namespace Solmevio.Networking
                             }
                             else
                             {
-                                StopConnection();
+                                NetworkManager.singleton.StopHost();
+                                CancelReconnectCoroutine();
                             }
                         });
                     }
@@ -330,21 +331,18 @@ namespace Solmevio.Networking
                 string sIp = pData.GetPublicIp();
                 // There is a problem of connecting to public ip on same network.
                 // When architime there is no problem, if mobile, we need to connect to local ip.
-                if (m_sPublicIP != null)
+                if (m_sPublicIP == null || m_sPublicIP == pData.GetPublicIp())
                 {
-                    if (m_sPublicIP == pData.GetPublicIp())
-                    {
-                        sIp = pData.GetIp();
-                    }
-                    else
-                    {
-                        sIp = pData.GetIp();
-                    }
-
-                    // A client is started only when the public IP lookup succeeded.
-                    NetworkManager.singleton.networkAddress = sIp;
-                    NetworkManager.singleton.StartClient();
+                    sIp = pData.GetIp();
                 }
+                else
+                {
+                    sIp = pData.GetPublicIp();
+                }
+
+                // Without a public IP lookup result, the local address is used.
+                NetworkManager.singleton.networkAddress = sIp;
+                NetworkManager.singleton.StartClient();
             }
         }
 
@@ -633,7 +631,7 @@ namespace Solmevio.Networking
                         bDelayNextRetry = true;
                     }
                 }
-                else if (string.IsNullOrEmpty(m_sPublicIP))
+                else if (!NetworkManager.singleton.isNetworkActive)
                 {
                     bDelayNextRetry = true;
                 }
