@@ -37,6 +37,10 @@ public class ObjectsReceivedManager : MonoBehaviour {
 		PooksRenrenorTriggerManager.AddEvent(PooksGameEvents.OnFacebookRequestsUpdate, pEvent => { GetRequests(); }, 0);
 	}
 
+	protected void OnDestroy() {
+		RenrenorTriggerManager.RemoveEvent(this);
+	}
+
     /// <summary>
     /// Moves the panel to the follow point every time it is shown, not only the first time.
     /// </summary>
@@ -102,8 +106,8 @@ public class ObjectsReceivedManager : MonoBehaviour {
 			Rect rect = new Rect(0f, 0f, tex.width, tex.height);
 			Vector2 pivot = new Vector2(0.5f, 0.5f);
 			// Keeps the world size of the default portrait: a 200 px texture against a 100 px
-			// default gives 2 pixels per unit.
-			float pixelsPerUnit = tex.width / m_pDefaultPortrait.rect.width;
+			// default gives twice the default's pixels per unit.
+			float pixelsPerUnit = tex.width * m_pDefaultPortrait.pixelsPerUnit / m_pDefaultPortrait.rect.width;
 			target.sprite = Sprite.Create(tex, rect, pivot, pixelsPerUnit);
 		}
 	}
