@@ -113,7 +113,7 @@ public class RenrenorAdColony : MonoBehaviour, IRenrenorAdvertisement
         string _sZoneId = string.Empty;
 
         // An unknown zone name reports no ad. A non-null Reward selects the rewarded check.
-        if (m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out _sZoneId))
+        if (m_pAdNetworkConfig != null && m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out _sZoneId))
         {
             if (pAdEvent.Reward != null)
                 _bAdAvailable = AdColony.IsV4VCAvailable(_sZoneId);
