@@ -74,8 +74,7 @@ public class RenrenorAdmob : MonoBehaviour, IRenrenorAdvertisement, IRenrenorBan
     public bool AreAdsAvailable(AdEvent pAdEvent)
     {
         string pZoneId = string.Empty;
-        // Assumes initialisation has run; the config is dereferenced without a check.
-        if (m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out pZoneId)
+        if (m_pAdNetworkConfig != null && m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out pZoneId)
             && pAdEvent.Reward == null
             && m_pInterstitialAd != null)
         {
@@ -234,7 +233,7 @@ public class RenrenorAdmob : MonoBehaviour, IRenrenorAdvertisement, IRenrenorBan
     public bool AreBannersAvailable(AdEvent pAdEvent)
     {
         string pZoneId = string.Empty;
-        if (m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out pZoneId)
+        if (m_pAdNetworkConfig != null && m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out pZoneId)
             && pAdEvent.Reward == null
             && m_pBannerView != null)
         {
