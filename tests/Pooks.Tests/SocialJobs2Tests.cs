@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Facebook.Unity;
 using Pooks;
@@ -152,6 +153,11 @@ public class SocialJobs2Tests : EngineTest
         string sShown = Commands.Run("show");
         Assert.Contains("GameOverScreen/Popup/Ranking/Player1/Name: Friend Player", sShown);
         Assert.Contains("GameOverScreen/Popup/Ranking/Player2/Name: Local Player", sShown);
+        // The friend's picture shows at the size of the default portrait it replaces.
+        RankingPlayer pFriend = GameObject.Find("GameOverScreen/Popup/Ranking/Player1").GetComponent<RankingPlayer>();
+        Sprite pDefault = (Sprite)typeof(RankingPlayer).GetField("m_pDefaultPortrait", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pFriend);
+        Sprite pPicture = pFriend.Avatar.GetComponent<SpriteRenderer>().sprite;
+        Assert.Equal(pDefault.rect.width / pDefault.pixelsPerUnit, pPicture.rect.width / pPicture.pixelsPerUnit, 5);
 
         Commands.Run("tap GameOverScreen/Popup/buttonShare");
 
