@@ -1,3 +1,4 @@
+using System.Globalization;
 using Solmevio.Patterns;
 using UnityEngine;
 using Xunit;
@@ -16,6 +17,23 @@ public class SettingsTests : EngineTest
         // GameDefs.xml: StoreUrl, a single-quoted JSON object keyed by platform.
         Assert.Equal("https://store.example/pooks/android", pManager.GameDefs.GetStoreUrl(RuntimePlatform.Android));
         Assert.Null(pManager.GameDefs.GetStoreUrl(RuntimePlatform.WindowsPlayer));
+    }
+
+    [Fact]
+    public void Settings_read_the_same_where_the_decimal_mark_is_a_comma()
+    {
+        GameManager pManager = SingletonClass<GameManager>.GetInstance();
+        CultureInfo pCulture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+        try
+        {
+            // GameDefs.xml: DragDecceleration 0.15, the books' shelf slowing down after a drag.
+            Assert.Equal(0.15f, pManager.GameDefs.GetFloat("DragDecceleration"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = pCulture;
+        }
     }
 
     [Fact]
