@@ -6,9 +6,9 @@ public static class RenrenorStringExtensions
 	public static float ToFloat(this string sStr, float fDefault = 0)
 	{
 		float fValue;
-		// Parsing uses the current culture. Null or unparsable text gives the default, so
+		// Parsing uses the invariant culture. Null or unparsable text gives the default, so
 		// "abc".ToFloat(1.5f) returns 1.5.
-		if (!float.TryParse(sStr, out fValue))
+		if (!float.TryParse(sStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fValue))
 		{
 			fValue = fDefault;
 		}
