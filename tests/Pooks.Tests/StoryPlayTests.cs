@@ -117,6 +117,19 @@ public class StoryPlayTests : EngineTest
         AssertNoExceptions();
     }
 
+    // A player with book 2 open and no chapter played yet (as after a restored save) finds the shelf at book 2.
+    [Fact]
+    public void The_shelf_comes_in_at_the_last_book_open()
+    {
+        Player.Fresh().SaveUnblockedBook(2);
+        Program.Start(RepoRoot(), DataFolder, null);
+        Commands.Run("tap OnlyOption");
+        Commands.Run("tap StoryButton");
+        Commands.Run("wait 5");
+        Assert.Equal(2, VerticalMenu.Instance.GetActualWorldId());
+        AssertNoExceptions();
+    }
+
     [Fact]
     public void The_objective_shows_before_a_level_and_a_swipe_browses_the_shelf()
     {
