@@ -39,6 +39,21 @@ public class GameModeTests : EngineTest
         AssertNoExceptions();
     }
 
+    // Book 1's chapter 2 with its fixed spawn of an 8 ("8": ["0%", "8-12"]) set to the first move, where the other rules
+    // spawn only 2 and 4: the 8 comes after that move.
+    [Fact]
+    public void A_chapters_fixed_spawn_comes_at_its_move()
+    {
+        LoadManager.Instance.GetChapterData("b1_l002")["level"]["potion_spawn_rules"]["8"][1].Value = "1";
+        GameBoard pBoard = PlayChapter(1, 2);
+        SetBoard(pBoard, PotionValue.VALUE_2, new Coordinate(0, 2), new Coordinate(0, 3));
+
+        Commands.Run("swipe left");
+        Assert.Equal(1, pBoard.CurrentMoves);
+        Assert.Contains(pBoard.ActiveTiles, t => t.PotionValue == PotionValue.VALUE_8);
+        AssertNoExceptions();
+    }
+
     // The chapter screen keeps the gameplay scene's load in a static until it is destroyed (see HostPlayTest).
     public override void Dispose()
     {
