@@ -1,5 +1,7 @@
+using System.Linq;
 using Pooks;
 using PooksHost;
+using UnityEngine;
 using Xunit;
 
 // D4: powerups unlock at the stage their data (PowerupPvp) names once the player has scored that chapter.
@@ -67,6 +69,26 @@ public class PowerupTests : EngineTest
         sShown = Play("tap Undo", "wait 3", "show");
         Assert.Contains("Infometer/Goal1/Quantity: 3", sShown);
         Assert.Contains("Infometer/Score: 0", sShown);
+        AssertNoExceptions();
+    }
+
+    // Switch in book 1's fifth chapter, cancelled (touched again) after one potion is picked: the pick's hand goes with it.
+    [Fact]
+    public void A_switch_cancelled_after_a_pick_leaves_no_hand_on_the_board()
+    {
+        PlayerStatus pPlayer = Player.Fresh();
+        pPlayer.SetPowerupAvailable("SWITCH", true);
+        pPlayer.SetPowerup("SWITCH", 3);
+        pPlayer.SaveUnblockedLevel(5);
+        pPlayer.CompleteTutorial("tutorial_switch");
+        Program.Start(RepoRoot(), DataFolder, null);
+        Play("tap OnlyOption", "tap StoryButton", "wait 5", "tap Book1/BookModel", "wait 3", "tap Chapter5", "tap PlayButton", "wait 8", "tap Switch", "wait 1");
+        GameBoard.Instance.ActiveTiles.Find(t => t.IsMovable()).gameObject.SendMessage("OnMouseUpAsButton");   // what a tap on a potion does
+        Play("wait 1");
+        Assert.Equal(1, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Hand(Clone)" && t.gameObject.activeInHierarchy));
+
+        Play("tap Switch", "wait 1");
+        Assert.Equal(0, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Hand(Clone)" && t.gameObject.activeInHierarchy));
         AssertNoExceptions();
     }
 }
