@@ -37,15 +37,15 @@ public class PowerUpDescriptionPopUp : PopUp
 	public void Init(Pooks.PowerupPvpData powerUpPvpData)
 	{
 		// Falls back to the enum name when no text id is set.
-		string text = (!string.IsNullOrEmpty(powerUpPvpData.GetTextIdName())) ? StringTable.GetText(powerUpPvpData.GetTextIdName()) : powerUpPvpData.GetPowerupType().ToString();
-		string text2 = (!string.IsNullOrEmpty(powerUpPvpData.GetTextIdDescription())) ? StringTable.GetText(powerUpPvpData.GetTextIdDescription(), new object[]
+		string displayName = (!string.IsNullOrEmpty(powerUpPvpData.GetTextIdName())) ? StringTable.GetText(powerUpPvpData.GetTextIdName()) : powerUpPvpData.GetPowerupType().ToString();
+		string descriptionText = (!string.IsNullOrEmpty(powerUpPvpData.GetTextIdDescription())) ? StringTable.GetText(powerUpPvpData.GetTextIdDescription(), new object[]
 		{
 			"<PotionCount>",
 			powerUpPvpData.GetPotionCount(),
 			"<LifeTime>",
 			powerUpPvpData.GetLifeTime()
 		}) : "nodescription";
-		powerUpName.text = text;
+		powerUpName.text = displayName;
 		// The bracketed hex and [-] are NGUI colour markup: only the label prefix is tinted.
 		powerUpType.text = "[6D4790FF]" + StringTable.GetText("POWERUP_CATEGORY_LABEL") + ": [-]" + StringTable.GetText("POWERUP_CATEGORY_" + powerUpPvpData.GetCategory().ToString().ToUpper());
 		// Zero lifetime hides the duration row, and the type row moves up into its slot so no gap
@@ -70,7 +70,7 @@ public class PowerUpDescriptionPopUp : PopUp
 		});
 		powerUpCastTarget.text = "[6D4790FF]" + StringTable.GetText("POWERUP_CASTTARGET_LABEL") + ": [-]" + StringTable.GetText("POWERUP_CASTTARGET_" + powerUpPvpData.GetCastTarget().ToString().ToUpper());
 		powerUpCastLimit.text = "[6D4790FF]" + StringTable.GetText("POWERUP_CASTLIMIT_LABEL") + ": [-]" + powerUpPvpData.GetCastLimit().ToString();
-		powerUpDescription.text = text2;
+		powerUpDescription.text = descriptionText;
 		if (m_pPowerupSprite != null)
 		{
 			m_pPowerupSprite.SetPowerupType(powerUpPvpData.GetPowerupType());
@@ -86,17 +86,17 @@ public class PowerUpDescriptionPopUp : PopUp
 	public static string GetUnlockedAtText(Pooks.PowerupPvpData powerupData)
 	{
 		string result = string.Empty;
-		int num = powerupData.GetUnlockStage();
-		if (num == 0)
+		int unlockStage = powerupData.GetUnlockStage();
+		if (unlockStage == 0)
 		{
-			num = 1;
+			unlockStage = 1;
 		}
 		if (PooksUtility.IsPowerupUnlocked(powerupData))
 		{
 			return result;
 		}
-		int bookId = Singleton<LoadManager>.Instance.GetBookId(num);
-		int chapterIndex = Singleton<LoadManager>.Instance.GetChapterIndex(num);
+		int bookId = Singleton<LoadManager>.Instance.GetBookId(unlockStage);
+		int chapterIndex = Singleton<LoadManager>.Instance.GetChapterIndex(unlockStage);
 		if (chapterIndex != -1)
 		{
 			// Chapter file name is built from book and zero-padded index, for example book 2,

@@ -41,10 +41,10 @@ public class PowerUpUnlockedPopUp : PopUp
 	/// </summary>
 	public void InitPowerupUnlocked(Pooks.PowerupPvpData powerUpPvpData, GameObject onCloseTarget = null, string onCloseMessage = "")
 	{
-		string text = (!string.IsNullOrEmpty(powerUpPvpData.GetTextIdName())) ? StringTable.GetText(powerUpPvpData.GetTextIdName()) : powerUpPvpData.GetPowerupType().ToString();
+		string displayName = (!string.IsNullOrEmpty(powerUpPvpData.GetTextIdName())) ? StringTable.GetText(powerUpPvpData.GetTextIdName()) : powerUpPvpData.GetPowerupType().ToString();
 		string title = StringTable.GetText("POWERUP_UNLOCKED_LABEL");
 		string description = StringTable.GetText("POWERUP_UNLOCKED_DESCRIPTION");
-		powerUpName.text = text;
+		powerUpName.text = displayName;
 		if (m_pPowerupSprite != null)
 		{
 			m_pPowerupSprite.SetPowerupType(powerUpPvpData.GetPowerupType());

@@ -100,15 +100,15 @@ public class RequestsManager : Singleton<RequestsManager>
 		{
 			// Each filter list holds one string from settings, passed as it is to the ask and
 			// invite dialogs.
-			string @string = this.m_pGameSettingsData.GetString("FilterAppUsers", string.Empty);
-			string string2 = this.m_pGameSettingsData.GetString("FilterAppNonUsers", string.Empty);
+			string sAskFilter = this.m_pGameSettingsData.GetString("FilterAppUsers", string.Empty);
+			string sInviteFilter = this.m_pGameSettingsData.GetString("FilterAppNonUsers", string.Empty);
 			this.m_lAskFilters = new List<object>
 			{
-				@string
+				sAskFilter
 			};
 			this.m_lInviteFilters = new List<object>
 			{
-				string2
+				sInviteFilter
 			};
 			// Overrides the field default. The poll loop waits this many seconds between checks.
 			this.m_fUpdateInterval = this.m_pGameSettingsData.GetFloat("RequestUpdateInterval", 0f);
@@ -122,20 +122,20 @@ public class RequestsManager : Singleton<RequestsManager>
 	/// </summary>
 	private Dictionary<string, FBRequest> GetRequestsFromSave(string sKey, int iMaxRequests)
 	{
-		Dictionary<string, FBRequest> dictionary = new Dictionary<string, FBRequest>(iMaxRequests);
-		string[] stringArray = PlayerPrefsX.GetStringArray(sKey, string.Empty, iMaxRequests);
-		string[] array = stringArray;
+		Dictionary<string, FBRequest> dRequests = new Dictionary<string, FBRequest>(iMaxRequests);
+		string[] vSaved = PlayerPrefsX.GetStringArray(sKey, string.Empty, iMaxRequests);
+		string[] array = vSaved;
 		for (int i = 0; i < array.Length; i++)
 		{
-			string text = array[i];
-			if (!string.IsNullOrEmpty(text))
+			string sJson = array[i];
+			if (!string.IsNullOrEmpty(sJson))
 			{
-				FBRequest fBRequest = new FBRequest();
-				fBRequest.FromJson(text);
-				dictionary.Add(fBRequest.From.fbId, fBRequest);
+				FBRequest pRequest = new FBRequest();
+				pRequest.FromJson(sJson);
+				dRequests.Add(pRequest.From.fbId, pRequest);
 			}
 		}
-		return dictionary;
+		return dRequests;
 	}
 	/// <summary>
 	/// Saved requests are read only once the player is logged in, retried every frame. Polling
@@ -276,36 +276,36 @@ public class RequestsManager : Singleton<RequestsManager>
 		this.ObjectsReceived.AddRange(this.m_dObjectsReceived.Values);
 		this.ObjectsToSend.Clear();
 		this.ObjectsToSend.AddRange(this.m_dObjectsToSend.Values);
-		string[] array = new string[this.m_dObjectsReceived.Count];
-		int num = 0;
-		foreach (FBRequest current in this.m_dObjectsReceived.Values)
+		string[] vReceived = new string[this.m_dObjectsReceived.Count];
+		int iIndex = 0;
+		foreach (FBRequest pRequest in this.m_dObjectsReceived.Values)
 		{
-			if (current != null)
+			if (pRequest != null)
 			{
-				array[num] = current.ToJson();
+				vReceived[iIndex] = pRequest.ToJson();
 			}
 			else
 			{
-				array[num] = string.Empty;
+				vReceived[iIndex] = string.Empty;
 			}
-			num++;
+			iIndex++;
 		}
-		PlayerPrefsX.SetStringArray("FacebookLivesReceived", array);
-		string[] array2 = new string[this.m_dObjectsToSend.Count];
-		num = 0;
-		foreach (FBRequest current2 in this.m_dObjectsToSend.Values)
+		PlayerPrefsX.SetStringArray("FacebookLivesReceived", vReceived);
+		string[] vToSend = new string[this.m_dObjectsToSend.Count];
+		iIndex = 0;
+		foreach (FBRequest pRequest in this.m_dObjectsToSend.Values)
 		{
-			if (current2 != null)
+			if (pRequest != null)
 			{
-				array2[num] = current2.ToJson();
+				vToSend[iIndex] = pRequest.ToJson();
 			}
 			else
 			{
-				array2[num] = string.Empty;
+				vToSend[iIndex] = string.Empty;
 			}
-			num++;
+			iIndex++;
 		}
-		PlayerPrefsX.SetStringArray("FacebookLivesToSend", array2);
+		PlayerPrefsX.SetStringArray("FacebookLivesToSend", vToSend);
 		PooksRenrenorTriggerManager.TriggerEvent(PooksGameEvents.OnFacebookRequestsUpdate, new object[0]);
 	}
 	private void DeleteRequests(FBRequest[] requests)
@@ -400,20 +400,20 @@ public class RequestsManager : Singleton<RequestsManager>
 			return;
 		}
 		// E.g. 3 stored asks with iMaxObjects 5 send to 3 friends.
-		int num = Mathf.Min(iMaxObjects, this.m_dObjectsToSend.Count);
-		string[] array = new string[num];
-		int num2 = 0;
-		foreach (FBRequest current in this.m_dObjectsToSend.Values)
+		int iCount = Mathf.Min(iMaxObjects, this.m_dObjectsToSend.Count);
+		string[] vSendTo = new string[iCount];
+		int iIndex = 0;
+		foreach (FBRequest pRequest in this.m_dObjectsToSend.Values)
 		{
-			if (num2 >= num)
+			if (iIndex >= iCount)
 			{
 				break;
 			}
-			array[num2] = current.From.fbId;
-			num2++;
+			vSendTo[iIndex] = pRequest.From.fbId;
+			iIndex++;
 		}
-		string @string = this.m_pGameSettingsData.GetString("LifeObjectId", string.Empty);
-		this.ObjectModule.SendObject(sMessage, @string, array, delegate(string sResult, string[] vFbIds)
+		string sObjectId = this.m_pGameSettingsData.GetString("LifeObjectId", string.Empty);
+		this.ObjectModule.SendObject(sMessage, sObjectId, vSendTo, delegate(string sResult, string[] vFbIds)
 		{
 			if (!string.IsNullOrEmpty(sResult) && vFbIds != null && vFbIds.Length > 0)
 			{
@@ -456,8 +456,8 @@ public class RequestsManager : Singleton<RequestsManager>
 			}
 			return;
 		}
-		string @string = this.m_pGameSettingsData.GetString("LifeObjectId", string.Empty);
-		this.ObjectModule.AskForObject(sMessage, @string, this.m_lAskFilters, delegate(string sResult, string[] vFbIds)
+		string sObjectId = this.m_pGameSettingsData.GetString("LifeObjectId", string.Empty);
+		this.ObjectModule.AskForObject(sMessage, sObjectId, this.m_lAskFilters, delegate(string sResult, string[] vFbIds)
 		{
 			if (!string.IsNullOrEmpty(sResult) && vFbIds != null && vFbIds.Length > 0)
 			{
@@ -498,8 +498,8 @@ public class RequestsManager : Singleton<RequestsManager>
 			}
 			return;
 		}
-		string @string = this.m_pGameSettingsData.GetString("LifeObjectId", string.Empty);
-		this.InviteModule.Invite(sMessage, @string, this.m_lInviteFilters, delegate(string sResult, string[] vFbIds)
+		string sObjectId = this.m_pGameSettingsData.GetString("LifeObjectId", string.Empty);
+		this.InviteModule.Invite(sMessage, sObjectId, this.m_lInviteFilters, delegate(string sResult, string[] vFbIds)
 		{
 			if (!string.IsNullOrEmpty(sResult) && vFbIds != null && vFbIds.Length > 0)
 			{

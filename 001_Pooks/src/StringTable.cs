@@ -101,26 +101,26 @@ public static class StringTable
             Init();
         }
 
-        tk2dTextMesh[] objets = GameObject.FindObjectsOfType<tk2dTextMesh>();
-        TextMesh[] objets2 = GameObject.FindObjectsOfType<TextMesh>();
-        foreach (tk2dTextMesh text in objets)
+        tk2dTextMesh[] tkTexts = GameObject.FindObjectsOfType<tk2dTextMesh>();
+        TextMesh[] nativeTexts = GameObject.FindObjectsOfType<TextMesh>();
+        foreach (tk2dTextMesh tkText in tkTexts)
         {
             // Only names starting with "_dyn_" are touched, and the key is the name without the
             // marker: "_dyn_PLAY" looks up "PLAY".
-            if (text.name.IndexOf("_dyn_") == 0)
+            if (tkText.name.IndexOf("_dyn_") == 0)
             {
-                text.text = GetText(text.name.Replace("_dyn_", string.Empty));
+                tkText.text = GetText(tkText.name.Replace("_dyn_", string.Empty));
                 // A tk2dTextMesh keeps its old text until Commit rebuilds the mesh. A TextMesh
                 // does not need this.
-                text.Commit();
+                tkText.Commit();
             }
         }
 
-        foreach (TextMesh text in objets2)
+        foreach (TextMesh nativeText in nativeTexts)
         {
-            if (text.name.IndexOf("_dyn_") == 0)
+            if (nativeText.name.IndexOf("_dyn_") == 0)
             {
-                text.text = GetText(text.name.Replace("_dyn_", string.Empty));
+                nativeText.text = GetText(nativeText.name.Replace("_dyn_", string.Empty));
             }
         }
     }
