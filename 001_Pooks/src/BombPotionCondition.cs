@@ -19,8 +19,8 @@ public class BombPotionCondition : Condition
 				PotionTile potionTile = GameBoard.Instance.LogicalTilesPosition[i, j];
 				if (potionTile != null)
 				{
-					PotionTileBombStatus component = potionTile.GetComponent<PotionTileBombStatus>();
-					if (component != null && component.Countdown <= 0)
+					PotionTileBombStatus bombStatus = potionTile.GetComponent<PotionTileBombStatus>();
+					if (bombStatus != null && bombStatus.Countdown <= 0)
 					{
 						sLoseReason = "LOSE_BY_BOMB";
 						return true;

@@ -261,11 +261,11 @@ public class ChapterSelectionScreen : MonoBehaviour {
 			// gives ["DARK", "BOMB"]; a missing field throws and leaves the list empty.
 			try {
 				string additionalConditions = (string)chapterData["level"]["additional_conditions"];
-				char[] array = new char[2];
-				array[0] = ',';
-				array[1] = ' ';
+				char[] separators = new char[2];
+				separators[0] = ',';
+				separators[1] = ' ';
 
-				string[] listOfConditions = additionalConditions.Split(array, System.StringSplitOptions.RemoveEmptyEntries);
+				string[] listOfConditions = additionalConditions.Split(separators, System.StringSplitOptions.RemoveEmptyEntries);
 				lAdditionalConditionsString.AddRange(listOfConditions);
 			} catch {
 				// chapter without additional conditions

@@ -23,11 +23,11 @@ public class DarkPotionCondition : Condition
 		// combined.
 		if (!this.m_bGameOver)
 		{
-			PotionTile param = pEvent.GetParam<PotionTile>(0);
-			PotionTile param2 = pEvent.GetParam<PotionTile>(1);
-			PotionTile.Status potionTileStatus = param.GetPotionTileStatus();
-			PotionTile.Status potionTileStatus2 = param2.GetPotionTileStatus();
-			if (potionTileStatus == PotionTile.Status.DARK && potionTileStatus2 == PotionTile.Status.DARK)
+			PotionTile pFirstTile = pEvent.GetParam<PotionTile>(0);
+			PotionTile pSecondTile = pEvent.GetParam<PotionTile>(1);
+			PotionTile.Status eFirstStatus = pFirstTile.GetPotionTileStatus();
+			PotionTile.Status eSecondStatus = pSecondTile.GetPotionTileStatus();
+			if (eFirstStatus == PotionTile.Status.DARK && eSecondStatus == PotionTile.Status.DARK)
 			{
 				this.m_bGameOver = true;
 			}

@@ -101,9 +101,9 @@ public class PopUpManager : Singleton<PopUpManager>
 
 	public void ShowDynamicContentPopUp(PopUp.ContentType content, string optionOneText, string optionTwoText, GameObject optionOneTarget, GameObject optionTwoTarget, string methodNameOne, string methodNameTwo, string param1 = "", string param2 = "", string param3 = "")
 	{
-		GameObject content2 = NGUITools.AddChild(base.gameObject, popUp);
-		content2.GetComponent<PopUp>().Init(content, optionOneText, optionTwoText, optionOneTarget, optionTwoTarget, methodNameOne, methodNameTwo, param1, param2, param3);
-		AddPopup(content2);
+		GameObject popup = NGUITools.AddChild(base.gameObject, popUp);
+		popup.GetComponent<PopUp>().Init(content, optionOneText, optionTwoText, optionOneTarget, optionTwoTarget, methodNameOne, methodNameTwo, param1, param2, param3);
+		AddPopup(popup);
 	}
 
 	public PopUp ShowBigMessagePopUp(string titleText, string description, string onlyOptionText)
@@ -118,55 +118,55 @@ public class PopUpManager : Singleton<PopUpManager>
 
 	public PopUp ShowBigMessagePopUp(string titleText, string description, string onlyOptionText, GameObject target, string methodName)
 	{
-		GameObject result = NGUITools.AddChild(base.gameObject, bigPopUp);
-		result.GetComponent<PopUp>().Init(titleText, description, onlyOptionText, target, methodName);
-		AddPopup(result);
-		return result.GetComponent<PopUp>();
+		GameObject popup = NGUITools.AddChild(base.gameObject, bigPopUp);
+		popup.GetComponent<PopUp>().Init(titleText, description, onlyOptionText, target, methodName);
+		AddPopup(popup);
+		return popup.GetComponent<PopUp>();
 	}
 
 	public void ShowRateMePopUp()
 	{
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, rateMePopUp);
-		gameObject.GetComponent<RateMePopUp>().Init(gameObject, "ChoseLater", "ChoseOk");
+		GameObject popup = NGUITools.AddChild(base.gameObject, rateMePopUp);
+		popup.GetComponent<RateMePopUp>().Init(popup, "ChoseLater", "ChoseOk");
 		// The rating prompt stays open on an outside tap or back press; it closes only through its
 		// buttons.
-		gameObject.GetComponent<PopUp>().CloseOnUnfocus = false;
-		AddPopup(gameObject);
+		popup.GetComponent<PopUp>().CloseOnUnfocus = false;
+		AddPopup(popup);
 	}
 
 	public void ShowPowerUpDescriptionPopUp(Pooks.PowerupPvpData powerUpPvpData)
 	{
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, powerUpDescriptionPopUp);
-		gameObject.GetComponent<PowerUpDescriptionPopUp>().Init(powerUpPvpData);
-		gameObject.GetComponent<PowerUpDescriptionPopUp>().CloseOnUnfocus = false;
-		AddPopup(gameObject);
+		GameObject popup = NGUITools.AddChild(base.gameObject, powerUpDescriptionPopUp);
+		popup.GetComponent<PowerUpDescriptionPopUp>().Init(powerUpPvpData);
+		popup.GetComponent<PowerUpDescriptionPopUp>().CloseOnUnfocus = false;
+		AddPopup(popup);
 	}
 
 	public PowerUpUnlockedPopUp ShowPowerUpUnlockedPopUp(Pooks.PowerupPvpData powerUpPvpData, GameObject onCloseTarget = null, string onCloseMethod = "")
 	{
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, powerUpUnlockedPopUp);
-		gameObject.GetComponent<PowerUpUnlockedPopUp>().InitPowerupUnlocked(powerUpPvpData, onCloseTarget, onCloseMethod);
-		gameObject.GetComponent<PowerUpUnlockedPopUp>().CloseOnUnfocus = false;
-		AddPopup(gameObject);
-		return gameObject.GetComponent<PowerUpUnlockedPopUp>();
+		GameObject popup = NGUITools.AddChild(base.gameObject, powerUpUnlockedPopUp);
+		popup.GetComponent<PowerUpUnlockedPopUp>().InitPowerupUnlocked(powerUpPvpData, onCloseTarget, onCloseMethod);
+		popup.GetComponent<PowerUpUnlockedPopUp>().CloseOnUnfocus = false;
+		AddPopup(popup);
+		return popup.GetComponent<PowerUpUnlockedPopUp>();
 	}
 
 	public PowerUpUnlockedPopUp ShowPowerUpUnlockedPopUp(string title, string name, string description, Sprite icon, string buttonOneText, string buttonTwoText, GameObject buttonOneTarget, GameObject buttonTwoTarget, string buttonOneMethod, string buttonTwoMethod)
 	{
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, powerUpUnlockedPopUp);
-		gameObject.GetComponent<PowerUpUnlockedPopUp>().InitPowerupUnlocked(title, name, description, icon, buttonOneText, buttonTwoText, buttonOneTarget, buttonTwoTarget, buttonOneMethod, buttonTwoMethod);
-		gameObject.GetComponent<PowerUpUnlockedPopUp>().CloseOnUnfocus = false;
-		AddPopup(gameObject);
-		return gameObject.GetComponent<PowerUpUnlockedPopUp>();
+		GameObject popup = NGUITools.AddChild(base.gameObject, powerUpUnlockedPopUp);
+		popup.GetComponent<PowerUpUnlockedPopUp>().InitPowerupUnlocked(title, name, description, icon, buttonOneText, buttonTwoText, buttonOneTarget, buttonTwoTarget, buttonOneMethod, buttonTwoMethod);
+		popup.GetComponent<PowerUpUnlockedPopUp>().CloseOnUnfocus = false;
+		AddPopup(popup);
+		return popup.GetComponent<PowerUpUnlockedPopUp>();
 	}
 
 	public PowerUpUnlockedPopUp ShowPowerUpUnlockedPopUp(string title, string name, string description, Sprite icon, GameObject onCloseTarget = null, string onCloseMethod = "")
 	{
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, powerUpUnlockedPopUp);
-		gameObject.GetComponent<PowerUpUnlockedPopUp>().InitPowerupUnlocked(title, name, description, icon, onCloseTarget, onCloseMethod);
-		gameObject.GetComponent<PowerUpUnlockedPopUp>().CloseOnUnfocus = false;
-		AddPopup(gameObject);
-		return gameObject.GetComponent<PowerUpUnlockedPopUp>();
+		GameObject popup = NGUITools.AddChild(base.gameObject, powerUpUnlockedPopUp);
+		popup.GetComponent<PowerUpUnlockedPopUp>().InitPowerupUnlocked(title, name, description, icon, onCloseTarget, onCloseMethod);
+		popup.GetComponent<PowerUpUnlockedPopUp>().CloseOnUnfocus = false;
+		AddPopup(popup);
+		return popup.GetComponent<PowerUpUnlockedPopUp>();
 	}
 
     /// <summary>

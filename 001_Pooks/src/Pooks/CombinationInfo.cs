@@ -17,9 +17,9 @@ namespace Pooks
 		public void Setup(PotionValue potionValue, int qtt)
 		{
 			label.text = "x" + qtt;
-			foreach (PotionTileInfometer current in this.potions)
+			foreach (PotionTileInfometer potion in this.potions)
 			{
-				current.gameObject.SetActive(current.PotionValue == potionValue);
+				potion.gameObject.SetActive(potion.PotionValue == potionValue);
 			}
 		}
 	}

@@ -26,20 +26,20 @@ namespace Pooks
 
 		private void Start()
 		{
-			Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			Transform[] children = base.GetComponentsInChildren<Transform>();
+			foreach (Transform child in children)
 			{
-				if (transform.gameObject.name == "Base")
+				if (child.gameObject.name == "Base")
 				{
-					this.CandleBase = transform;
+					this.CandleBase = child;
 					this.maxBaseScale = this.CandleBase.localScale.y;
 					// The base shrinks in proportion to the flame range: with 46 and 10 the
 					// minimum base scale is max * 10/46.
 					this.minBaseScale = this.maxBaseScale * (1f - (this.maxFlameHeight - this.minFlameHeight) / this.maxFlameHeight);
 				}
-				else if (transform.gameObject.name == "Base_Flame")
+				else if (child.gameObject.name == "Base_Flame")
 				{
-					this.CandleFlame = transform;
+					this.CandleFlame = child;
 				}
 			}
 			// Starts at full height; currentValue is 0 and targetValue is 1, so Update immediately
@@ -66,9 +66,9 @@ namespace Pooks
 		{
 			// h runs from 0 to 1 and maps to a flame offset between minFlameHeight and
 			// maxFlameHeight along the base's local up axis.
-			float num = this.minFlameHeight + (this.maxFlameHeight - this.minFlameHeight) * h;
+			float flameHeight = this.minFlameHeight + (this.maxFlameHeight - this.minFlameHeight) * h;
 			this.CandleFlame.position = this.CandleBase.position;
-			this.CandleFlame.Translate(Vector3.up * num, Space.Self);
+			this.CandleFlame.Translate(Vector3.up * flameHeight, Space.Self);
 			Vector3 localScale = this.CandleBase.localScale;
 			localScale.y = this.minBaseScale + (this.maxBaseScale - this.minBaseScale) * h;
 			this.CandleBase.localScale = localScale;

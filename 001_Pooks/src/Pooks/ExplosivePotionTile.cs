@@ -165,18 +165,18 @@ namespace Pooks
 			{
 				try
 				{
-					Transform transform = this.element.transform;
-					Transform transform2 = transform.FindChild("Candle");
-					List<Transform> list = new List<Transform>();
+					Transform elementTransform = this.element.transform;
+					Transform candleTransform = elementTransform.FindChild("Candle");
+					List<Transform> candleChildren = new List<Transform>();
 					// These child names end in a space, and the lookup must match them exactly.
-					list.Add(transform.FindChild("NumberOfTurnsToExplode "));
-					list.Add(transform.FindChild("potion_bomb_countdown_back "));
-					list.Add(transform2);
-					list.Add(transform2.FindChild("Base"));
-					list.Add(transform2.FindChild("Base_Flame"));
-					list.Add(transform2.FindChild("Base_Flame").FindChild("Base_Flame"));
-					list.Add(transform2.FindChild("smoke"));
-					this.m_goCandleChildren = list.ToArray();
+					candleChildren.Add(elementTransform.FindChild("NumberOfTurnsToExplode "));
+					candleChildren.Add(elementTransform.FindChild("potion_bomb_countdown_back "));
+					candleChildren.Add(candleTransform);
+					candleChildren.Add(candleTransform.FindChild("Base"));
+					candleChildren.Add(candleTransform.FindChild("Base_Flame"));
+					candleChildren.Add(candleTransform.FindChild("Base_Flame").FindChild("Base_Flame"));
+					candleChildren.Add(candleTransform.FindChild("smoke"));
+					this.m_goCandleChildren = candleChildren.ToArray();
 				}
 				catch (Exception)
 				{

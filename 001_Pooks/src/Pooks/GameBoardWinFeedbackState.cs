@@ -46,8 +46,8 @@ namespace Pooks
 				int scorePerLevel = PlayerStatus.Instance.GetScorePerLevel(this.gameBoard.LevelID);
 				// Falling short of the level's score target offers another chance; meeting or
 				// passing it ends the game.
-				int num = scorePerLevel - currentScore;
-				if (num > 0)
+				int scoreMissing = scorePerLevel - currentScore;
+				if (scoreMissing > 0)
 				{
 					this.gameBoard.ChangeState(new GameBoardAnotherChanceState(), false);
 				}

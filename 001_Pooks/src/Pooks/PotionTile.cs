@@ -125,7 +125,7 @@ namespace Pooks
         /// </summary>
         public static PotionValue GetPotionValuePerIntegerValue(int value)
         {
-            PotionValue[] array = { PotionValue.VALUE_2, PotionValue.VALUE_4, PotionValue.VALUE_8,
+            PotionValue[] potionValues = { PotionValue.VALUE_2, PotionValue.VALUE_4, PotionValue.VALUE_8,
                                     PotionValue.VALUE_16, PotionValue.VALUE_32,
                                     PotionValue.VALUE_64, PotionValue.VALUE_128, PotionValue.VALUE_256,
                                     PotionValue.VALUE_512, PotionValue.VALUE_1024,
@@ -135,20 +135,20 @@ namespace Pooks
 
             switch (value)
             {
-                case 2: return array[0];
-                case 4: return array[1];
-                case 8: return array[2];
-                case 16: return array[3];
-                case 32: return array[4];
-                case 64: return array[5];
-                case 128: return array[6];
-                case 256: return array[7];
-                case 512: return array[8];
-                case 1024: return array[9];
-                case 2048: return array[10];
-                case 4096: return array[11];
-                case 8192: return array[12];
-                case 16384: return array[13];
+                case 2: return potionValues[0];
+                case 4: return potionValues[1];
+                case 8: return potionValues[2];
+                case 16: return potionValues[3];
+                case 32: return potionValues[4];
+                case 64: return potionValues[5];
+                case 128: return potionValues[6];
+                case 256: return potionValues[7];
+                case 512: return potionValues[8];
+                case 1024: return potionValues[9];
+                case 2048: return potionValues[10];
+                case 4096: return potionValues[11];
+                case 8192: return potionValues[12];
+                case 16384: return potionValues[13];
             }
             return PotionValue.NON_VALUE;
         }
@@ -1560,10 +1560,10 @@ namespace Pooks
         /// </summary>
         public Coordinate GetTileCoordinatesFromPosition()
         {
-            Vector3 vector = CachedTransform.position - referencePosition;
-            float line = Mathf.Round(Mathf.Abs(vector.x / tileSize));
-            float column = Mathf.Round(Mathf.Abs(vector.y / tileSize));
-            return new Coordinate((int)column, (int)line);
+            Vector3 offset = CachedTransform.position - referencePosition;
+            float column = Mathf.Round(Mathf.Abs(offset.x / tileSize));
+            float line = Mathf.Round(Mathf.Abs(offset.y / tileSize));
+            return new Coordinate((int)line, (int)column);
         }
 
         public virtual void OnMouseUpAsButton()

@@ -239,9 +239,9 @@ namespace Pooks
 					// No child is created for None.
 					if (ePowerupType != PowerupType.None)
 					{
-						GameObject gameObject = new GameObject(ePowerupType.ToString());
-						gameObject.transform.SetParent(pParent, false);
-						Debug.Log("Created missing powerup: " + ePowerupType, gameObject);
+						GameObject goMissing = new GameObject(ePowerupType.ToString());
+						goMissing.transform.SetParent(pParent, false);
+						Debug.Log("Created missing powerup: " + ePowerupType, goMissing);
 					}
 				}
 			}
