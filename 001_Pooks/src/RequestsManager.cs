@@ -124,10 +124,9 @@ public class RequestsManager : Singleton<RequestsManager>
 	{
 		Dictionary<string, FBRequest> dRequests = new Dictionary<string, FBRequest>(iMaxRequests);
 		string[] vSaved = PlayerPrefsX.GetStringArray(sKey, string.Empty, iMaxRequests);
-		string[] array = vSaved;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < vSaved.Length; i++)
 		{
-			string sJson = array[i];
+			string sJson = vSaved[i];
 			if (!string.IsNullOrEmpty(sJson))
 			{
 				FBRequest pRequest = new FBRequest();

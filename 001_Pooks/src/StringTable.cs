@@ -136,8 +136,7 @@ public static class StringTable
 
             if (lTable[key] != null)
             {
-                string text = lTable[key].ToString();
-                return text;
+                return lTable[key].ToString();
             }
         }
 

@@ -74,14 +74,13 @@ namespace Pooks
 
 		public override string GetTileDescriptor()
 		{
-			string str = string.Concat(new object[]
+			return string.Concat(new object[]
 			{
 				base.GetTileDescriptor(),
 				GameBoard.CRESCENT_TILE_CODE,
 				this.currentTurnsToIncreaseValue,
 				GameBoard.TURNS_PARAM_CODE
 			});
-			return str;
 		}
 	}
 }

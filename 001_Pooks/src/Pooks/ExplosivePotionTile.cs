@@ -144,14 +144,13 @@ namespace Pooks
 
 		public override string GetTileDescriptor()
 		{
-			string str = string.Concat(new object[]
+			return string.Concat(new object[]
 			{
 				base.GetTileDescriptor(),
 				GameBoard.CANDLE_TILE_CODE,
 				this.turnsToExplode,
 				GameBoard.TURNS_PARAM_CODE
 			});
-			return str;
 		}
 
 		protected override void ScanChildren()

@@ -38,8 +38,7 @@ namespace Pooks
 
 		public override bool OnMessage(BaseGameEntity entity, Telegram message)
 		{
-			MessageType message2 = message.Message;
-			if (message2 != MessageType.GAME_BOARD_VALIDATE_WIN_LOSE_CONDITIONS)
+			if (message.Message != MessageType.GAME_BOARD_VALIDATE_WIN_LOSE_CONDITIONS)
 			{
 				return false;
 			}

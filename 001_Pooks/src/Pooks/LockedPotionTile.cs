@@ -11,8 +11,7 @@ namespace Pooks
 		{
 			// Keeps the base descriptor and adds the locked code, so the potion value is still
 			// encoded.
-			string str = base.GetTileDescriptor() + GameBoard.LOCKED_TILE_CODE;
-			return str;
+			return base.GetTileDescriptor() + GameBoard.LOCKED_TILE_CODE;
 		}
 	}
 }

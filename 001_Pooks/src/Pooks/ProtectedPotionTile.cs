@@ -83,8 +83,7 @@ namespace Pooks
         /// </summary>
         public override string GetTileDescriptor()
         {
-            var replacement = base.GetTileDescriptor() + Pooks.GameBoard.PROTECTED_TILE_CODE + this.turnsToUnblock + Pooks.GameBoard.TURNS_PARAM_CODE;
-            return replacement;
+            return base.GetTileDescriptor() + Pooks.GameBoard.PROTECTED_TILE_CODE + this.turnsToUnblock + Pooks.GameBoard.TURNS_PARAM_CODE;
         }
     }
 }
