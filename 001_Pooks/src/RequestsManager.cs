@@ -214,7 +214,7 @@ public class RequestsManager : Singleton<RequestsManager>
 						bool? bRequestWasDeleted = default(bool?);
 						this.RequestModule.DeleteRequest(fbRequest.Id, delegate(string sRequestIdToDelete, bool bSuccess)
 						{
-							bRequestWasDeleted = (bool?)bSuccess;
+							bRequestWasDeleted = bSuccess;
 						});
 						// Waits at most m_fMaxTimeToWaitForRequest seconds of unscaled time, so a
 						// paused game does not stretch it. On timeout the request is treated as

@@ -2017,7 +2017,7 @@ namespace Pooks {
 
             ChangeState(new GameBoardWaitingInputState());
 
-            RenrenorTriggerManager.TriggerEvent(PooksGameEvents.OnTileRemove, (object[])RenrenorTriggerUtility.MakeParam((object)lTiles));
+            RenrenorTriggerManager.TriggerEvent(PooksGameEvents.OnTileRemove, RenrenorTriggerUtility.MakeParam((object)lTiles));
         }
 
         public void DestroyPotion(PotionTile pPotion, float fDuration = 0.5f) {
