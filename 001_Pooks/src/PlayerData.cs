@@ -243,12 +243,12 @@ public class PlayerData : IRenrenorHashObject, IJsonObject, IRenrenorHashedData,
 		if(gameManager != null && gameManager.GameDefs != null)
 		{
 			m_iEnergy = gameManager.PlayerDefs.GetInt("MaxEnergyAllowed", 5);
-			m_iCoin = gameManager.PlayerDefs.GetInt("InitialCurrency", 1500);
+			m_iCoin = gameManager.PlayerDefs.GetInt("InitialCurrency", GameConstants.INITIAL_CURRENCY);
 		}
         else
 		{
 			m_iEnergy = 5;
-			m_iCoin = 1500;
+			m_iCoin = GameConstants.INITIAL_CURRENCY;
 		}
 
 		if( m_lBooks == null )

@@ -147,8 +147,8 @@ public class RequestsManager : Singleton<RequestsManager>
 		{
 			if (RenrenorDirect.Facebook != null && RenrenorDirect.Facebook.IsLogged())
 			{
-				this.m_dObjectsReceived = this.GetRequestsFromSave("FacebookLivesReceived", this.m_iMaxObjectsReceived);
-				this.m_dObjectsToSend = this.GetRequestsFromSave("FacebookLivesToSend", this.m_iMaxObjectsToSend);
+				this.m_dObjectsReceived = this.GetRequestsFromSave(OBJECTS_RECEIVED_PLAYER_PREFS_KEY, this.m_iMaxObjectsReceived);
+				this.m_dObjectsToSend = this.GetRequestsFromSave(OBJECTS_TO_SEND_PLAYER_PREFS_KEY, this.m_iMaxObjectsToSend);
 				this.ObjectsReceived.Clear();
 				this.ObjectsReceived.AddRange(this.m_dObjectsReceived.Values);
 				this.ObjectsToSend.Clear();
@@ -289,7 +289,7 @@ public class RequestsManager : Singleton<RequestsManager>
 			}
 			iIndex++;
 		}
-		PlayerPrefsX.SetStringArray("FacebookLivesReceived", vReceived);
+		PlayerPrefsX.SetStringArray(OBJECTS_RECEIVED_PLAYER_PREFS_KEY, vReceived);
 		string[] vToSend = new string[this.m_dObjectsToSend.Count];
 		iIndex = 0;
 		foreach (FBRequest pRequest in this.m_dObjectsToSend.Values)
@@ -304,7 +304,7 @@ public class RequestsManager : Singleton<RequestsManager>
 			}
 			iIndex++;
 		}
-		PlayerPrefsX.SetStringArray("FacebookLivesToSend", vToSend);
+		PlayerPrefsX.SetStringArray(OBJECTS_TO_SEND_PLAYER_PREFS_KEY, vToSend);
 		PooksRenrenorTriggerManager.TriggerEvent(PooksGameEvents.OnFacebookRequestsUpdate, new object[0]);
 	}
 	private void DeleteRequests(FBRequest[] requests)
