@@ -250,19 +250,19 @@ namespace Pooks
 
         public bool IsEquippedPowerup(PowerupType ePowerup)
         {
-            bool b = false;
+            bool bEquipped = false;
             if (m_lEquippedPowerups != null)
             {
                 for (int i = 0; i < m_lEquippedPowerups.Count; i++)
                 {
                     if (ePowerup == GetEquippedPowerup(i))
                     {
-                        b = true;
+                        bEquipped = true;
                         break;
                     }
                 }
             }
-            return b;
+            return bEquipped;
         }
         /// <summary>
         /// Gets the first equipped powerup item of the given type.
