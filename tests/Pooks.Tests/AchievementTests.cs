@@ -3,7 +3,7 @@ using Solmevio.Trigger;
 using UnityEngine;
 using Xunit;
 
-// F6: achievements read from Achievements.json once the game data is there, each following its game event; the
+// Achievements read from Achievements.json once the game data is there, each following its game event; the
 // event's first number is the progress towards the achievement's target.
 public class AchievementTests : EngineTest
 {

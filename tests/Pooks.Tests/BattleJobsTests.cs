@@ -18,11 +18,11 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
 
-// G1/G2: the battle through the host (with the game server stand-in, which the find-match popup checks first): the
+// The battle through the host (with the game server stand-in, which the find-match popup checks first): the
 // battle button opens the find-match popup with the powerups to take along; one chosen with none in stock is paid for
 // when the battle starts, and the battle creates a match that the lobby then lists; waiting for an opponent, the
 // player cancels and leaves it, and closing the popup leaves the battle; it is locked until book 1 is finished, and
-// offline the popup offers a retry that finds the server once it answers. G1/G3/D2: a battle against a second game on
+// offline the popup offers a retry that finds the server once it answers. A battle against a second game on
 // this machine.
 public class BattleJobsTests : EngineTest
 {

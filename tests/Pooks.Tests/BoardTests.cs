@@ -3,7 +3,7 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// C1/E1: a level's board, reached through the host as a player reaches it: a play costs a life when its objective
+// A level's board, reached through the host as a player reaches it: a play costs a life when its objective
 // popup closes, two equal potions swiped together become one potion of twice the value and score its points, and a
 // won play gives its life back (PlayerDefs ConsumeOnlyWhenLose).
 public class BoardTests : EngineTest

@@ -2,7 +2,7 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// E4/E5: crystals spent on a price; lives bought as a reward (unlimited lives for a time).
+// Crystals spent on a price; lives bought as a reward (unlimited lives for a time).
 public class EconomyTests : EngineTest
 {
     [Fact]

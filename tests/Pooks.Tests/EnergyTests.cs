@@ -2,7 +2,7 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// E1: energy (lives) refilled with time while the menu runs, and unlimited lives (a play's cost: BoardTests).
+// Energy (lives) refilled with time while the menu runs, and unlimited lives (a play's cost: BoardTests).
 public class EnergyTests : EngineTest
 {
     [Fact]

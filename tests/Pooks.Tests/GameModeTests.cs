@@ -3,7 +3,7 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// C2-C4: the chapters of book 2 through the host, where the rules differ from a score level: special potions (a dark
+// The chapters of book 2 through the host, where the rules differ from a score level: special potions (a dark
 // potion and a bomb, each with its effect from Resources/Particles) and a bomb that loses the play when it goes off;
 // an "eliminate potions" level, won by emptying the board.
 public class GameModeTests : EngineTest

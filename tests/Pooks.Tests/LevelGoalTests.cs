@@ -3,7 +3,7 @@ using Pooks;
 using UnityEngine;
 using Xunit;
 
-// C3: a level's goal (GameMode): in a combinations level (as chapter 2, "combinations_win") each goal potion value
+// A level's goal (GameMode): in a combinations level (as chapter 2, "combinations_win") each goal potion value
 // must be combined its own number of times; an undo takes the turn's combinations back.
 public class LevelGoalTests : EngineTest
 {

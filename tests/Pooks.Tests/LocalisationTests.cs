@@ -1,6 +1,6 @@
 using Xunit;
 
-// H2: texts in the languages GameDefs lists, from Localization/<file>; the choice is kept in the player's prefs.
+// Texts in the languages GameDefs lists, from Localization/<file>; the choice is kept in the player's prefs.
 public class LocalisationTests : EngineTest
 {
     [Fact]

@@ -2,7 +2,7 @@ using Solmevio.Trigger;
 using UnityEngine;
 using Xunit;
 
-// F1: the player's save kept in ObscuredPrefs and read back on the next start; an edited save resets the player.
+// The player's save kept in ObscuredPrefs and read back on the next start; an edited save resets the player.
 public class PlayerSaveTests : EngineTest
 {
     private PlayerStatus Launch()

@@ -4,7 +4,7 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// B2, C6, C9, H1, H3, H5, H6, H7: the menus and popups around play, through the host's typed commands.
+// The menus and popups around play, through the host's typed commands.
 public class PopupJobsTests : EngineTest
 {
     // A player past the first session's notice, on the intro. The menu tells that it opened once per app run (a
@@ -34,7 +34,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void C6_A_level_is_paused_retried_and_left()
+    public void A_level_is_paused_retried_and_left()
     {
         StartGame();
         OpenFirstChapter();
@@ -61,7 +61,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void H1_The_options_open_from_the_menu_and_close_with_the_back_key()
+    public void The_options_open_from_the_menu_and_close_with_the_back_key()
     {
         StartGame();
         Commands.Run("tap OptionsButton");
@@ -73,7 +73,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void H1_Signing_in_from_the_options_sends_the_achievements_and_opens_their_screen()
+    public void Signing_in_from_the_options_sends_the_achievements_and_opens_their_screen()
     {
         StartGame();
         string sShown = Play("tap StoryButton", "wait 5", "tap OptionsButton", "wait 2", "tap GooglePlayButton", "wait 3", "show");
@@ -87,7 +87,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void H3_Sound_and_music_are_switched_off_and_stay_off()
+    public void Sound_and_music_are_switched_off_and_stay_off()
     {
         StartGame();
         Commands.Run("tap OptionsButton");
@@ -108,7 +108,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void H5_The_credits_open_from_the_options_and_close()
+    public void The_credits_open_from_the_options_and_close()
     {
         StartGame();
         Commands.Run("tap OptionsButton");
@@ -123,7 +123,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void H6_A_player_some_minutes_in_is_asked_to_rate_and_goes_to_the_store()
+    public void A_player_some_minutes_in_is_asked_to_rate_and_goes_to_the_store()
     {
         StartGame();
         // The clock synchronised with the server (what its answer does) and the stage that the prompt waits for.
@@ -143,7 +143,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void H7_The_back_key_on_the_intro_quits_after_confirmation()
+    public void The_back_key_on_the_intro_quits_after_confirmation()
     {
         StartGame();
         Commands.Run("key Escape");
@@ -156,7 +156,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void B2_The_back_key_on_the_shelf_goes_back_to_the_intro()
+    public void The_back_key_on_the_shelf_goes_back_to_the_intro()
     {
         StartGame();
         Commands.Run("tap StoryButton");
@@ -170,7 +170,7 @@ public class PopupJobsTests : EngineTest
     }
 
     [Fact]
-    public void C9_A_returning_player_is_welcomed_back_by_the_data_tutorial()
+    public void A_returning_player_is_welcomed_back_by_the_data_tutorial()
     {
         StartGame(false);
         Assert.Contains("TutorialPopup/Content/Message/Description: Welcome back, apprentice!", Commands.Run("show"));

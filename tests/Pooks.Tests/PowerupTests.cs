@@ -4,7 +4,7 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// D4: powerups unlock at the stage their data (PowerupPvp) names once the player has scored that chapter.
+// Powerups unlock at the stage their data (PowerupPvp) names once the player has scored that chapter.
 public class PowerupTests : EngineTest
 {
     [Fact]

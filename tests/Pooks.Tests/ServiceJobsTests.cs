@@ -10,7 +10,7 @@ using Solmevio.Utils;
 using UnityEngine;
 using Xunit;
 
-// A5, E3, F2, F8: the Android build's expansion file check, the web checkout offered to a segment, the interstitials and
+// The Android build's expansion file check, the web checkout offered to a segment, the interstitials and
 // banners on their events, and the push registration, with the game started by the host (and the game server
 // stand-in, its own process on a free loopback port).
 public class ServiceJobsTests : EngineTest
@@ -40,7 +40,7 @@ public class ServiceJobsTests : EngineTest
     }
 
     [Fact]
-    public void A5_the_expansion_file_check_finds_the_game_data_and_opens_the_menu()
+    public void The_expansion_file_check_finds_the_game_data_and_opens_the_menu()
     {
         Player.Fresh();
         Program.Start(RepoRoot(), DataFolder, null);
@@ -52,7 +52,7 @@ public class ServiceJobsTests : EngineTest
     }
 
     [Fact]
-    public void E3_the_web_checkout_orders_on_the_server_and_only_a_payment_there_gives_the_crystals()
+    public void The_web_checkout_orders_on_the_server_and_only_a_payment_there_gives_the_crystals()
     {
         string sSettings = Path.Combine(DataFolder, "settings");
         Directory.CreateDirectory(sSettings);
@@ -84,7 +84,7 @@ public class ServiceJobsTests : EngineTest
     }
 
     [Fact]
-    public void F2_a_banner_shows_with_the_options_and_an_interstitial_on_leaving_a_chapter()
+    public void A_banner_shows_with_the_options_and_an_interstitial_on_leaving_a_chapter()
     {
         // A player past the chapter the ads wait for (MinimumStageToShowAds), who has bought nothing.
         PlayerStatus pPlayer = Player.Fresh();
@@ -116,7 +116,7 @@ public class ServiceJobsTests : EngineTest
     }
 
     [Fact]
-    public void F8_the_push_token_is_registered_at_the_address_the_server_gave()
+    public void The_push_token_is_registered_at_the_address_the_server_gave()
     {
         PlayerStatus pPlayer = Player.Fresh();
         int iPort = StartGameServer();

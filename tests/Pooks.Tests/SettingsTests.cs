@@ -3,7 +3,7 @@ using Solmevio.Patterns;
 using UnityEngine;
 using Xunit;
 
-// A3: the game's data files: settings (GameDefs, PlayerDefs) read from the bundled copies through GameManager, and
+// The game's data files: settings (GameDefs, PlayerDefs) read from the bundled copies through GameManager, and
 // the order in which the downloader fetches them from the server.
 public class SettingsTests : EngineTest
 {

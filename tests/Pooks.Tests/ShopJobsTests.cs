@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// D1/D3/E1/E2/E4/E8: the powerups on the board (taught by a chapter's tutorial, bought with crystals, offered again after
+// The powerups on the board (taught by a chapter's tutorial, bought with crystals, offered again after
 // a loss for a rewarded ad), and the shops opened from the menu's counters, played through the host's typed commands.
 public class ShopJobsTests : EngineTest
 {

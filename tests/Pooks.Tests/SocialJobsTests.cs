@@ -10,7 +10,7 @@ using Solmevio.Trigger;
 using UnityEngine;
 using Xunit;
 
-// A2-A4, E6, F1, F3, F5: the game started by the host with the game server stand-in (its own process on a free
+// The game started by the host with the game server stand-in (its own process on a free
 // loopback port): the new version prompt, the settings download with its cache, the asset bundles, the server's gifts
 // and migrations, the save kept on the server, and Facebook's login with the friends' ranking of the book screen.
 public class SocialJobsTests : EngineTest
@@ -53,7 +53,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void A2_an_outdated_game_is_sent_to_the_store_and_asked_again()
+    public void An_outdated_game_is_sent_to_the_store_and_asked_again()
     {
         Player.Fresh();
         StartGame(null, "--version", "2.1.0");
@@ -69,7 +69,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void A3_the_settings_are_downloaded_from_the_server_and_kept()
+    public void The_settings_are_downloaded_from_the_server_and_kept()
     {
         string sSettings = Path.Combine(DataFolder, "settings");
         Directory.CreateDirectory(sSettings);
@@ -90,7 +90,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void A4_the_asset_bundles_are_asked_for_once_the_settings_are_in()
+    public void The_asset_bundles_are_asked_for_once_the_settings_are_in()
     {
         Player.Fresh();
         StartGame();
@@ -104,7 +104,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void E6_server_gifts_and_migrations_are_given_after_the_account_check()
+    public void Server_gifts_and_migrations_are_given_after_the_account_check()
     {
         PlayerStatus pStatus = Player.Fresh();
         string sId = pStatus.GetId();
@@ -122,7 +122,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void F1_the_server_copy_of_the_save_is_taken_and_a_pause_sends_it_back()
+    public void The_server_copy_of_the_save_is_taken_and_a_pause_sends_it_back()
     {
         // The server keeps this player's save from another device: more games played, more crystals.
         PlayerStatus pStatus = Player.Fresh();
@@ -145,7 +145,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void F1_a_returning_players_own_newer_save_is_kept_at_a_tie_in_games_played()
+    public void A_returning_players_own_newer_save_is_kept_at_a_tie_in_games_played()
     {
         // The server keeps this player's last save; since then 7 crystals came in, with as many games played.
         PlayerStatus pStatus = Player.Fresh();
@@ -162,7 +162,7 @@ public class SocialJobsTests : EngineTest
     }
 
     [Fact]
-    public void F3_F5_a_Facebook_login_from_the_book_shows_the_friends_ranking_of_each_book_with_the_event_book()
+    public void A_Facebook_login_from_the_book_shows_the_friends_ranking_of_each_book_with_the_event_book()
     {
         PlayerStatus pPlayer = Player.Fresh();
         pPlayer.Data.GetTutorialData().SetCompleted("Welcome_Back", true);   // the event book on the shelf

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// E2: the store set up from ShoppingInfo/IAPInfo once the game data is there; the billing stand-in answers unpaid
+// The store set up from ShoppingInfo/IAPInfo once the game data is there; the billing stand-in answers unpaid
 // unless the test pays, and a paid purchase leaves its receipt for validation.
 public class StoreTests : EngineTest
 {

@@ -9,7 +9,7 @@ using Solmevio.Web;
 using UnityEngine;
 using Xunit;
 
-// A1: GameWebService finds its server through the server list, tests it and asks for the settings' change dates (a
+// GameWebService finds its server through the server list, tests it and asks for the settings' change dates (a
 // saved settings file that is spoilt is downloaded again); without a server the game goes on offline.
 public class WebServiceTests : EngineTest
 {

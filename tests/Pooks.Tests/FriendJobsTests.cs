@@ -7,10 +7,10 @@ using PooksHost;
 using UnityEngine;
 using Xunit;
 
-// E6, F3, F4, F5 through the host with the game server stand-in: a gift the server announces, the friends' ranking and
+// Through the host with the game server stand-in: a gift the server announces, the friends' ranking and
 // the share button of the results, and the Facebook lives (a friend's life collected, a friend's ask answered, lives
 // asked for and friends invited).
-public class SocialJobs2Tests : EngineTest
+public class FriendJobsTests : EngineTest
 {
     public override void Dispose()
     {
@@ -50,7 +50,7 @@ public class SocialJobs2Tests : EngineTest
     }
 
     [Fact]
-    public void F3_the_options_log_out()
+    public void The_options_log_out()
     {
         StartGame();
         LoginFromTheBook();
@@ -61,7 +61,7 @@ public class SocialJobs2Tests : EngineTest
     }
 
     [Fact]
-    public void E6_a_gift_the_server_announces_is_shown_and_given()
+    public void A_gift_the_server_announces_is_shown_and_given()
     {
         PlayerStatus pStatus = StartGame("{\"next_id\": 10, \"players\": {\"<player>\": <save>}, \"gifts\": {\"<player>\": [{\"id\": 8, \"item_type\": \"pooks_crystal\", \"item_name\": \"crystals\","
             + " \"quantity\": 250, \"silent\": 0, \"sender_id\": 0, \"origin\": 0}]}}");
@@ -81,7 +81,7 @@ public class SocialJobs2Tests : EngineTest
     }
 
     [Fact]
-    public void F4_a_life_a_friend_sent_is_collected_and_a_friend_who_asked_is_sent_one()
+    public void A_life_a_friend_sent_is_collected_and_a_friend_who_asked_is_sent_one()
     {
         TestGraph.SendRequestFromFriend("Here is a life", OGActionType.SEND, "Sent");
         TestGraph.SendRequestFromFriend("Please send me a life!", OGActionType.ASKFOR, "AskFor");
@@ -110,7 +110,7 @@ public class SocialJobs2Tests : EngineTest
     }
 
     [Fact]
-    public void F4_lives_are_asked_for_and_friends_invited()
+    public void Lives_are_asked_for_and_friends_invited()
     {
         StartGame();
         LoginFromTheBook();
@@ -127,7 +127,7 @@ public class SocialJobs2Tests : EngineTest
     }
 
     [Fact]
-    public void F5_F3_the_results_show_the_friends_ranking_and_share_the_result()
+    public void The_results_show_the_friends_ranking_and_share_the_result()
     {
         StartGame("{\"players\": {\"friend\": {\"player\": {\"id\": \"friend\", \"fb_id\": \"100000000000002\", \"name\": \"Friend Player\", \"image_url\": \"\"},"
             + " \"progression\": {\"missions\": [\"{\\\"mission_id\\\":1,\\\"score\\\":5000,\\\"stars\\\":3}\"]}}}}");
