@@ -100,9 +100,9 @@ namespace Pooks
 		/// </summary>
 		public static void Preload(string sAssetBundle)
 		{
-			string text;
-			LoadedAssetBundle loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(sAssetBundle, out text);
-			if (string.IsNullOrEmpty(text))
+			string sError;
+			LoadedAssetBundle loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(sAssetBundle, out sError);
+			if (string.IsNullOrEmpty(sError))
 			{
 				if (loadedAssetBundle != null)
 				{
@@ -116,7 +116,7 @@ namespace Pooks
 			}
 			else
 			{
-				Debug.LogError("error on preload: " + text);
+				Debug.LogError("error on preload: " + sError);
 			}
 		}
 		/// <summary>
@@ -185,7 +185,7 @@ namespace Pooks
 		/// </summary>
 		public static string BytesToString(long byteCount)
 		{
-			string[] array = new string[]
+			string[] vUnits = new string[]
 			{
 				"B",
 				"KB",
@@ -197,12 +197,12 @@ namespace Pooks
 			};
 			if (byteCount == 0L)
 			{
-				return "0" + array[0];
+				return "0" + vUnits[0];
 			}
-			long num = Math.Abs(byteCount);
-			int num2 = Convert.ToInt32(Math.Floor(Math.Log((double)num, 1024.0)));
-			double num3 = Math.Round((double)num / Math.Pow(1024.0, (double)num2), 1);
-			return (double)Math.Sign(byteCount) * num3 + array[num2];
+			long lBytes = Math.Abs(byteCount);
+			int iUnit = Convert.ToInt32(Math.Floor(Math.Log(lBytes, 1024.0)));
+			double dAmount = Math.Round(lBytes / Math.Pow(1024.0, iUnit), 1);
+			return Math.Sign(byteCount) * dAmount + vUnits[iUnit];
 		}
 		public static string GetDownloadSize()
 		{
