@@ -41,7 +41,7 @@ namespace PooksHost
         public static void Start(string root, string dataFolder, string serverListUrl)
         {
             Directory.CreateDirectory(dataFolder);
-            EngineHost.ResourcesFolder = Path.Combine(root, "001_Pooks", "Resources");
+            EngineHost.ResourcesFolder = Path.Combine(root, "Resources");
             EngineHost.DataFolder = dataFolder;
             EngineHost.Platform = RuntimePlatform.Android;
             Scenes.ServerListUrl = serverListUrl;

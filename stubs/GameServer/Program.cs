@@ -26,7 +26,7 @@ namespace GameServer
         public static int Main(string[] args)
         {
             int iPort = 8787;
-            string sSettingsFolder = Path.Combine("001_Pooks", "Resources", "GameSettings");
+            string sSettingsFolder = Path.Combine("Resources", "GameSettings");
             string sDataFolder = Path.Combine(Path.GetTempPath(), "GameServer");
             string sSecret = GameServer.DEFAULT_SECRET;
             bool bTest = false;

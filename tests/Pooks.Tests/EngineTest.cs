@@ -35,7 +35,7 @@ public abstract class EngineTest : IDisposable
 
     protected EngineTest()
     {
-        EngineHost.ResourcesFolder = Path.Combine(RepoRoot(), "001_Pooks", "Resources");
+        EngineHost.ResourcesFolder = Path.Combine(RepoRoot(), "Resources");
         DataFolder = Path.Combine(Path.GetTempPath(), "pooks-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataFolder);
         EngineHost.LogToConsole = false;
@@ -135,7 +135,7 @@ public abstract class EngineTest : IDisposable
         ProcessStartInfo pStart = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
         pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
         pStart.ArgumentList.Add(iPort.ToString());
-        pStart.ArgumentList.Add(sSettingsFolder ?? Path.Combine(RepoRoot(), "001_Pooks", "Resources", "GameSettings"));
+        pStart.ArgumentList.Add(sSettingsFolder ?? Path.Combine(RepoRoot(), "Resources", "GameSettings"));
         pStart.ArgumentList.Add(ServerFolder);
         foreach (string sOption in vOptions)
         {

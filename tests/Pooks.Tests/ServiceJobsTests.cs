@@ -56,7 +56,7 @@ public class ServiceJobsTests : EngineTest
     {
         string sSettings = Path.Combine(DataFolder, "settings");
         Directory.CreateDirectory(sSettings);
-        foreach (string sFile in Directory.GetFiles(Path.Combine(RepoRoot(), "001_Pooks", "Resources", "GameSettings")))
+        foreach (string sFile in Directory.GetFiles(Path.Combine(RepoRoot(), "Resources", "GameSettings")))
         {
             File.Copy(sFile, Path.Combine(sSettings, Path.GetFileName(sFile)));
         }

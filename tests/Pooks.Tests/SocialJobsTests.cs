@@ -73,7 +73,7 @@ public class SocialJobsTests : EngineTest
     {
         string sSettings = Path.Combine(DataFolder, "settings");
         Directory.CreateDirectory(sSettings);
-        foreach (string sFile in Directory.GetFiles(Path.Combine(RepoRoot(), "001_Pooks", "Resources", "GameSettings")))
+        foreach (string sFile in Directory.GetFiles(Path.Combine(RepoRoot(), "Resources", "GameSettings")))
         {
             File.Copy(sFile, Path.Combine(sSettings, Path.GetFileName(sFile)));
         }
