@@ -253,6 +253,7 @@ public class Book : MonoBehaviour
 		}
 		
 		globalRankingShowing = true;
+		bInitialized = true;
 		
 		UpdatePurchaseOpenBookButtons();
 		UpdateValue();
@@ -261,9 +262,6 @@ public class Book : MonoBehaviour
 		{
 			purchaseBookButton.gameObject.SetActive(false);
 		}
-		// The flag is set last, so UpdatePurchaseOpenBookButtons does nothing during Init and in
-		// any OnEnable that runs before Init.
-		bInitialized = true;
 
 	}
 

@@ -15,6 +15,7 @@ public class HostPlayTest : EngineTest
         Commands.Run("tap OnlyOption");                 // the first session's notice
         Commands.Run("tap StoryButton");
         Commands.Run("wait 5");
+        Assert.Contains("Book2(Clone)/Padlock/Stars", Commands.Run("show"));   // the next book's lock, from its Init
         Commands.Run("tap Book1/BookModel");
         Commands.Run("wait 3");
         Assert.Contains("ChapterSelectionScreen", Commands.Run("show"));
