@@ -512,6 +512,12 @@ public class ModelFactoryUtility : IInitialize  {
 		foreach(Player pPlayer in lPlayer)
 		{
 			PlayerData pData = new PlayerData();
+			pData.SetId(pPlayer.id.ToString());
+			pData.Name = pPlayer.name;
+			pData.SetImageUrl(pPlayer.image_url);
+			pData.SetFacebookId(pPlayer.fb_id);
+			pData.CurrentBook = (int)pPlayer.current_world;
+			pData.SetCurrentMission((int)pPlayer.current_mission);
 			lFriends.Add(pData);
 		}
 
@@ -543,6 +549,12 @@ public class ModelFactoryUtility : IInitialize  {
 		foreach(Player pPlayer in lPlayer)
 		{
 			PlayerData pData = new PlayerData();
+			pData.SetId(pPlayer.id.ToString());
+			pData.Name = pPlayer.name;
+			pData.SetImageUrl(pPlayer.image_url);
+			pData.SetFacebookId(pPlayer.fb_id);
+			pData.CurrentBook = (int)pPlayer.current_world;
+			pData.SetCurrentMission((int)pPlayer.current_mission);
 			lFriends.Add(pData);
 		}
 		
