@@ -611,11 +611,11 @@ public class PlayerData : IRenrenorHashObject, IJsonObject, IRenrenorHashedData,
 					bBotId = true;
 				}
 
-				// Each character of the id is parsed as one decimal digit, so the generated guest
-				// name expects an id made only of digits. For bots, the dashes are removed first.
+				// Each digit of the id adds its value; other characters, such as the letters of a
+				// device identifier, add nothing. For bots, the dashes are removed first.
 				for(int i = 0, l = sUid.Length; i < l; ++i)
 				{
-					iSum += int.Parse(sUid[i].ToString());
+					iSum += char.IsDigit(sUid[i]) ? (int)char.GetNumericValue(sUid[i]) : 0;
 				}
 
 				// Guests get the digit sum in front of the id and bots get it after. For example,
@@ -682,9 +682,9 @@ public class PlayerData : IRenrenorHashObject, IJsonObject, IRenrenorHashedData,
 
 	public bool IsLoggedToFB()
 	{
-        // An empty id and "~" both mean not logged in. GetFacebookId may first pull the id from
+        // A missing or empty id and "~" mean not logged in. GetFacebookId may first pull the id from
         // the Facebook SDK and store it.
-        if (GetFacebookId() != string.Empty && GetFacebookId() != "~")
+        if (!string.IsNullOrEmpty(GetFacebookId()) && GetFacebookId() != "~")
         {
 			return true;
 		}
