@@ -511,13 +511,7 @@ public class ModelFactoryUtility : IInitialize  {
 
 		foreach(Player pPlayer in lPlayer)
 		{
-			PlayerData pData = new PlayerData();
-			pData.SetId(pPlayer.id.ToString());
-			pData.Name = pPlayer.name;
-			pData.SetImageUrl(pPlayer.image_url);
-			pData.SetFacebookId(pPlayer.fb_id);
-			pData.CurrentBook = (int)pPlayer.current_world;
-			pData.SetCurrentMission((int)pPlayer.current_mission);
+			PlayerData pData = FriendFromRow(pPlayer);
 			lFriends.Add(pData);
 		}
 
@@ -548,17 +542,27 @@ public class ModelFactoryUtility : IInitialize  {
 
 		foreach(Player pPlayer in lPlayer)
 		{
-			PlayerData pData = new PlayerData();
-			pData.SetId(pPlayer.id.ToString());
-			pData.Name = pPlayer.name;
-			pData.SetImageUrl(pPlayer.image_url);
-			pData.SetFacebookId(pPlayer.fb_id);
-			pData.CurrentBook = (int)pPlayer.current_world;
-			pData.SetCurrentMission((int)pPlayer.current_mission);
+			PlayerData pData = FriendFromRow(pPlayer);
 			lFriends.Add(pData);
 		}
 		
 		return lFriends;
+	}
+
+	/// <summary>
+	/// A found friend's PlayerData from its player row: id, name, picture, Facebook id, book and
+	/// chapter.
+	/// </summary>
+	private PlayerData FriendFromRow(Player pPlayer)
+	{
+		PlayerData pData = new PlayerData();
+		pData.SetId(pPlayer.id.ToString());
+		pData.Name = pPlayer.name;
+		pData.SetImageUrl(pPlayer.image_url);
+		pData.SetFacebookId(pPlayer.fb_id);
+		pData.CurrentBook = (int)pPlayer.current_world;
+		pData.SetCurrentMission((int)pPlayer.current_mission);
+		return pData;
 	}
 	
 #endregion Friends:
